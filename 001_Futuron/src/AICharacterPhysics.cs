@@ -1,0 +1,90 @@
+using System;
+using Microsoft.Xna.Framework;
+using Nucleus.Physics3D.Internal;
+using Futuron.Graphics3D.Characters;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Content;
+using Microsoft.Xna.Framework.Input;
+using Nucleus;
+using Nucleus.Physics3D;
+using Updated;
+
+namespace Futuron
+{
+    /// <summary>
+    /// Owns the collision sphere of one AI character. Dispose removes it from the physics world.
+    /// </summary>
+    public class AICharacterPhysics : IDisposable
+    {
+        private AICharacterManager manager;
+
+        public CollisionSphere Sphere;
+
+        public AICharacterPhysics(AICharacterManager manager)
+        {
+            this.manager = manager;
+
+            Sphere = new CollisionSphere();
+            Sphere.Position = manager.Character.Position;
+            Sphere.ObjectType = PhysicObjectType.Dynamic;
+
+            Core.Instance.PhysicsManager3D.AddObject(Sphere);
+        }
+
+        public Vector3 Update()
+        {
+            PhysicsManager3D physics = Core.Instance.PhysicsManager3D;
+            
+            Character character = manager.Character;
+            // The radius is refreshed every update, so changes to CollisionRadius take effect.
+            Sphere.Radius = manager.Character.CollisionRadius;
+
+            AICharacterState state = manager.CharacterBrain.CharacterState;
+
+            Vector3 HorizontalVelocity = Vector3.Zero;
+            float elapsedSeconds = (float)Core.Instance.GameTime.ElapsedSeconds();
+
+            // A running character's sphere is made Static. An idle one becomes Dynamic only when
+            // MaxDistance is 0; otherwise it keeps its previous type.
+            if (state.MovementState.IsRun)
+            {
+                // The X/Y acceleration is mapped onto the XZ plane and rotated by the character's
+                // orientation.
+                HorizontalVelocity = Vector3.Transform(
+                    new Vector3(state.HorizontalAcceleration.X, 0.0f, state.HorizontalAcceleration.Y),
+                    character.Orientation);
+
+                Sphere.ObjectType = PhysicObjectType.Static;
+            }
+            else if (manager.MaxDistance == 0)
+            {
+                Sphere.ObjectType = PhysicObjectType.Dynamic;
+            }
+
+            Vector3 newPosition = elapsedSeconds * HorizontalVelocity;
+            
+            if (!manager.IgnoreCollision)
+            {
+                // The velocity accumulates across frames rather than being replaced.
+                Sphere.LinearVelocity += newPosition;
+            }
+            else
+            {
+                // When collisions are ignored, horizontal movement bypasses the solver by moving
+                // Position directly. Only the vertical part goes through velocity.
+                Sphere.LinearVelocity += new Vector3(0, newPosition.Y, 0);
+                Sphere.Position += new Vector3(newPosition.X, 0, newPosition.Z);
+            }
+
+            // Returns the bottom of the sphere, where the character stands.
+            Vector3 point = Sphere.Position - new Vector3(0f, Sphere.Radius, 0f);
+
+            return point;
+        }
+
+        public void Dispose()
+        {
+            Core.Instance.PhysicsManager3D.RemoveObject(Sphere);
+        }
+    }
+}

@@ -1,0 +1,78 @@
+using Microsoft.Xna.Framework;
+using Nucleus;
+using Nucleus.Rendering;
+using Nucleus.Rendering.VertexFormat;
+
+namespace Futuron
+{
+    /// <summary>
+    /// Raises sand dust at the player's lower foot while walking.
+    /// </summary>
+    public class GameEnvironment :BaseControl
+    {
+        public ParticleSystem SandMaker;
+
+
+        public int ParticlesPerSecond ;
+
+        public float SecondPerParticle;
+
+        float timer;
+        public GameEnvironment()
+            :base()
+        {
+            ParticlesPerSecond = 10;
+            SandMaker = new ParticleSystem();
+            SandMaker.Renderer = new ParticleRendererBasic();
+
+            // Emitter with a budget of 100 particles that last 0.4 s each.
+            ParticleEmitter emitSand = new ParticleEmitter(100, SandMaker);
+            emitSand.Properties.TexturePlace = "textures\\particles\\sand";
+            emitSand.Properties.MinSize = 17.0f;
+            emitSand.Properties.MaxSize = 20.0f;
+            emitSand.Properties.MaxTime = 0.4f;
+            emitSand.Properties.TimeToDefaultColor = 0.01f;
+            emitSand.Properties.StartFadeOutTime = 0.15f;
+
+            Core.Instance.IrisRenderManager.RenderAction.AfterRenderActions.Add(SandMaker.AfterDraw);
+
+            
+            this.AddControl<ParticleSystem>(SandMaker);
+        }
+
+        public override void Update()
+        {
+            base.Update();
+            // This overwrites the constructor value every frame: 3 per second gives 1/3*1000 ≈ 333
+            // ms between puffs.
+            ParticlesPerSecond = 3;
+            SecondPerParticle = 1.0f/ParticlesPerSecond * 1000;
+            // Accumulates milliseconds and is reset to zero on emission, so leftover time is lost.
+            timer += Core.Instance.GameTime.ElapsedGameTime.Milliseconds;
+            if (timer > SecondPerParticle)
+            {
+                timer = 0;
+                if (Player.Current.CurrentState.WalkingSpeed > 0.2f)
+                {
+                    var c = Player.Current.Character.Model;
+                    Matrix left = Player.Current.Character.SkinTransforms[Player.Current.Character.LeftFootIndex];
+                    Matrix right = Player.Current.Character.SkinTransforms[Player.Current.Character.RightFootIndex];
+
+                    Matrix leftFootPosition = Player.Current.Character.SkinTransforms[Player.Current.Character.LeftFootIndex];
+                    Matrix current = Matrix.CreateFromQuaternion(Player.Current.Character.Orientation);
+                    Vector3 lm = leftFootPosition.Translation;
+                    Vector3 rm = right.Translation;
+                    Vector3 direction = current.Forward * 15.0f;
+
+                    // The lower foot is taken as the one on the ground; the puff is shifted 15
+                    // units forward.
+                    if (lm.Y < rm.Y)
+                        SandMaker.EmitParticle(lm + Player.Current.Position + direction, Vector3.Zero);
+                    else
+                        SandMaker.EmitParticle(rm + Player.Current.Position + direction, Vector3.Zero);
+                }
+            }
+        }
+    }
+
+}

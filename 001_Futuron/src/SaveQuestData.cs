@@ -1,0 +1,24 @@
+using System.Collections.Generic;
+using Nucleus;
+using Futuron.Quest;
+using Futuron.Quest.History;
+using Microsoft.Xna.Framework;
+using Futuron.Items.Impl;
+using Futuron.Items.Interfaces;
+
+namespace Futuron
+{
+    /// <summary>
+    /// Quest list written to and read from save data.
+    /// </summary>
+    public class SaveQuestData
+    {
+        public SaveQuestData()
+        {
+            this.Quests = new List<IQuest>();
+        }
+
+        [NSerialize]
+        public List<IQuest> Quests { get; set; }
+    }
+}

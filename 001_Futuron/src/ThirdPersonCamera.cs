@@ -1,0 +1,104 @@
+using System.Collections.Generic;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using Nucleus;
+using Nucleus.Physics3D;
+
+namespace Futuron
+{
+    /// <summary>
+    /// Orbits the camera around FollowObject on Y. While the left stick moves, the right stick
+    /// turns the character and the camera follows; while the left stick is idle, the right stick
+    /// turns only the camera.
+    /// </summary>
+    [NSerialize]
+    public class ThirdPersonCamera : CameraBase3D
+    {
+        public Vector3 CameraFacing = new Vector3();
+        float rotationHandler = 0f;
+        bool invert;
+
+        public ThirdPersonCamera(Character followObject)
+        {
+            FollowObject = followObject;
+        }
+
+        public override void Update()
+        {
+            if (FollowObject != null)
+            {
+
+                // Rebuilt every frame, so the smoothing of Z below always starts from the default
+                // distance, not the last frame's value.
+                CameraFacing = new Vector3(0, FollowObject.Height, FollowObject.DefaultDistanceFromPlayer);
+                Viewport viewport = Core.Instance.GraphicsDevice.Viewport;
+
+                Matrix rotationMatrix = Matrix.Identity;
+                if (Core.Instance.InputManager.VirtualThumbsticks.LeftThumbstick.X != 0 || Core.Instance.InputManager.VirtualThumbsticks.LeftThumbstick.Y != 0)
+                {
+                    var eul = FollowObject.Orientation.ToEulerAngle();
+
+                    // When movement resumes after a camera-only orbit, the character snaps to the
+                    // orbit angle, so it moves in the direction the camera is now facing.
+                    if (invert)
+                    {
+                        eul.Y = rotationHandler;
+                        invert = false;
+                    }
+                    // The right stick turns the character by 0.1 per frame with the stick fully
+                    // over; the camera alone turns at 0.2.
+                    eul.Y -= Core.Instance.InputManager.VirtualThumbsticks.RightThumbstick.X * 0.1f;
+                    FollowObject.Rotation = eul;
+                    rotationHandler = eul.Y;
+                }
+                else
+                {
+                    rotationHandler -= Core.Instance.InputManager.VirtualThumbsticks.RightThumbstick.X * 0.2f;
+                    invert = true;
+                }
+                rotationMatrix = Matrix.CreateRotationY(rotationHandler);
+
+                CameraFacing.Z = AnimationUtil.SmoothAnimate(CameraFacing.Z, (GetCameraDistance(FollowObject.DefaultDistanceFromPlayer)), 3f);
+                Vector3 cameraPosition = Vector3.Transform(CameraFacing, rotationMatrix);
+                Position = cameraPosition + FollowObject.Position;
+                // CameraFacing.Y is applied twice: once through the transform and once here, so
+                // the camera sits at twice Height above the character.
+                Position += (Vector3.UnitY * CameraFacing.Y);
+                Target = FollowObject.Position + Vector3.Up * FollowObject.Height;
+                View = Matrix.CreateLookAt(this.Position, this.Target, new Vector3(0, 1, 0));
+            }
+            base.Update();
+        }
+
+        /// <summary>
+        /// The ray and intersection list are built but never used; the default distance is always
+        /// returned as given.
+        /// </summary>
+        public float GetCameraDistance(float defaultDistance)
+        {
+            Vector3 pos; Vector3 tar;
+            GetDefaultStatus(out pos, out tar);
+            var ray = new Ray(pos, Vector3Util.Direction(pos, tar));
+            var intersetions = new List<OCTreeIntersection>();
+            return defaultDistance;
+        }
+
+        /// <summary>
+        /// Gives a camera position DefaultDistanceFromPlayer along the current rotation's Forward,
+        /// and a target raised by CameraTargetHeight in that rotated frame.
+        /// </summary>
+        public void GetDefaultStatus(out Vector3 pos, out Vector3 tar)
+        {
+            Matrix rotation = RotationMatrix;
+            Vector3 targetPosition = Vector3.Transform(new Vector3(0, FollowObject.CameraTargetHeight, 0), rotation);
+            Vector3 cameraVector = rotation.Forward;
+            pos = FollowObject.Position + cameraVector * FollowObject.DefaultDistanceFromPlayer;
+            tar = pos + targetPosition;
+        }
+
+        public Character FollowObject
+        {
+            get; set;
+        }
+    }
+}

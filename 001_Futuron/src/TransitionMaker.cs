@@ -1,0 +1,126 @@
+using System;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using Nucleus;
+using Nucleus.Rendering;
+using Content = Nucleus.ContentManager;
+using XnaContentManager = Microsoft.Xna.Framework.Content.ContentManager;
+using View = Nucleus.View;
+
+namespace Futuron
+{
+
+    /// <summary>
+    /// Draws a full-screen overlay after each 2D render. A fade-out goes from transparent to black;
+    /// a fade-in goes from black to transparent.
+    /// </summary>
+    public class TransitionMaker:IDisposable
+    {
+        protected int timeToFinish;
+        protected int timer;
+
+        protected bool fadingOut;
+        protected bool fadingIn;
+
+
+        protected Color currentColor;
+
+        /// <summary>
+        /// Registers with the render manager. Dispose must be called to unregister.
+        /// </summary>
+        public TransitionMaker()
+        {
+            Core.Instance.RenderManager2D.RenderAction.AfterRenderActions.Add(AfterDraw);
+            currentColor = Color.Transparent;
+        }
+
+        public void Dispose()
+        {
+            Core.Instance.RenderManager2D.RenderAction.AfterRenderActions.Remove(AfterDraw);
+        }
+
+
+        public event SetVoid OnFinishedFadeIn;
+        public event SetVoid OnFinishedFadeOut;
+
+
+        /// <summary>
+        /// Ignored while any fade is running, so a second request cannot restart the timer.
+        /// </summary>
+        public void BeginFadeOut(int timeToFadeIn)
+        {
+            if (!fadingOut && !fadingIn)
+            {
+                timeToFinish = timeToFadeIn;
+                fadingOut = true;
+                timer = 0;
+            }
+        }
+
+        public void BeginFadeIn(int timeToFadeOut)
+        {
+            if (!fadingOut && !fadingIn)
+            {
+                timeToFinish = timeToFadeOut;
+                fadingIn = true;
+                timer = 0;
+            }
+        }
+
+        public bool Finished { get { return !fadingIn && !fadingOut; } }
+
+        public void AfterDraw()
+        {
+            if (fadingOut || fadingIn)
+            {
+
+                // Time advances only inside this draw callback, so a fade progresses only while
+                // frames are rendered.
+                timer += Core.Instance.GameTime.ElapsedGameTime.Milliseconds;
+
+                // On completion the colour is pinned, black after a fade-out and transparent after
+                // a fade-in. The matching event is raised before the flags clear.
+                if (timer >= timeToFinish)
+                {
+                    if (fadingIn)
+                    {
+                        currentColor = Color.Transparent;
+                        if (OnFinishedFadeIn != null)
+                            OnFinishedFadeIn();
+                    }
+                    if (fadingOut)
+                    {
+                        currentColor = Color.Black;
+                        if (OnFinishedFadeOut != null)
+                            OnFinishedFadeOut();
+                    }
+
+                    fadingIn = false;
+                    fadingOut = false;
+                }
+
+            }
+            float factor = 0;
+
+
+            // factor is timer / timeToFinish, so 250 ms of a 500 ms fade gives 0.5.
+            if (timer != 0)
+                factor = (float)timer / (float)timeToFinish;
+
+            IDrawer2D d = Core.Instance.RenderManager2D.Drawer;
+
+            d.Begin();
+
+            if (fadingIn)
+                currentColor = Color.Lerp(Color.Black, Color.Transparent, factor);
+            else if (fadingOut)
+                currentColor = Color.Lerp(Color.Transparent, Color.Black, factor);
+            d.DrawRectangle(Core.Instance.GraphicsDevice.Viewport.Bounds, currentColor);
+
+            d.End();
+
+
+
+        }
+    }
+}

@@ -1,0 +1,13 @@
+namespace Nucleus
+{
+    /// <summary>
+    /// The ways debug data can be shown.
+    /// </summary>
+    public enum DebugDataVisualization
+    {
+        PlainText,
+        Graphic,
+        BarGraphic
+
+    }
+}

@@ -1,0 +1,14 @@
+using Nucleus.Xml;
+
+namespace Nucleus
+{
+    /// <summary>
+    /// An identified event that is updated each frame.
+    /// </summary>
+    public interface IEvent
+    {
+        string ID { get; set; }
+
+        void Update();
+    }
+}

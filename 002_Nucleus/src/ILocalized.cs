@@ -1,0 +1,14 @@
+namespace Nucleus
+{
+    /// <summary>
+    /// Carries the localized properties for an object.
+    /// </summary>
+    public interface ILocalized
+    {
+        LocalizedProperties LocalizedProperties
+        {
+            get;
+            set;
+        }
+    }
+}

@@ -1,0 +1,631 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Nucleus
+{
+	/// <summary>
+	/// Content manager that adds a cache of assets built from streams, keyed by lowercased path
+	/// without extension, on top of the XNA content pipeline.
+	/// </summary>
+	public class NContentManager : Microsoft.Xna.Framework.Content.ContentManager
+	{
+		/// <summary>
+		/// Keyed by lowercased path; entries stay after disposal so a reload can replace them in
+		/// place.
+		/// </summary>
+		protected Dictionary<string, Nucleus.INDisposable> LoadedFromStreams;
+		/// <summary>
+		/// Callbacks queued by callers who asked for a model while another thread was already
+		/// loading it.
+		/// </summary>
+		protected Dictionary<string, List<OnLoadHolder>> CurrentlyLoading;
+
+		public Nucleus.Interfaces.Model.INucleusModelReader ModelReader { get; set; }
+
+		public readonly string[] AccetableTextureFormats = new string[] { ".png", ".jpg", ".jpeg", ".gif" };
+
+		private object imageLock = new object();
+		/// <summary>
+		/// Static, so every instance shares this lock for Load, language files and audio.
+		/// </summary>
+		new private static object Object = new object();
+
+		public NContentManager()
+			: base(Core.Instance.ServiceProvider, "Content")
+		{
+			LoadedFromStreams = new Dictionary<string, Nucleus.INDisposable>();
+			ModelReader = new Nucleus.NucleusModelReaderWP7();
+
+			CurrentlyLoading = new Dictionary<string, List<OnLoadHolder>>();
+		}
+
+		protected override void Dispose(bool disposing)
+		{
+			// Dispose also disposes every stream-loaded asset, then empties the cache.
+			base.Dispose(disposing);
+			if (disposing)
+			{
+				for (int i = 0; i < LoadedFromStreams.Values.Count; i++)
+				{
+					var item = LoadedFromStreams.Values.ElementAt(i);
+					item.Dispose();
+				}
+
+				
+				LoadedFromStreams.Clear();
+			}
+		}
+
+		public override T Load<T>(string assetName)
+		{
+			return Load<T>(assetName, null, null);
+		}
+
+		public static readonly Type ModelType = typeof(Microsoft.Xna.Framework.Graphics.Model);
+
+		/// <summary>
+		/// With a callback, a pool thread repeats the load and calls it, and the current thread
+		/// still loads synchronously, so the callback can run more than once.
+		/// </summary>
+		public virtual T Load<T>(string assetName, SetObject2 OnLoad, object state)
+		{
+			if (OnLoad != null)
+			{
+				System.Threading.ThreadPool.QueueUserWorkItem((o) =>
+				{
+					
+					Load<T>(assetName, OnLoad, state, true);
+				});
+			}
+			return Load<T>(assetName, OnLoad, state, false);
+		}
+		
+		/// <summary>
+		/// The extension or requested type picks the loader; anything unmatched falls through to
+		/// the base pipeline.
+		/// </summary>
+		protected virtual T Load<T>(string assetName, SetObject2 OnLoad, object state, bool multi)
+		{
+			lock (Object)
+			{
+				string fixAssetName = assetName.ToLower();
+				var classType = typeof(T);
+				var texType = typeof(Microsoft.Xna.Framework.Graphics.Texture2D);
+				var fontType = typeof(NucleusFont);
+				var modelType = typeof(Nucleus.NucleusModel);
+
+				#region ntex
+				// Checked before the type tests, so an .ntex name bypasses the texture cache
+				// entirely.
+				if (fixAssetName.EndsWith(".ntex"))
+				{
+					//Handle ntex path
+					string path = System.IO.Path.Combine(RootDirectory, assetName);
+					using (var stream = new System.IO.FileStream(path, System.IO.FileMode.Open))
+					{
+						var t2d = Processors.NucleusTexture2DProcessor.Read(stream) ;
+						return (T)(object)t2d;
+					}
+
+				} 
+				#endregion
+
+				#region Normal textures
+				else if (fixAssetName.EndsWith(".jpeg") || fixAssetName.EndsWith(".jpg"))
+				{
+					var texture = LoadFromImage(assetName, OnLoad, state);
+					return (T)(object)texture;
+				}
+				//Handle Texture2D path
+				else if (classType == texType)
+				{
+					#region normal loading
+					try
+					{
+						// A successful pipeline load falls out of the branch to the base load
+						// below, so the asset is requested twice.
+						base.Load<T>(assetName); 
+					}
+					#endregion
+
+					#region on fail, load from image
+					catch (Microsoft.Xna.Framework.Content.ContentLoadException e)
+					{
+						// When no compiled asset exists, each image extension is tried in turn;
+						// the first readable one wins.
+						for (int i = 0; i < AccetableTextureFormats.Length; i++)
+						{
+							string s = AccetableTextureFormats[i];
+
+							try
+							{
+								var texture = LoadFromImage(assetName + s, OnLoad, state);
+								return (T)(object)texture;
+							}
+							catch (Exception)
+							{
+							}
+						}
+						// Rethrows the pipeline's exception once every image extension has failed.
+						throw e;
+					}
+					#endregion
+				}
+				#endregion
+
+				#region nf
+				else if (classType == fontType)
+				{
+					var font = LoadFont(assetName);
+					return (T)(object)font;
+				} 
+				#endregion
+
+				#region nm
+				else if (classType == modelType)
+				{
+					var model = LoadNucleusModel(assetName, NucleusModelLoadOptions.DefaultOptions);
+					return (T)(object)model;
+				} 
+				#endregion
+				
+
+				var t = base.Load<T>(assetName);
+				if (OnLoad != null)
+				{
+					OnLoad(t, state);
+				}
+				return t;
+			}
+		}
+
+		#region special loads
+		#region Nucleus Model
+		public virtual bool IsNucleusModelExtracted(string modelPlace)
+		{
+			string fixMP = System.IO.Path.Combine(RootDirectory, modelPlace);
+			// Remove 3 strips ".7z", so "car.nm.7z" becomes "car.nm" and "car.7z" becomes "car"
+			// before ".nm" is added.
+			if (fixMP.ToLower().EndsWith(".7z"))
+			{
+				fixMP = fixMP.Remove(fixMP.Length - 3, 3);
+			}
+			string lowP = fixMP.ToLower();
+			if (!lowP.EndsWith(".nm"))
+			{
+				fixMP += ".nm";
+			}
+
+			return ModelReader.IsNucleusModelExtracted(fixMP);
+		}
+		public virtual void ExtractNucleusModel(string modelPlace)
+		{
+			string fixMP = System.IO.Path.Combine(RootDirectory, modelPlace);
+			if (fixMP.ToLower().EndsWith(".7z"))
+			{
+				fixMP = fixMP.Remove(fixMP.Length - 3, 3);
+			}
+			string lowP = fixMP.ToLower();
+			if (!lowP.EndsWith(".nm"))
+			{
+				fixMP += ".nm";
+			}
+
+
+			ModelReader.ExtractNucleusModel(fixMP);
+		}
+		public virtual NucleusModel LoadNucleusModel(string modelPlace, NucleusModelData data, SetObject2 onload, object state)
+		{
+			string fixMP = System.IO.Path.Combine(RootDirectory, modelPlace);
+			if (fixMP.ToLower().EndsWith(".7z"))
+			{
+				fixMP = fixMP.Remove(fixMP.Length - 3, 3);
+			}
+			string lowP = fixMP.ToLower();
+			if (!lowP.EndsWith(".nm"))
+			{
+				fixMP += ".nm";
+			}
+
+			// A disposed cache entry is overwritten instead of added, because Add would throw on
+			// the existing key.
+			bool fromDispose = false;
+			if (LoadedFromStreams.ContainsKey(lowP))
+			{
+				var model = (NucleusModel)LoadedFromStreams[lowP];
+				if (!model.IsDisposed)
+				{
+					if (onload != null)
+					{
+						onload(LoadedFromStreams[lowP], state);
+					}
+					return model;
+				}
+				fromDispose = true;
+			}
+
+			var nModel = ModelReader.MakeNucleusModel(data, new NucleusFileStream() { FileMode = System.IO.FileMode.Open, FileName = fixMP });
+
+			if (fromDispose)
+			{
+				LoadedFromStreams[lowP] = nModel;
+			}
+			else
+			{
+				LoadedFromStreams.Add(lowP, nModel);
+			}
+
+
+			if (!nModel.IsDisposed)
+			{
+				if (onload != null)
+				{
+					onload(nModel, state);
+				}
+				return nModel;
+			}
+			
+			return nModel;
+		}
+		/// <summary>
+		/// Asynchronous load; it returns null at once and delivers the model only through onload.
+		/// </summary>
+		public virtual NucleusModel LoadNucleusModel(string modelPlace, NucleusModelLoadOptions options, SetObject2 onload, object state)
+		{
+			string fixMP = System.IO.Path.Combine(RootDirectory, modelPlace);
+			if (fixMP.ToLower().EndsWith(".7z"))
+			{
+				fixMP = fixMP.Remove(fixMP.Length - 3, 3);
+			}
+			string lowP = fixMP.ToLower();
+			if (!lowP.EndsWith(".nm"))
+			{
+				fixMP += ".nm";
+			}
+
+			bool fromDispose = false;
+			if (LoadedFromStreams.ContainsKey(lowP))
+			{
+				var model = (NucleusModel)LoadedFromStreams[lowP];
+				if (!model.IsDisposed)
+				{
+					if (onload != null)
+					{
+						onload(model, state);
+					}
+					return model;
+				}
+				fromDispose = true;
+			}
+			else //If other thread is currently loading it, lets wait
+				if (CurrentlyLoading.ContainsKey(lowP))
+				{
+					CurrentlyLoading[lowP].Add(new OnLoadHolder(onload, state));
+					return null;
+				}
+
+			// Marks the path as loading before the worker starts, so callers that follow join the
+			// queue.
+			CurrentlyLoading.Add(lowP, new List<OnLoadHolder>());
+
+			System.Threading.ThreadPool.QueueUserWorkItem((ob) =>
+			{
+				var nModel = ModelReader.LoadNucleusModel(fixMP, options);
+
+				if (fromDispose)
+				{
+					LoadedFromStreams[lowP] =nModel;
+				}
+				else
+				{
+					LoadedFromStreams.Add(lowP, nModel);
+				}
+
+				if (onload != null)
+				{
+					onload(nModel, state);
+				}
+
+				var cloned = CurrentlyLoading[lowP];
+				for (int i = 0; i < cloned.Count; i++)
+				{
+					var wow = cloned[i];
+					if (wow.OnLoad != null)
+					{
+						// Queued callbacks get the first caller's state, not the state they were
+						// queued with.
+						wow.OnLoad(nModel, state);
+					}
+				}
+				CurrentlyLoading.Remove(lowP);
+				
+			});
+
+			return null;
+		}
+
+		protected virtual void mt_LoadNucleusModel(object state)
+		{
+
+		}
+
+		public virtual NucleusModel LoadNucleusModel(string modelPlace, NucleusModelLoadOptions options)
+		{
+			string fixMP = System.IO.Path.Combine(RootDirectory, modelPlace);
+			if (fixMP.ToLower().EndsWith(".7z"))
+			{
+				fixMP = fixMP.Remove(fixMP.Length - 3, 3);
+			}
+			// The key is taken before ".nm" is added, so "car" and "car.nm" are cached separately.
+			string lowP = fixMP.ToLower();
+			if (!(fixMP.ToLower().EndsWith(".nm")))
+			{
+				fixMP += ".nm";
+			}
+
+
+			bool fromDispose = false;
+			if (LoadedFromStreams.ContainsKey(lowP))
+			{
+				var model = (NucleusModel)LoadedFromStreams[lowP];
+				if (!model.IsDisposed)
+				{
+					return model;
+				}
+				fromDispose = true;
+			}
+
+			var nModel = ModelReader.LoadNucleusModel(fixMP, options);
+			if (fromDispose)
+			{
+				LoadedFromStreams[lowP] = nModel;
+			}
+			else
+			{
+				LoadedFromStreams.Add(lowP, nModel);
+			}
+
+			return nModel;
+		}
+
+		public virtual NucleusModelData LoadNucleusModelData(string modelPlace, NucleusModelLoadOptions options)
+		{
+			lock (this)
+			{
+
+				string fixMP = System.IO.Path.Combine(RootDirectory, modelPlace);
+				if (fixMP.ToLower().EndsWith(".7z"))
+				{
+					fixMP = fixMP.Remove(fixMP.Length - 3, 3);
+				}
+				if (!fixMP.ToLower().EndsWith(".nm"))
+				{
+					fixMP += (".nm");
+				}
+
+
+				var nmd = ModelReader.LoadNucleusModelData(fixMP, options);
+				return nmd;
+			}
+		}
+		#endregion
+
+		/// <summary>
+		/// A path that already starts with the root directory comes back unchanged, with no
+		/// extension added.
+		/// </summary>
+		public virtual void GetFixedPath(string path, string extension, out string fixedPath)
+		{
+			string fixMP = System.IO.Path.Combine(RootDirectory, path);
+			string lowP = fixMP.ToLower();
+			if (path.ToLower().StartsWith(RootDirectory.ToLower()))
+			{
+				fixedPath = path;
+				return;
+			}
+		
+
+			if (!lowP.EndsWith(extension))
+			{
+				fixMP += (extension);
+			}
+
+			fixedPath = fixMP;
+
+		}
+
+		public virtual LanguageFile LoadLanguageFile(string langPlace)
+		{
+			lock (Object)
+			{
+				string fixMP = System.IO.Path.Combine(RootDirectory, langPlace);
+
+				if (!fixMP.ToLower().ToLower().EndsWith(".nlang"))
+				{
+					fixMP += ".nlang";
+				}
+
+				using (var stream = StreamUtil.OpenFileOnContent(fixMP))
+				{
+					var languageFile = Nucleus.LanguageFile.Deserialize(stream);
+					return (languageFile);
+				}
+
+			}
+		}
+
+		public virtual Microsoft.Xna.Framework.Audio.SoundEffect LoadSoundEffect(string fxPlace)
+		{
+			lock (Object)
+			{
+				var sfx = Core.Instance.AudioManager.LoadSoundEffect(fxPlace);
+				return sfx;
+			}
+		}
+
+		public virtual Microsoft.Xna.Framework.Media.Song LoadSong(string fxPlace)
+		{
+			lock (Object)
+			{
+				var song = Core.Instance.AudioManager.LoadSong(fxPlace);
+				return song;
+			}
+		}
+
+		/// <summary>
+		/// The cache key is the lowercased name without extension; with no extension the file is
+		/// read as ".ntex".
+		/// </summary>
+		public virtual OnDemandTexture LoadTexture(string texPlace, int resolution)
+		{
+			string fixTP = texPlace.ToLower();
+			var extension = System.IO.Path.GetExtension(fixTP);
+
+			if (!string.IsNullOrEmpty(extension))
+			{
+				// Replace removes every occurrence of the extension text, not only the trailing
+				// one.
+				fixTP = fixTP.Replace(extension, "");
+			}
+
+			if (LoadedFromStreams.ContainsKey(fixTP))
+			{
+				var odt = (OnDemandTexture)LoadedFromStreams[fixTP];
+				if (!odt.IsDisposed)
+				{
+					return odt;
+				}
+			}
+
+			string absolutePath = System.IO.Path.Combine(RootDirectory, texPlace);
+
+			if (string.IsNullOrEmpty(extension))
+			{
+				absolutePath += ".ntex";
+			}
+
+			// The stream is handed to OnDemandTexture, so it is not disposed here.
+			var stream = StreamUtil.OpenFileOnContent(absolutePath);
+
+			var nOdt = new OnDemandTexture(stream, resolution);
+
+			// Add throws when a disposed texture with this key is still in the cache.
+			LoadedFromStreams.Add(fixTP, nOdt);
+
+			return nOdt;
+		}
+
+		#region Images
+		/// <summary>
+		/// Has its own lock, separate from the shared one, so several threads can reach it for one
+		/// name.
+		/// </summary>
+		public virtual Microsoft.Xna.Framework.Graphics.Texture2D LoadFromImage(string imagePlace, SetObject2 OnLoad, object state)
+		{
+			lock (imageLock) 
+			{
+				string fName = imagePlace.ToLower();
+				var fextension = System.IO.Path.GetExtension(fName);
+
+				if (!string.IsNullOrEmpty(fextension))
+				{
+					fName = fName.Replace(fextension, "");
+				}
+
+				if (LoadedFromStreams.ContainsKey(fName))
+				{
+					// Entries here are wrapped in ContentHolder, and the cast fails if a font or
+					// model was cached under the same key.
+					var holder = (ContentHolder)LoadedFromStreams[fName];
+
+					//If disposed, load it again, if not, just return it.
+					if (!holder.IsDisposed)
+					{
+						if (OnLoad != null)
+						{
+							OnLoad(holder.Disposable, state);
+						}
+						return (Microsoft.Xna.Framework.Graphics.Texture2D)holder.Disposable;
+					}
+				}
+
+				string path = System.IO.Path.Combine(this.RootDirectory, imagePlace);
+				System.IO.Stream stream = Nucleus.StreamUtil.OpenFileOnContent(path);
+				using (stream)
+				{
+					// Needs the graphics device, so Core must be initialised before any image is
+					// loaded.
+					var texture = Microsoft.Xna.Framework.Graphics.Texture2D.FromStream(Core.Instance.GraphicsDevice, stream);
+
+					if (LoadedFromStreams.ContainsKey(fName))
+					{
+						LoadedFromStreams[fName] = new ContentHolder(texture);
+					}
+					else
+					{
+						LoadedFromStreams.Add(fName, new ContentHolder(texture));
+					}
+
+					if (OnLoad != null)
+					{
+						OnLoad(texture, state);
+					}
+
+					return texture;
+				}
+
+			}
+		} 
+		#endregion
+		#region Font
+		public virtual Nucleus.NucleusFont LoadFont(string place)
+		{
+			string loweredPlace = place.ToLower();
+
+			var extension = System.IO.Path.GetExtension(loweredPlace);
+
+			if (string.IsNullOrEmpty(extension))
+			{
+				// Only a name with no extension gets ".nf"; the cache key never carries an
+				// extension.
+				place += ".nf";
+			}
+			else
+			{
+				loweredPlace = loweredPlace.Replace(extension, "");
+			}
+			
+
+			bool fromDispose = false;
+
+			if (LoadedFromStreams.ContainsKey(loweredPlace))
+			{
+				// Set before the disposed check, so a live entry returns and a disposed one is
+				// overwritten.
+				fromDispose = true;
+				var contentHolder = (Nucleus.NucleusFont)LoadedFromStreams[loweredPlace];
+				if (!contentHolder.IsDisposed)
+				{
+					return contentHolder;
+				}
+			}
+
+			using (var stream = Nucleus.StreamUtil.OpenFileOnContent(System.IO.Path.Combine(RootDirectory, place)))
+			{
+				var font = Nucleus.Processors.NucleusFontProcessor.Read(stream);
+				if (fromDispose)
+				{
+					LoadedFromStreams[loweredPlace] = font;
+				}
+				else
+				{
+					LoadedFromStreams.Add(loweredPlace, font);
+				}
+				return font;
+			}
+		} 
+		#endregion
+		#endregion
+	}
+}

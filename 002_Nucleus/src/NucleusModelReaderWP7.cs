@@ -1,0 +1,293 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.IsolatedStorage;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using Nucleus.Compression;
+
+
+namespace Nucleus
+{
+    /// <summary>
+    /// Reads model files from title content, either plain or packed with 7z. Packed files are
+    /// unpacked into isolated storage under the same path, with a 4-byte 576 marker written after
+    /// the data.
+    /// </summary>
+    public class NucleusModelReaderWP7 : INucleusModelReader
+    {
+        /// <summary>
+        /// When true, any unpacked copy already in isolated storage is deleted and unpacked again
+        /// instead of being reused.
+        /// </summary>
+        public static bool OverrideDecompressed { get; set; }
+
+        public NucleusModel LoadNucleusModel(string path, NucleusModelLoadOptions options)
+        {
+            NucleusModelData data = null;
+            NucleusFileStream str;
+            data = LoadNucleusModelData(path, options, out str);
+
+            // SkinnedBones picks the vertex layout: skinned when present, plain
+            // position/normal/texture when not.
+            if (data.SkinnedBones != null)
+            {
+                return new NucleusModel(data, str, typeof(VertexPositionNormalTextureSkinned), options);
+            }
+            else
+            {
+                return new NucleusModel(data, str, typeof(Microsoft.Xna.Framework.Graphics.VertexPositionNormalTexture), options);
+            }
+        }
+
+        public NucleusModelData LoadNucleusModelData(string path, NucleusModelLoadOptions options)
+        {
+            NucleusFileStream str;
+            return LoadNucleusModelData(path, options, out str);
+        }
+
+        /// <summary>
+        /// For packed files, str holds the open stream (in memory or in isolated storage) that the
+        /// model keeps. For plain files, Stream is left unset because the title stream is closed
+        /// after reading.
+        /// </summary>
+        public NucleusModelData LoadNucleusModelData(string path, NucleusModelLoadOptions options, out NucleusFileStream str)
+        {
+            NucleusModelData data = null;
+            str = null;
+
+            if (options.Compressed)
+            {
+                #region Windows Boton
+                string fullpath;
+                //en WP7 el archivo comprimido tiene extension .7z
+
+                fullpath = path.Remove((path.Length - 3), 3) + ".7z";
+
+
+                if (options.IfCompressedLoadToMemory)
+                {
+
+
+
+                    var tempstream = new MemoryStream();
+
+
+                    using (Stream strr = TitleContainer.OpenStream(fullpath))
+                    {
+                        CompressionManager.Decompress(CompressionType._7zip, strr, tempstream);
+                    }
+                    // Rewind so Read starts at the unpacked data and not at its end.
+                    tempstream.Position = 0;
+
+                    // The name given to Read drops the content root and the separator after it.
+                    // With root "Content", "Content/a.xyz" becomes "a.xyz". path must begin with
+                    // the root.
+                    data = NucleusModelProcessor.Read(path.Remove(0, Core.Instance.ContentManager.RootDirectory.Length + 1), tempstream, options);
+                    str = new NucleusFileStream();
+                    str.FileName = path;
+                    str.FileMode = FileMode.Open;
+
+                    str.Stream = tempstream;
+                }
+                else
+                {
+
+                    var esolatedStorage = IsolatedStorageFile.GetUserStoreForApplication();
+
+
+                    bool load = true;
+                    // Reuse an earlier unpacked copy. Only its length is checked here: a
+                    // zero-length file counts as a failed extraction and is deleted so it gets
+                    // unpacked again. The marker is not checked on this path.
+                    if (!OverrideDecompressed)
+                        if (esolatedStorage.FileExists(path))
+                        {
+                            // Not disposed here. The stream is passed to the model through str.
+                            var strtest = esolatedStorage.OpenFile(path, FileMode.Open);
+
+                            if (strtest.Length == 0)
+                            {
+                                load = true;
+                                strtest.Dispose();
+                                esolatedStorage.DeleteFile(path);
+                            }
+                            else
+                            {
+                                load = false;
+                                data = NucleusModelProcessor.Read(path.Remove(0, Core.Instance.ContentManager.RootDirectory.Length + 1), strtest, options);
+                                str = new NucleusFileStream();
+                                str.FileName = path;
+                                str.FileMode = FileMode.Open;
+
+                                str.Stream = strtest;
+
+                            }
+                        }
+
+                    if (load)
+                    {
+                        try
+                        {
+                            string dirname;
+                            dirname = Path.GetDirectoryName(path);
+                            // Create the folder first so CreateFile below has a directory to write
+                            // into.
+                            if (!esolatedStorage.DirectoryExists(dirname))
+                            {
+                                esolatedStorage.CreateDirectory(dirname);
+                            }
+
+                            if (OverrideDecompressed)
+                                if (esolatedStorage.FileExists(path))
+                                {
+                                    esolatedStorage.DeleteFile(path);
+                                }
+                            using (Stream strr = TitleContainer.OpenStream(fullpath))
+                            {
+                                using (Stream stro = esolatedStorage.CreateFile(path))
+                                {
+                                    CompressionManager.Decompress(CompressionType._7zip, strr, stro);
+
+                                    // Written only after Decompress returns, so a file without 576
+                                    // in its last four bytes was not fully written.
+                                    var datte = BitConverter.GetBytes(576);
+                                    stro.Write(datte, 0, datte.Length);
+                                }
+                            }
+
+                            // Reopened for reading after the writer is disposed. It stays open and
+                            // goes to the model through str.
+                            var strtest = esolatedStorage.OpenFile(path, FileMode.Open);
+
+                            data = NucleusModelProcessor.Read(path.Remove(0, Core.Instance.ContentManager.RootDirectory.Length + 1), strtest, options);
+                            str = new NucleusFileStream();
+                            str.FileName = path;
+                            str.FileMode = FileMode.Open;
+
+                            str.Stream = strtest;
+
+                        }
+                        catch (Exception err)
+                        {
+                            throw err;
+                        }
+
+                    }
+                }
+
+                #endregion
+            }
+            else
+            {
+                // A plain file is read completely and closed. The returned str carries only the
+                // name and mode.
+                using (Stream strr = TitleContainer.OpenStream(path))
+                {
+                    data = NucleusModelProcessor.Read(path.Remove(0, Core.Instance.ContentManager.RootDirectory.Length + 1), strr, options);
+                }
+
+                str = new NucleusFileStream();
+                str.FileName = path;
+                str.FileMode = FileMode.Open;
+            }
+            return data;
+        }
+
+        public NucleusModel MakeNucleusModel(NucleusModelData data, NucleusFileStream str)
+        {
+            if (data.SkinnedBones != null)
+            {
+                return new NucleusModel(data, str, typeof(VertexPositionNormalTextureSkinned), NucleusModelLoadOptions.DefaultOptions);
+            }
+            else
+            {
+                return new NucleusModel(data, str, typeof(Microsoft.Xna.Framework.Graphics.VertexPositionNormalTexture), NucleusModelLoadOptions.DefaultOptions);
+            }
+        }
+
+        public void DeleteUncompressedFile(string path)
+        {
+            var strorage = IsolatedStorageFile.GetUserStoreForApplication();
+            if (strorage.FileExists(path))
+            {
+                strorage.DeleteFile(path);
+            }
+            strorage.Dispose();
+        }
+        /// <summary>
+        /// Returns true only if the file exists and its last four bytes read as 576. A file that
+        /// exists without the marker is deleted and false is returned.
+        /// </summary>
+        public bool IsNucleusModelExtracted(string path)
+        {
+            IsolatedStorageFile _isolatedStorage = IsolatedStorageFile.GetUserStoreForApplication();
+
+            if (_isolatedStorage.FileExists(path))
+            {
+                var file = _isolatedStorage.OpenFile(path, FileMode.Open);
+                long length = file.Length - 4;
+                file.Position = length;
+
+
+
+                byte[] tempdata = new byte[4];
+                file.Read(tempdata, 0, 4);
+                int verify  = BitConverter.ToInt32(tempdata, 0);
+
+                file.Dispose();
+                if (verify != 576)
+                {
+                    _isolatedStorage.DeleteFile(path);
+                    return false;
+                }
+                return true;
+            }
+            return false;
+        }
+        /// <summary>
+        /// Unpacks into isolated storage without reading the model. The ".7z" swap happens only
+        /// when path has an extension; otherwise path is opened as it stands.
+        /// </summary>
+        public void ExtractNucleusModel(string path)
+        {
+
+            IsolatedStorageFile _isolatedStorage = IsolatedStorageFile.GetUserStoreForApplication();
+
+            string fullpath = path;
+
+            string extension = System.IO.Path.GetExtension(fullpath);
+            if (!string.IsNullOrEmpty(extension))
+            {
+                fullpath = path.Remove((path.Length - 3), 3) + ".7z";
+            }
+
+
+
+
+            string dirname;
+            dirname = Path.GetDirectoryName(path);
+            if (!_isolatedStorage.DirectoryExists(dirname))
+            {
+                _isolatedStorage.CreateDirectory(dirname);
+            }
+
+            if (OverrideDecompressed)
+                if (_isolatedStorage.FileExists(path))
+                {
+                    _isolatedStorage.DeleteFile(path);
+                }
+            using (Stream strr = TitleContainer.OpenStream(fullpath))
+            {
+                using (Stream stro = _isolatedStorage.CreateFile(path))
+                {
+                    CompressionManager.Decompress(CompressionType._7zip, strr, stro);
+
+                    var datte = BitConverter.GetBytes(576);
+                    stro.Write(datte, 0, datte.Length);
+                }
+            }
+            _isolatedStorage.Dispose();
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Nucleus
+{
+    /// <summary>
+    /// The inside flag lets one handler serve both the true and false cases.
+    /// </summary>
+    public delegate void SetBoolCollisionZone2D(UICollisionZone2D zone, bool inside);
+}

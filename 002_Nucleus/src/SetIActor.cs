@@ -1,0 +1,7 @@
+namespace Nucleus
+{
+    /// <summary>
+    /// Invoking with no subscribers throws NullReferenceException; check the field first.
+    /// </summary>
+    public delegate void SetIActor(IActor value);
+}

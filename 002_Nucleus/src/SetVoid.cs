@@ -1,0 +1,8 @@
+namespace Nucleus
+{
+    /// <summary>
+    /// No-argument callback, used by IModelActor.OnModelLoaded and
+    /// IIrisRenderManager.SetScreenTarget.
+    /// </summary>
+    public delegate void SetVoid();
+}

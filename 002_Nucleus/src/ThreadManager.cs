@@ -1,0 +1,13 @@
+namespace Nucleus
+{
+    public class ThreadManager : BaseControl, IEngineManager
+    {
+        public ThreadManager()
+        {
+        }
+
+        public void Reset()
+        {
+        }
+    }
+}
