@@ -4,10 +4,7 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
 using Nucleus.Physics3D.Internal;
 using Nucleus.Physics3D;
-using Futuron.Items;
 using System.Collections.Generic;
-using Futuron.Items.Interfaces;
-using Futuron.Items.Impl;
 
 namespace Futuron
 {

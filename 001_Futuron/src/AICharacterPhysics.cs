@@ -1,13 +1,11 @@
 using System;
 using Microsoft.Xna.Framework;
 using Nucleus.Physics3D.Internal;
-using Futuron.Graphics3D.Characters;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Input;
 using Nucleus;
 using Nucleus.Physics3D;
-using Updated;
 
 namespace Futuron
 {

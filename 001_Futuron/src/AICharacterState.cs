@@ -1,6 +1,5 @@
 using Nucleus;
 using Microsoft.Xna.Framework;
-using Nucleus.Physics;
 
 namespace Futuron
 {

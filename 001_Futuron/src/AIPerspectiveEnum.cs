@@ -1,6 +1,4 @@
 using Microsoft.Xna.Framework;
-using Futuron.Battle.Attributes;
-using Futuron.Battle.Effects;
 
 namespace Futuron
 {

@@ -4,11 +4,9 @@ using System.Linq;
 using System.Text;
 using Nucleus;
 using Microsoft.Xna.Framework;
-using Nucleus.XNAObjects;
 using Microsoft.Xna.Framework.Graphics;
 using Futuron.UI.Gameplay;
 using Futuron.Quest.History;
-using Nucleus.XNAObjects.Controllers;
 
 namespace Futuron
 {

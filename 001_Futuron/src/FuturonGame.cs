@@ -1,35 +1,18 @@
 using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using Nucleus.Physics;
 using Microsoft.Xna.Framework.Audio;
 using Nucleus;
 using Nucleus.Rendering;
-using Nucleus.Data;
-using Nucleus.Physics.Objects;
-using Nucleus.Geometry;
-using Nucleus.Physics.Effectors;
 using Nucleus.Skinning;
-using Nucleus.Environment.Vegetation;
-using Nucleus.PostProcess.Cameras;
-using Nucleus.Extended;
 using Nucleus.UI;
 using Nucleus.UI.Controls;
-using Nucleus.Physics.Objects.Collidables;
 using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.GamerServices;
-using Microsoft.Xna.Framework.Storage;
 using System.IO.IsolatedStorage;
 using System.IO.Compression;
-using Microsoft.Phone.Tasks;
 using Microsoft.Xna.Framework.Media;
-using Nucleus.Audio;
-using Nucleus.TextureProceduraling;
 using Microsoft.Xna.Framework.Content;
-using Nucleus.Translation;
-using Nucleus.Localization;
 using Nucleus.Advertising;
-using Microsoft.Phone.Marketplace;
 
 namespace Futuron
 {

@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework;
 using Nucleus;
 using Nucleus.Rendering;
-using Nucleus.Rendering.VertexFormat;
 
 namespace Futuron
 {

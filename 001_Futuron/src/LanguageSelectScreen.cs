@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Nucleus;
-using Nucleus.Quest;
 using Nucleus.UI;
 using Nucleus.UI.Controls;
 

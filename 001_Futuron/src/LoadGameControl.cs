@@ -1,9 +1,6 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Nucleus;
-using Nucleus.Emitters;
-using Nucleus.Interfaces;
-using Nucleus.Particles;
 using Nucleus.Rendering;
 using Nucleus.UI;
 using Nucleus.UI.Controls;

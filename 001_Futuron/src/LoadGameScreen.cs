@@ -1,7 +1,6 @@
 using System;
 using Nucleus.UI.Controls;
 using Nucleus;
-using Futuron.Graphics3D.Characters;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
@@ -9,7 +8,6 @@ using Microsoft.Xna.Framework.Input;
 using Nucleus.UI;
 using Futuron.Screens;
 using Futuron.Quest;
-using Futuron.Achievements;
 using Microsoft.Xna.Framework.Media;
 
 namespace Futuron

@@ -7,7 +7,7 @@ using Futuron.Attribute;
 using Microsoft.Xna.Framework.Graphics;
 using Nucleus.Rendering;
 using Microsoft.Xna.Framework.Input;
-using UI_Futuron;
+using Solbetro;
 
 namespace Futuron
 {

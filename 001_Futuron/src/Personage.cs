@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Nucleus;
-using Nucleus.Game.World;
 using Nucleus.Physics3D;
 
 namespace Futuron

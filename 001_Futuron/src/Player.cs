@@ -11,9 +11,7 @@ using Nucleus.Skinning;
 using Nucleus.UI.Controls;
 using Nucleus;
 using Nucleus.Rendering;
-using Nucleus.CollisionDetection;
 using Nucleus.Physics3D;
-using Nucleus.Rendering.ThreeD;
 
 namespace Futuron
 {

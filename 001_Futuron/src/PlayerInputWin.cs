@@ -3,7 +3,6 @@ using System.Linq;
 using Nucleus;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
-using NView = Nucleus.View;
 using Input = Nucleus.InputManager;
 
 namespace Futuron

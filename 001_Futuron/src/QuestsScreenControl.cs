@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Nucleus.UI.Controls;
 using Futuron.UI.Gameplay;
-using Futuron.UI;
 using Futuron.Quest;
 
 namespace Futuron

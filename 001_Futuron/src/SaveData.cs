@@ -2,13 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using Futuron.Objects;
 
 using Nucleus;
-using Nucleus.UI.Controls.Animations;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using Nucleus.Performance;
 
 namespace Futuron
 {

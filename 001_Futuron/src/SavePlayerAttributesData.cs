@@ -5,8 +5,6 @@ using System.Xml.Serialization;
 using Futuron.Quest.History;
 using Futuron.Battle;
 using Futuron.Quest;
-using Futuron.Battle.Attributes;
-using Futuron.Battle.Modifiers;
 using Microsoft.Xna.Framework;
 
 namespace Futuron

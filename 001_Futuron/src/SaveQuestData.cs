@@ -3,8 +3,6 @@ using Nucleus;
 using Futuron.Quest;
 using Futuron.Quest.History;
 using Microsoft.Xna.Framework;
-using Futuron.Items.Impl;
-using Futuron.Items.Interfaces;
 
 namespace Futuron
 {

@@ -3,9 +3,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Nucleus;
 using Nucleus.Rendering;
-using Content = Nucleus.ContentManager;
-using XnaContentManager = Microsoft.Xna.Framework.Content.ContentManager;
-using View = Nucleus.View;
 
 namespace Futuron
 {

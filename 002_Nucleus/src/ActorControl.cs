@@ -4,7 +4,6 @@ namespace Nucleus
     using Microsoft.Xna.Framework;
     using Microsoft.Xna.Framework.Audio;
     using Microsoft.Xna.Framework.Graphics;
-    using Nucleus.Enumerators;
     using Nucleus.Physics3D;
     using Nucleus.Skinning;
     using Nucleus.UI;

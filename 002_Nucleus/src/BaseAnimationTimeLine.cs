@@ -1,4 +1,3 @@
-using Nucleus.Logic;
 
 namespace Nucleus
 {

@@ -1,5 +1,4 @@
 using Microsoft.Xna.Framework;
-using Nucleus.Mathmatics;
 
 namespace Nucleus
 {

@@ -3,7 +3,6 @@ using System.IO;
 using System.Xml;
 using System.Linq;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.GamerServices;
 
 using Nucleus.Rendering;
 

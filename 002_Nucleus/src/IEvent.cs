@@ -1,4 +1,3 @@
-using Nucleus.Xml;
 
 namespace Nucleus
 {

@@ -1,13 +1,6 @@
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
 
-#if WINDOWSPHONE
-using Image = System.Windows.Media.ImageSource;
-using BitmapImage = System.Windows.Media.Imaging.BitmapImage;
-#else
-using Image = System.Drawing.Image;
-using Bitmap = System.Drawing.Bitmap;
-#endif
 
 namespace Nucleus
 {

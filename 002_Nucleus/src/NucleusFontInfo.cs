@@ -3,9 +3,6 @@ using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input.Touch;
 
-using System.Windows.Resources;
-using System.Device.Location;
-using System.Windows;
 using System.Net.NetworkInformation;
 namespace Nucleus
 {

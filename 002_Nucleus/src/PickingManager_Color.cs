@@ -4,13 +4,11 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.Storage;
 using Nucleus;
 using Microsoft.Xna.Framework.Input.Touch;
 using Nucleus.Rendering;
 #if MONOGAME
 using Microsoft.Xna.Framework.Consoles;
-using Nucleus.ConsoleUtils;
 #endif
 
 namespace Nucleus

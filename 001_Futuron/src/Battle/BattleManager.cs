@@ -1,13 +1,10 @@
 using System.Collections.Generic;
 using Nucleus;
 using Microsoft.Xna.Framework;
-using Futuron.Graphics3D.Characters;
-using Futuron.Graphics3D;
 using Futuron.Attribute;
 using Microsoft.Xna.Framework.Input;
 using Futuron.Screens;
 using Futuron.Attribute.SpecialForce;
-using Futuron.Actions;
 
 namespace Futuron.Battle
 {

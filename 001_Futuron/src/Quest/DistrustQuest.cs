@@ -1,9 +1,7 @@
 using Futuron.Quest.History;
-using Futuron.UI;
 using Futuron.UI.Gameplay;
 using Microsoft.Xna.Framework;
 using Nucleus;
-using Futuron.Character;
 
 namespace Futuron.Quest
 {

@@ -4,18 +4,14 @@ using System.Linq;
 using Nucleus;
 using Microsoft.Xna.Framework;
 using Futuron.Attribute;
-using Nucleus.Device;
 using Nucleus.UI;
 using System.Resources;
 using Microsoft.Xna.Framework.Input.Touch;
 using Microsoft.Xna.Framework.Graphics;
-using Nucleus.Physics3D.BasicCluster;
-using Futuron.UI.Widgets;
 using Futuron.UI.Gameplay;
 using Futuron.Quest.History;
 using Nucleus.Physics3D.Internal;
 using Nucleus.Physics3D;
-using Futuron.UI.MainMessage;
 
 namespace Futuron.Quest
 {

@@ -5,7 +5,6 @@ using Futuron.Quest.History;
 using System.Collections.Generic;
 using Futuron.UI.Gameplay;
 using Nucleus.Physics3D;
-using Nucleus.Camera3D;
 
 namespace Futuron.Quest
 {

@@ -1,5 +1,4 @@
 using Nucleus;
-using Nucleus.Rpg;
 using Microsoft.Xna.Framework;
 
 namespace Futuron.Quest

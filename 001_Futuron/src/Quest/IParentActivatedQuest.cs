@@ -1,4 +1,3 @@
-using Nucleus.Rpg;
 
 namespace Futuron.Quest
 {

@@ -2,12 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Futuron.Quest.History;
-using Futuron.UI;
 using Futuron.UI.Gameplay;
 using Microsoft.Xna.Framework;
 using Nucleus;
 using Nucleus.Physics3D;
-using Futuron.IA;
 
 namespace Futuron.Quest
 {

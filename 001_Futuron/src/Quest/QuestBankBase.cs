@@ -3,7 +3,6 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Nucleus;
 using Nucleus.Physics3D;
-using Futuron.IA;
 
 namespace Futuron.Quest
 {

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Futuron.Quest.History;
 using Nucleus;
-using Nucleus.Quest;
 using Nucleus.UI.Controls;
 
 namespace Futuron.Quest

@@ -6,11 +6,6 @@ using Futuron.UI.Gameplay;
 using Microsoft.Xna.Framework;
 using Nucleus;
 using Nucleus.UI;
-using Futuron.Graphics2D;
-using Futuron.IA;
-using Futuron.Quest.MathFunction.Functions;
-using Futuron.UI;
-using Futuron.Character;
 
 namespace Futuron.Quest
 {

@@ -1,13 +1,9 @@
 using System.Linq;
 using Nucleus;
-using Nucleus.Geometry;
-using Nucleus.Particles;
 using Nucleus.Rendering;
-using Nucleus.Rendering.Particles;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input.Touch;
-using Nucleus.Physics3D.Collision;
 using Futuron.UI.Gameplay;
 using Futuron.Quest;
 namespace Futuron.Scenes

@@ -1,4 +1,4 @@
-using Solbetro.Attribute;
+using Futuron.Attribute;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input.Touch;

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Xml;
-using System.Windows.Resources;
-using System.Windows;
 
 namespace Nucleus.Editor
 {

@@ -7,7 +7,6 @@
 using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using Nucleus.Base.Interfaces.GraphicsManager;
 #endregion
 namespace Nucleus.Rendering
 {

@@ -6,7 +6,6 @@
 #region Using Statements
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using Nucleus.Base.Interfaces.GraphicsManager;
 #endregion
 namespace Nucleus.Rendering
 {

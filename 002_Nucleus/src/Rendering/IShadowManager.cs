@@ -5,7 +5,6 @@
 #endregion
 #region Using Statements
 using Microsoft.Xna.Framework.Graphics;
-using Nucleus.Base.Interfaces.GraphicsManager;
 #endregion
 namespace Nucleus.Rendering
 {

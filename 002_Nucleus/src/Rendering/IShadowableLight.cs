@@ -4,7 +4,6 @@
 //-----------------------------------------------------------------------------
 #endregion
 #region Using Statements
-using Nucleus.Base.Interfaces.GraphicsManager;
 #endregion
 namespace Nucleus.Rendering
 {

@@ -4,9 +4,7 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
-using Nucleus.Extended.Editor;
 
-using Nucleus.Extended.Editor.Helpers;
 
 namespace Nucleus.Rendering {
     /// <summary>

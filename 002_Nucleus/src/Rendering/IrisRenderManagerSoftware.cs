@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using Nucleus.Models;
-using Nucleus.Geometry;
 using System.Collections;
 namespace Nucleus.Rendering
 {

@@ -5,8 +5,6 @@
 #endregion
 #region Using Statements
 using System;
-using Nucleus.Base.Interfaces.GameManager;
-using Nucleus.Base.Interfaces.GameManager.PropertyControl;
 using System.Threading;
 #endregion
 namespace Nucleus.ThreadQueue

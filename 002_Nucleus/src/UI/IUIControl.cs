@@ -6,8 +6,6 @@
 #region Using Statements
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
-using Nucleus.Base.Interfaces.GameManager;
-using Nucleus.Base.Interfaces.GameManager.Drawables2D;
 #endregion
 namespace Nucleus.UI
 {

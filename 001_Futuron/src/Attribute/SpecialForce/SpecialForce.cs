@@ -2,7 +2,6 @@
 
 using Nucleus;
 using Microsoft.Xna.Framework;
-using Futuron.UI.Gameplay.Battle;
 
 #endregion
 

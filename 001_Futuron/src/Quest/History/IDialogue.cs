@@ -1,5 +1,4 @@
 using Nucleus;
-using Nucleus.Rpg;
 
 namespace Futuron.Quest.History
 {

@@ -1,5 +1,4 @@
 using Nucleus;
-using Nucleus.Translation;
 
 namespace Futuron.Quest.History
 {
