@@ -58,7 +58,7 @@ namespace Futuron
         public void Update()
         {
             // NPCs never retarget, and neither do characters that target NPCs.
-            if (manager.Character.CharacterType != CharacterTypeEnum.NPC && manager.Character.CharacterTargetType != CharacterTypeEnum.NPC)
+            if (manager.Character.CharacterType != CharacterTypeEnum.Npc && manager.Character.CharacterTargetType != CharacterTypeEnum.Npc)
             {
                 IEnumerable<Character> targets = CharacterManager.GetCharactersByType(manager.Character.CharacterTargetType);
                 if (targets.Count() > 0)

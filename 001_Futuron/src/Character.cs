@@ -234,7 +234,7 @@ namespace Futuron
         {
             // A left press casts a ray from the pointer position and clicks this character when
             // the ray hits the body sphere.
-            if (Core.Instance.InputManager.IsMouseButtonPress(MouseHandlerButton.Left))
+            if (Core.Instance.InputManager.IsMouseButtonPress(MouseHandlerButton.LeftButton))
             {
                 Ray ray = Core.Instance.InputManager.MousePosition.GetRay(Matrix.Identity);
                 bool result = ray.Intersects(Bounds) != null;

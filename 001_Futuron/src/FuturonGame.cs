@@ -69,7 +69,7 @@ namespace Futuron
 
                 // The font path must be set before the core and any control are created.
                 UIControl.SetStaticFontPlace<SpriteFont>("fonts\\nFont18");
-                core = new Core(graphics, RenderingType.Forward);
+                core = new Core(graphics, RenderingType.ForwardDX9);
                 core.Initialize(this);
                 bar = new ProgressBarControl();
                 bar.Value = 0;

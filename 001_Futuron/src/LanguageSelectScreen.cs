@@ -27,7 +27,7 @@ namespace Futuron
                 // Moves the ad to the origin first so that Center places it at bottom centre of
                 // the screen.
                 var HQRec =  RectangleUtil.ZeroPosition(FuturonGame.HQAd.Bounds);
-                FuturonGame.HQAd.Bounds = RectangleUtil.Center(HQRec, CenterPosition.BottomCenter);
+                FuturonGame.HQAd.Bounds = RectangleUtil.Center(HQRec, CenterPosition.Bottom);
                 Core.Instance.AdManager.ShowAds();
             }
 

@@ -90,7 +90,7 @@ namespace Futuron
 
             scroll.MaxRows = 1;
             scroll.BorderWidth = 20;
-            scroll.ScrollType = ScrollTypeEnum.Rows;
+            scroll.ScrollType = ScrollTypeEnum.Horizontal;
             scroll.HorizontalScrollVisible = false;
 
             // Page one is built eagerly so something is on screen before the background page list

@@ -33,7 +33,7 @@ namespace Futuron
             {
                 if (FuturonGame.HQAd == null)
                 {
-                    FuturonGame.HQAd = Core.Instance.AdManager.MakeAd(FuturonGame.ApplicationId, FuturonGame.AdUnitId, Nucleus.Advertising.AdProvider.WindowsStore, new Rectangle(160, 390, 480, 80), true);
+                    FuturonGame.HQAd = Core.Instance.AdManager.MakeAd(FuturonGame.ApplicationId, FuturonGame.AdUnitId, Nucleus.Advertising.AdProvider.Microsoft, new Rectangle(160, 390, 480, 80), true);
                 }
                 else
                 {

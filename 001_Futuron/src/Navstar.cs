@@ -55,7 +55,7 @@ namespace Futuron
             
             if (mini)
             {
-                ScrollMap.ScrollType = ScrollTypeEnum.BothWithZoom;
+                ScrollMap.ScrollType = ScrollTypeEnum.All;
                 ScrollMap.Right = 50;
                 ScrollMap.Top = 10;
                 ScrollMap.Width = 40;
@@ -72,7 +72,7 @@ namespace Futuron
             }
             else
             {
-                ScrollMap.ScrollType = ScrollTypeEnum.Both;
+                ScrollMap.ScrollType = ScrollTypeEnum.All;
                 ScrollMap.Top = 80;
                 ScrollMap.Left = 50;
                 ScrollMap.Width = 310;

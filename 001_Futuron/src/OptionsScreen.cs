@@ -33,7 +33,7 @@ namespace Futuron
             {
                 Rectangle rect = FuturonGame.HQAd.Bounds;
                 // If an ad exists, it is recentered to the bottom middle before ads are shown.
-                FuturonGame.HQAd.Bounds = RectangleUtil.Center(rect, CenterPosition.BottomCenter);
+                FuturonGame.HQAd.Bounds = RectangleUtil.Center(rect, CenterPosition.Bottom);
                 Core.Instance.AdManager.ShowAds();
             }
 

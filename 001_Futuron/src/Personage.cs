@@ -45,7 +45,7 @@ namespace Futuron
             // bounds-radius one is discarded.
             this.AIManager = new AICharacterManager(this.Character, 200);
             this.bloodBar = this.AddControl(new BloodBar(this.Character));
-            Point = new NavstarPoint(this.Character.CharacterType == CharacterTypeEnum.Enemy ? NavstarPointType.Enemy : NavstarPointType.Neutral, false);
+            Point = new NavstarPoint(this.Character.CharacterType == CharacterTypeEnum.Enemy ? NavstarPointType.Enemy : NavstarPointType.Friendly, false);
             Navstar.Points.Add(Point);
             this.id = this.Character.ID;
         }

@@ -71,15 +71,15 @@ namespace Futuron
 
                 // At most one mouse action per frame, checked in the order left, middle, right,
                 // and only on button release.
-                if (Core.Instance.InputManager.IsMouseButtonRelease(MouseHandlerButton.Left))
+                if (Core.Instance.InputManager.IsMouseButtonRelease(MouseHandlerButton.LeftButton))
                 {
                     state.MovementState.ActionCollection.AddAction(ActionControlEnum.Attack);
                 }
-                else if (Core.Instance.InputManager.IsMouseButtonRelease(MouseHandlerButton.Middle))
+                else if (Core.Instance.InputManager.IsMouseButtonRelease(MouseHandlerButton.MiddleButton))
                 {
                     state.MovementState.ActionCollection.AddAction(ActionControlEnum.Special1);
                 }
-                else if (Core.Instance.InputManager.IsMouseButtonRelease(MouseHandlerButton.Right))
+                else if (Core.Instance.InputManager.IsMouseButtonRelease(MouseHandlerButton.RightButton))
                 {
                     state.MovementState.ActionCollection.AddAction(ActionControlEnum.Special2);
                 }

@@ -9,8 +9,13 @@ namespace Nucleus
   /// <summary>
   /// Defines an audio engine manager. This interface handles sounds in a game.
   /// </summary>
-  public interface IAudioManager : IControl, IEngineManager
+  public interface IAudioManager : IControl, IEngineManager, INDisposable
   {
+    bool SoundEnabled { get; }
+    bool SoundEffectEnabled { get; }
+    float SongVolume { get; set; }
+    void RemoveSongVolume(float value);
+    void AddSongVolume(float value);
     /// <summary>
     /// Returns true if the user is listening to his own music and you shouldn't mess with it.
     /// </summary>

@@ -5,11 +5,6 @@ using Microsoft.Xna.Framework.Content;
 namespace Nucleus
 {
     /// <summary>
-    /// Raised with the new call order when a control's order changes.
-    /// </summary>
-    public delegate void SetIntIControl(int order);
-
-    /// <summary>
     /// A node in the control tree. Children are added, found by name and removed, and each node is
     /// updated and drawn as part of the tree.
     /// </summary>

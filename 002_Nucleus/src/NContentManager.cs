@@ -21,7 +21,7 @@ namespace Nucleus
 		/// </summary>
 		protected Dictionary<string, List<OnLoadHolder>> CurrentlyLoading;
 
-		public Nucleus.Interfaces.Model.INucleusModelReader ModelReader { get; set; }
+		public Nucleus.INucleusModelReader ModelReader { get; set; }
 
 		public readonly string[] AccetableTextureFormats = new string[] { ".png", ".jpg", ".jpeg", ".gif" };
 
@@ -613,7 +613,7 @@ namespace Nucleus
 
 			using (var stream = Nucleus.StreamUtil.OpenFileOnContent(System.IO.Path.Combine(RootDirectory, place)))
 			{
-				var font = Nucleus.Processors.NucleusFontProcessor.Read(stream);
+				var font = Nucleus.NucleusFontProcessor.Read(stream);
 				if (fromDispose)
 				{
 					LoadedFromStreams[loweredPlace] = font;

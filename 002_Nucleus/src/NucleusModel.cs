@@ -7,6 +7,8 @@ using Microsoft.Xna.Framework;
 using Nucleus.Physics3D;
 using System.Runtime.CompilerServices;
 
+using static Nucleus.VertexExtensions;
+
 namespace Nucleus
 {
     /// <summary>

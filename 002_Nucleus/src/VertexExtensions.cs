@@ -21,7 +21,7 @@ namespace Nucleus
 			{ this.Position = Position; }
 		}
 
-		public struct VertexPositionNormal
+		public struct VertexPositionNormal : IVertexType
 		{
 			public static readonly VertexElement[] VertexElements = VertexExtensions.CreateVertexElems(
 					new VertexMeta(VertexElementFormat.Vector3, VertexElementUsage.Position),
@@ -41,7 +41,11 @@ namespace Nucleus
 				this.Position = Position;
 				this.Normal = Normal;
 			}
-			
+
+			VertexDeclaration IVertexType.VertexDeclaration
+			{
+				get { return GetVertexDeclaration(); }
+			}
 		}
 
 		public static VertexDeclaration CreateDeclaration(this GraphicsDevice GraphicsDevice, params VertexMeta[] elementList)

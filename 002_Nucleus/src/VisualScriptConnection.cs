@@ -7,6 +7,7 @@ namespace Nucleus
         /// </summary>
         Condition,
         Object,
-        Actor
+        Actor,
+        Output
     }
 }

@@ -39,7 +39,7 @@ namespace Futuron.Battle
                 {
                     // Special1 uses a frontal or global collider, depending on the force's
                     // direction. Any other direction hits nothing.
-                    if (forceSett.SelectedForce1.Diretion == PowerDirectionEnum.Frontal)
+                    if (forceSett.SelectedForce1.Diretion == PowerDirectionEnum.Front)
                     {
                         actors = CharacterManager.GetEntitiesCollideds(forceSett.SelectedForce1.GetFrontalCollider(attackFrom.Position, attackFrom.Orientation.ToEulerAngle()), enemyTypes);
                     }

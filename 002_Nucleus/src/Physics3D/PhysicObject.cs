@@ -7,12 +7,6 @@ using Nucleus;
 namespace Nucleus.Physics3D
 {
     /// <summary>
-    /// Collided event of physic object.
-    /// </summary>
-    /// <param name="other"></param>
-    public delegate void SetIPhysicObject3D(IPhysicObject3D other);
-
-    /// <summary>
     /// Base class for static and dynamic objects in 3d physic engine.
     /// </summary>
     public class PhysicObject3D : IPhysicObject3D

@@ -67,7 +67,7 @@ namespace Nucleus.Physics3D
             var up3 = typeof(OCTree);
             var up0 = typeof(CollisionBBox);
 
-            var solver1 = new SphereBoxSolver();
+            var solver1 = new SphereBBoxSolver();
             var solver6 = new SphereBBoxSolver();
             var solver2 = new SphereOCTreeSolver();
             var solver4 = new SphereSphereSolver();
@@ -170,7 +170,7 @@ namespace Nucleus.Physics3D
             {
                 IPhysicObject3D obj = objects[i];
 
-                if (obj.ObjectType == ObjectType.Dynamic)
+                if (obj.ObjectType == PhysicObjectType.Dynamic)
                 {
                     // Gravity is added before the solvers run, so they act on a velocity that
                     // already includes it.

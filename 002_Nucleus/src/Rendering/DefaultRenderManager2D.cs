@@ -287,7 +287,7 @@ namespace Nucleus.Rendering {
 			}
 			if (con is ISprite) {
 				ISprite sprite = (ISprite)con;
-				if (sprite.Visibility == SpriteVisibility.Always) {
+				if (sprite.Visibility == SpriteVisibility.Visible) {
 					if (con.Visible) {
 						DrawSprite(sprite);
 					}

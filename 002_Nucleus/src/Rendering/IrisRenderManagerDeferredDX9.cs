@@ -278,7 +278,7 @@ namespace Nucleus.Rendering {
 					device.RasterizerState = RasterizerState.CullCounterClockwise;
 					// A shadowed light falls back to the unshadowed technique when the quality
 					// option is below Medium.
-					if (d.ShadowType == ShadowType.Shadowed && currentOptions.ShadowQuality >= ShadowQuality.Medium) {
+					if (d.ShadowType == ShadowType.Shadowed && currentOptions.ShadowQuality >= RenderingQuality.Medium) {
 						deferredEffect.CurrentTechnique = deferredEffect.Tech_DirectionalLightShadowed;
                         deferredEffect.VSMLightBleeding = d.VSMLightBleeding;
 					} else {
@@ -298,7 +298,7 @@ namespace Nucleus.Rendering {
 					deferredEffect.LightPosition = p.Position;
 					deferredEffect.LightRange = p.Range;
                     // The same quality rule as for directional lights applies here.
-                    if (p.ShadowType == ShadowType.Shadowed && currentOptions.ShadowQuality >= ShadowQuality.Medium) {
+                    if (p.ShadowType == ShadowType.Shadowed && currentOptions.ShadowQuality >= RenderingQuality.Medium) {
                         deferredEffect.CurrentTechnique = deferredEffect.Tech_PointLightShadowed;
 					} else {
 						deferredEffect.CurrentTechnique = deferredEffect.Tech_PointLight;
