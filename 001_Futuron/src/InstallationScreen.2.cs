@@ -12,11 +12,6 @@ namespace Futuron
 {
 	public partial class InstallationScreen : UIControl
 	{
-		InstallationOverlay overlay;
-		ProgressBarControl bar;
-
-		bool loaded, loading;
-
 		/// <summary>
 		/// Starts unpacking the model pack once; the loading and loaded flags block a second tap
 		/// from queuing another extraction while one is running or done.

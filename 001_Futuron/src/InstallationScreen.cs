@@ -20,5 +20,29 @@ namespace Futuron
         /// Free storage on the device, in bytes.
         /// </summary>
         private long freeSpace;
+
+        /// <summary>
+        /// The menu background with an install button and the progress bar; the overlay shows over
+        /// them until the model pack is unpacked.
+        /// </summary>
+        public InstallationScreen()
+        {
+            background = AddControl<Nucleus.UI.Controls.BackgroundControl>(new Nucleus.UI.Controls.BackgroundControl("textures\\screens\\menu_front"));
+            background.Width = 800;
+            background.Height = 480;
+            background.Scale = Vector2.One * 0.5f;
+
+            bar = AddControl<Nucleus.UI.Controls.ProgressBarControl>(new Nucleus.UI.Controls.ProgressBarControl());
+            bar.Left = 240;
+            bar.Top = 400;
+            bar.Width = 320;
+            bar.Height = 10;
+
+            overlay = new InstallationOverlay();
+            AddControl(overlay);
+
+            var button = AddControl<Nucleus.UI.Controls.ButtonControl>(GetNewButton(Core.Instance.LanguageManager.GetDatabase("menus").GetString("instalar"), 310f, 300f));
+            button.Collision.OnRelease += Collision_OnRelease;
+        }
     }
 }

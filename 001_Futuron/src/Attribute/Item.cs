@@ -36,8 +36,8 @@ namespace Futuron.Attribute
         /// <summary>
         /// Items with no model get an empty model path and are attached to the right hand.
         /// </summary>
-        public Item(ItemTypeEnum itemType, AttrItemTypeEnum equipamentType, ItemLvlEnum lvl) :
-            this(itemType, equipamentType, lvl, string.Empty, BoneName.RightHand)
+        public Item(ItemTypeEnum itemType, AttrItemTypeEnum equipamentType, ItemLvlEnum Lvl) :
+            this(itemType, equipamentType, Lvl, string.Empty, BoneName.RightHand)
         {
         }
 

@@ -17,7 +17,7 @@ namespace Futuron.Quest
         {
         }
 
-        public void StartMecanicTalk(Character.Character mecanic)
+        public void StartMecanicTalk(Character mecanic)
         {
         }
 

@@ -1,0 +1,20 @@
+using Microsoft.Xna.Framework.Input.Touch;
+
+namespace Futuron
+{
+    /// <summary>
+    /// Starts the game. A mouse click stands for a tap on the phone's screen.
+    /// </summary>
+    public static class Program
+    {
+        public static void Main()
+        {
+            TouchPanel.EnableMouseTouchPoint = true;
+            TouchPanel.EnableMouseGestures = true;
+            using (FuturonGame game = new FuturonGame())
+            {
+                game.Run();
+            }
+        }
+    }
+}
