@@ -59,7 +59,7 @@ namespace Futuron
         /// <summary>
         /// Overwrites any existing entry, so callers can replace a default after construction.
         /// </summary>
-        public void SetConfig(AnimationTypeEnum animType, int index, float speed)
+        public void SetConfig(AnimationTypeEnum animType, int index, float speed = 1f)
         {
             AnimationIndex[animType] = index;
             AnimationVelocity[animType] = speed;
