@@ -103,6 +103,16 @@ namespace Nucleus
         }
 
         /// <summary>
+        /// The manager for post processors. In this basic rendering manager it is null,
+        /// and post processing is not supported.
+        /// </summary>
+        public IPostProcessorManager PostProcessorManager
+        {
+            get;
+            protected set;
+        }
+
+        /// <summary>
         /// The manager used to perform all graphics culling tasks
         /// </summary>
         public ICuller CullingManager
@@ -361,6 +371,19 @@ namespace Nucleus
         }
 
         /// <summary>
+        /// Updates a SemanticEffect with the camera's view and projection and the world transform
+        /// </summary>
+        /// <param name="semantic">The semantic effect to update</param>
+        /// <param name="camera">Camera to use</param>
+        /// <param name="world">World transform, or null to leave the effect's world as it is</param>
+        public void UpdateSemanticEffect(SemanticEffect semantic, ICamera3D camera, Matrix? world)
+        {
+            Matrix view = camera.View;
+            Matrix projection = camera.Projection;
+            semantic.UpdateData(world, ref view, ref projection);
+        }
+
+        /// <summary>
         /// Set parameters to an effect
         /// </summary>
         /// <param name="actor">Actor in the effect</param>
@@ -430,6 +453,21 @@ namespace Nucleus
                     alphaTestEffect.ReferenceAlpha = mat.ReferenceAlpha;
                     alphaTestEffect.AlphaFunction = mat.AlphaFunction;
                 }
+
+                // A material with a semantic effect gets its tagged matrices and diffuse map
+                // set through the semantic.
+                if (mat.Semantic != null)
+                {
+                    if (Camera != null)
+                    {
+                        UpdateSemanticEffect(mat.Semantic, Camera, world);
+                    }
+
+                    if (updatingMaterial)
+                    {
+                        mat.Semantic.UpdateMaterial(mat);
+                    }
+                }
             }
 
 
@@ -471,6 +509,18 @@ namespace Nucleus
         {
             // The returned model is discarded; this call is made only for its loading side effect.
             IrisUtil.GetNucleusModel(actor);
+        }
+
+        /// <summary>
+        /// Make nucleus model if it doesn't exist, with the mesh data already read
+        /// </summary>
+        /// <param name="actor">The actor to make data for</param>
+        /// <param name="data">The model data the actor's meshes are set up from</param>
+        public void MakeActorData(IActor actor, NucleusModelData data)
+        {
+            // With no custom effect, meshes of a NucleusModel get theirs from ApplyEffect and
+            // parts of a Model keep their own.
+            IrisUtil.GetNucleusModel(actor, null, data);
         }
 
         /// <summary>
@@ -651,6 +701,48 @@ namespace Nucleus
             }
         }
 
+        /// <summary>
+        /// Draw a model actor in a camera with a custom material instead of the meshes' own
+        /// </summary>
+        /// <param name="actor">Actor to draw</param>
+        /// <param name="camera">Camera relative to</param>
+        /// <param name="mat">The material, and its effect, to draw every mesh with</param>
+        /// <param name="cull">Whether to perform culling with this camera view before drawing</param>
+        public void DrawActor(IActor actor, ICamera3D camera, RenderingMaterial mat, bool cull)
+        {
+            NucleusModel model;
+            bool proceed;
+            GetNucleusModel(actor, camera, out model, out proceed);
+            if (!proceed)
+                return;
+
+            for (int i = 0; i < model.Meshes.Length; i++)
+            {
+                MeshesLooped += 1;
+
+                NucleusModelMesh mesh = model.Meshes[i];
+                if (mesh == null)
+                {
+                    OnDemandManager.CheckMesh(actor.World, model, i, camera, CullingManager, ref meshesNotLoaded);
+                    continue;
+                }
+
+                Matrix world;
+                if (CullingManager.ShouldDraw(
+                    camera, mesh, actor, out world) || !cull)
+                {
+                    // The semantic is told which actor is being drawn before the parameters are
+                    // set.
+                    if (mat.Semantic != null)
+                    {
+                        mat.Semantic.DrawingActor(actor);
+                    }
+
+                    DrawNucleus(actor, camera, null, mat.Effect, mesh, world, mat);
+                }
+            }
+        }
+
 
         /// <summary>
         /// Draw a model actor in a camera view without requring a Camera3D.
@@ -742,6 +834,28 @@ namespace Nucleus
             NucleusModelMesh mesh,
             Matrix world)
         {
+            DrawNucleus(actor, camera, light, effect, mesh, world, mesh.Material);
+        }
+
+        /// <summary>
+        /// Draw a NucleusModelMesh with a given material
+        /// </summary>
+        /// <param name="actor">Actor in the model</param>
+        /// <param name="camera">Camera used to draw</param>
+        /// <param name="light">Light used to shader</param>
+        /// <param name="effect">Effect used to draw</param>
+        /// <param name="mesh">Mesh to draw</param>
+        /// <param name="world">World transform to draw to</param>
+        /// <param name="mat">Material whose values are set on the effect</param>
+        private void DrawNucleus(
+            IActor actor, 
+            ICamera3D camera, 
+            ILight light,
+            Effect effect,
+            NucleusModelMesh mesh,
+            Matrix world,
+            RenderingMaterial mat)
+        {
             if (effect == null)
                 return;
 
@@ -749,10 +863,10 @@ namespace Nucleus
             // with a null effect are not counted.
             MeshesDrawn += 1;
 
-            SetParameters(actor, effect, camera, light, world, mesh.Material, true);
+            SetParameters(actor, effect, camera, light, world, mat, true);
 
-            // Assumes mesh.Material is not null, even though SetParameters allows a null material.
-            if (mesh.Material.Transparent)
+            // Assumes the material is not null, even though SetParameters allows a null material.
+            if (mat.Transparent)
             {
                 GraphicsDevice.BlendState = BlendState.AlphaBlend;
             }
@@ -761,7 +875,7 @@ namespace Nucleus
                 GraphicsDevice.BlendState = BlendState.Opaque;
             }
 
-            if (mesh.Material.DoubleSided)
+            if (mat.DoubleSided)
             {
                 GraphicsDevice.RasterizerState = RasterizerState.CullNone;
             }
@@ -873,6 +987,14 @@ namespace Nucleus
         public void RemoveActor(IActor actor)
         {
 
+        }
+
+        /// <summary>
+        /// Disposes the shared basic effect. Mesh effects are clones and stay with their meshes.
+        /// </summary>
+        public void Dispose()
+        {
+            Effect.Dispose();
         }
     }
 }

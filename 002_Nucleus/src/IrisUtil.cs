@@ -89,6 +89,16 @@ namespace Nucleus
         }
 
         /// <summary>
+        /// Get an iris model from an actor, keeping the effects its model parts were loaded with
+        /// </summary>
+        /// <param name="actor"></param>
+        /// <returns></returns>
+        public static NucleusModel GetNucleusModel( IActor actor )
+        {
+            return GetNucleusModel( actor, null );
+        }
+
+        /// <summary>
         /// Get an iris model from an actor
         /// </summary>
         /// <param name="actor"></param>

@@ -553,7 +553,7 @@ namespace Nucleus
                 Quaternion? orientation2 = null;
 
                 // Handlers may fill the ref values. Any left null keep the computed component.
-                this.OnBoneCalculation( bone, scale, orientation, scale, ref scale2, ref orientation2, ref position2 );
+                this.OnBoneCalculation( bone, scale, orientation, position, ref scale2, ref orientation2, ref position2 );
 
                 if (position2.HasValue)
                 {
@@ -618,7 +618,7 @@ namespace Nucleus
 
                 // Same override hook as in interpolation. Values left null keep the blended
                 // result.
-                this.OnBoneCalculation( bone, scale, orientation, scale, ref scale2, ref orientation2, ref position2 );
+                this.OnBoneCalculation( bone, scale, orientation, position, ref scale2, ref orientation2, ref position2 );
 
                 if (position2.HasValue)
                 {

@@ -292,11 +292,11 @@ namespace Nucleus.Rendering
         }
 
         /// <summary>
-        /// Reads back exactly MaxShadowLayers entries whatever length was last written.
+        /// Reads back the whole shader array whatever length was last written.
         /// </summary>
         public Vector2[] SplitsLocations
         {
-            get { return SplitsLocationsParameter.GetValueVector2Array(MaxShadowLayers); }
+            get { return SplitsLocationsParameter.GetValueVector2Array(); }
             set { SplitsLocationsParameter.SetValue(value); }
         }
 
@@ -308,7 +308,7 @@ namespace Nucleus.Rendering
 
         public float[] SplitDistances
         {
-            get { return SplitDistancesParameter.GetValueSingleArray(MaxShadowLayers); }
+            get { return SplitDistancesParameter.GetValueSingleArray(); }
             set { SplitDistancesParameter.SetValue(value); }
         }
 

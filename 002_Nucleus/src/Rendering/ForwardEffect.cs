@@ -232,10 +232,9 @@ namespace Nucleus.Rendering
 
         public Vector2[] SplitsLocations
         {
-            // The getter always reads MaxShadowLayers entries, however many were set. Entries
-            // beyond the value of Splits still come back. The shader array must hold at least that
-            // many elements for the read to succeed.
-            get => SplitsLocationsParameter.GetValueVector2Array(MaxShadowLayers);
+            // The getter always reads the whole shader array, however many were set. Entries
+            // beyond the value of Splits still come back.
+            get => SplitsLocationsParameter.GetValueVector2Array();
             set => SplitsLocationsParameter.SetValue(value);
         }
         public Matrix[] SplitLightProjections
@@ -247,8 +246,8 @@ namespace Nucleus.Rendering
         }
         public float[] SplitDistances
         {
-            // Reads a fixed block of MaxShadowLayers floats, whatever the value of Splits.
-            get => SplitDistancesParameter.GetValueSingleArray(MaxShadowLayers);
+            // Reads the whole shader array of floats, whatever the value of Splits.
+            get => SplitDistancesParameter.GetValueSingleArray();
             set => SplitDistancesParameter.SetValue(value);
         }
         public int Splits
