@@ -104,7 +104,7 @@ namespace Nucleus
 					string path = System.IO.Path.Combine(RootDirectory, assetName);
 					using (var stream = new System.IO.FileStream(path, System.IO.FileMode.Open))
 					{
-						var t2d = Processors.NucleusTexture2DProcessor.Read(stream) ;
+						var t2d = NucleusTexture2DProcessor.Read(stream) ;
 						return (T)(object)t2d;
 					}
 

@@ -155,7 +155,7 @@ namespace Nucleus
 
                 Vector3 delta3D = vDir - vCenter;
 
-                float dist = Math.Abs(delta3D.Sum());
+                float dist = Math.Abs(Vector3Util.Sum(delta3D));
                 increase += dist;
 
                 if (increase > Grid)
@@ -233,7 +233,7 @@ namespace Nucleus
                                     var selOriented = (IPickedOriented)selectedObj;
                                     if (Grid != 0)
                                     {
-                                        var GridRotation = (unitAxis * new Vector3(Grid) * sign).ToRadians();
+                                        var GridRotation = Vector3Util.ToRadians(unitAxis * new Vector3(Grid) * sign);
                                         GridRotation.Y = -GridRotation.Y;
                                         Vector3 op = selOriented.Rotation + GridRotation;
                                         selOriented.Rotation = op;

@@ -135,7 +135,7 @@ namespace Nucleus.Rendering
 #if DEBUG
             if (!this.started) throw new InvalidOperationException("Begin has not been called!");
 #endif
-            this.SpriteBatch.Draw(texture, destinationRectangle.Add(RectangleUtil.FromVector2(Origin, 0, 0)), color);
+            this.SpriteBatch.Draw(texture, RectangleUtil.Add(destinationRectangle, RectangleUtil.FromVector2(Origin, 0, 0)), color);
 
         }
 
@@ -153,7 +153,7 @@ namespace Nucleus.Rendering
 #if DEBUG
             if (!this.started) throw new InvalidOperationException("Begin has not been called!");
 #endif
-            this.SpriteBatch.Draw(texture, destinationRectangle.Add(RectangleUtil.FromVector2(Origin, 0, 0)), sourceRectangle, color);
+            this.SpriteBatch.Draw(texture, RectangleUtil.Add(destinationRectangle, RectangleUtil.FromVector2(Origin, 0, 0)), sourceRectangle, color);
 
         }
 
@@ -171,7 +171,7 @@ namespace Nucleus.Rendering
 #if DEBUG
             if (!this.started) throw new InvalidOperationException("Begin has not been called!");
 #endif
-            this.SpriteBatch.Draw(texture, destinationRectangle.Add(RectangleUtil.FromVector2(Origin, 0, 0)), sourceRectangle, color, rotation, origin, effects, layerDepth);
+            this.SpriteBatch.Draw(texture, RectangleUtil.Add(destinationRectangle, RectangleUtil.FromVector2(Origin, 0, 0)), sourceRectangle, color, rotation, origin, effects, layerDepth);
 
         }
 
@@ -258,7 +258,7 @@ namespace Nucleus.Rendering
 #if DEBUG
             if (!this.started) throw new InvalidOperationException("Begin has not been called!");
 #endif
-            this.Draw(this.Blank, rectangle.Add(RectangleUtil.FromVector2(Origin, 0, 0)), color);
+            this.Draw(this.Blank, RectangleUtil.Add(rectangle, RectangleUtil.FromVector2(Origin, 0, 0)), color);
         }
 
         public void DrawRectangle(Rectangle rectangle, Color color, float rotation)
@@ -266,7 +266,7 @@ namespace Nucleus.Rendering
 #if DEBUG
             if (!this.started) throw new InvalidOperationException("Begin has not been called!");
 #endif
-            this.Draw(this.Blank, rectangle.Add(RectangleUtil.FromVector2(Origin, 0, 0)), null, color, rotation, Vector2.Zero, SpriteEffects.None, 0.0f);
+            this.Draw(this.Blank, RectangleUtil.Add(rectangle, RectangleUtil.FromVector2(Origin, 0, 0)), null, color, rotation, Vector2.Zero, SpriteEffects.None, 0.0f);
         }
 
         public void DrawRectangle(Rectangle rectangle, Color color, float rotation, Vector2 origin)
@@ -274,7 +274,7 @@ namespace Nucleus.Rendering
 #if DEBUG
             if (!this.started) throw new InvalidOperationException("Begin has not been called!");
 #endif
-            this.Draw(this.Blank, rectangle.Add(RectangleUtil.FromVector2(Origin, 0, 0)), null, color, rotation, origin, SpriteEffects.None, 0.0f);
+            this.Draw(this.Blank, RectangleUtil.Add(rectangle, RectangleUtil.FromVector2(Origin, 0, 0)), null, color, rotation, origin, SpriteEffects.None, 0.0f);
         }
 
         #endregion
@@ -298,7 +298,7 @@ namespace Nucleus.Rendering
             Vector2 distance = new Vector2(xDif, yDif);
             if (distance != Vector2.Zero) distance.Normalize();
             Rectangle rect = new Rectangle((int)start.X, (int)start.Y, (int)width, thickness);
-            float rotation = distance.Angle(); 
+            float rotation = (float)Math.Atan2(distance.Y, distance.X);
             this.DrawRectangle(rect, color, rotation);
         }
 

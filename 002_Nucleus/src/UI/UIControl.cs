@@ -17,15 +17,13 @@ namespace Nucleus.UI
         public static Vector2 GlobalScale = Vector2.One * 2;
         private static bool fontIsNucleus = false;
         /// <summary>
-        /// The type argument only picks which loader the constructor uses: SpriteFont versus
-        /// NucleusFont. Must be called before controls are built, since the font is loaded in the
-        /// constructor.
+        /// The type argument picks which loader the constructor uses: SpriteFont loads a
+        /// SpriteFont, anything else a NucleusFont. Must be called before controls are built,
+        /// since the font is loaded in the constructor.
         /// </summary>
         public static void SetStaticFontPlace<T>(string fontPlace)
         {
             var t = typeof(T);
-            // Note the flag is false for SpriteFont, and the constructor then loads NucleusFont;
-            // when the flag is true it loads SpriteFont.
             if (t == typeof(SpriteFont)) fontIsNucleus = false;
             else fontIsNucleus = true;
             FontPlace = fontPlace;
@@ -37,7 +35,7 @@ namespace Nucleus.UI
         protected Rectangle originalScissorRect;
         public UIControl()
         {
-            Collision = new UICollisionZone2D(this);
+            Collision = new UICollisionZone2D(this, Rectangle.Empty);
             Collision.OnPress += __Collision_OnPress;
             Collision.OnRelease += __Collision_OnRelease;
             Collision.OnOutsideDown += __Collision_OnOutsideDown;
@@ -50,8 +48,8 @@ namespace Nucleus.UI
             if (!string.IsNullOrEmpty(FontPlace))
             {
                 if (fontIsNucleus)
-                    Font = Core.Instance.ContentManager.Load<SpriteFont>(FontPlace);
-                else Font = Core.Instance.ContentManager.Load<NucleusFont>(FontPlace);
+                    Font = Core.Instance.ContentManager.Load<NucleusFont>(FontPlace);
+                else Font = Core.Instance.ContentManager.Load<SpriteFont>(FontPlace);
             }
         }
 

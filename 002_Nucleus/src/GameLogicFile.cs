@@ -1,0 +1,9 @@
+namespace Nucleus
+{
+    /// <summary>
+    /// The data file a game logic manager reads and saves.
+    /// </summary>
+    public class GameLogicFile
+    {
+    }
+}

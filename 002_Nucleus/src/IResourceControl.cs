@@ -1,0 +1,9 @@
+namespace Nucleus
+{
+    /// <summary>
+    /// Marks an object whose data the engine's resource handling reads and writes.
+    /// </summary>
+    public interface IResourceControl
+    {
+    }
+}
