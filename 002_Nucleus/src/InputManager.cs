@@ -742,12 +742,12 @@ namespace Nucleus
 
                 // MouseState is a struct, so it is passed by ref for the write to land in the
                 // stored field rather than a copy.
-                InputHelper.SetPrivateMemberValueType<MouseState, int>(ref currentMouseState, "x", (int)mousePosition.X);
-                InputHelper.SetPrivateMemberValueType<MouseState, int>(ref currentMouseState, "y", (int)mousePosition.Y);
+                InputHelper.SetPrivateMemberValueType<MouseState, int>(ref currentMouseState, "_x", (int)mousePosition.X);
+                InputHelper.SetPrivateMemberValueType<MouseState, int>(ref currentMouseState, "_y", (int)mousePosition.Y);
                 // Both states get the same position, so MousePositionDelta reads zero until the
                 // next Update.
-                InputHelper.SetPrivateMemberValueType<MouseState, int>(ref previousMouseState, "x", (int)mousePosition.X);
-                InputHelper.SetPrivateMemberValueType<MouseState, int>(ref previousMouseState, "y", (int)mousePosition.Y);
+                InputHelper.SetPrivateMemberValueType<MouseState, int>(ref previousMouseState, "_x", (int)mousePosition.X);
+                InputHelper.SetPrivateMemberValueType<MouseState, int>(ref previousMouseState, "_y", (int)mousePosition.Y);
 
             }
         }

@@ -102,7 +102,7 @@ namespace Nucleus
 				{
 					//Handle ntex path
 					string path = System.IO.Path.Combine(RootDirectory, assetName);
-					using (var stream = new System.IO.FileStream(path, System.IO.FileMode.Open))
+					using (var stream = OpenContentFile(path))
 					{
 						var t2d = NucleusTexture2DProcessor.Read(stream) ;
 						return (T)(object)t2d;
@@ -179,6 +179,76 @@ namespace Nucleus
 				return t;
 			}
 		}
+
+		#region Paths
+		/// <summary>
+		/// Asset names in the code mix '\' and '/' and letter case ("UI" and "ui"), while the file
+		/// system may be case-sensitive. Every content file this manager opens goes through here:
+		/// separators become '/', and each part of the path that does not exist as written is
+		/// matched, ignoring case, against the entries that do exist (relative paths start from
+		/// the title location, as TitleContainer reads them). A part with no match is kept as
+		/// written, so opening it reports the missing file.
+		/// </summary>
+		public virtual string ResolvePath(string path)
+		{
+			string normalized = path.Replace('\\', '/');
+			string basePath = System.IO.Path.IsPathRooted(normalized) ? string.Empty : AppContext.BaseDirectory;
+			string[] parts = normalized.Split('/');
+			string resolved = string.Empty;
+
+			for (int i = 0; i < parts.Length; i++)
+			{
+				string part = parts[i];
+				if (part.Length > 0 && part != "." && part != "..")
+				{
+					string directory = System.IO.Path.Combine(basePath, resolved);
+					string candidate = System.IO.Path.Combine(directory, part);
+					if (!System.IO.File.Exists(candidate) && !System.IO.Directory.Exists(candidate) && System.IO.Directory.Exists(directory))
+					{
+						foreach (var entry in System.IO.Directory.EnumerateFileSystemEntries(directory))
+						{
+							string name = System.IO.Path.GetFileName(entry);
+							if (string.Equals(name, part, StringComparison.OrdinalIgnoreCase))
+							{
+								part = name;
+								break;
+							}
+						}
+					}
+				}
+				resolved = (i == 0) ? part : resolved + "/" + part;
+			}
+
+			return resolved;
+		}
+
+		/// <summary>
+		/// Opens a content file by a path that already includes the root directory.
+		/// </summary>
+		protected System.IO.Stream OpenContentFile(string path)
+		{
+			return StreamUtil.OpenFileOnContent(ResolvePath(path));
+		}
+
+		/// <summary>
+		/// The pipeline's own loads (XNB files) go through ResolvePath too.
+		/// </summary>
+		protected override System.IO.Stream OpenStream(string assetName)
+		{
+			try
+			{
+				return OpenContentFile(System.IO.Path.Combine(RootDirectory, assetName) + ".xnb");
+			}
+			catch (System.IO.FileNotFoundException e)
+			{
+				throw new Microsoft.Xna.Framework.Content.ContentLoadException("The content file was not found.", e);
+			}
+			catch (System.IO.DirectoryNotFoundException e)
+			{
+				throw new Microsoft.Xna.Framework.Content.ContentLoadException("The directory was not found.", e);
+			}
+		}
+		#endregion
 
 		#region special loads
 		#region Nucleus Model
@@ -446,7 +516,7 @@ namespace Nucleus
 					fixMP += ".nlang";
 				}
 
-				using (var stream = StreamUtil.OpenFileOnContent(fixMP))
+				using (var stream = OpenContentFile(fixMP))
 				{
 					var languageFile = Nucleus.LanguageFile.Deserialize(stream);
 					return (languageFile);
@@ -506,7 +576,7 @@ namespace Nucleus
 			}
 
 			// The stream is handed to OnDemandTexture, so it is not disposed here.
-			var stream = StreamUtil.OpenFileOnContent(absolutePath);
+			var stream = OpenContentFile(absolutePath);
 
 			var nOdt = new OnDemandTexture(stream, resolution);
 
@@ -551,7 +621,7 @@ namespace Nucleus
 				}
 
 				string path = System.IO.Path.Combine(this.RootDirectory, imagePlace);
-				System.IO.Stream stream = Nucleus.StreamUtil.OpenFileOnContent(path);
+				System.IO.Stream stream = OpenContentFile(path);
 				using (stream)
 				{
 					// Needs the graphics device, so Core must be initialised before any image is
@@ -611,7 +681,7 @@ namespace Nucleus
 				}
 			}
 
-			using (var stream = Nucleus.StreamUtil.OpenFileOnContent(System.IO.Path.Combine(RootDirectory, place)))
+			using (var stream = OpenContentFile(System.IO.Path.Combine(RootDirectory, place)))
 			{
 				var font = Nucleus.NucleusFontProcessor.Read(stream);
 				if (fromDispose)
