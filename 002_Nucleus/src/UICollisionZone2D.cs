@@ -96,21 +96,6 @@ namespace Nucleus
         public bool RepeatPressEvent { get; set; }
 
         /// <summary>
-        /// Delegate type for the press event
-        /// </summary>
-        /// <param name="area">Collision zone</param>
-        public delegate void SetCollisionZone2D(UICollisionZone2D area);
-
-        /// <summary>
-        /// Delegate type for the release event
-        /// </summary>
-        /// <param name="area">Collision zone</param>
-        /// <param name="mouseOver">Whether the mouse is still over the area. This is true when
-        /// "released" by a mouse button, false when "released" when mouse is moved
-        /// away from the zone.</param>
-        public delegate void SetBoolCollisionZone2D(UICollisionZone2D area, bool mouseOver);
-
-        /// <summary>
         /// Event that triggers when a mouse button is pressed here (regardless whether
         /// a click or a sustained press).
         /// </summary>
@@ -122,7 +107,8 @@ namespace Nucleus
 
         /// <summary>
         /// Event that triggers when mouse is released. This can happen when the mouse
-        /// is released or is moved off the area
+        /// is released or is moved off the area: the flag is true when released over the
+        /// area, false when moved away from it.
         /// </summary>
         public event SetBoolCollisionZone2D OnRelease
         {
