@@ -5,7 +5,9 @@ namespace Nucleus
 {
     /// <summary>
     /// Keeps disposable resources in named groups, so a whole group can be disposed at once.
-    /// Reset and Dispose dispose every group. Registering may happen from any thread.
+    /// Resources live until their group is disposed or the manager is disposed; an engine reset
+    /// keeps them, since content kept across a reset may still use them (e.g. the streams of
+    /// on-demand models). Registering may happen from any thread.
     /// </summary>
     public class DefaultResourceManager : IResourceManager
     {
@@ -54,15 +56,9 @@ namespace Nucleus
 
         public void Reset()
         {
-            DisposeAll();
         }
 
         public void Dispose()
-        {
-            DisposeAll();
-        }
-
-        private void DisposeAll()
         {
             string[] names;
             lock (groups)
