@@ -1,8 +1,7 @@
 namespace Nucleus
 {
     /// <summary>
-    /// Marks an object placed in 3D space, as I2D does for 2D ones. IActor and IModelActor carry
-    /// the members.
+    /// Marks an object that lives in 3D space, as I2D marks the 2D ones.
     /// </summary>
     public interface I3D
     {
