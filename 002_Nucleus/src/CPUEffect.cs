@@ -3,12 +3,20 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 namespace Nucleus
 {
-    public class CPUEffect: ISoftwareEffect
+    /// <summary>
+    /// Base of the software effects: HLSL-like helpers; the shader stages come from each effect.
+    /// </summary>
+    public abstract class CPUEffect: ISoftwareEffect
     {
         public CPUEffect()
         {
 
         }
+
+        public abstract Vector2 VertexShader(Vector3 inPosition, Vector2 inTexCoord, Vector3 inNormal, ISoftwareGraphicsDevice device);
+
+        public abstract Color PixelShader(Vector3 position3D, Vector2 inTexCoord, Vector3 inNormal);
+
         public Color tex2D(SoftwareTextureColor texture, Vector2 texCoord)
         {
             // A missing texture samples as black.

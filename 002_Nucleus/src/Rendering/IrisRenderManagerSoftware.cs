@@ -229,7 +229,12 @@ namespace Nucleus.Rendering
 
         }
 
-        public void DrawActor(IActor actor, ref Vector3 CamPosition, ref Vector3 CamTarget, BoundingFrustum frustum)
+        public void DrawActor(IActor actor, ICamera3D camera, RenderingMaterial mat, bool cull)
+        {
+
+        }
+
+        public void DrawActor(IActor actor, ref Vector3 CamPosition, ref Vector3 CamTarget, ILight light, BoundingFrustum frustum)
         {
 
         }
@@ -285,12 +290,35 @@ namespace Nucleus.Rendering
         {
 
         }
+
+        /// <summary>
+        /// Sets the camera's view and projection, and world when given, on the semantic's effect.
+        /// </summary>
+        public void UpdateSemanticEffect(SemanticEffect semantic, ICamera3D camera, Matrix? world)
+        {
+            Matrix view = camera.View;
+            Matrix projection = camera.Projection;
+            semantic.UpdateData(world, ref view, ref projection);
+        }
         #endregion
 
         #region IIrisRenderManager
         public void RemoveActor(IActor actor)
         {
 
+        }
+        #endregion
+
+        #region IEngineManager
+        /// <summary>
+        /// Releases the sprite batch, the upload texture and the software buffers.
+        /// </summary>
+        public void Dispose()
+        {
+            SpriteBatch.Dispose();
+            Texture.Dispose();
+            GraphicsDevice.Backbuffer.Dispose();
+            GraphicsDevice.DepthBuffer.Dispose();
         }
         #endregion
     }
