@@ -39,7 +39,7 @@ namespace Nucleus
             check(v3, v2, point, ref countRays);
             check(v4, v3, point, ref countRays);
             info = new Intersection2D();
-            if (countRays > 1)
+            if (countRays % 2 == 1)
                 return true;
             return false;
         }

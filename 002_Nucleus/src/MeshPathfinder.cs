@@ -142,9 +142,8 @@ namespace Nucleus
                 tempMesh = tempMesh.Parent;
             } while (tempMesh != null);
 
-            // Reverse here is the LINQ extension, whose result is discarded, so the dictionary
-            // stays end-to-start and its enumeration order is not guaranteed.
-            list.Reverse();
+            // Rebuilt in reverse so the route enumerates from start to end.
+            list = list.Reverse().ToDictionary(p => p.Key, p => p.Value);
 
             return list;
         }

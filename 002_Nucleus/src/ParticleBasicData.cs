@@ -29,7 +29,7 @@ namespace Nucleus
                 indices[i * 6 + 4] = (ushort)( i * 4 + 3 );
                 indices[i * 6 + 5] = (ushort)( i * 4 );
             }
-            IndexBuffer = new IndexBuffer( Core.Instance.GraphicsDevice, typeof( ushort ), indices.Length, BufferUsage.WriteOnly );
+            IndexBuffer = new IndexBuffer( Core.Instance.GraphicsDevice, IndexElementSize.SixteenBits, indices.Length, BufferUsage.WriteOnly );
             IndexBuffer.SetData( indices );
         }
     }

@@ -70,7 +70,7 @@ namespace Nucleus
             {
                 int openCurlyIndex = scriptContent.IndexOf(OpenCurlyBrace, index);
                 int closetCurlyIndex = scriptContent.IndexOf(CloseCurlyBrace, index);
-                index += closetCurlyIndex + 1;
+                index = closetCurlyIndex + 1;
 
                 string globalVariables = scriptContent.Remove(closetCurlyIndex, 
                     scriptContent.Length -  closetCurlyIndex);
@@ -650,7 +650,8 @@ namespace Nucleus
 
 
         /// <summary>
-        /// Returns the last ':' so only the final semantic counts.
+        /// Returns the last ':' after the parameter list, so only the final semantic counts and a
+        /// parameter's semantic is not taken for the function's.
         /// </summary>
         private static int FindSemantic(string source)
         {
@@ -661,6 +662,10 @@ namespace Nucleus
                 if (character == SemanticSeparator)
                 {
                     index = i;
+                }
+                else if (character == CloseParentheses)
+                {
+                    index = -1;
                 }
             }
             return index;

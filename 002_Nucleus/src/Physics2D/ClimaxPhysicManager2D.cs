@@ -68,7 +68,7 @@ namespace Nucleus.Physics2D
                                 {
                                     Box2D m2 = (Box2D)o2;
                                     Intersection2D intersection;
-                                    if ( IntersectionUtil2D.Intersects( box, m2, out intersection ) )
+                                    if ( IntersectionUtil2D.Intersects( box, m2, out intersection ) || IntersectionUtil2D.Intersects( m2, box, out intersection ) )
                                     {
                                         ob.CollisionInfo.Add( intersection );
                                         // Any overlap stops the box completely, horizontal speed

@@ -85,8 +85,10 @@ namespace Nucleus.AI.AStar
                 n = n.Parent;
             } while (n != null);
 
-            route.Reverse();
-            return route;
+            var reversed = new NodeCollection();
+            foreach (var pair in route.Reverse())
+                reversed.Add(pair.Key, pair.Value);
+            return reversed;
         }
 
         /// <summary>
