@@ -83,7 +83,7 @@ namespace Nucleus {
                             Quaternion rotation = reader.ReadQuaternion();
                             Vector3 translation = reader.ReadVector3();
 
-                            frames[iii] = (new Frame_Skinned(framePlace, scale, translation, rotation));
+                            frames[iii] = (new Frame_Skinned(framePlace, translation, scale, rotation));
                         }
 
                         // Receives model.SkinnedBones as read above, which is null when the model

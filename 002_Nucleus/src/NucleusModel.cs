@@ -283,7 +283,7 @@ namespace Nucleus
 
                     // Each element array is indexed by vertex. Element usages the chosen vertex
                     // type has no field for fall through to default and are dropped.
-                    for (int i = 0; i < element.Array.Length; ++i)
+                    for (int i = 0; i < element.Array.Count; ++i)
                     {
                         System.Collections.IList list = element.Array;
                         object element_i = list[i];
@@ -333,7 +333,7 @@ namespace Nucleus
                 {
                     var element = mesh.Elements[e];
 
-                    for (int i = 0; i < element.Array.Length; ++i)
+                    for (int i = 0; i < element.Array.Count; ++i)
                     {
                         System.Collections.IList list = element.Array;
                         object element_i = list[i];
@@ -386,7 +386,7 @@ namespace Nucleus
                 {
                     var element = mesh.Elements[e];
 
-                    for (int i = 0; i < element.Array.Length; ++i)
+                    for (int i = 0; i < element.Array.Count; ++i)
                     {
                         System.Collections.IList list = element.Array;
                         object element_i = list[i];
@@ -420,7 +420,7 @@ namespace Nucleus
                 {
                     var element = mesh.Elements[e];
 
-                    for (int i = 0; i < element.Array.Length; ++i)
+                    for (int i = 0; i < element.Array.Count; ++i)
                     {
                         System.Collections.IList list = element.Array;
                         object element_i = list[i];

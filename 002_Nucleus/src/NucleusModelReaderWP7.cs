@@ -40,10 +40,26 @@ namespace Nucleus
             }
         }
 
+        public void LoadNucleusModel(string path, NucleusModelLoadOptions options, out NucleusModel model)
+        {
+            model = LoadNucleusModel(path, options);
+        }
+
         public NucleusModelData LoadNucleusModelData(string path, NucleusModelLoadOptions options)
         {
             NucleusFileStream str;
             return LoadNucleusModelData(path, options, out str);
+        }
+
+        public void LoadNucleusModelData(string path, NucleusModelLoadOptions options, out NucleusModelData data)
+        {
+            NucleusFileStream str;
+            data = LoadNucleusModelData(path, options, out str);
+        }
+
+        public void LoadNucleusModelData(string path, NucleusModelLoadOptions options, out NucleusModelData data, out NucleusFileStream str)
+        {
+            data = LoadNucleusModelData(path, options, out str);
         }
 
         /// <summary>
@@ -204,6 +220,11 @@ namespace Nucleus
             {
                 return new NucleusModel(data, str, typeof(Microsoft.Xna.Framework.Graphics.VertexPositionNormalTexture), NucleusModelLoadOptions.DefaultOptions);
             }
+        }
+
+        public void MakeNucleusModel(NucleusModelData data, NucleusFileStream str, out NucleusModel model)
+        {
+            model = MakeNucleusModel(data, str);
         }
 
         public void DeleteUncompressedFile(string path)
