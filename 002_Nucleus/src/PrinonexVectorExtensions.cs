@@ -59,7 +59,7 @@ namespace Nucleus
         {
             // The direction is made absolute before the angle is taken, so the angle lies in the
             // first quadrant only, 0 to 90 degrees; X and Z are summed into one horizontal term.
-            var v = MathExtensions.Abs(v2 - value);
+            var v = Vector3Util.Abs(v2 - value);
             // Coincident vectors give a zero direction, and normalizing it yields NaN, so the
             // check returns false.
             v.Normalize();

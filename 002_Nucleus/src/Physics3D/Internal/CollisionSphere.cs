@@ -52,7 +52,7 @@ namespace Nucleus.Physics3D.Internal
             {
                 scale = value;
                 // A non-uniform scale becomes its average as the radius, so (1, 2, 3) gives 2.
-                radius = value.Average ();
+                radius = Vector3Util.Average (value);
             }
         }
 
