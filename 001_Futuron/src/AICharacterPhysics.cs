@@ -31,7 +31,7 @@ namespace Futuron
 
         public Vector3 Update()
         {
-            PhysicsManager3D physics = Core.Instance.PhysicsManager3D;
+            IPhysicsManager3D physics = Core.Instance.PhysicsManager3D;
             
             Character character = manager.Character;
             // The radius is refreshed every update, so changes to CollisionRadius take effect.

@@ -1,6 +1,7 @@
 using System;
 using System.Text;
 using Nucleus;
+using Nucleus.UI;
 using Nucleus.UI.Controls;
 using Microsoft.Xna.Framework;
 using Futuron.UI.Gameplay;

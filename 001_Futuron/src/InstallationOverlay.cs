@@ -61,7 +61,7 @@ namespace Futuron
                 // spin, and one radian per second of orbit around the text.
                 var delta = Core.Instance.GameTime.ElapsedSeconds();
                 item.RotationAngle += delta * 20;
-                item.Position = item.Position.RotatePoint(Saving.Position, delta);
+                item.Position = Vector2Util.RotatePoint(item.Position, Saving.Position, delta);
             }
 
             base.Draw();

@@ -24,8 +24,8 @@ namespace Futuron
             // The ad is moved to the bottom-left only when an ad control exists.
             if (FuturonGame.HQAd != null)
             {
-                Rectangle rect = FuturonGame.HQAd.Bounds.ZeroPosition();
-                FuturonGame.HQAd.Bounds = rect.Center(CenterPosition.BottomLeft);
+                Rectangle rect = RectangleUtil.ZeroPosition(FuturonGame.HQAd.Bounds);
+                FuturonGame.HQAd.Bounds = RectangleUtil.Center(rect, CenterPosition.BottomLeft);
                 Core.Instance.AdManager.ShowAds();
             }
 

@@ -6,6 +6,7 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input.Touch;
 using Nucleus;
+using Physics3D = Nucleus.Physics3D;
 using Nucleus.Physics3D;
 using Nucleus.UI.Controls;
 using Futuron.Quest;

@@ -18,6 +18,15 @@ namespace Futuron
 
         public Character Character { get; set; }
 
+        /// <summary>
+        /// Runs the setup on this personage and returns it, so a setting can follow its creation.
+        /// </summary>
+        public Personage With(Action<Personage> setup)
+        {
+            setup(this);
+            return this;
+        }
+
         public AICharacterManager AIManager { get; set; }
 
         public NavstarPoint Point { get; protected set; }

@@ -9,10 +9,10 @@ namespace Futuron
     {
         public static void Main()
         {
-            TouchPanel.EnableMouseTouchPoint = true;
-            TouchPanel.EnableMouseGestures = true;
             using (FuturonGame game = new FuturonGame())
             {
+                TouchPanel.EnableMouseTouchPoint = true;
+                TouchPanel.EnableMouseGestures = true;
                 game.Run();
             }
         }

@@ -2,6 +2,7 @@ using Futuron.Quest.History;
 using Futuron.UI.Gameplay;
 using Microsoft.Xna.Framework;
 using Nucleus;
+using Nucleus.UI;
 
 namespace Futuron.Quest
 {

@@ -5,6 +5,7 @@ using Futuron.Quest.History;
 using Futuron.UI.Gameplay;
 using Microsoft.Xna.Framework;
 using Nucleus;
+using Nucleus.UI;
 using Nucleus.Physics3D;
 
 namespace Futuron.Quest

@@ -11,7 +11,7 @@ namespace Futuron.Scenes
     public class NewSethScene : SceneBase
     {
         public InputFreeCamera3D Camera;
-        DirectionalLight light;
+        Nucleus.Rendering.DirectionalLight light;
         /// <summary>
         /// The town model is loaded compressed, without on-demand meshes or on-demand octree.
         /// </summary>

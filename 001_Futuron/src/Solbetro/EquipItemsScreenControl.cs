@@ -2,6 +2,7 @@ using Futuron.Attribute;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input.Touch;
+using Futuron;
 using Nucleus;
 using Nucleus.UI;
 using Nucleus.UI.Controls;

@@ -32,11 +32,11 @@ namespace Futuron.Quest.History
                 // A read-once line that has already been read returns null, so callers must handle
                 // null text.
                 if (IsOnceOnly && HasAlreadyRead) return null;
-                return this.GetValue("Text");
+                return LocalizationHelper.GetValue(this, "Text");
             }
             set
             {
-                this.SetValue("Text", value);
+                LocalizationHelper.SetValue(this, "Text", value);
             }
         }
         public int Order { get; set; }

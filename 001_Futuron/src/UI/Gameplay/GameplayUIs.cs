@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Nucleus;
+using Futuron.Quest;
 using Nucleus.UI;
 using Nucleus.UI.Controls;
 using Microsoft.Xna.Framework;
