@@ -33,15 +33,15 @@ namespace Futuron
             background.Scale = Vector2.One * 0.5f;
 
             bar = AddControl<Nucleus.UI.Controls.ProgressBarControl>(new Nucleus.UI.Controls.ProgressBarControl());
-            bar.Left = 240;
-            bar.Top = 400;
+            bar.Left = 40;
+            bar.Top = 200;
             bar.Width = 320;
-            bar.Height = 10;
+            bar.Height = 5;
 
             overlay = new InstallationOverlay();
             AddControl(overlay);
 
-            var button = AddControl<Nucleus.UI.Controls.ButtonControl>(GetNewButton(Core.Instance.LanguageManager.GetDatabase("menus").GetString("instalar"), 310f, 300f));
+            var button = AddControl<Nucleus.UI.Controls.ButtonControl>(GetNewButton(Core.Instance.LanguageManager.GetDatabase("menus").GetString("instalar"), 155f, 130f));
             button.Collision.OnRelease += Collision_OnRelease;
         }
     }

@@ -13,6 +13,7 @@ namespace Futuron
             {
                 TouchPanel.EnableMouseTouchPoint = true;
                 TouchPanel.EnableMouseGestures = true;
+                game.Components.Add(new MouseTouchPanel(game));
                 game.Run();
             }
         }

@@ -185,6 +185,9 @@ namespace Nucleus
                 previousPadState[i] = currentPadState[i];
                 currentPadState[i] = GamePad.GetState(padArray[i]);
             }
+            // The phone's hardware Back key is Escape on a desktop keyboard.
+            if (Keyboard.GetState().IsKeyDown(Keys.Escape))
+                currentPadState[0] = new GamePadState(currentPadState[0].ThumbSticks, currentPadState[0].Triggers, new GamePadButtons(Buttons.Back), currentPadState[0].DPad);
 
             //Is there a mouse?
             previousMouseState = currentMouseState;

@@ -6,9 +6,9 @@ namespace Nucleus.UI.Controls
 {
     /// <summary>
     /// Draws a text with the control's Font, a SpriteFont or a NucleusFont, at the font's own
-    /// pixel size times Scale and the resolution factor. Its size is in those pixels too: unlike
-    /// other controls, Bounds does not apply GlobalScale to it, so Width and Height are the
-    /// text's drawn size. The size follows the text: single-line text takes its measured width,
+    /// pixel size times Scale and the resolution factor. Its size and its offset from the parent
+    /// are in those pixels too: unlike other controls, GlobalScale is not applied to them, so
+    /// Width and Height are the text's drawn size. The size follows the text: single-line text takes its measured width,
     /// IsFixedWidth keeps the Width set, and IsMultiline wraps the text at words to the Width set
     /// (when there is one). Height is always the measured height. The size is measured again
     /// when Text, Font, Width or either flag changes.
@@ -67,6 +67,27 @@ namespace Nucleus.UI.Controls
             set
             {
                 base.Bounds = value;
+            }
+        }
+
+        /// <summary>
+        /// The parent's origin plus this label's own offset, which is in screen pixels like its
+        /// size: Left and Top are not scaled by GlobalScale.
+        /// </summary>
+        public override Vector2 Origin
+        {
+            get
+            {
+                Vector2 parent = Vector2.Zero;
+                if (ParentControl is I2D)
+                {
+                    parent = ((I2D)ParentControl).Origin;
+                }
+                return parent + origin;
+            }
+            set
+            {
+                base.Origin = value;
             }
         }
 
