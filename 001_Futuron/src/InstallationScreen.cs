@@ -27,7 +27,7 @@ namespace Futuron
         /// </summary>
         public InstallationScreen()
         {
-            background = AddControl<Nucleus.UI.Controls.BackgroundControl>(new Nucleus.UI.Controls.BackgroundControl("textures\\screens\\menu_front"));
+            background = AddControl<Nucleus.UI.Controls.BackgroundControl>(new Nucleus.UI.Controls.BackgroundControl("textures\\screens\\menu_back"));
             background.Width = 800;
             background.Height = 480;
             background.Scale = Vector2.One * 0.5f;
