@@ -257,6 +257,7 @@ namespace Nucleus.Physics3D
             intersection = new OCTreeIntersection();
 
             // Transform the ray into the local space
+            Vector3 worldOrigin = ray.Position;
             Matrix inverted = Matrix.Invert(world);
             // Points take the full inverse transform, while the direction takes only its rotation
             // and scale part.
@@ -277,9 +278,7 @@ namespace Nucleus.Physics3D
                 intersection.IntersectionNormal = Vector3.TransformNormal(intersection.IntersectionNormal, world);
                 intersection.IntersectionNormal.Normalize();
                 intersection.IntersectType = OCTreeIntersectionType.Inside;
-                // This distance uses the local ray origin against the world-space hit, so it is in
-                // mixed spaces when the world matrix is not identity.
-                intersection.DistanceSquared = Vector3.DistanceSquared(ray.Position, intersection.IntersectionPoint);
+                intersection.DistanceSquared = Vector3.DistanceSquared(worldOrigin, intersection.IntersectionPoint);
             }
             return retVal;
         }

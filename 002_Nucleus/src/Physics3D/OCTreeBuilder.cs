@@ -241,7 +241,7 @@ namespace Nucleus.Physics3D
                     for (int i = 0; i < 8; i++)
                     {
                         node.Children[i] = new IntermediateOCTreeNode();
-                        node.Index = i;
+                        node.Children[i].Index = i;
                         Vector3 poffset = extents * 0.5f;
                         Vector3 pcenter = center + NodeOffsets[i] * poffset;
                         node.Children[i].Bounds = new BoundingBox(pcenter - poffset, pcenter + poffset);

@@ -176,8 +176,8 @@ namespace Nucleus.Physics3D
 
         /// <summary>
         /// Adds every triangle in this node and below it that the sphere touches. velocityNormal
-        /// is the sphere's direction of motion; it tells which side of a triangle the sphere came
-        /// from when its center has passed behind the triangle.
+        /// is the sphere's direction of motion: a triangle's face pushes the sphere back against
+        /// it, to the side it comes from, so a center that passed through in one step goes back.
         /// </summary>
         /// <returns>True if any was added</returns>
         public bool GetIntersectingPolygons(ref BoundingSphere sphere, ref Vector3 velocityNormal,
@@ -191,7 +191,7 @@ namespace Nucleus.Physics3D
             for (int i = 0; i < count; i++)
             {
                 OCTreeIntersection hit;
-                if (IntersectSphere(i, ref sphere, ref velocityNormal, out hit))
+                if (IntersectSphere(i, ref sphere, -velocityNormal, out hit))
                 {
                     intersection.Add(hit);
                     found = true;
@@ -225,7 +225,8 @@ namespace Nucleus.Physics3D
         /// <summary>
         /// Tests the intersection's triangle (its PolygonIndex in this node) again against the
         /// sphere, for example after the sphere was moved, and refreshes the point, normal, depth
-        /// and distance.
+        /// and distance. The side of the face it pushes toward stays the one found before, so
+        /// velocityNormal is not needed here.
         /// </summary>
         /// <returns>True if the sphere still touches the triangle; otherwise intersection is left
         /// as it was</returns>
@@ -233,7 +234,8 @@ namespace Nucleus.Physics3D
             ref Vector3 velocityNormal)
         {
             OCTreeIntersection updated;
-            if (!IntersectSphere(intersection.PolygonIndex, ref sphere, ref velocityNormal, out updated))
+            // The side the triangle was first found to push toward is kept.
+            if (!IntersectSphere(intersection.PolygonIndex, ref sphere, intersection.IntersectionNormal, out updated))
                 return false;
             intersection = updated;
             return true;
@@ -386,9 +388,12 @@ namespace Nucleus.Physics3D
 
         /// <summary>
         /// Sphere against one triangle. Depth is how far the sphere must move along the normal to
-        /// stop touching it.
+        /// stop touching it. On the triangle's face the normal points to the side of the plane
+        /// given by pushSide (the side the sphere comes from), so a center that passed through
+        /// the triangle goes back out (depth is then more than the radius); a pushSide along the
+        /// plane, zero or NaN keeps the side the center is on.
         /// </summary>
-        private bool IntersectSphere(int polygonIndex, ref BoundingSphere sphere, ref Vector3 velocityNormal,
+        private bool IntersectSphere(int polygonIndex, ref BoundingSphere sphere, Vector3 pushSide,
             out OCTreeIntersection hit)
         {
             hit = new OCTreeIntersection();
@@ -425,11 +430,9 @@ namespace Nucleus.Physics3D
             float distance = (float)Math.Sqrt(distanceSquared);
             if (type == OCTreeIntersectionType.Inside || distance == 0)
             {
-                // The front pushes back, unless the center is behind the triangle and moving
-                // toward it, i.e. the sphere came from the back. A center that passed through
-                // from the front (moving backward) is pushed out to the front again.
                 normal = plane.Normal;
-                if (height < 0 && Vector3.Dot(normal, velocityNormal) > 0)
+                float side = Vector3.Dot(normal, pushSide);
+                if (side < 0 || (!(side > 0) && height < 0))
                 {
                     normal = -normal;
                     height = -height;

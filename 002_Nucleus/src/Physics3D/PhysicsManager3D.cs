@@ -67,7 +67,7 @@ namespace Nucleus.Physics3D
             var up3 = typeof(OCTree);
             var up0 = typeof(CollisionBBox);
 
-            var solver1 = new SphereBBoxSolver();
+            var solver1 = new SphereBoxSolver();
             var solver6 = new SphereBBoxSolver();
             var solver2 = new SphereOCTreeSolver();
             var solver4 = new SphereSphereSolver();

@@ -61,11 +61,11 @@ namespace Nucleus.Rendering
             UseVertexColor = true;
 
             InitializeSphere();
+            InitializeBox();
         }
 
         /// <summary>
-        /// The constructor does not call this. It must run, with a graphics device available,
-        /// before DrawBoundingBox uses the buffers.
+        /// Builds the box buffers DrawBoundingBox uses; it needs a graphics device.
         /// </summary>
         public void InitializeBox()
         {
@@ -190,7 +190,7 @@ namespace Nucleus.Rendering
                 EffectPass pass = effect.CurrentTechnique.Passes[i];
                 pass.Apply();
 
-                graphicsDevice.DrawIndexedPrimitives(PrimitiveType.LineList, 0, 0, 8, 0, 24);
+                graphicsDevice.DrawIndexedPrimitives(PrimitiveType.LineList, 0, 0, 8, 0, 12);
             }
 
             // Reset effect transforms that may have been altered for rendering primitives (but not all effects need this)
