@@ -29,7 +29,7 @@ namespace Nucleus.UI.Controls
 
         public LabelControl()
         {
-            Color = Color.Black;
+            Color = Color.White;
         }
 
         public string Text
