@@ -16,7 +16,8 @@ namespace Nucleus
     /// can write become tagged strings under the member's name; other objects and lists
     /// (anything that is an IList, arrays included) become child nodes that name their member
     /// under "#member". A list node carries "#list" and one child per item: "#value" for a value,
-    /// "#null" for null, or the item's own object node. Null members are left out, so they keep
+    /// "#null" for null, or the item's own object node. A dictionary is written as a list node of
+    /// its keys and values in turn, under the dictionary's own type. Null members are left out, so they keep
     /// the value the constructor gives them. NCustomSerialiable objects are told when their
     /// deserialization begins and ends.
     /// </summary>
@@ -88,7 +89,7 @@ namespace Nucleus
                 }
                 else if (member.Attribute.WriteData)
                 {
-                    var sub = value is IList ? SerializeList((IList)value) : AutomaticSerialize(value);
+                    var sub = value is IList ? SerializeList((IList)value) : value is IDictionary ? SerializeDictionary((IDictionary)value) : AutomaticSerialize(value);
                     sub.AddData(MemberKey, member.Name);
                     data.Sub.Add(sub);
                 }
@@ -143,9 +144,34 @@ namespace Nucleus
             return data;
         }
 
+        protected SerializationData SerializeDictionary(IDictionary dictionary)
+        {
+            var pairs = new ArrayList();
+            foreach (DictionaryEntry entry in dictionary)
+            {
+                pairs.Add(entry.Key);
+                pairs.Add(entry.Value);
+            }
+            var data = SerializeList(pairs);
+            data.Data[TypeKey] = dictionary.GetType().AssemblyQualifiedName;
+            return data;
+        }
+
         protected object Deserialize(SerializationData data)
         {
             var type = ResolveType(data.Data[TypeKey].ToString());
+            if (data.Data.ContainsKey(ListKey) && typeof(IDictionary).IsAssignableFrom(type))
+            {
+                var dictionary = (IDictionary)Activator.CreateInstance(type, true);
+                var generic = type.GetInterfaces().FirstOrDefault(i => i.IsGenericType && i.GetGenericTypeDefinition() == typeof(IDictionary<,>));
+                var types = generic != null ? generic.GetGenericArguments() : new[] { typeof(object), typeof(object) };
+                var pairs = DeserializeList(typeof(ArrayList), data);
+                for (int i = 0; i + 1 < pairs.Count; i += 2)
+                {
+                    dictionary.Add(ChangeType(pairs[i], types[0]), ChangeType(pairs[i + 1], types[1]));
+                }
+                return dictionary;
+            }
             if (data.Data.ContainsKey(ListKey))
             {
                 return DeserializeList(type, data);
