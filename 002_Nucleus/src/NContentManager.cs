@@ -6,7 +6,7 @@ namespace Nucleus
 {
 	/// <summary>
 	/// Content manager that adds a cache of assets built from streams, keyed by lowercased path
-	/// without extension, on top of the XNA content pipeline.
+	/// with '/' separators and without extension, on top of the XNA content pipeline.
 	/// </summary>
 	public class NContentManager : Microsoft.Xna.Framework.Content.ContentManager
 	{
@@ -549,7 +549,7 @@ namespace Nucleus
 		/// </summary>
 		public virtual OnDemandTexture LoadTexture(string texPlace, int resolution)
 		{
-			string fixTP = texPlace.ToLower();
+			string fixTP = texPlace.ToLower().Replace('\\', '/');
 			var extension = System.IO.Path.GetExtension(fixTP);
 
 			if (!string.IsNullOrEmpty(extension))
@@ -595,7 +595,7 @@ namespace Nucleus
 		{
 			lock (imageLock) 
 			{
-				string fName = imagePlace.ToLower();
+				string fName = imagePlace.ToLower().Replace('\\', '/');
 				var fextension = System.IO.Path.GetExtension(fName);
 
 				if (!string.IsNullOrEmpty(fextension))
@@ -651,7 +651,7 @@ namespace Nucleus
 		#region Font
 		public virtual Nucleus.NucleusFont LoadFont(string place)
 		{
-			string loweredPlace = place.ToLower();
+			string loweredPlace = place.ToLower().Replace('\\', '/');
 
 			var extension = System.IO.Path.GetExtension(loweredPlace);
 
