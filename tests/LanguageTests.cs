@@ -44,3 +44,48 @@ namespace Tests
         }
     }
 }
+
+namespace Tests
+{
+    [Xunit.Collection("Engine")]
+    public class LanguageManagerTests
+    {
+        private readonly EngineFixture fx;
+
+        public LanguageManagerTests(EngineFixture fx)
+        {
+            this.fx = fx;
+        }
+
+        [Fact]
+        public void LanguageManagerLoadsTheCultureFileAndLooksUpStrings()
+        {
+            fx.WithCore(core =>
+            {
+                var manager = core.LanguageManager;
+                manager.AddCulture("EN-US", "language\\en-us\\futuron.nlang");
+                manager.AddCulture("pt-br", "language\\pt-br\\futuron.nlang");
+                manager.LoadLanguage("en-us");
+                string english = manager.GetString("menus", "instalar");
+                manager.LoadLanguage("pt-br");
+                Assert.NotEqual(english, manager.GetString("menus", "instalar"));
+                Assert.Equal(manager.GetString("menus", "instalar"), manager.GetDatabase("menus").GetString("instalar"));
+                Assert.Equal("#NO_LANG", manager.GetDatabase("menus").GetString("no such key"));
+                Assert.Throws<System.Collections.Generic.KeyNotFoundException>(() => manager.GetDatabase("no such database"));
+                Assert.Throws<System.Collections.Generic.KeyNotFoundException>(() => manager.LoadLanguage("fr-fr"));
+
+                var culture = System.Globalization.CultureInfo.CurrentCulture;
+                try
+                {
+                    System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("en-GB");
+                    manager.LoadLanguage();
+                    Assert.Equal(english, manager.GetString("menus", "instalar"));
+                }
+                finally
+                {
+                    System.Globalization.CultureInfo.CurrentCulture = culture;
+                }
+            });
+        }
+    }
+}

@@ -1,0 +1,91 @@
+using System;
+using System.IO;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Content;
+using Microsoft.Xna.Framework.Graphics;
+using Nucleus;
+using Xunit;
+
+namespace Tests
+{
+    [Collection("Engine")]
+    public class ContentTests
+    {
+        private readonly EngineFixture fx;
+
+        public ContentTests(EngineFixture fx)
+        {
+            this.fx = fx;
+        }
+
+        [Fact]
+        public void ContentManagerResolvesBackslashesAndCaseForEveryKindOfAsset()
+        {
+            fx.WithCore(core =>
+            {
+                var content = core.ContentManager;
+                Assert.Equal("Content/textures/ui/scroll.png", content.ResolvePath("Content\\TEXTURES\\UI\\Scroll.PNG"));
+                Assert.Equal("Content/textures/Missing/x.png", content.ResolvePath("Content/Textures/Missing/x.png"));
+
+                var texture = content.Load<Texture2D>("Textures\\UI\\Scroll");
+                Assert.Equal(64, texture.Width);
+                Assert.Same(texture, content.Load<Texture2D>("textures/ui/SCROLL"));
+                texture.Dispose();
+                Assert.False(content.Load<Texture2D>("Textures\\UI\\Scroll").IsDisposed);
+
+                Assert.NotNull(content.Load<SpriteFont>("FONTS\\NFONT18"));
+                var font = content.Load<NucleusFont>("Fonts\\nFont18");
+                Assert.Same(font, content.Load<NucleusFont>("fonts/nfont18"));
+                Assert.NotEmpty(content.LoadLanguageFile("Language\\EN-US\\futuron").Databases);
+
+                Assert.Throws<ContentLoadException>(() => content.Load<Texture2D>("textures\\nothing here"));
+                Assert.Throws<ContentLoadException>(() => content.Load<SpriteFont>("fonts\\nothing"));
+            });
+        }
+
+        [Fact]
+        public void OnDemandTexturesReadTheLevelThatFitsAndResize()
+        {
+            string folder = Path.Combine(AppContext.BaseDirectory, "Content", "h7ntex");
+            Directory.CreateDirectory(folder);
+            try
+            {
+                using (var writer = new BinaryWriter(File.Create(Path.Combine(folder, "Pattern.ntex"))))
+                {
+                    foreach (char c in "NUKETEX2D") writer.Write(c);
+                    writer.Write(0.1f);
+                    writer.Write(2);
+                    foreach (var (size, color) in new[] { (4, Color.Red), (2, Color.Blue) })
+                    {
+                        writer.Write(size);
+                        writer.Write(size);
+                        for (int i = 0; i < size * size; i++) writer.Write(new[] { color.R, color.G, color.B, color.A });
+                    }
+                }
+                fx.WithCore(core =>
+                {
+                    var texture = core.ContentManager.LoadTexture("H7NTEX\\pattern", 2);
+                    Assert.Equal(2, texture.Texture.Width);
+                    var pixels = new Color[4];
+                    texture.Texture.GetData(pixels);
+                    Assert.Equal(Color.Blue, pixels[0]);
+                    Assert.Same(texture, core.ContentManager.LoadTexture("h7ntex/PATTERN", 2));
+
+                    var small = texture.Texture;
+                    texture.Resize(4);
+                    Assert.True(small.IsDisposed);
+                    Assert.Equal(4, texture.Texture.Width);
+                    texture.Resize(1);
+                    Assert.Equal(2, texture.Texture.Width);
+                    Assert.Equal(4, core.ContentManager.Load<Texture2D>("h7ntex/pattern.ntex").Width);
+                    texture.Dispose();
+                    Assert.True(texture.IsDisposed);
+                });
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
+    }
+}
