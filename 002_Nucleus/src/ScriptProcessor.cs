@@ -154,8 +154,8 @@ namespace Nucleus
                 }
             }
             // The search starts after the global block so a "function" word inside it is not taken
-            // as a function.
-            index = scriptContent.IndexOf(Function, index);
+            // as a function; without a global block it starts at the beginning.
+            index = scriptContent.IndexOf(Function, Math.Max(index, 0));
 
             if (index == -1)
             {
