@@ -1,0 +1,169 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using Nucleus;
+using Nucleus.AI.AStar;
+using Xunit;
+
+namespace Tests
+{
+    [Collection("Engine")]
+    public class PathfindingTests
+    {
+        private readonly EngineFixture fx;
+
+        public PathfindingTests(EngineFixture fx)
+        {
+            this.fx = fx;
+        }
+
+        private static Node At(PathfindingGrid grid, int x, int y)
+        {
+            return new Node { Point = new Point(x, y), Position = grid.GetPositionFromPoint(new Point(x, y)) };
+        }
+
+        private static void AssertWalk(NodeCollection route, byte[,] grid, Point from, Point to, int maxStep)
+        {
+            var points = route.Keys.ToList();
+            Assert.Equal(from, points.First());
+            Assert.Equal(to, points.Last());
+            for (int i = 1; i < points.Count; i++)
+            {
+                int dx = Math.Abs(points[i].X - points[i - 1].X), dy = Math.Abs(points[i].Y - points[i - 1].Y);
+                Assert.InRange(dx + dy, 1, maxStep);
+                Assert.True(dx <= 1 && dy <= 1);
+                Assert.NotEqual((byte)NodeTypeEnum.Wall, grid[points[i].X, points[i].Y]);
+            }
+        }
+
+        [Fact]
+        public void AStarFindsRoutesAroundWallsWithFourAndEightNeighbours()
+        {
+            fx.WithCore(core =>
+            {
+                var grid = new PathfindingGrid(new Point(6, 6), new Vector2(6, 6), 1, Vector3.Zero, Vector3.Zero, null);
+                for (int y = 0; y < 5; y++) grid.Matriz[2, y] = (byte)NodeTypeEnum.Wall;
+                var finder = new Pathfinding { Matriz = grid.Matriz, Grid = grid };
+
+                var start = At(grid, 0, 0);
+                start.Position += new Vector3(0.1f, 0, 0.1f);
+                var orthogonal = finder.PathFinder(start, At(grid, 4, 0), Pathfinding.FindType.Orthogonal);
+                AssertWalk(orthogonal, grid.Matriz, new Point(0, 0), new Point(4, 0), 1);
+                Assert.Contains(new Point(2, 5), orthogonal.Keys);
+                Assert.Equal(start.Position, orthogonal.Values.First().Position);
+                Assert.Equal(grid.GetPositionFromPoint(new Point(4, 0)), orthogonal.Values.Last().Position);
+
+                var diagonal = finder.PathFinder(At(grid, 0, 0), At(grid, 4, 0), Pathfinding.FindType.Diagonal, true);
+                AssertWalk(diagonal, grid.Matriz, new Point(0, 0), new Point(4, 0), 2);
+                Assert.True(diagonal.Count < orthogonal.Count);
+                Assert.All(diagonal.Keys, p => Assert.Equal((byte)NodeTypeEnum.Track, grid.Matriz[p.X, p.Y]));
+
+                grid.Matriz[2, 5] = (byte)NodeTypeEnum.Wall;
+                Assert.Empty(finder.PathFinder(At(grid, 0, 0), At(grid, 4, 0), Pathfinding.FindType.Diagonal));
+                var partial = finder.PathFinder(At(grid, 0, 0), At(grid, 4, 0), Pathfinding.FindType.Diagonal, false, false, false, 3, true, false, false);
+                Assert.Equal(new Point(0, 0), partial.Keys.First());
+            });
+        }
+
+        [Fact]
+        public void GridCellsMapToAndFromWorldPositions()
+        {
+            fx.WithCore(core =>
+            {
+                var grid = new PathfindingGrid(new Point(6, 6), new Vector2(6, 6), 1, new Vector3(10, 0, 0), Vector3.Zero, null);
+                var center = grid.GetPositionFromPoint(new Point(1, 2));
+                Assert.Equal(new Point(1, 2), grid.GetPointFromPosition(center, false).Point);
+                Assert.Equal(center, grid.GetPointFromPosition(center + new Vector3(0.1f, 5, 0.1f), false).Position);
+            });
+        }
+
+        [Fact]
+        public void AStarInActorCarriesAGridAcrossWhichPathsAreFound()
+        {
+            fx.WithCore(core =>
+            {
+                var actor = new AStarInActor(null);
+                var grid = actor.Pathfinding;
+                Assert.Equal(new Point(50, 50), grid.size);
+                var finder = new Pathfinding { Matriz = grid.Matriz, Grid = grid };
+                var route = finder.PathFinder(At(grid, 0, 0), At(grid, 49, 30), Pathfinding.FindType.Diagonal);
+                AssertWalk(route, grid.Matriz, new Point(0, 0), new Point(49, 30), 2);
+                actor.Update(Vector3.Zero);
+            });
+        }
+
+        private static NucleusModelData FloorData(int size)
+        {
+            Vector3[] positions;
+            int[] indices;
+            EngineFixture.Grid(size, 1, out positions, out indices);
+            // A wall at the far edge gives the walkable area its height.
+            positions = positions.Concat(new[] { new Vector3(size, 0, size), new Vector3(size, 5, size), new Vector3(size, 0, size - 1) }).ToArray();
+            indices = indices.Concat(new[] { positions.Length - 3, positions.Length - 2, positions.Length - 1 }).ToArray();
+            var mesh = new NucleusModelMeshData();
+            mesh.Elements.Add(new NucleusModelMeshElementData { Array = positions, Usage = VertexElementUsage.Position, Format = VertexElementFormat.Vector3 });
+            mesh.Indices = new NucleusIndicesData { Indices = indices, Size = IndexElementSize.ThirtyTwoBits };
+            var data = new NucleusModelData();
+            data.MeshData.Add(mesh);
+            return data;
+        }
+
+        [Fact]
+        public void NavigationMeshPathFinderWalksTheFloorToTheTarget()
+        {
+            fx.WithCore(core =>
+            {
+                var mesh = new NavigationMesh(FloorData(10), new Vector3(0, -1, 0), 0, float.MaxValue, null, 8, true);
+                Assert.Equal(200, mesh.Nodes.Count);
+                Assert.Single(mesh.Walls);
+                var finder = new NavMeshPathFinder(mesh, 1, 1, false, 1.5f);
+                Assert.NotNull(finder.GetStandingNode(new Vector3(3.2f, 1, 4.7f)));
+                Assert.Null(finder.GetStandingNode(new Vector3(30, 1, 4)));
+
+                finder.Find(new Vector3(1.5f, 1, 1.5f), new Vector3(8.5f, 1, 8.5f));
+                for (int i = 0; i < 500 && finder.Status == PathFinderStatus.Searching; i++) finder.Update();
+
+                Assert.Equal(PathFinderStatus.FoundPath, finder.Status);
+                var path = finder.Path.Select(p => new Vector2(p.Position.X, p.Position.Z)).ToList();
+                Assert.True(Vector2.Distance(path.First(), new Vector2(1.5f, 1.5f)) < 0.01f);
+                Assert.True(Vector2.Distance(path.Last(), new Vector2(8.5f, 8.5f)) < 4f);
+                for (int i = 1; i < path.Count; i++) Assert.InRange(Vector2.Distance(path[i], path[i - 1]), 0.9f, 1.5f);
+
+                finder.Find(new Vector3(1.5f, 1, 1.5f), new Vector3(40, 1, 40));
+                Assert.Equal(PathFinderStatus.NoPath, finder.Status);
+                Assert.Throws<Exception>(() => new NavigationMesh(FloorData(2), Vector3.Zero, 0, 1, null, 8, false));
+            });
+        }
+
+        [Fact]
+        public void MeshPathfinderRoutesAcrossTheWorldsWalkableTriangles()
+        {
+            fx.Run(() =>
+            {
+                var device = fx.Graphics.GraphicsDevice;
+                Vector3[] positions;
+                int[] indices;
+                EngineFixture.Grid(10, 10, out positions, out indices);
+                // A wall, and a floor triangle far away with no neighbours.
+                positions = positions.Concat(new[] { new Vector3(0, 0, 0), new Vector3(0, 8, 0), new Vector3(0, 0, 8), new Vector3(500, 0, 500), new Vector3(505, 0, 500), new Vector3(500, 0, 505) }).ToArray();
+                int n = positions.Length;
+                indices = indices.Concat(new[] { n - 6, n - 5, n - 4, n - 3, n - 1, n - 2 }).ToArray();
+                var world = new World(EngineFixture.MakeModel(device, positions, indices, Color.White), 50f, true);
+                Assert.Equal(200, world.NavMeshNodes.Count);
+                Assert.Equal(2, world.NonNavMeshNodes.Count);
+
+                var route = new MeshPathfinder(world).Find(new Vector3(3, 0, 3), new Vector3(97, 0, 97)).Values.ToList();
+                Assert.True(route.Count > 2);
+                Assert.True(Vector3.Distance(route.First().Node.Center, new Vector3(3, 0, 3)) < 7);
+                Assert.True(Vector3.Distance(route.Last().Node.Center, new Vector3(97, 0, 97)) < 7);
+                for (int i = 1; i < route.Count; i++) Assert.Contains(route[i].Node, route[i - 1].Node.Neighbors);
+
+                var fine = new World(EngineFixture.MakeModel(device, positions.Take(121).ToArray(), indices.Take(600).ToArray(), Color.White), 3f, false);
+                Assert.True(fine.MeshNodes.Count > 200);
+                Assert.All(fine.MeshNodes, m => Assert.True(m.BoundSphere.Radius <= 3f));
+            });
+        }
+    }
+}

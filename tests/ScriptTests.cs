@@ -1,0 +1,96 @@
+using System;
+using Nucleus;
+using Xunit;
+
+namespace Tests
+{
+    public class ScriptTests
+    {
+        private static Script Process(string source)
+        {
+            return ScriptProcessor.Process(new ScriptContent { ScriptSource = source.Replace("\r", "") });
+        }
+
+        private static object Global(Script script, string name)
+        {
+            return script.GlobalVariables[name].Value;
+        }
+
+        [Fact]
+        public void ScriptRunsItsSemanticFunctionOverTheGlobals()
+        {
+            var script = Process(@"global
+{
+	int score = 5;
+	int level = 3;
+	float speed = 1.5;
+}
+function bump()
+{
+	score += 1;
+}
+function main(int bonus : level) : update
+{
+	int local = 2;
+	score += bonus * 2;
+	bump();
+	if score > 10 {
+		speed *= 2.0;
+	}
+}");
+            var update = script.Semantics["update"];
+            Assert.Same(script.Functions["main"], update);
+            Assert.Equal("level", update.Parameters["bonus"].Semantic);
+
+            update.Execute();
+            Assert.Equal((12, 3.0f), ((int)Global(script, "score"), (float)Global(script, "speed")));
+            update.Execute();
+            Assert.Equal((19, 6.0f), ((int)Global(script, "score"), (float)Global(script, "speed")));
+        }
+
+        [Fact]
+        public void EquationsRunLeftToRightAndComparisonsPickTheirBlocks()
+        {
+            var script = Process(@"global
+{
+	int a;
+	int b = 7;
+	float f = 0.5;
+	bool flag;
+}
+function run() : go
+{
+	a = 2 + 3 * 4;
+	b /= 2;
+	b -= 1;
+	f += b;
+	if a >= 20 {
+		b *= 10;
+	};
+	if a < 20 {
+		b = 0;
+	};
+	if f <= 2.5 {
+		a = 1;
+	}
+}");
+            Assert.Equal((0, false), ((int)Global(script, "a"), (bool)Global(script, "flag")));
+            script.Semantics["go"].Execute();
+            Assert.Equal(1, (int)Global(script, "a"));
+            Assert.Equal(20, (int)Global(script, "b"));
+            Assert.Equal(2.5f, (float)Global(script, "f"));
+        }
+
+        [Fact]
+        public void ScriptErrorsAreReported()
+        {
+            Assert.Throws<Exception>(() => Process(""));
+            Assert.Throws<ScriptException>(() => Process("global\n{\n\tint a = 1;\n}"));
+            Assert.Throws<ScriptNotExpectedException>(() => Process("global\n{\n\tint a;;\n}\nfunction f()\n{\n}"));
+            Assert.Throws<ArgumentException>(() => Process("global\n{\n\tnumber a = 1;\n}\nfunction f()\n{\n}"));
+            Assert.Null(Process("function f() : go\n{\n}").Semantics["go"].Execute());
+            // A function must be written before the functions that call it.
+            Assert.Contains("Error on", Assert.Throws<ScriptException>(() => Process("function f()\n{\n\tg();\n}\nfunction g()\n{\n}")).Message);
+        }
+    }
+}
