@@ -1,0 +1,151 @@
+using System;
+using System.Linq;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using Nucleus;
+using Nucleus.Physics2D;
+using Xunit;
+
+namespace Tests
+{
+    [Collection("Engine")]
+    public class SimulationTests
+    {
+        private readonly EngineFixture fx;
+
+        public SimulationTests(EngineFixture fx)
+        {
+            this.fx = fx;
+        }
+
+        private static void Update(Core core, double seconds)
+        {
+            core.Update(new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(seconds)));
+        }
+
+        [Fact]
+        public void BoxesFallUnderGravityAndComeToRestOnAnImmovableBox()
+        {
+            fx.WithCore(core =>
+            {
+                var ground = new Box2D(new Vector2(0, 100), 200, 20, 0) { Immovable = true };
+                var falling = new Box2D(new Vector2(0, 0), 20, 20, 0);
+                var beside = new Box2D(new Vector2(300, 0), 20, 20, 0);
+                foreach (var box in new[] { ground, falling, beside }) core.PhysicsManager2D.AddObject(box);
+
+                for (int i = 0; i < 40; i++) Update(core, 0.2);
+                var rest = falling.Position;
+                Update(core, 0.2);
+
+                Assert.Equal(rest, falling.Position);
+                Assert.InRange(rest.Y, 70, 90);
+                Assert.NotEmpty(falling.CollisionInfo);
+                Assert.Equal(new Vector2(0, 100), ground.Position);
+                Assert.True(beside.Position.Y > 250);
+                Assert.Empty(beside.CollisionInfo);
+            });
+        }
+
+        [Fact]
+        public void RotatedBoxesKeepTheirCornersAroundTheirPosition()
+        {
+            var box = new Box2D(new Vector2(100, 100), 40, 20, MathHelper.PiOver2);
+            Assert.Equal(110, box.UpperLeft.X, 3);
+            Assert.Equal(80, box.UpperLeft.Y, 3);
+            Assert.Equal(90, box.LowerRight.X, 3);
+            Assert.Equal(120, box.LowerRight.Y, 3);
+            Intersection2D hit;
+            Assert.True(IntersectionUtil2D.Intersects(box, new Box2D(new Vector2(100, 85), 4, 4, 0), out hit));
+            Assert.False(IntersectionUtil2D.Intersects(box, new Box2D(new Vector2(120, 100), 4, 4, 0), out hit));
+        }
+
+        [Fact]
+        public void ParticlesMoveFadeAndDieAndTheBasicRendererDrawsThem()
+        {
+            fx.WithCore(core =>
+            {
+                var camera = new TargetCamera3D { Position = new Vector3(0, 0, 10), Target = Vector3.Zero };
+                core.CameraManager.Camera3D = camera;
+                camera.Draw();
+                var system = new ParticleSystem { Renderer = new ParticleRendererBasic() };
+                core.ControlManager.AddControl(system);
+                var emitter = new ParticleEmitter(3, system);
+                emitter.Properties.MinLinearVelocity = emitter.Properties.MaxLinearVelocity = Vector3.Zero;
+                emitter.Properties.Gravity = new Vector3(0, -10, 0);
+                emitter.Properties.MaxTime = 1;
+                emitter.Properties.StartFadeOutTime = 0.8f;
+
+                system.EmitParticle(Vector3.Zero, new Vector3(1, 0, 0));
+                Update(core, 0.5);
+                system.AfterDraw();
+                Assert.Equal(new Vector3(0.5f, -2.5f, 0), emitter.Particles[0].Position);
+
+                Update(core, 0.6);
+                system.AfterDraw();
+                Assert.Equal(0, emitter.ActiveParticles);
+                Assert.Null(emitter.Particles[0]);
+
+                for (int i = 0; i < 4; i++) system.EmitParticle(Vector3.Zero, Vector3.Zero);
+                Assert.Equal(3, emitter.ActiveParticles);
+                Assert.Equal(1, emitter.LastActiveParticle);
+
+                emitter.Properties.Gravity = Vector3.Zero;
+                emitter.Properties.MaxTime = 5;
+                emitter.Properties.StartFadeOutTime = 4;
+                core.GraphicsDevice.Clear(Color.Black);
+                Update(core, 0.6);
+                system.AfterDraw();
+                var pixels = EngineFixture.BackBuffer(core);
+                Assert.True(EngineFixture.Count(pixels, new Rectangle(395, 235, 10, 10), c => c.R > 200 && c.G > 200 && c.B > 200) > 90);
+                Assert.Equal(0, EngineFixture.Count(pixels, new Rectangle(0, 0, 100, 100), c => c != Color.Black));
+            });
+        }
+
+        [Fact]
+        public void VisualScriptConditionsDriveCounterAndValueNodes()
+        {
+            fx.WithCore(core =>
+            {
+                var script = new VisualScript();
+                core.ControlManager.AddControl(script);
+                var always = new VisualScriptCondition_Always(script);
+                var timed = new VisualScriptCondition_Timed(script) { Tick = 100 };
+                var counter = new VisualScriptActor_Counter(script);
+                counter.Conditions.Add(always);
+                counter.Conditions.Add(timed);
+                var value = new VisualScriptNode_Value(script);
+                Assert.Equal("Value", value.Name);
+
+                var seen = Enumerable.Range(0, 6).Select(i => { Update(core, 0.06); return counter.Count; }).ToArray();
+                Assert.Equal(new[] { 0, 1, 1, 2, 2, 3 }, seen);
+
+                timed.Reversal = true;
+                Update(core, 0.06);
+                Assert.True(timed.Condition);
+                Update(core, 0.06);
+                Assert.False(timed.Condition);
+
+                counter.AdditionalConditions["Restart"].Add(always);
+                counter.Conditions.Remove(timed);
+                Update(core, 0.06);
+                Assert.Equal(0, counter.Count);
+                value.Value = counter.Value;
+                Assert.Equal("5", value.Name);
+            });
+        }
+
+        [Fact]
+        public void VisualScriptEditorHooksIntoTheFrameAndTheDebugOverlay()
+        {
+            fx.WithCore(core =>
+            {
+                var editor = new VisualScriptEditor(new VisualScript());
+                Assert.NotNull(editor.SpriteFont);
+                Assert.NotNull(editor.SpriteFont2);
+                Assert.Single(core.RenderManager3D.RenderAction.AfterRenderActions);
+                Assert.StartsWith("Mouse Position", ((DefaultDebugManager)core.DebugManager).DebugInfos.Last()());
+                EngineFixture.Frame(core);
+            });
+        }
+    }
+}
