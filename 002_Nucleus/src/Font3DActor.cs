@@ -48,6 +48,13 @@ namespace Nucleus
                         list.Add(new VertexPositionColor(new Vector3((float)current.Position.X, 0f, (float)current.Position.Y), Color.White));
                         list.Add(new VertexPositionColor(new Vector3((float)current.Position.X, 1f, (float)current.Position.Y), Color.White));
                     }
+                    if (list.Count > 0)
+                    {
+                        mesh.VertexBuffer = new VertexBuffer(Core.Instance.GraphicsDevice, VertexPositionColor.VertexDeclaration, list.Count, BufferUsage.None);
+                        mesh.VertexBuffer.SetData(list.ToArray());
+                        mesh.NumVertices = list.Count;
+                    }
+                    Meshes.Add(letter, mesh);
                 }
             }
         }
