@@ -157,8 +157,8 @@ namespace Tests
         }
 
         /// <summary>
-        /// An XNA Model of one mesh part holding the triangles, drawn by an unlit BasicEffect of
-        /// the given colour.
+        /// An XNA Model of one mesh part holding the triangles (normals up), drawn by a BasicEffect
+        /// of the given colour with the default lights.
         /// </summary>
         public static Model MakeModel(GraphicsDevice device, Vector3[] positions, int[] indices, Color color)
         {
@@ -168,7 +168,9 @@ namespace Tests
             indexBuffer.SetData(indices);
             var part = new ModelMeshPart { VertexBuffer = vertices, IndexBuffer = indexBuffer, NumVertices = positions.Length, PrimitiveCount = indices.Length / 3 };
             var mesh = new ModelMesh(device, new List<ModelMeshPart> { part }) { BoundingSphere = BoundingSphere.CreateFromPoints(positions) };
-            part.Effect = new BasicEffect(device) { DiffuseColor = color.ToVector3() };
+            var effect = new BasicEffect(device) { DiffuseColor = color.ToVector3() };
+            effect.EnableDefaultLighting();
+            part.Effect = effect;
             var bone = new ModelBone { Index = 0, Transform = Matrix.Identity, ModelTransform = Matrix.Identity };
             bone.AddMesh(mesh);
             mesh.ParentBone = bone;

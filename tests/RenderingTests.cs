@@ -1,0 +1,125 @@
+using System;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
+using Nucleus;
+using Nucleus.Rendering;
+using Xunit;
+
+namespace Tests
+{
+    [Collection("Engine")]
+    public class RenderingTests
+    {
+        private readonly EngineFixture fx;
+
+        public RenderingTests(EngineFixture fx)
+        {
+            this.fx = fx;
+        }
+
+        [Fact]
+        public void IrisBasicRendererDrawsAVisibleActorSeenByTheCamera()
+        {
+            fx.WithCore(core =>
+            {
+                var camera = new TargetCamera3D { Position = new Vector3(0, 0, 10), Target = Vector3.Zero };
+                core.CameraManager.Camera3D = camera;
+                core.ControlManager.AddControl(camera);
+                var quad = new[] { new Vector3(-2, -2, 0), new Vector3(-2, 2, 0), new Vector3(2, 2, 0), new Vector3(2, -2, 0) };
+                var actor = new ActorControl { Model = EngineFixture.MakeModel(core.GraphicsDevice, quad, new[] { 0, 1, 2, 0, 2, 3 }, Color.Red) };
+                core.ControlManager.AddControl(actor);
+                var iris = (IrisRenderManagerBasic)core.RenderManager3D;
+
+                EngineFixture.Frame(core);
+                Assert.Equal(1, iris.MeshesDrawn);
+                var pixels = EngineFixture.BackBuffer(core);
+                Func<Color, bool> red = c => c.R > 100 && c.G < 60 && c.B < 60;
+                Assert.True(red(pixels[400 + 240 * EngineFixture.Width]));
+                Assert.False(red(pixels[20 + 20 * EngineFixture.Width]));
+
+                actor.Position = new Vector3(3, 0, 0);
+                EngineFixture.Frame(core);
+                pixels = EngineFixture.BackBuffer(core);
+                Assert.True(red(pixels[500 + 240 * EngineFixture.Width]));
+                Assert.False(red(pixels[300 + 240 * EngineFixture.Width]));
+
+                actor.Position = new Vector3(100, 0, 0);
+                EngineFixture.Frame(core);
+                Assert.Equal(0, iris.MeshesDrawn);
+                actor.Position = Vector3.Zero;
+                actor.Visiblity = ActorVisibility.Invisible;
+                EngineFixture.Frame(core);
+                Assert.Equal(0, iris.MeshesDrawn);
+            });
+        }
+
+        private static bool Sees(ICamera3D camera, Vector3 point)
+        {
+            return camera.Frustum.Contains(point) == ContainmentType.Contains;
+        }
+
+        [Fact]
+        public void FreeArcBallAndTargetCamerasBuildTheirViews()
+        {
+            fx.WithCore(core =>
+            {
+                var free = new FreeCamera3D { Position = new Vector3(1, 2, 3), RotationRadians = new Vector3(0, MathHelper.PiOver2, 0) };
+                free.Draw();
+                Assert.True(Vector3.Distance(new Vector3(0, 2, 3), free.Target) < 1e-4f);
+                Assert.True(Sees(free, new Vector3(-5, 2, 3)));
+                Assert.False(Sees(free, new Vector3(8, 2, 3)));
+                free.Ortographic = true;
+                free.Draw();
+                Assert.Equal(2f / EngineFixture.Width, free.Projection.M11, 6);
+
+                var arc = new ArcBallCamera3D { Distance = 4 };
+                arc.Draw();
+                Assert.Equal(new Vector3(0, 0.5f, -4), arc.Position);
+                Assert.Equal(new Vector3(0, 0, -4), Vector3.Transform(arc.Target, arc.View));
+                arc.RotationRadians = new Vector3(0, MathHelper.Pi, 0);
+                arc.Draw();
+                Assert.True(Vector3.Distance(new Vector3(0, 0.5f, 4), arc.Position) < 1e-4f);
+                Assert.True(Sees(arc, arc.Target));
+
+                var target = new TargetCamera3D { Position = new Vector3(0, 10, 0.01f), Target = Vector3.Zero, Ortographic = true, OrtographicViewportSize = new Point(20, 10) };
+                target.Draw();
+                Assert.True(Sees(target, new Vector3(9, 0, 0)));
+                Assert.False(Sees(target, new Vector3(11, 0, 0)));
+                Assert.Equal(target.FarPlane * target.FarPlane, target.FarPlaneSquared);
+            });
+        }
+
+        [Fact]
+        public void InputFreeCameraFliesWithTheKeysAlongItsHeading()
+        {
+            fx.WithCore(core =>
+            {
+                var camera = new InputFreeCamera3D { Speed = 10 };
+                core.ControlManager.AddControl(camera);
+                EngineFixture.Frame(core);
+                EngineFixture.SetKeys(Keys.W);
+                EngineFixture.Frame(core, 0.5);
+                EngineFixture.Frame(core, 0.5);
+                EngineFixture.SetKeys(Keys.W, Keys.D);
+                EngineFixture.Frame(core, 0.5);
+                EngineFixture.Frame(core, 0.5);
+                // The camera reads the keys the input manager took in the frame before.
+                Assert.Equal(-10 - 5 * (float)Math.Sqrt(0.5), camera.Position.Z, 3);
+                Assert.Equal(5 * (float)Math.Sqrt(0.5), camera.Position.X, 3);
+            });
+        }
+
+        [Fact]
+        public void Camera2DWorldScalesRotatesAndMovesAndItsInverseUndoesIt()
+        {
+            var camera = new Camera2D { Position = new Vector2(10, 20), Distance = 2, DegreesRotation = 90 };
+            camera.Draw();
+            var moved = Vector2.Transform(new Vector2(1, 0), camera.World);
+            Assert.True(Vector2.Distance(new Vector2(10, 22), moved) < 1e-4f);
+            Assert.True(Vector2.Distance(new Vector2(1, 0), Vector2.Transform(moved, camera.InverseWorld)) < 1e-4f);
+            camera.Position = new Vector2(0, 0);
+            Assert.Equal(2, camera.Distance);
+        }
+    }
+}
