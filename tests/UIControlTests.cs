@@ -283,5 +283,61 @@ namespace Tests
                 Assert.False(dialog.Visible);
             });
         }
+        [Fact]
+        public void DialogResponsesReportTheTappedAnswerAndHide()
+        {
+            fx.WithCore(core =>
+            {
+                var box = new DialogBoxResponseControl("textures\\ui\\gameplay\\dialogbox\\responsescreen", "textures\\ui\\gameplay\\dialogbox\\responseanswer");
+                core.ControlManager.AddControl(box);
+                var chosen = new List<string>();
+                box.OnClick.Add(r => chosen.Add(r.Text));
+                var answers = new DialogueBoxResponses();
+                foreach (var text in new[] { "yes", "no", "maybe" }) answers.Add(text, new DialogueBoxResponse { Text = text });
+                box.AddRange(answers);
+                Assert.True(box.Visible);
+                EngineFixture.Frame(core);
+
+                EngineFixture.Tap(core, new Vector2(400, 240));
+
+                Assert.Equal(new[] { "no" }, chosen);
+                Assert.Empty(box.ResponseList);
+                Assert.False(box.Visible);
+            });
+        }
+
+        private class Child : BaseControl
+        {
+            public IControl AddOnUpdate;
+
+            public override void Update()
+            {
+                base.Update();
+                ParentControl.RemoveControl(this);
+                if (AddOnUpdate != null) ParentControl.AddControl(AddOnUpdate);
+            }
+        }
+
+        [Fact]
+        public void ChildrenAddedOrRemovedDuringAPassChangeTheTreeAfterIt()
+        {
+            fx.WithCore(core =>
+            {
+                var parent = new BaseControl("parent");
+                core.ControlManager.AddControl(parent);
+                var late = new BaseControl("late");
+                var child = parent.AddControl(new Child { ID = "child", AddOnUpdate = late });
+                Assert.True(child.Loaded);
+                Assert.Same(parent, child.ParentControl);
+
+                core.Update(new GameTime());
+
+                Assert.Null(parent["child"]);
+                Assert.Same(late, parent["late"]);
+                Assert.True(late.Loaded);
+                Assert.Same(late, parent.GetControl<BaseControl>("late"));
+                Assert.Null(parent.GetControl<Child>("late"));
+            });
+        }
     }
 }
