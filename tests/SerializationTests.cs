@@ -26,6 +26,12 @@ namespace Tests
 
     public enum Mood { Calm, Angry }
 
+    public class Follower
+    {
+        [NSerialize(false)]
+        public IControl Target { get; set; }
+    }
+
     public class Profile : ISaveFile, NCustomSerialiable
     {
         [NSerialize] public string Name { get; set; }
@@ -121,6 +127,7 @@ namespace Tests
                     iso.CreateFile(path).Dispose();
                     Assert.Equal(1, SaveFile.Load<Profile>(path).Level);
                     iso.DeleteFile(path);
+                    iso.DeleteDirectory("h7tests");
                 }
             });
         }
@@ -208,6 +215,28 @@ namespace Tests
                 Assert.Equal("False", scene2.SceneContent.Files[0].ProcessorParameters["ColorKeyEnabled"]);
                 Assert.Equal("2", scene2.SceneContent.Files[1].ImporterParameters["Scale"]);
                 Assert.Null(scene2.SceneContent.Files[1].ProcessorParameters);
+            });
+        }
+
+        [Fact]
+        public void ControlReferencesAreSavedByIdAndFoundAgainAmongTheControls()
+        {
+            fx.WithCore(core =>
+            {
+                var parent = new BaseControl("hud");
+                core.ControlManager.AddControl(parent);
+                var child = parent.AddControl(new BaseControl("minimap"));
+                var data = core.SerializationManager.AutomaticSerialize(new Follower { Target = child });
+                Assert.Equal("control:minimap", data.Data["Target"]);
+
+                var stream = new MemoryStream();
+                BinarySerializationData.Write(new List<SerializationData> { data }, stream);
+                var read = (Follower)core.SerializationManager.DeserializeAutomatic(new MemoryStream(stream.ToArray()))[0];
+                Assert.Same(child, read.Target);
+
+                parent.RemoveControl(child);
+                read = (Follower)core.SerializationManager.DeserializeAutomatic(new MemoryStream(stream.ToArray()))[0];
+                Assert.Null(read.Target);
             });
         }
     }

@@ -283,6 +283,7 @@ namespace Tests
                 Assert.False(dialog.Visible);
             });
         }
+
         [Fact]
         public void DialogResponsesReportTheTappedAnswerAndHide()
         {
@@ -337,6 +338,26 @@ namespace Tests
                 Assert.True(late.Loaded);
                 Assert.Same(late, parent.GetControl<BaseControl>("late"));
                 Assert.Null(parent.GetControl<Child>("late"));
+            });
+        }
+
+        [Fact]
+        public void BottomAndRightPinControlsToTheScreenOrTheirParent()
+        {
+            fx.WithCore(core =>
+            {
+                var corner = new BackgroundControl { Width = 30, Height = 40 };
+                core.ControlManager.AddControl(corner);
+                corner.Bottom = 10;
+                corner.Right = 5;
+                Assert.Equal(new Rectangle(800 - 60 - 10, 480 - 80 - 20, 60, 80), corner.Bounds);
+
+                var panel = new BackgroundControl { Width = 100, Height = 50, Origin = new Vector2(10, 10) };
+                var inside = panel.AddControl(new BackgroundControl { Width = 20, Height = 10 });
+                inside.Bottom = 5;
+                inside.Right = 0;
+                Assert.Equal(new Vector2(20 + 2 * 80, 20 + 2 * 35), inside.Origin);
+                Assert.Equal(5, inside.Bottom);
             });
         }
     }
