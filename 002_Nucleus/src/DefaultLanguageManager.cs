@@ -79,7 +79,8 @@ namespace Nucleus
       {
         // It might be that an exact match of xx-xx wasn't found, but a partial match of xx might have been found.
         // Don't worry the way the project is set up this shouldn't be a problem unless too many languages are supported.
-        var partialString = checkstring.Remove(2, checkstring.Length - 2);
+        // The invariant culture (a machine with no locale) has an empty name and matches nothing.
+        var partialString = checkstring.Length < 2 ? null : checkstring.Remove(2, checkstring.Length - 2);
         // Find the matching string by iterating through the cultures and checking the match.
         for (int i = 0; i < Cultures.Count; i++)
         {
@@ -87,7 +88,7 @@ namespace Nucleus
           var key = Cultures.Keys.ElementAt(i);
 
           // See if the cultures start with the first part of the culture name (xx part of the xx-xx culture).
-          if (key.StartsWith(partialString))
+          if (partialString != null && key.StartsWith(partialString))
           {
             // Load it if so.
             LoadLanguage(key); return;
