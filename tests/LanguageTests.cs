@@ -80,6 +80,12 @@ namespace Tests
                     System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("en-GB");
                     manager.LoadLanguage();
                     Assert.Equal(english, manager.GetString("menus", "instalar"));
+                    // A machine with no locale (C/POSIX) runs under the invariant culture, whose
+                    // name is empty: the default culture is loaded.
+                    System.Globalization.CultureInfo.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
+                    manager.DefaultCulture = "pt-br";
+                    manager.LoadLanguage();
+                    Assert.NotEqual(english, manager.GetString("menus", "instalar"));
                 }
                 finally
                 {
