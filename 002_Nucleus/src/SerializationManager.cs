@@ -17,9 +17,9 @@ namespace Nucleus
     /// (anything that is an IList, arrays included) become child nodes that name their member
     /// under "#member". A list node carries "#list" and one child per item: "#value" for a value,
     /// "#null" for null, or the item's own object node. A dictionary is written as a list node of
-    /// its keys and values in turn, under the dictionary's own type. Null members are left out, so they keep
-    /// the value the constructor gives them. NCustomSerialiable objects are told when their
-    /// deserialization begins and ends.
+    /// its keys and values in turn, under the dictionary's own type. Null members are left out,
+    /// so they keep the value the constructor gives them. NCustomSerialiable objects are told
+    /// when their deserialization begins and ends.
     /// </summary>
     public class SerializationManager : IEngineManager
     {
