@@ -11,22 +11,11 @@ namespace Nucleus.Physics3D
         }
 
         /// <summary>
-        /// Expects one object to be a CollisionSphere and the other a CollisionBBox or a
-        /// CollisionBox (the manager's table uses this solver for both). A CollisionBox is a solid
-        /// wall: a sphere touching one of its faces is stopped. Any other pair throws an
-        /// InvalidCastException at the casts.
+        /// Expects one object to be a CollisionSphere and the other a CollisionBBox. Any other pair
+        /// throws an InvalidCastException at the casts.
         /// </summary>
         public void Solve(IPhysicObject3D A, IPhysicObject3D B, ref float dt)
         {
-            CollisionBox wall = (A as CollisionBox) ?? (B as CollisionBox);
-            if (wall != null)
-            {
-                CollisionSphere ball = (CollisionSphere)(wall == A ? B : A);
-                Intersection touch;
-                if (wall.Intersects(ball.Sphere, out touch))
-                    ball.LinearVelocity = Vector3.Zero;
-                return;
-            }
             //cast each as a bounding box and sphere
             CollisionSphere sphere;
             CollisionBBox box;
