@@ -31,6 +31,41 @@ namespace Nucleus
 		/// </summary>
 		new private static object Object = new object();
 
+		private static readonly System.Reflection.FieldInfo uiThreadId = typeof(Microsoft.Xna.Framework.Game).Assembly
+			.GetType("Microsoft.Xna.Framework.Threading").GetField("_mainThreadId", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+		private static readonly System.Reflection.MethodInfo runUIThreadWork = typeof(Microsoft.Xna.Framework.Game).Assembly
+			.GetType("Microsoft.Xna.Framework.Threading").GetMethod("Run", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+
+		/// <summary>
+		/// Takes the lock shared by Load, language files and audio, released when the result is
+		/// disposed. MonoGame makes GPU resources on its UI thread only, so a loader on another
+		/// thread that holds the lock may be waiting for the UI thread: while the UI thread waits
+		/// for the lock, it runs that queued work.
+		/// </summary>
+		protected static IDisposable LockContent()
+		{
+			if (Environment.CurrentManagedThreadId == (int)uiThreadId.GetValue(null))
+			{
+				while (!System.Threading.Monitor.TryEnter(Object, 1))
+				{
+					runUIThreadWork.Invoke(null, null);
+				}
+			}
+			else
+			{
+				System.Threading.Monitor.Enter(Object);
+			}
+			return new ContentLock();
+		}
+
+		private sealed class ContentLock : IDisposable
+		{
+			public void Dispose()
+			{
+				System.Threading.Monitor.Exit(Object);
+			}
+		}
+
 		public NContentManager()
 			: base(Core.Instance.ServiceProvider, "Content")
 		{
@@ -87,7 +122,7 @@ namespace Nucleus
 		/// </summary>
 		protected virtual T Load<T>(string assetName, SetObject2 OnLoad, object state, bool multi)
 		{
-			lock (Object)
+			using (LockContent())
 			{
 				string fixAssetName = assetName.ToLower();
 				var classType = typeof(T);
@@ -507,7 +542,7 @@ namespace Nucleus
 
 		public virtual LanguageFile LoadLanguageFile(string langPlace)
 		{
-			lock (Object)
+			using (LockContent())
 			{
 				string fixMP = System.IO.Path.Combine(RootDirectory, langPlace);
 
@@ -527,7 +562,7 @@ namespace Nucleus
 
 		public virtual Microsoft.Xna.Framework.Audio.SoundEffect LoadSoundEffect(string fxPlace)
 		{
-			lock (Object)
+			using (LockContent())
 			{
 				var sfx = Core.Instance.AudioManager.LoadSoundEffect(fxPlace);
 				return sfx;
@@ -536,7 +571,7 @@ namespace Nucleus
 
 		public virtual Microsoft.Xna.Framework.Media.Song LoadSong(string fxPlace)
 		{
-			lock (Object)
+			using (LockContent())
 			{
 				var song = Core.Instance.AudioManager.LoadSong(fxPlace);
 				return song;
