@@ -27,6 +27,13 @@ namespace Microsoft.Xna.Framework.Input.Touch
             if (!TouchPanel.EnableMouseTouchPoint)
                 return;
 
+            // The phone's touch panel reports the screen's size; MonoGame's leaves it at zero.
+            if (TouchPanel.DisplayWidth == 0)
+            {
+                TouchPanel.DisplayWidth = Game.GraphicsDevice.PresentationParameters.BackBufferWidth;
+                TouchPanel.DisplayHeight = Game.GraphicsDevice.PresentationParameters.BackBufferHeight;
+            }
+
             MouseState mouse = Mouse.GetState();
             bool down = mouse.LeftButton == ButtonState.Pressed;
             if (down && !pressed)
