@@ -75,6 +75,10 @@ namespace Tests
                 {
                     Nucleus.UI.UIControl.SetStaticFontPlace<SpriteFont>(null);
                     SetKeys();
+                    // Loads with a callback are repeated on a pool thread (NContentManager.Load):
+                    // let them finish before the content manager is disposed.
+                    SpinWait.SpinUntil(() => ThreadPool.PendingWorkItemCount == 0, 5000);
+                    lock (contentLock) { }
                     if (Core.Instance == core) core.Dispose();
                 }
             });
@@ -86,6 +90,7 @@ namespace Tests
             work.CompleteAdding();
         }
 
+        private static readonly object contentLock = typeof(NContentManager).GetField("Object", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
         private static readonly MethodInfo addTouch = typeof(TouchPanel).GetMethod("AddEvent", BindingFlags.NonPublic | BindingFlags.Static, null,
             new[] { typeof(int), typeof(TouchLocationState), typeof(Vector2) }, null);
         private static readonly MethodInfo setKeys = typeof(Keyboard).GetMethod("SetKeys", BindingFlags.NonPublic | BindingFlags.Static);
