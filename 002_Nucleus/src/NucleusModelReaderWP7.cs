@@ -48,7 +48,12 @@ namespace Nucleus
         public NucleusModelData LoadNucleusModelData(string path, NucleusModelLoadOptions options)
         {
             NucleusFileStream str;
-            return LoadNucleusModelData(path, options, out str);
+            var data = LoadNucleusModelData(path, options, out str);
+            // No caller gets this stream, so the unpacked file is closed here; left open it stays
+            // locked and the next load or install check of that file fails.
+            if (str.Stream != null)
+                str.Stream.Dispose();
+            return data;
         }
 
         public void LoadNucleusModelData(string path, NucleusModelLoadOptions options, out NucleusModelData data)
