@@ -38,6 +38,10 @@ namespace Futuron
 
         void OnLoadedArrow(object texture, object state)
         {
+            // The content manager calls back twice, once on a pool thread; only the first call
+            // adds arrows, so the late one cannot change the children while the screen reads them.
+            if (Arrows.Count > 0)
+                return;
             for (int i = 0; i < 10; i++)
             {
                 var spr = new SpriteControl();
