@@ -100,6 +100,10 @@ namespace Futuron
             bool gameInstalled = FuturonResources.IsGameInstalled();
             save.CurrentLanguage = culture;
             SaveFile.Save(save, "savefile.futuron");
+            // A game save writes the game's own copy of the save (Player.Save), so that copy
+            // takes the choices too.
+            Player.Save.CurrentLanguage = culture;
+            Player.Save.Options = save.Options;
 
             if (gameInstalled)
                 Core.Instance.ControlManager.AddControl(new MainMenuScreen());
