@@ -20,7 +20,9 @@ namespace Futuron.Screens
 
         public override void LoadContent()
         {
-            Menu = Core.Instance.ControlManager.AddControl(new MenuControl());
+            // LoadContent runs on the loading thread: the menu joins the engine's controls in
+            // Update, on the thread that walks them.
+            Menu = new MenuControl();
             Scene = new NewSethScene();
             Scene.OnLoaded += Scene_OnLoaded;
             this.AddControl(Scene);
@@ -45,6 +47,8 @@ namespace Futuron.Screens
 
         public override void Update()
         {
+            if (!Core.Instance.ControlManager.Controls.ContainsKey(Menu.ID))
+                Core.Instance.ControlManager.AddControl(Menu);
             base.Update();
 
             // The scene is paused and hidden while the menu is showing.
