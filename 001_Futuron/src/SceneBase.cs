@@ -262,6 +262,11 @@ namespace Futuron
             {
                 Current.StartScene();
                 QuestBankManager.ActiveQuests.Clear();
+                // The quests' triggers go with them, or each restart of a quest would add its
+                // trigger once more.
+                var triggers = Core.Instance.PhysicsManager3D.ObjectManager.Objects.Values.Where(o => o.ObjectType == PhysicObjectType.Trigger).ToArray();
+                for (int i = 0; i < triggers.Length; i++)
+                    Core.Instance.PhysicsManager3D.RemoveObject(triggers[i]);
                 QuestBankManager.LoadData();
                 Core.Instance.EventManager.Clear();
                 var objects = Core.Instance.PhysicsManager3D.ObjectManager.Objects.Where(o => o.Value.ObjectType == PhysicObjectType.Dynamic);
