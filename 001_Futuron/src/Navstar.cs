@@ -40,6 +40,8 @@ namespace Futuron
 
         public int PointsCount { get; set; }
 
+        private List<NavstarPoint> shownPoints = new List<NavstarPoint>();
+
         /// <summary>
         /// The mini map is a 40x40 box at half scale with a black backdrop, and IsMiniMap is true
         /// only when that backdrop exists.
@@ -109,10 +111,11 @@ namespace Futuron
         {
             if (SceneBase.Current.Camera != null)
             {
-                // The point controls are rebuilt only when the count changes, so an edit that
-                // swaps points but keeps the count is not shown.
-                if (PointsCount != Points.Count)
+                // The point controls are rebuilt when the list changes: a quest step that replaces
+                // another keeps the count but brings another point.
+                if (!shownPoints.SequenceEqual(Points))
                 {
+                    shownPoints = Points.ToList();
                     PointsMap.Controls.Clear();
 
                     for (int i = 0; i < Points.Count; i++)
