@@ -92,8 +92,11 @@ namespace Futuron
 
                 SoundManager = new FuturonSoundManager();
             }
-            core.Update(gameTime);
+            // Components first: the touch stand-in hands this frame's touch to the panel before
+            // the engine reads it, as the phone's panel is read before Update (a double tap and
+            // the press it ends must come in the same frame for a character's double tap).
             base.Update(gameTime);
+            core.Update(gameTime);
             // Needs SoundManager, created in the first-update block above.
             SoundManager.Update();
         }
