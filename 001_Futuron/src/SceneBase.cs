@@ -81,6 +81,9 @@ namespace Futuron
             }
             if (Player.Current != null)
             {
+                // Reset kept the player's character registered; it goes with the player, so the
+                // next game's player gets its preset ID again.
+                CharacterManager.Infos.Remove(Player.Current.Character.ID);
                 Player.Current.Dispose();
                 Player.Current = null;
             }
