@@ -71,6 +71,8 @@ namespace Futuron
                 UIControl.SetStaticFontPlace<SpriteFont>("fonts\\nFont18");
                 core = new Core(graphics, RenderingType.ForwardDX9);
                 core.Initialize(this);
+                // Floating damage numbers (BattleManager adds them) are updated and drawn over the scene.
+                Draws2DManager = core.ControlManager.AddControl(Effect3DManager.Singleton);
                 bar = new ProgressBarControl();
                 bar.Value = 0;
                 bar.Origin = new Vector2(40, 180);
