@@ -263,8 +263,7 @@ namespace Futuron
             GetControl<AttributeProgressControl>("Defesa").Value = (int)Player.Current.Character.Attributes.Def;
             GetControl<AttributeProgressControl>("DefMag").Value = (int)Player.Current.Character.Attributes.DefM;
             GetControl<AttributeProgressControl>("Esquiva").Value = (int)Player.Current.Character.Attributes.Esq;
-            // The Critico bar shows Luk, the same value as the Sor bar.
-            GetControl<AttributeProgressControl>("Critico").Value = (int)Player.Current.Character.Attributes.Luk;
+            GetControl<AttributeProgressControl>("Critico").Value = (int)Player.Current.Character.Attributes.Crit;
             GetControl<AttributeProgressControl>("Velocidade").Value = (int)Player.Current.Character.Attributes.Vel;
             GetControl<LabelControl>("ExpTotal").Text = ((int)Player.Current.Character.Attributes.Exp).ToString() + "/" + ((int)Player.Current.Character.Attributes.NextExp).ToString();
             GetControl<LabelControl>("LvlTotal").Text = ((int)Player.Current.Character.Attributes.Lvl).ToString();
