@@ -30,6 +30,8 @@ namespace Nucleus.UI.Controls
         public LabelControl()
         {
             Color = Color.White;
+            // Measured at once, so a label still without text already has its line's height.
+            Adjust();
         }
 
         public string Text
@@ -143,6 +145,9 @@ namespace Nucleus.UI.Controls
             if (Font is SpriteFont)
             {
                 size = ((SpriteFont)Font).MeasureString(drawnText);
+                // MonoGame measures an empty text 0 high; an empty label keeps one line's height,
+                // as with a NucleusFont, so labels laid out below it do not overlap it.
+                size.Y = System.Math.Max(size.Y, ((SpriteFont)Font).LineSpacing);
             }
             else if (Font is NucleusFont)
             {
