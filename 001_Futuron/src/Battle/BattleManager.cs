@@ -24,6 +24,10 @@ namespace Futuron.Battle
 
         public void Attack(Character attackFrom, ActionControlEnum action, IEnumerable<CharacterTypeEnum> enemyTypes, Color colorDamage)
         {
+            // An attacker killed while its blow was under way lands nothing.
+            if (attackFrom.IsDead)
+                return;
+
             // Starts empty, so an unknown action or a missing selected force hits nobody.
             IEnumerable<Character> actors = new List<Character>();
 
@@ -38,10 +42,12 @@ namespace Futuron.Battle
                 if (forceSett.SelectedForce1 != null)
                 {
                     // Special1 uses a frontal or global collider, depending on the force's
-                    // direction. Any other direction hits nothing.
+                    // direction. Any other direction hits nothing. The frontal ray leaves the middle
+                    // of the attacker's body the way it faces: a model looks down its +Z (Backward)
+                    // axis.
                     if (forceSett.SelectedForce1.Diretion == PowerDirectionEnum.Front)
                     {
-                        actors = CharacterManager.GetEntitiesCollideds(forceSett.SelectedForce1.GetFrontalCollider(attackFrom.Position, attackFrom.Orientation.ToEulerAngle()), enemyTypes);
+                        actors = CharacterManager.GetEntitiesCollideds(forceSett.SelectedForce1.GetFrontalCollider(attackFrom.Bounds.Center, Vector3.Normalize(attackFrom.World.Backward)), enemyTypes);
                     }
                     if (forceSett.SelectedForce1.Diretion == PowerDirectionEnum.Global)
                     {
