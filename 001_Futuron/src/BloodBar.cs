@@ -32,8 +32,9 @@ namespace Futuron
             Vector3 charHeadPos = (character.Position + (character.Height + 30) * Vector3.Up);
             //X offset is the half of the border image
             origin = charHeadPos.ToVector2();
-            // Shifts left by half the scaled width so the bar is centred over the head.
-            origin.X -= this.Width * resolution.X / 2f;
+            // Shifts left by half the drawn width (full HP), which CustomDraw scales by
+            // GlobalScale, so the bar is centred over the head.
+            origin.X -= this.Width * GlobalScale.X * resolution.X / 2f;
 
             //Update the base with given offset
             base.Update();
