@@ -266,6 +266,9 @@ namespace Futuron
                 Timer.Interval = 5000;
                 Timer.Enabled = true;
             }
+            // Cleared once read, so the next read counts every enemy once, whether it updates
+            // before or after the player (a reload re-adds controls in freed, earlier slots).
+            AICharacterBrain.EnemiesSeeingPlayer = 0;
             base.Update();
         }
         public override void Dispose()

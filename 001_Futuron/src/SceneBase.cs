@@ -162,8 +162,6 @@ namespace Futuron
                     TransitionManager.BeginFadeIn(500);
                     introFade = true;
                 }
-                // Reset every frame before base.Update so the enemy brains count sightings afresh.
-                Futuron.AICharacterBrain.EnemiesSeeingPlayer = 0;
                 
                 Camera.Up = Vector3.Forward;
                 Camera.Position = new Vector3(2500, 35000, 1500);
