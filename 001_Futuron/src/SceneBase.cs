@@ -260,11 +260,9 @@ namespace Futuron
             }
             if (Current != null && Player.Current != null)
             {
-                Current.StartScene();
-                QuestBankManager.ActiveQuests.Clear();
-                QuestBankManager.LoadData();
-                Core.Instance.EventManager.Clear();
-                var objects = Core.Instance.PhysicsManager3D.ObjectManager.Objects.Where(o => o.Value.ObjectType == PhysicObjectType.Dynamic);
+                // The old dynamic objects go before StartScene adds the new characters' spheres;
+                // the player's sphere stays, as nothing adds it again.
+                var objects = Core.Instance.PhysicsManager3D.ObjectManager.Objects.Where(o => o.Value.ObjectType == PhysicObjectType.Dynamic && o.Value != Player.Current.Physics.Sphere);
                 int count = objects.Count()-1;
                 // Counting down from the last match keeps the remaining indexes valid, since the
                 // lazy query is re-evaluated against the shrinking dictionary on each ElementAt.
@@ -272,6 +270,10 @@ namespace Futuron
                 {
                     Core.Instance.PhysicsManager3D.ObjectManager.Objects.Remove(objects.ElementAt(i).Key);
                 }
+                Current.StartScene();
+                QuestBankManager.ActiveQuests.Clear();
+                QuestBankManager.LoadData();
+                Core.Instance.EventManager.Clear();
                 GameplayUIs.Current.DialogBox.TextList.Clear();
                 GameplayUIs.Current.DialogBox.Visible = GameplayUIs.Current.DialogBox.Enabled = false;
                 GameplayUIs.Current.DialogBoxResponse.ResponseList.Clear();
