@@ -136,14 +136,23 @@ namespace Nucleus.Physics3D
         }
 
         /// <summary>
-        /// Ray test against the physic objects.
-        /// No intersection is reported; the result is always false.
+        /// Ray test against the physic objects: the nearest hit within length, with the object hit.
         /// </summary>
         public bool RayTest(Microsoft.Xna.Framework.Ray ray, float length, out Intersection inter)
         {
             inter = new Intersection();
-            
-            return false;
+            bool found = false;
+            foreach (var obj in ObjectManager.Objects.Values.OfType<PhysicObject3D>())
+            {
+                Intersection hit;
+                if (obj.RayTest(ray, length, out hit) && (!found || hit.Depth < inter.Depth))
+                {
+                    hit.Object = obj;
+                    inter = hit;
+                    found = true;
+                }
+            }
+            return found;
         }
 
         #region IEngineManager Members
@@ -164,6 +173,8 @@ namespace Nucleus.Physics3D
             {
                 var obj = objects[i];
                 obj.Update();
+                // Intersections hold this step's contacts only, as the solvers find them anew.
+                (obj as PhysicObject3D)?.Intersections.Clear();
             }
 
             for (int i = 0; i < objects.Count; i++)
