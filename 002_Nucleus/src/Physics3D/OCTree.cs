@@ -521,6 +521,10 @@ namespace Nucleus.Physics3D
                         {
                             sphereColliders.Add(currentCollision);
                         }
+                        // The nearest hit is the surface the step stops at. A ray through an edge
+                        // or corner hits every triangle sharing it, and a push for each would
+                        // throw the sphere back up.
+                        break;
                     }
                 }
             }
