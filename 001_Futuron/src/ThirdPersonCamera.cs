@@ -28,9 +28,9 @@ namespace Futuron
             if (FollowObject != null)
             {
 
-                // Rebuilt every frame, so the smoothing of Z below always starts from the default
-                // distance, not the last frame's value.
-                CameraFacing = new Vector3(0, FollowObject.Height, FollowObject.DefaultDistanceFromPlayer);
+                // Z keeps the last frame's distance, which the smoothing below moves toward the
+                // distance GetCameraDistance allows.
+                CameraFacing = new Vector3(0, FollowObject.Height, CameraFacing.Z);
                 Viewport viewport = Core.Instance.GraphicsDevice.Viewport;
 
                 Matrix rotationMatrix = Matrix.Identity;
@@ -71,29 +71,33 @@ namespace Futuron
         }
 
         /// <summary>
-        /// The ray and intersection list are built but never used; the default distance is always
-        /// returned as given.
+        /// The default distance, or less when the scene's octree has a wall between the target
+        /// and the camera's default position: then the camera stops NearPlane short of the wall.
         /// </summary>
         public float GetCameraDistance(float defaultDistance)
         {
             Vector3 pos; Vector3 tar;
             GetDefaultStatus(out pos, out tar);
-            var ray = new Ray(pos, Vector3Util.Direction(pos, tar));
+            var ray = new Ray(tar, Vector3Util.Direction(tar, pos));
             var intersetions = new List<OCTreeIntersection>();
+            float length = Vector3.Distance(tar, pos);
+            var octree = SceneBase.Current.SceneModel.OCTree;
+            if (octree.IsLoaded && octree.GetIntersectingPolygons(ref ray, ref length, ref intersetions))
+            {
+                return defaultDistance * intersetions[0].IntersectionDepth / length - NearPlane;
+            }
             return defaultDistance;
         }
 
         /// <summary>
-        /// Gives a camera position DefaultDistanceFromPlayer along the current rotation's Forward,
-        /// and a target raised by CameraTargetHeight in that rotated frame.
+        /// Gives the camera position Update makes at DefaultDistanceFromPlayer for the current
+        /// orbit angle, and the target it looks at.
         /// </summary>
         public void GetDefaultStatus(out Vector3 pos, out Vector3 tar)
         {
-            Matrix rotation = RotationMatrix;
-            Vector3 targetPosition = Vector3.Transform(new Vector3(0, FollowObject.CameraTargetHeight, 0), rotation);
-            Vector3 cameraVector = rotation.Forward;
-            pos = FollowObject.Position + cameraVector * FollowObject.DefaultDistanceFromPlayer;
-            tar = pos + targetPosition;
+            Matrix rotation = Matrix.CreateRotationY(rotationHandler);
+            pos = FollowObject.Position + Vector3.Transform(new Vector3(0, FollowObject.Height * 2, FollowObject.DefaultDistanceFromPlayer), rotation);
+            tar = FollowObject.Position + Vector3.Up * FollowObject.Height;
         }
 
         public Character FollowObject
