@@ -60,7 +60,8 @@ namespace Futuron
             // NPCs never retarget, and neither do characters that target NPCs.
             if (manager.Character.CharacterType != CharacterTypeEnum.Npc && manager.Character.CharacterTargetType != CharacterTypeEnum.Npc)
             {
-                IEnumerable<Character> targets = CharacterManager.GetCharactersByType(manager.Character.CharacterTargetType);
+                // A character of its own target type (Juliane: None and None) is no target for itself.
+                IEnumerable<Character> targets = CharacterManager.GetCharactersByType(manager.Character.CharacterTargetType).Where(c => c != manager.Character);
                 if (targets.Count() > 0)
                     manager.CharacterTarget = targets.OrderBy(d => Vector3.Distance(d.Position, this.manager.Character.Position)).FirstOrDefault();
             }
@@ -128,7 +129,7 @@ namespace Futuron
 
                     if (manager.MaxDistance > 0 &&Vector3.Distance(manager.CharacterTarget.Position, this.manager.Character.Position) > manager.MaxDistance)
                     {
-                        Vector3 direction = new Vector3(orientation.X, 0, orientation.Z);
+                        Vector3 direction = new Vector3((float)Math.Sin(orientation.Y), 0, (float)Math.Cos(orientation.Y));
                         // Teleports a straggler behind the target at half of MaxDistance along the
                         // flat heading. With MaxDistance 400 it lands 200 units back.
                         Vector3 pos = this.manager.CharacterTarget.Position - direction * (manager.MaxDistance - manager.MaxDistance / 2f);
