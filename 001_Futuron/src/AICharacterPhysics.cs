@@ -23,6 +23,9 @@ namespace Futuron
             this.manager = manager;
 
             Sphere = new CollisionSphere();
+            // The sphere takes the character's size now: the physics runs before the first
+            // Update (while the scene loads), and a 1-unit sphere can fall through the ground.
+            Sphere.Radius = manager.Character.CollisionRadius;
             Sphere.Position = manager.Character.Position;
             Sphere.ObjectType = PhysicObjectType.Dynamic;
 
@@ -42,8 +45,10 @@ namespace Futuron
             Vector3 HorizontalVelocity = Vector3.Zero;
             float elapsedSeconds = (float)Core.Instance.GameTime.ElapsedSeconds();
 
-            // A running character's sphere is made Static. An idle one becomes Dynamic only when
-            // MaxDistance is 0; otherwise it keeps its previous type.
+            // A running character's sphere is Dynamic, as the physics step moves only Dynamic
+            // objects by their velocity; one that ignores collisions is Static and moved below.
+            // An idle one becomes Dynamic only when MaxDistance is 0; otherwise it keeps its
+            // previous type.
             if (state.MovementState.IsRun)
             {
                 // The X/Y acceleration is mapped onto the XZ plane and rotated by the character's
@@ -52,7 +57,7 @@ namespace Futuron
                     new Vector3(state.HorizontalAcceleration.X, 0.0f, state.HorizontalAcceleration.Y),
                     character.Orientation);
 
-                Sphere.ObjectType = PhysicObjectType.Static;
+                Sphere.ObjectType = manager.IgnoreCollision ? PhysicObjectType.Static : PhysicObjectType.Dynamic;
             }
             else if (manager.MaxDistance == 0)
             {
