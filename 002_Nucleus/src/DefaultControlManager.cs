@@ -117,8 +117,11 @@ namespace Nucleus
 
             //Loop through our controls list.
             looping = true;
-            foreach (IControl control in Controls.Values)
+            // By index, as Update does: a loader thread may add a control meanwhile (the
+            // gameplay screen adds its menu while loading), which breaks an enumerator.
+            for (int i = 0; i < Controls.Count; i++)
             {
+                IControl control = Controls.Values.ElementAt(i);
                 //Check to see if its loaded and is actually visible.
                 if (control.Loaded && control.Visible)
                 {
