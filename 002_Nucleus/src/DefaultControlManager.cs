@@ -117,11 +117,10 @@ namespace Nucleus
 
             //Loop through our controls list.
             looping = true;
-            // By index, as Update does: a loader thread may add a control meanwhile (the
-            // gameplay screen adds its menu while loading), which breaks an enumerator.
-            for (int i = 0; i < Controls.Count; i++)
+            // Over a copy: a loader thread may add or remove a control meanwhile (FuturonGame's
+            // LoadRest runs on a timer thread), which breaks an enumerator or an index.
+            foreach (IControl control in Controls.Values.ToArray())
             {
-                IControl control = Controls.Values.ElementAt(i);
                 //Check to see if its loaded and is actually visible.
                 if (control.Loaded && control.Visible)
                 {

@@ -66,7 +66,9 @@ namespace Nucleus
 		}
 		
 		public override void CustomDraw(IDrawer2D drawer) {
-			Draw(drawer, Core.Instance.CameraManager.Camera3D);
+			// The numbers stand in a 3D scene: with no scene camera (the menus) they wait.
+			if (Core.Instance.CameraManager.Camera3D != null)
+				Draw(drawer, Core.Instance.CameraManager.Camera3D);
 		}
 	}
 }

@@ -29,6 +29,7 @@ namespace Futuron.Quest
         private bool chrowEscapeConclued = false;
         private List<Personage> chrows = new List<Personage>();
         private ActorControl cameraControl = new ActorControl();
+        private CollisionBBox qCol;
 
         public FreedomQuest(IQuest quest)
             : base(quest)
@@ -55,7 +56,7 @@ namespace Futuron.Quest
                 this.matriarca = (SceneBase.Current["Matriarca"] as Personage);
             } 
             
-            CollisionBBox qCol = new CollisionBBox();
+            qCol = new CollisionBBox();
             qCol.ObjectType = PhysicObjectType.Trigger;
             // One-shot trigger around the mechanic's position, 1500 units on each side.
             qCol.EventRepeat = 1;
@@ -143,6 +144,13 @@ namespace Futuron.Quest
         /// </summary>
         private void MecanicDialogue(IPhysicObject3D target)
         {
+            // Only the player coming to the mechanic counts: another sphere (the mechanic's own)
+            // gives its hit back.
+            if (target != Player.Current.Physics.Sphere)
+            {
+                qCol.ExecCount = 0;
+                return;
+            }
             Player.Current.Fighting = false;
             mecanico.Character.Click(true);
             PutChrows();

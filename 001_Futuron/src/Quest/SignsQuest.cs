@@ -29,6 +29,7 @@ namespace Futuron.Quest
         /// the all-dead check.
         /// </summary>
         private List<Personage> ebanos = new List<Personage>();
+        private CollisionBBox qCol;
 
         public string QuestID = "";
 
@@ -42,7 +43,7 @@ namespace Futuron.Quest
             Player.Current.Position = new Vector3(-19387.00f, 3490f, 10346.00f) +
                 new Vector3(0, Player.Current.Physics.Sphere.Sphere.Radius * 2 , 0);
 
-            CollisionBBox qCol = new CollisionBBox();
+            qCol = new CollisionBBox();
             qCol.ObjectType = PhysicObjectType.Trigger;
             // EventRepeat of 1 makes the zone fire once, so the Ebano group is spawned a single
             // time.
@@ -110,6 +111,12 @@ namespace Futuron.Quest
         /// </summary>
         private void Quest1Action3_Ebanos_OnCollision(IPhysicObject3D obj)
         {
+            // The way is the player's: another character's sphere in the zone gives its hit back.
+            if (obj != Player.Current.Physics.Sphere)
+            {
+                qCol.ExecCount = 0;
+                return;
+            }
             IPerson person = DialogueManager.Singleton.Persons.GetByName("Juliane");
             var dialogTexts = QuestHelper.CurrentDialogue(person);
             if (dialogTexts.Count > 2)
