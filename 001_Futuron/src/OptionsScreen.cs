@@ -24,10 +24,11 @@ namespace Futuron
         bool returning = false;
         public OptionsScreen()
         {
-            // Settings are read from the file once, when the screen is built. They are written
-            // back only on the two back paths. Leaving for credits writes nothing here. The
-            // language path hands this same object to the next screen.
-            Save = SaveFile.Load<SaveData>("savefile.futuron");
+            // The settings live in Player.Save, the one save data the in-game Save writes whole; a
+            // copy read from the file here would leave Player.Save with the old ones to write back.
+            // They are written to the file only on the two back paths. Leaving for credits writes
+            // nothing here. The language path hands this same object to the next screen.
+            Save = Player.Save;
 
             if (FuturonGame.HQAd!=null)
             {
