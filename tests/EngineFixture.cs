@@ -77,8 +77,7 @@ namespace Tests
                     SetKeys();
                     // Loads with a callback are repeated on a pool thread (NContentManager.Load):
                     // let them finish before the content manager is disposed.
-                    SpinWait.SpinUntil(() => ThreadPool.PendingWorkItemCount == 0, 5000);
-                    lock (contentLock) { }
+                    Settle();
                     if (Core.Instance == core) core.Dispose();
                 }
             });
@@ -90,6 +89,51 @@ namespace Tests
             work.CompleteAdding();
         }
 
+        /// <summary>
+        /// Runs the finalizers of what earlier runs left, from the fixture's thread. MonoGame's GPU
+        /// resources finalize through work queued for this thread, so it runs that work meanwhile.
+        /// </summary>
+        public static void CollectGarbage()
+        {
+            GC.Collect();
+            var finalized = System.Threading.Tasks.Task.Run(GC.WaitForPendingFinalizers);
+            while (!finalized.Wait(1)) RunUIWork();
+        }
+
+        /// <summary>
+        /// Runs the work MonoGame queued for the fixture's thread (GPU resources made elsewhere).
+        /// </summary>
+        public static void RunUIWork()
+        {
+            runUIThreadWork.Invoke(null, null);
+        }
+
+        /// <summary>
+        /// Runs the GPU work of the loads on pool threads until none is left: they hold the content
+        /// lock while they wait for it, and the Core must not be disposed under them.
+        /// </summary>
+        public static void Settle()
+        {
+            var watch = System.Diagnostics.Stopwatch.StartNew();
+            for (int idle = 0; idle < 5 && watch.Elapsed.TotalSeconds < 30; )
+            {
+                RunUIWork();
+                if (ThreadPool.PendingWorkItemCount == 0 && Monitor.TryEnter(contentLock, 10))
+                {
+                    Monitor.Exit(contentLock);
+                    // A load just taken off the queue may not hold the lock yet.
+                    Thread.Sleep(5);
+                    idle++;
+                }
+                else
+                {
+                    idle = 0;
+                }
+            }
+        }
+
+        private static readonly MethodInfo runUIThreadWork = typeof(Game).Assembly.GetType("Microsoft.Xna.Framework.Threading")
+            .GetMethod("Run", BindingFlags.NonPublic | BindingFlags.Static);
         private static readonly object contentLock = typeof(NContentManager).GetField("Object", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
         private static readonly MethodInfo addTouch = typeof(TouchPanel).GetMethod("AddEvent", BindingFlags.NonPublic | BindingFlags.Static, null,
             new[] { typeof(int), typeof(TouchLocationState), typeof(Vector2) }, null);

@@ -49,8 +49,7 @@ namespace Tests
                 Player.Save = new SaveData();
                 // The scene reader leaves the unpacked town's stream to the finalizer, which holds
                 // the file from an earlier game until it runs.
-                GC.Collect();
-                GC.WaitForPendingFinalizers();
+                EngineFixture.CollectGarbage();
                 try
                 {
                     var loading = core.ControlManager.AddControl(new BaseControl());
@@ -60,27 +59,12 @@ namespace Tests
                 }
                 finally
                 {
-                    LoadsDone(core);
+                    EngineFixture.Settle();
                     SceneBase.Current?.EndGame();
                     QuestBankManager.ActiveQuests.Clear();
                     TouchPanel.EnabledGestures = GestureType.None;
                 }
             });
-        }
-
-        /// <summary>
-        /// Characters coming into view have their models loaded again on pool threads; those
-        /// loads must be over before the core and its content go.
-        /// </summary>
-        private static void LoadsDone(Core core)
-        {
-            for (int i = 0; i < 3; i++)
-            {
-                while (System.Threading.ThreadPool.PendingWorkItemCount > 0)
-                    System.Threading.Thread.Sleep(10);
-                core.ContentManager.Load<Texture2D>("textures\\seta");
-                System.Threading.Thread.Sleep(20);
-            }
         }
 
         private static void Frames(Core core, int count, double seconds = 1 / 30.0)

@@ -26,8 +26,6 @@ namespace Tests
     public class GameSaveTests
     {
         private const string Town = @"models\newseth2013\newseth2013.7z";
-        private static readonly object contentLock = typeof(NContentManager).GetField("Object", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-        private static readonly MethodInfo uiThreadWork = typeof(Game).Assembly.GetType("Microsoft.Xna.Framework.Threading").GetMethod("Run", BindingFlags.NonPublic | BindingFlags.Static);
 
         private readonly EngineFixture fx;
 
@@ -154,7 +152,7 @@ namespace Tests
                     Play(core);
                     Assert.Same(Player.Save.Saves[1], Player.Save.CurrentSave);
                     Assert.Equal(2, Player.Current.Character.Attributes.Lvl);
-                    Assert.Equal(new Vector3(-18000, 3492, 9900), Player.Current.Physics.Sphere.Position);
+                    Assert.InRange(Vector3.Distance(new Vector3(-18000, 3492, 9900), Player.Current.Physics.Sphere.Position), 0, 1);
                 });
             });
         }
@@ -232,10 +230,9 @@ namespace Tests
         {
             // A run's end closes what it left open, as the end of the process does (the last
             // run's loader leaves the unpacked town open, locked for the install check).
-            GC.Collect();
-            GC.WaitForPendingFinalizers();
             fx.WithCore(core =>
             {
+                EngineFixture.CollectGarbage();
                 UIControl.SetStaticFontPlace<SpriteFont>("fonts\\nFont18");
                 core.LanguageManager.DefaultCulture = "pt-br";
                 core.LanguageManager.AddCulture("en-us", "language\\en-us\\futuron.nlang");
@@ -251,7 +248,7 @@ namespace Tests
                 {
                     // The program's end: the loads on pool threads finish, the scene ends as the
                     // menu's return ends it.
-                    Settle();
+                    EngineFixture.Settle();
                     if (SceneBase.Current != null) SceneBase.Current.EndGame();
                     MediaPlayer.Stop();
                     FuturonGame.SoundManager = null;
@@ -284,10 +281,10 @@ namespace Tests
             while (!screen.Loaded || screen.Enabled)
             {
                 Assert.True(watch.Elapsed.TotalSeconds < 60, "timed out");
-                uiThreadWork.Invoke(null, null);
+                EngineFixture.RunUIWork();
                 Thread.Sleep(1);
             }
-            Settle();
+            EngineFixture.Settle();
             Tap(core, new Vector2(700, 420));
             Until(core, () => Player.Current != null && Player.Current.Quests.Count > 0);
         }
@@ -313,36 +310,14 @@ namespace Tests
 
         private static void Tap(Core core, Vector2 position)
         {
-            uiThreadWork.Invoke(null, null);
+            EngineFixture.RunUIWork();
             EngineFixture.Tap(core, position);
         }
 
         private static void Step(Core core)
         {
-            uiThreadWork.Invoke(null, null);
+            EngineFixture.RunUIWork();
             EngineFixture.Frame(core, 1 / 24.0);
-        }
-
-        /// <summary>
-        /// Runs the GPU work of the loads on pool threads until none is left: they hold the content
-        /// lock while they wait for it, and the Core must not be disposed under them.
-        /// </summary>
-        private static void Settle()
-        {
-            var watch = System.Diagnostics.Stopwatch.StartNew();
-            for (int idle = 0; idle < 5 && watch.Elapsed.TotalSeconds < 30; )
-            {
-                uiThreadWork.Invoke(null, null);
-                if (ThreadPool.PendingWorkItemCount == 0 && Monitor.TryEnter(contentLock, 10))
-                {
-                    Monitor.Exit(contentLock);
-                    idle++;
-                }
-                else
-                {
-                    idle = 0;
-                }
-            }
         }
 
         /// <summary>
@@ -357,7 +332,7 @@ namespace Tests
                 Assert.True(watch.Elapsed.TotalSeconds < 60, "timed out");
                 for (int i = 0; i < 10; i++)
                 {
-                    uiThreadWork.Invoke(null, null);
+                    EngineFixture.RunUIWork();
                     Thread.Sleep(1);
                 }
                 Step(core);

@@ -23,9 +23,6 @@ namespace Tests
     /// </summary>
     public sealed class TestGame : FuturonGame
     {
-        private static readonly MethodInfo runUIWork = typeof(Game).Assembly.GetType("Microsoft.Xna.Framework.Threading")
-            .GetMethod("Run", BindingFlags.NonPublic | BindingFlags.Static);
-
         public TestGame(GraphicsDeviceManager graphics)
         {
             GC.SuppressFinalize(this);
@@ -46,12 +43,7 @@ namespace Tests
             // A game that runs draws its components (the ad) after its own Draw; this one never
             // runs, so they are drawn here.
             foreach (var drawable in Components.OfType<IDrawable>().Where(d => d.Visible)) drawable.Draw(time);
-            RunUIWork();
-        }
-
-        public static void RunUIWork()
-        {
-            runUIWork.Invoke(null, null);
+            EngineFixture.RunUIWork();
         }
 
         /// <summary>
@@ -79,7 +71,7 @@ namespace Tests
             while (!loadedRest)
             {
                 Assert.True(watch.Elapsed.TotalSeconds < 60, "timed out");
-                RunUIWork();
+                EngineFixture.RunUIWork();
                 System.Threading.Thread.Sleep(1);
             }
         }
@@ -201,6 +193,8 @@ namespace Tests
             var game = new TestGame(fx.Graphics);
             game.Step();
             if (files != null) files();
+            // Player's static initializer reads the save file at the first use in a run.
+            Player.Save = SaveFile.Load<SaveData>(SavePath);
             game.Step(1.0);
             game.AwaitLoadRest();
             return game;
@@ -227,7 +221,7 @@ namespace Tests
         {
             if (Core.Instance != null)
             {
-                Settle();
+                EngineFixture.Settle();
                 if (SceneBase.Current != null) SceneBase.Current.EndGame();
                 Player.Save = new SaveData();
                 Core.Instance.Dispose();
@@ -238,24 +232,6 @@ namespace Tests
             FuturonGame.CurrentInstance = null;
             UIControl.SetStaticFontPlace<SpriteFont>(null);
             EngineFixture.SetKeys();
-        }
-
-        private static readonly object contentLock = typeof(NContentManager).GetField("Object", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-
-        /// <summary>
-        /// Waits (running the UI thread's queued work) until no content load is left on the pool,
-        /// so none runs after the Core is gone.
-        /// </summary>
-        private static void Settle()
-        {
-            for (int i = 0, quiet = 0; i < 1000 && quiet < 5; i++)
-            {
-                TestGame.RunUIWork();
-                bool free = System.Threading.Monitor.TryEnter(contentLock);
-                if (free) System.Threading.Monitor.Exit(contentLock);
-                quiet = free && System.Threading.ThreadPool.PendingWorkItemCount == 0 ? quiet + 1 : 0;
-                System.Threading.Thread.Sleep(2);
-            }
         }
 
         /// <summary>

@@ -224,9 +224,6 @@ namespace Futuron
             // first exit remove the screen and add the next one, so no second screen is stacked.
             if (!returning)
             {
-                // A game save writes the game's own copy of the save (Player.Save), so that copy
-                // takes the choices too.
-                Player.Save.Options = Save.Options;
                 Core.Instance.ControlManager.RemoveControl(this);
                 Core.Instance.ControlManager.AddControl<MainMenuScreen>(new MainMenuScreen());
                 returning = true;

@@ -82,7 +82,12 @@ namespace Nucleus
             // controls that are both Loaded and Enabled are updated.
             for (int i = cc - 1; i >= 0; i--)
             {
-                IControl control = Controls.Values.ElementAt(i);
+                IControl control;
+                lock (Controls)
+                {
+                    if (i >= Controls.Count) continue;
+                    control = Controls.Values.ElementAt(i);
+                }
                 //Sees if the control is active.
                 if (control.Loaded && control.Enabled)
                 {
@@ -117,9 +122,11 @@ namespace Nucleus
 
             //Loop through our controls list.
             looping = true;
-            // Over a copy: a loader thread may add or remove a control meanwhile (FuturonGame's
-            // LoadRest runs on a timer thread), which breaks an enumerator or an index.
-            foreach (IControl control in Controls.Values.ToArray())
+            // Over a copy taken under the lock that adds and removes take: a loader thread may add
+            // or remove a control meanwhile (FuturonGame's LoadRest runs on a timer thread).
+            IControl[] controls;
+            lock (Controls) controls = Controls.Values.ToArray();
+            foreach (IControl control in controls)
             {
                 //Check to see if its loaded and is actually visible.
                 if (control.Loaded && control.Visible)
@@ -169,7 +176,7 @@ namespace Nucleus
                 control.LoadContent();
             }
             //Add the control!
-            Controls.Add(control.ID, control);
+            lock (Controls) Controls.Add(control.ID, control);
         }
 
         void control_OnCallOrderChanged(int i, IControl control)
@@ -223,7 +230,7 @@ namespace Nucleus
                 if (!string.IsNullOrEmpty(controlName)) control.ID = controlName;
 
                 //Add the control.
-                Controls.Add(controlName, control);
+                lock (Controls) Controls.Add(controlName, control);
 
                 //Return the instance of newly created.
                 return control;
@@ -249,7 +256,7 @@ namespace Nucleus
             if (!Controls.ContainsKey(control.ID))
             {
                 //Add the control.
-                Controls.Add(control.ID, control);
+                lock (Controls) Controls.Add(control.ID, control);
                 //Sees if the control is loaded, if not we load it.
                 if (!control.Loaded)
                 {
@@ -303,7 +310,7 @@ namespace Nucleus
             // During Dispose this offsets that loop's increment, so loopingIndex stays on the same
             // position when a control removes itself while being disposed.
             loopingIndex--;
-            return Controls.Remove(control.ID);
+            lock (Controls) return Controls.Remove(control.ID);
         }
 
         /// <summary>
@@ -334,7 +341,7 @@ namespace Nucleus
                 else if (!Controls.ContainsKey(controlName))//Not found, attempt to add a new one.
                 {
                     //Add the control.
-                    Controls.Add(controlName, value);
+                    lock (Controls) Controls.Add(controlName, value);
                 }
             }
         }
