@@ -78,9 +78,7 @@ namespace Tests
         {
             GameRun.Run(fx, () =>
             {
-                // The game's copy of the save (Player.Save) is read before the choices are made.
                 var game = GameRun.Menu(fx);
-                Player.Save = SaveFile.Load<SaveData>(GameRun.SavePath);
                 var options = OpenOptions(game);
                 game.Tap(TestGame.Field<ButtonControl>(options, "GraphicsButton"));
                 game.Tap(TestGame.Field<ButtonControl>(options, "ChangeLanguage"));
@@ -228,7 +226,6 @@ namespace Tests
             GameRun.Run(fx, () =>
             {
                 var game = GameRun.Menu(fx);
-                Player.Save = SaveFile.Load<SaveData>(GameRun.SavePath);
                 game.Tap(TestGame.Button(TestGame.Screen<MainMenuScreen>(), TestGame.Text("menus", "loadgame")));
                 var screen = TestGame.Screen<LoadGameScreen>();
                 var list = TestGame.Field<LoadGameControl>(screen, "loadGame");
@@ -246,7 +243,6 @@ namespace Tests
             {
                 // A new game, saved twice as its menu's Save does, the player moved in between.
                 var game = GameRun.Menu(fx);
-                Player.Save = SaveFile.Load<SaveData>(GameRun.SavePath);
                 game.Tap(TestGame.Button(TestGame.Screen<MainMenuScreen>(), TestGame.Text("menus", "newgame")));
                 var loading = TestGame.Screen<LoadingScreen>();
                 game.Until(() => TestGame.Field<ButtonControl>(loading, "playButton").Enabled);
@@ -262,7 +258,6 @@ namespace Tests
 
                 // The next run lists them, newest first, and loads the chosen one.
                 game = GameRun.Start(fx);
-                Player.Save = SaveFile.Load<SaveData>(GameRun.SavePath);
                 game.Back();
                 game.Back();
                 game.Tap(TestGame.Button(TestGame.Screen<MainMenuScreen>(), TestGame.Text("menus", "loadgame")));
@@ -291,7 +286,6 @@ namespace Tests
             GameRun.Run(fx, () =>
             {
                 var game = GameRun.Menu(fx);
-                Player.Save = SaveFile.Load<SaveData>(GameRun.SavePath);
                 // Options' Back key saves (the toggle) and goes to the main menu.
                 var options = OpenOptions(game);
                 game.Tap(TestGame.Field<ButtonControl>(options, "LowResolutionButton"));

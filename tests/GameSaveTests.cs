@@ -272,12 +272,13 @@ namespace Tests
         {
             var loading = core.ControlManager.Controls.Values.OfType<LoadingScreen>().Single();
             GamePlayScreen screen = null;
-            for (int i = 0; (screen = loading.Controls.Values.OfType<GamePlayScreen>().FirstOrDefault()) == null; i++)
-            {
-                Assert.True(i < 100, "the load did not start");
-                core.Update(new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(1 / 24.0)));
-            }
             var watch = System.Diagnostics.Stopwatch.StartNew();
+            while ((screen = loading.Controls.Values.OfType<GamePlayScreen>().FirstOrDefault()) == null)
+            {
+                Assert.True(watch.Elapsed.TotalSeconds < 60, "the load did not start");
+                core.Update(new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(1 / 24.0)));
+                Thread.Sleep(1);
+            }
             while (!screen.Loaded || screen.Enabled)
             {
                 Assert.True(watch.Elapsed.TotalSeconds < 60, "timed out");

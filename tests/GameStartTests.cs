@@ -47,14 +47,15 @@ namespace Tests
         }
 
         /// <summary>
-        /// Steps until the condition holds (at most 30 s of game time, 60 s of real time).
+        /// Steps until the condition holds (at most 60 s of real time: loads on other threads take
+        /// real time, however fast the steps go).
         /// </summary>
         public void Until(Func<bool> done, double seconds = 1 / 24.0)
         {
             var watch = System.Diagnostics.Stopwatch.StartNew();
-            for (double t = 0; !done(); t += seconds)
+            while (!done())
             {
-                Assert.True(t < 30 && watch.Elapsed.TotalSeconds < 60, "timed out");
+                Assert.True(watch.Elapsed.TotalSeconds < 60, "timed out");
                 Step(seconds);
                 System.Threading.Thread.Sleep(1);
             }
@@ -400,7 +401,6 @@ namespace Tests
             GameRun.Run(fx, () =>
             {
                 var game = GameRun.Menu(fx);
-                Player.Save = SaveFile.Load<SaveData>(GameRun.SavePath);
                 game.Tap(TestGame.Button(TestGame.Screen<MainMenuScreen>(), TestGame.Text("menus", "options")));
                 Assert.Null(TestGame.Screen<MainMenuScreen>());
                 Assert.NotNull(TestGame.Screen<OptionsScreen>());

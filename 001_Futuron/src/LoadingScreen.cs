@@ -192,7 +192,7 @@ namespace Futuron
                 hqImage.Tag = hqImageName;
                 Core.Instance.ResourceManager.RegisterResource("hq", hqImage.BackgroundTexture);
 
-                toAdd.Add(hqImage);
+                lock (toAdd) toAdd.Add(hqImage);
             }
 
             // Update starts the target screen load once this flag is set, but the constructor
@@ -308,14 +308,17 @@ namespace Futuron
             }
 
             // Pages are added here, on the frame update, and not from the worker thread that
-            // created them.
-            for (int i = 0; i < toAdd.Count; i++)
+            // created them; the list is shared with that thread, so both take its lock.
+            lock (toAdd)
             {
-                var hq = toAdd[i];
-                scroll.AddNewItem(hq);
-            }
+                for (int i = 0; i < toAdd.Count; i++)
+                {
+                    var hq = toAdd[i];
+                    scroll.AddNewItem(hq);
+                }
 
-            toAdd.Clear();
+                toAdd.Clear();
+            }
 
             base.ModifyControls();
         }
