@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.IO.IsolatedStorage;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using Futuron;
 using Futuron.Quest;
@@ -228,10 +227,10 @@ namespace Tests
         /// </summary>
         private void Program(Func<SaveData> file, Action<Core> body)
         {
-            // A run's end closes what it left open, as the end of the process does (the last
-            // run's loader leaves the unpacked town open, locked for the install check).
             fx.WithCore(core =>
             {
+                // A run's end closes what it left open, as the end of the process does (the last
+                // run's loader leaves the unpacked town open, locked for the install check).
                 EngineFixture.CollectGarbage();
                 UIControl.SetStaticFontPlace<SpriteFont>("fonts\\nFont18");
                 core.LanguageManager.DefaultCulture = "pt-br";
