@@ -50,7 +50,11 @@ namespace Tests
                 {
                     try { action(); }
                     catch (Exception e) { error = e; }
-                    finally { done.Set(); }
+                    finally
+                    {
+                        System.Windows.MessageBox.SetAnswerForTest(null);
+                        done.Set();
+                    }
                 });
                 done.Wait();
             }

@@ -144,7 +144,7 @@ namespace Tests
         }
 
         [Fact]
-        public void CreditsListTheCreditLinesAndATappedLinkAsksThenOpensTheBrowser()
+        public void CreditsListTheCreditLinesAndATappedLinkAsksThenOpensTheBrowserOnlyOnOK()
         {
             GameRun.Run(fx, () =>
             {
@@ -169,8 +169,13 @@ namespace Tests
                 game.Step();
                 game.Step();
                 Assert.InRange(link.Bounds.Center.Y, 0, 480);
+                // Declined, the question opens nothing; accepted, the browser.
+                System.Windows.MessageBox.SetAnswerForTest(System.Windows.MessageBoxResult.Cancel);
                 string printed = Printed(() => game.Tap(link));
-                Assert.Contains("[MessageBox] : " + TestGame.Text("credits", "opensite") + " (OKCancel) -> OK", printed);
+                Assert.Contains("[MessageBox] : " + TestGame.Text("credits", "opensite") + " (OKCancel) -> Cancel", printed);
+                Assert.DoesNotContain("[WebBrowserTask]", printed);
+                System.Windows.MessageBox.SetAnswerForTest(System.Windows.MessageBoxResult.OK);
+                printed = Printed(() => game.Tap(link));
                 Assert.Contains("[WebBrowserTask] open http://game.example/", printed);
                 Assert.True(printed.IndexOf("[MessageBox]") < printed.IndexOf("[WebBrowserTask]"));
 

@@ -203,6 +203,7 @@ namespace Tests
                     Assert.True(scene.Enabled && scene.Visible);
 
                     // Back, then Back from the menu (confirmed) returns to the main menu.
+                    System.Windows.MessageBox.SetAnswerForTest(System.Windows.MessageBoxResult.OK);
                     Back(core);
                     Assert.True(menu.Visible);
                     Back(core);
