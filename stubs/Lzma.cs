@@ -1,6 +1,7 @@
 // Stand-in for the LZMA SDK's coder classes (SevenZip.CoderPropID and
 // SevenZip.Compression.LZMA.Encoder/Decoder), of which the repo holds only four interface files.
-// The work is handed on to NuGet's SharpCompress.
+// The work is handed on to NuGet's SharpCompress. Encoder.Code reports no progress: the
+// ICodeProgress that CompressionManager passes is not called.
 using System;
 using System.IO;
 using SharpCompress.Compressors.LZMA;
@@ -9,20 +10,13 @@ namespace SevenZip
 {
     public enum CoderPropID
     {
-        DefaultProp = 0,
         DictionarySize,
-        UsedMemorySize,
-        Order,
-        BlockSize,
         PosStateBits,
         LitContextBits,
         LitPosBits,
         NumFastBytes,
         MatchFinder,
-        MatchFinderCycles,
-        NumPasses,
         Algorithm,
-        NumThreads,
         EndMarker
     }
 }
