@@ -46,7 +46,7 @@ namespace Tests
         [Fact]
         public void OnDemandTexturesReadTheLevelThatFitsAndResize()
         {
-            string folder = Path.Combine(AppContext.BaseDirectory, "Content", "h7ntex");
+            string folder = Path.Combine(AppContext.BaseDirectory, "Content", "ondemandtextures");
             Directory.CreateDirectory(folder);
             try
             {
@@ -64,12 +64,12 @@ namespace Tests
                 }
                 fx.WithCore(core =>
                 {
-                    var texture = core.ContentManager.LoadTexture("H7NTEX\\pattern", 2);
+                    var texture = core.ContentManager.LoadTexture("ONDEMANDTEXTURES\\pattern", 2);
                     Assert.Equal(2, texture.Texture.Width);
                     var pixels = new Color[4];
                     texture.Texture.GetData(pixels);
                     Assert.Equal(Color.Blue, pixels[0]);
-                    Assert.Same(texture, core.ContentManager.LoadTexture("h7ntex/PATTERN", 2));
+                    Assert.Same(texture, core.ContentManager.LoadTexture("ondemandtextures/PATTERN", 2));
 
                     var small = texture.Texture;
                     texture.Resize(4);
@@ -77,7 +77,7 @@ namespace Tests
                     Assert.Equal(4, texture.Texture.Width);
                     texture.Resize(1);
                     Assert.Equal(2, texture.Texture.Width);
-                    Assert.Equal(4, core.ContentManager.Load<Texture2D>("h7ntex/pattern.ntex").Width);
+                    Assert.Equal(4, core.ContentManager.Load<Texture2D>("ondemandtextures/pattern.ntex").Width);
                     texture.Dispose();
                     Assert.True(texture.IsDisposed);
                 });

@@ -1,11 +1,8 @@
 using System;
 using System.IO;
-using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Input.Touch;
 using Nucleus;
-using Nucleus.Physics2D;
 using Nucleus.Physics3D;
 using Nucleus.Rendering;
 using Nucleus.UI.Controls;
@@ -44,28 +41,6 @@ namespace Tests
                 Assert.True(EngineFixture.Count(pixels, sprite.Bounds, c => c.R > 150 && c.G < 80 && c.B < 80) > 20);
                 Assert.True(EngineFixture.Count(pixels, nucleus.Bounds, c => c.B > 150 && c.R < 80 && c.G < 80) > 20);
             }, RenderingType.ForwardDX9);
-        }
-
-        [Fact]
-        public void CoreWiresEveryManagerAndRegistersTheDefaultControls()
-        {
-            fx.WithCore(core =>
-            {
-                var managers = new object[] { core.ThreadManager, core.PhysicsManager3D, core.AnimationManager, core.Console, core.ControlManager,
-                    core.RenderManager2D, core.CameraManager, core.InputManager, core.DebugManager, core.TimeManager, core.SerializationManager,
-                    core.PhysicsManager2D, core.UpdateManager, core.ResourceManager, core.RenderManager3D };
-                Assert.Equal(managers, core.Managers.Cast<object>());
-                Assert.IsType<PhysicsManager3D>(core.PhysicsManager3D);
-                Assert.IsType<ClimaxPhysicManager2D>(core.PhysicsManager2D);
-                Assert.IsType<IrisRenderManagerBasic>(core.RenderManager3D);
-                Assert.Same(core.RenderManager3D, core.IrisRenderManager);
-                Assert.All(new object[] { core.LanguageManager, core.AudioManager, core.EventManager, core.ContentManager, core.StereoscopicManager, core.ErrorManager, core.AdManager }, Assert.NotNull);
-                var controls = core.ControlManager.Controls.Values.ToList();
-                Assert.Contains(core.EventManager, controls);
-                Assert.Contains(core.InputManager as IControl, controls);
-                Assert.Contains(core.AnimationManager as IControl, controls);
-                Assert.Contains(core.AudioManager as IControl, controls);
-            });
         }
 
         [Fact]

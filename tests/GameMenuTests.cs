@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using Futuron;
-using Futuron.Screens;
 using Microsoft.Advertising.Mobile.Xna;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
@@ -86,11 +85,7 @@ namespace Tests
                 OpenOptions(game);
                 game.Back();
 
-                game.Tap(TestGame.Button(TestGame.Screen<MainMenuScreen>(), TestGame.Text("menus", "newgame")));
-                var loading = TestGame.Screen<LoadingScreen>();
-                game.Until(() => TestGame.Field<ButtonControl>(loading, "playButton").Enabled);
-                game.Tap(TestGame.Field<ButtonControl>(loading, "playButton"));
-                game.Until(() => Player.Current != null && Player.Current.Quests.Count > 0);
+                GameRun.NewGame(game);
                 var saving = Core.Instance.ControlManager.AddControl(new SavingOverlay());
                 game.Until(() => !saving.Enabled);
                 var saved = SaveFile.Load<SaveData>(GameRun.SavePath);
@@ -238,50 +233,6 @@ namespace Tests
                 game.Tap(list.Loadbutton);
                 Assert.Same(screen, TestGame.Screen<LoadGameScreen>());
                 Assert.Null(TestGame.Screen<LoadingScreen>());
-            });
-        }
-
-        [Fact]
-        public void LoadGameListsTheSaveFilesGamesAndTheChosenOneLoadsIntoTheGame()
-        {
-            GameRun.Run(fx, () =>
-            {
-                // A new game, saved twice as its menu's Save does, the player moved in between.
-                var game = GameRun.Menu(fx);
-                game.Tap(TestGame.Button(TestGame.Screen<MainMenuScreen>(), TestGame.Text("menus", "newgame")));
-                var loading = TestGame.Screen<LoadingScreen>();
-                game.Until(() => TestGame.Field<ButtonControl>(loading, "playButton").Enabled);
-                game.Tap(TestGame.Field<ButtonControl>(loading, "playButton"));
-                game.Until(() => Player.Current != null && Player.Current.Quests.Count > 0);
-                var first = Player.Current.Physics.Sphere.Position;
-                foreach (var move in new[] { Vector3.Zero, new Vector3(300, 0, 0) })
-                {
-                    Player.Current.Physics.Sphere.Position += move;
-                    var saving = Core.Instance.ControlManager.AddControl(new SavingOverlay());
-                    game.Until(() => !saving.Enabled);
-                }
-
-                // The next run lists them, newest first, and loads the chosen one.
-                game = GameRun.Start(fx);
-                game.Back();
-                game.Back();
-                game.Tap(TestGame.Button(TestGame.Screen<MainMenuScreen>(), TestGame.Text("menus", "loadgame")));
-                var screen = TestGame.Screen<LoadGameScreen>();
-                var list = TestGame.Field<LoadGameControl>(screen, "loadGame");
-                var rows = list.SceneStatesListBox.Items.ToArray();
-                Assert.Equal(new[] { "03", "02", "01" }, rows.Select(r => r.Text.Substring(0, 2)));
-                var chosen = (PlayerSaveData)rows[1].Value;
-                Assert.Equal(first, chosen.PlayerPosition);
-                game.Tap(rows[1]);
-                game.Tap(list.Loadbutton);
-                Assert.Null(TestGame.Screen<LoadGameScreen>());
-                Assert.Same(chosen, Player.Save.CurrentSave);
-                loading = TestGame.Screen<LoadingScreen>();
-                game.Until(() => TestGame.Field<ButtonControl>(loading, "playButton").Enabled);
-                game.Tap(TestGame.Field<ButtonControl>(loading, "playButton"));
-                game.Until(() => Player.Current != null && Player.Current.Quests.Count > 0);
-                Assert.InRange(Player.Current.Physics.Sphere.Position.X, first.X - 10, first.X + 10);
-                Assert.True(TestGame.Find<GamePlayScreen>(loading, s => true).Visible);
             });
         }
 

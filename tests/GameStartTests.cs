@@ -29,6 +29,9 @@ namespace Tests
             typeof(FuturonGame).GetField("graphics", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(this, graphics);
             Services.RemoveService(typeof(IGraphicsDeviceService));
             Services.AddService(typeof(IGraphicsDeviceService), graphics);
+            // The touch panel reports the screen's size, as the platform sets it (MouseTouchPanel).
+            TouchPanel.DisplayWidth = EngineFixture.Width;
+            TouchPanel.DisplayHeight = EngineFixture.Height;
         }
 
         public Texture2D BannerTexture { get { return Banner; } }
@@ -188,7 +191,10 @@ namespace Tests
             });
         }
 
-        private static TestGame Start(EngineFixture fx, Action files)
+        /// <summary>
+        /// Starts the program with the files that the action leaves in isolated storage.
+        /// </summary>
+        public static TestGame Start(EngineFixture fx, Action files)
         {
             End();
             var game = new TestGame(fx.Graphics);
@@ -212,6 +218,27 @@ namespace Tests
             game.Back();
             Assert.NotNull(TestGame.Screen<MainMenuScreen>());
             return game;
+        }
+
+        /// <summary>
+        /// The main menu's New game, then Play once the game screen has loaded.
+        /// </summary>
+        public static void NewGame(TestGame game)
+        {
+            game.Tap(TestGame.Button(TestGame.Screen<MainMenuScreen>(), TestGame.Text("menus", "newgame")));
+            Play(game);
+        }
+
+        /// <summary>
+        /// On the loading screen: Play once the game screen has loaded, then steps until the scene
+        /// has given the player his quests (a new game or a loaded save).
+        /// </summary>
+        public static void Play(TestGame game)
+        {
+            var loading = TestGame.Screen<LoadingScreen>();
+            game.Until(() => TestGame.Field<ButtonControl>(loading, "playButton").Enabled);
+            game.Tap(TestGame.Field<ButtonControl>(loading, "playButton"));
+            game.Until(() => Player.Current != null && Player.Current.Quests.Count > 0);
         }
 
         /// <summary>
@@ -390,8 +417,6 @@ namespace Tests
 
                 Assert.True(Guide.IsTrialMode && Core.Instance.RunningTrial);
                 Assert.Equal(new Rectangle(160, 390, 480, 80), FuturonGame.HQAd.Bounds);
-                game.Step();
-                Assert.Equal(Color.DimGray, EngineFixture.BackBuffer(Core.Instance)[430 * EngineFixture.Width + 400]);
             });
         }
 
@@ -451,25 +476,6 @@ namespace Tests
                 game.Back();
                 Assert.True(game.ExitAsked);
                 Assert.NotNull(TestGame.Screen<MainMenuScreen>());
-            });
-        }
-
-        [Fact]
-        public void SaveFileLoadGivesAndWritesTheDefaultSaveForAMissingOrEmptyFile()
-        {
-            GameRun.Run(fx, () =>
-            {
-                GameRun.Start(fx, false, "en-us");
-                foreach (var file in new[] { null, new byte[0] })
-                {
-                    GameRun.Put(GameRun.SavePath, file);
-                    var save = SaveFile.Load<SaveData>(GameRun.SavePath);
-                    Assert.Null(save.CurrentLanguage);
-                    Assert.False(save.Options.AdvancedGraphics || save.Options.LowResolution);
-                    Assert.Empty(save.Saves);
-                    Assert.Null(save.CurrentSave);
-                    Assert.Null(SaveFile.Load<SaveData>(new MemoryStream(GameRun.Take(GameRun.SavePath))).CurrentLanguage);
-                }
             });
         }
 

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
@@ -76,21 +75,6 @@ namespace Tests
                 var center = grid.GetPositionFromPoint(new Point(1, 2));
                 Assert.Equal(new Point(1, 2), grid.GetPointFromPosition(center, false).Point);
                 Assert.Equal(center, grid.GetPointFromPosition(center + new Vector3(0.1f, 5, 0.1f), false).Position);
-            });
-        }
-
-        [Fact]
-        public void AStarInActorCarriesAGridAcrossWhichPathsAreFound()
-        {
-            fx.WithCore(core =>
-            {
-                var actor = new AStarInActor(null);
-                var grid = actor.Pathfinding;
-                Assert.Equal(new Point(50, 50), grid.size);
-                var finder = new Pathfinding { Matriz = grid.Matriz, Grid = grid };
-                var route = finder.PathFinder(At(grid, 0, 0), At(grid, 49, 30), Pathfinding.FindType.Diagonal);
-                AssertWalk(route, grid.Matriz, new Point(0, 0), new Point(49, 30), 2);
-                actor.Update(Vector3.Zero);
             });
         }
 

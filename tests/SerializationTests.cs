@@ -109,7 +109,7 @@ namespace Tests
         {
             fx.WithCore(core =>
             {
-                const string path = "h7tests/profile.sav";
+                const string path = "savefiletests/profile.sav";
                 using (var iso = IsolatedStorageFile.GetUserStoreForApplication())
                 {
                     if (iso.FileExists(path)) iso.DeleteFile(path);
@@ -127,7 +127,7 @@ namespace Tests
                     iso.CreateFile(path).Dispose();
                     Assert.Equal(1, SaveFile.Load<Profile>(path).Level);
                     iso.DeleteFile(path);
-                    iso.DeleteDirectory("h7tests");
+                    iso.DeleteDirectory("savefiletests");
                 }
             });
         }
