@@ -152,6 +152,23 @@ namespace Tests
         }
 
         /// <summary>
+        /// A finger pressed on the screen and moved, held there (the thumbsticks' drag).
+        /// </summary>
+        public static void Stick(Vector2 from, Vector2 to)
+        {
+            Touch(TouchLocationState.Pressed, from);
+            Touch(TouchLocationState.Moved, to);
+        }
+
+        /// <summary>
+        /// The distance between two places on the ground (x and z).
+        /// </summary>
+        public static float Flat(Vector3 a, Vector3 b)
+        {
+            return Vector2.Distance(new Vector2(a.X, a.Z), new Vector2(b.X, b.Z));
+        }
+
+        /// <summary>
         /// Feeds MonoGame's keyboard as the platform does: the keys held down from now on.
         /// </summary>
         public static void SetKeys(params Keys[] keys)

@@ -86,17 +86,6 @@ namespace Tests
             return loading;
         }
 
-        private static void Stick(Vector2 from, Vector2 to)
-        {
-            EngineFixture.Touch(TouchLocationState.Pressed, from);
-            EngineFixture.Touch(TouchLocationState.Moved, to);
-        }
-
-        private static float Flat(Vector3 a, Vector3 b)
-        {
-            return Vector2.Distance(new Vector2(a.X, a.Z), new Vector2(b.X, b.Z));
-        }
-
         [Fact]
         public void NewGameReachesTheTownWhereOttoWalksByTheStickToAWallTheCameraAndJulianeFollowAndTheMenuPausesAndLeaves()
         {
@@ -155,11 +144,11 @@ namespace Tests
                     // Juliane follows Otto: she came from 800 away in x and z to her stopping distance.
                     var juliane = personages.Single(p => p.Character.ID == "Juliane");
                     Assert.Same(player.Character, juliane.AIManager.CharacterTarget);
-                    Assert.InRange(Flat(juliane.Character.Position, player.Character.Position), 100, 360);
+                    Assert.InRange(EngineFixture.Flat(juliane.Character.Position, player.Character.Position), 100, 360);
 
                     // Stick up: Otto walks away from the camera (-z) until the south wall stops him.
                     var start = player.Physics.Sphere.Position;
-                    Stick(new Vector2(200, 300), new Vector2(200, 240));
+                    EngineFixture.Stick(new Vector2(200, 300), new Vector2(200, 240));
                     Frames(core, 150);
                     var stopped = player.Physics.Sphere.Position;
                     Frames(core, 20);
@@ -169,13 +158,13 @@ namespace Tests
                     var camera = player.Camera;
                     Assert.InRange(camera.Position.Z - player.Character.Position.Z, 350, 410);
                     Assert.InRange(camera.Position.X - player.Character.Position.X, -1, 1);
-                    Assert.InRange(Flat(juliane.Character.Position, player.Character.Position), 100, 360);
+                    Assert.InRange(EngineFixture.Flat(juliane.Character.Position, player.Character.Position), 100, 360);
                     EngineFixture.Touch(TouchLocationState.Released, new Vector2(200, 240));
                     Frames(core, 2);
 
                     // Stick down: toward the camera (+z) to the north wall; the camera's usual
                     // place (400 behind) is beyond that wall, so it stays on Otto's side of it.
-                    Stick(new Vector2(200, 300), new Vector2(200, 360));
+                    EngineFixture.Stick(new Vector2(200, 300), new Vector2(200, 360));
                     Frames(core, 150);
                     Assert.InRange(player.Physics.Sphere.Position.Z, 11400 - 70, 11400 - 50);
                     Assert.InRange(camera.Position.Z, player.Character.Position.Z, 11400);
@@ -185,7 +174,7 @@ namespace Tests
 
                     // Back opens the menu and pauses the scene: Otto no longer walks.
                     var walking = player.Physics.Sphere.Position;
-                    Stick(new Vector2(40, 200), new Vector2(40, 140));
+                    EngineFixture.Stick(new Vector2(40, 200), new Vector2(40, 140));
                     Frames(core, 10);
                     Assert.True(Vector3.Distance(walking, player.Physics.Sphere.Position) > 100);
                     Back(core);
@@ -328,13 +317,13 @@ namespace Tests
                     Steps(core, 1);
                     Assert.Same(otto, juliane.AIManager.CharacterTarget);
                     // Farther than MaxDistance: half of it behind the target, on her side.
-                    Assert.InRange(Flat(sphere.Position, otto.Position), 340, 370);
+                    Assert.InRange(EngineFixture.Flat(sphere.Position, otto.Position), 340, 370);
                     Assert.True(sphere.Position.X > otto.Position.X && sphere.Position.Z > otto.Position.Z);
 
                     // Then she runs up to her stopping distance and stays there.
                     Steps(core, 48);
                     Assert.Same(otto, juliane.AIManager.CharacterTarget);
-                    Assert.InRange(Flat(sphere.Position, otto.Position), 200, 345);
+                    Assert.InRange(EngineFixture.Flat(sphere.Position, otto.Position), 200, 345);
                     Assert.InRange(sphere.Position.Y, 45, 55);
                 }
                 finally

@@ -34,10 +34,10 @@ namespace Tests
                 // Sinais unfinished: on load it starts again and puts Otto back at its start.
                 var start = Player.Current.Physics.Sphere.Position;
                 Walk(game);
-                Assert.True(Flat(start, Player.Current.Physics.Sphere.Position) > 100);
+                Assert.True(EngineFixture.Flat(start, Player.Current.Physics.Sphere.Position) > 100);
                 Save(game);
                 Load(game);
-                Assert.True(Flat(start, Player.Current.Physics.Sphere.Position) < 1);
+                Assert.True(EngineFixture.Flat(start, Player.Current.Physics.Sphere.Position) < 1);
 
                 // Sinais done, as its fight leaves it, Despertar done, Desconfianca begun; the
                 // attributes raised; Otto walked away again.
@@ -54,7 +54,7 @@ namespace Tests
                 Walk(game);
                 Save(game);
                 var place = Player.Save.CurrentSave.PlayerPosition;
-                Assert.True(Flat(start, place) > 100);
+                Assert.True(EngineFixture.Flat(start, place) > 100);
 
                 // The in-game Load: the place, and the cages, as the save holds Despertar. Then the
                 // cages moved, saved.
@@ -134,7 +134,7 @@ namespace Tests
         private static void AssertRestored(Vector3 place)
         {
             var player = Player.Current;
-            Assert.True(Flat(place, player.Physics.Sphere.Position) < 1);
+            Assert.True(EngineFixture.Flat(place, player.Physics.Sphere.Position) < 1);
             Assert.Equal(3, player.Character.Attributes.Lvl);
             Assert.Equal(5, player.Character.Attributes.For);
             Assert.Equal(50, player.Character.Attributes.HP);
@@ -149,8 +149,7 @@ namespace Tests
         /// </summary>
         private static void Walk(TestGame game)
         {
-            EngineFixture.Touch(TouchLocationState.Pressed, new Vector2(200, 300));
-            EngineFixture.Touch(TouchLocationState.Moved, new Vector2(200, 240));
+            EngineFixture.Stick(new Vector2(200, 300), new Vector2(200, 240));
             for (int i = 0; i < 48; i++) game.Step();
             EngineFixture.Touch(TouchLocationState.Released, new Vector2(200, 240));
             for (int i = 0; i < 12; i++) game.Step();
@@ -181,11 +180,6 @@ namespace Tests
             game.Tap(list.Loadbutton);
             Assert.False(MenuControl.Current.Visible);
             for (int i = 0; i < 24; i++) game.Step();
-        }
-
-        private static float Flat(Vector3 a, Vector3 b)
-        {
-            return Vector2.Distance(new Vector2(a.X, a.Z), new Vector2(b.X, b.Z));
         }
 
         /// <summary>
