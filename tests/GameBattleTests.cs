@@ -467,8 +467,13 @@ namespace Tests
                 EngineFixture.Frame(core);
                 Func<ButtonControl> first = () => itemsScreen.GetControl<ScrollContainerControl>("ContentItems").Container.Controls.Values
                     .OfType<ButtonControl>().First(b => b.Tag is IItem);
+                // A chosen empty slot is no longer highlighted once an item is chosen.
+                var empty = itemsScreen.GetControl<ScrollContainerControl>("ContentItems").Container.Controls.Values
+                    .OfType<ButtonControl>().First(b => b.Tag == null);
+                Release(empty);
                 attributes.HP = 40;
                 Release(first());
+                Assert.False(empty.Selected);
                 Release(itemsScreen.GetControl<ButtonControl>("UseItemButton"));
                 Assert.Equal(70, attributes.HP);
                 Assert.Equal(2, player.Character.Items.Count(i => i.ItemType == ItemTypeEnum.Comum));

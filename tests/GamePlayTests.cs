@@ -132,6 +132,8 @@ namespace Tests
                     var personages = ids.Select(id => (Personage)scene.Controls[id]).ToList();
                     Assert.All(personages, p => Assert.Contains(p.AIManager.CharacterPhysics.Sphere, physics));
                     Assert.Contains(player.Physics.Sphere, physics);
+                    // One sphere a character: none left behind where a character was made.
+                    Assert.Equal(personages.Count + 1, physics.OfType<CollisionSphere>().Count());
                     // Every standing character rests on the ground under it.
                     Assert.All(personages.Where(p => p.Character.ID != "Juliane"), p =>
                     {
@@ -158,6 +160,7 @@ namespace Tests
                     var camera = player.Camera;
                     Assert.InRange(camera.Position.Z - player.Character.Position.Z, 350, 410);
                     Assert.InRange(camera.Position.X - player.Character.Position.X, -1, 1);
+                    Assert.InRange(camera.Position.Y - player.Character.Position.Y, player.Character.Height - 1, player.Character.Height + 1);
                     Assert.InRange(EngineFixture.Flat(juliane.Character.Position, player.Character.Position), 100, 360);
                     EngineFixture.Touch(TouchLocationState.Released, new Vector2(200, 240));
                     Frames(core, 2);

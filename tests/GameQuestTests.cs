@@ -185,6 +185,8 @@ namespace Tests
                 Touch(core, new Vector3(-8629, 900, 10474), new Vector3(-8629, 800, 10474));
                 Assert.Equal("ana.fala3", Talk(core));
                 Assert.Equal(3, All(CharacterActorEnum.Ebano).Length);
+                // One sphere a character, the player's and the scene's, the Ebanos' too.
+                Assert.Equal(SceneBase.Current.Controls.Values.OfType<Personage>().Count() + 1, core.PhysicsManager3D.ObjectManager.Objects.Values.OfType<CollisionSphere>().Count());
                 foreach (var ebano in All(CharacterActorEnum.Ebano)) ebano.Character.IsDead = true;
                 Frames(core, 2);
                 Assert.Equal("ana.fala4", Talk(core));
@@ -320,9 +322,22 @@ namespace Tests
             WithNewGame(core =>
             {
                 StoryUpTo(core, "Sinais", "Desconfianca", "Cerco", "Despertar", "Liberdade");
-                Player.Current.Quests.Add("Matriarca", QuestManager.Singleton.Quests["Matriarca"]);
                 Start("BrigaDeGigantes");
+                Player.Current.Quests.Add("Matriarca", QuestManager.Singleton.Quests["Matriarca"]);
                 var brawl = Quest("BrigaDeGigantes");
+
+                // The quests screen selects the active quest, though an inactive one follows it,
+                // and shows its steps, title and description.
+                EngineFixture.SetKeys(Keys.Escape);
+                Frames(core, 2);
+                EngineFixture.SetKeys();
+                EngineFixture.Tap(core, new Vector2(350, 60));
+                var quests = MenuControl.Current["QuestScreen"];
+                Assert.Same(brawl, ((ListBoxControl)quests["QuestList"]).SelectedItem?.Value);
+                Assert.Equal(brawl.Actions.Count, ((ListBoxControl)quests["ActionList"]).Items.Count());
+                Assert.Equal((brawl.QuestName, brawl.Description), (((LabelControl)quests["TitleTextControl"]).Text, ((TextControl)quests["DescriptionTextControl"]).Text));
+                EngineFixture.Tap(core, new Vector2(710, 60));
+                EngineFixture.Tap(core, new Vector2(268, 332));
 
                 // A tap on the mech puts the player in it.
                 Scene("Mecha").Character.Click(true);
@@ -364,6 +379,9 @@ namespace Tests
                 Assert.True(Quest("Lar").Conclued);
                 Frames(core, 24, 0.5);
                 Assert.Equal("Otto", Player.Current.Character.ID);
+                // The others stand on a round ring of 500 around him; Juliane follows her target.
+                Assert.All(SceneBase.Current.Controls.Values.OfType<Personage>().Where(p => p.Character.ID != "Juliane"),
+                    p => Assert.InRange(EngineFixture.Flat(p.AIManager.CharacterPhysics.Sphere.Position, Player.Current.Character.Position), 490, 510));
                 Assert.Equal("deise.dialogoFinal mecanic.dialogoFinal matriarca.dialogoFinal", Talk(core));
                 Assert.True(Quest("Matriarca").Conclued);
             });

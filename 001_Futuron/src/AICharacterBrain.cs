@@ -158,26 +158,16 @@ namespace Futuron
         }
 
         /// <summary>
-        /// The bounds parameter is ignored; the current track or character target is tested
-        /// instead.
+        /// Whether the bounds are inside the brain's current perspective.
         /// </summary>
         public bool IsVisible(BoundingSphere bounds)
         {
             switch (this.PerspectiveType)
             {
                 case AIPerspectiveEnum.Global:
-                    if (manager.IsTrackTarget)
-                    {
-                        var those = this.GlobalPerspective;
-                        return those.Intersects(manager.TrackTarget);
-                    }
-                    else
-                        return this.GlobalPerspective.Intersects(this.manager.CharacterTarget.Bounds);
+                    return this.GlobalPerspective.Intersects(bounds);
                 case AIPerspectiveEnum.Direction:
-                    if (manager.IsTrackTarget)
-                        return this.DirectionPerspective.Intersects(manager.TrackTarget);
-                    else
-                        return this.DirectionPerspective.Intersects(this.manager.CharacterTarget.Bounds);
+                    return this.DirectionPerspective.Intersects(bounds);
                 default:
                     return false;
             }

@@ -70,7 +70,7 @@ namespace Futuron
 
             if (item != null)
             {
-                base.RemoveControl(control);
+                base.RemoveControl(item);
             }
 
             return base.AddControl<T>(control);
@@ -109,15 +109,13 @@ namespace Futuron
             BoneNames.Remove(boneNames.Key);
 
         }
-        /// <summary>
-        /// BoneNames is left untouched here.
-        /// </summary>
         public void Clear()
         {
             this.Controls.Clear();
 
             Holders.Clear();
             HoldersByType.Clear();
+            BoneNames.Clear();
 
         }
         /// <summary>

@@ -392,7 +392,7 @@ namespace Futuron
                         BoundsRadius = 80,
                         CollisionRadius = 50,
                         MoveSpeed = 450,
-                        Rotation = new Vector3(0,-90f,0),
+                        Rotation = new Vector3(0,MathHelper.ToRadians(-90),0),
                         Position = new Vector3(-6746.405f, 428.7458f, 10563.7f)
                     };
                     break;
@@ -778,7 +778,7 @@ namespace Futuron
                         CollisionRadius = 50,
                         MoveSpeed = 450,
                         Position = new Vector3(-3354.521f, 322.5883f, 11084.26f),
-                        Rotation = new Vector3(0,180,0)
+                        Rotation = new Vector3(0,MathHelper.ToRadians(180),0)
                     };
                     break;
                 case CharacterActorEnum.Mide:

@@ -42,9 +42,6 @@ namespace Futuron
         public override void Update()
         {
             base.Update();
-            // This overwrites the constructor value every frame: 3 per second gives 1/3*1000 ≈ 333
-            // ms between puffs.
-            ParticlesPerSecond = 3;
             SecondPerParticle = 1.0f/ParticlesPerSecond * 1000;
             // Accumulates milliseconds and is reset to zero on emission, so leftover time is lost.
             timer += Core.Instance.GameTime.ElapsedGameTime.Milliseconds;

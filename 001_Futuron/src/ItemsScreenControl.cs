@@ -148,8 +148,8 @@ namespace Futuron
         /// </summary>
         public void UpdateItems()
         {
-            // Only buttons with an item are tracked here; ButtonClick uses this list to clear the
-            // old highlight.
+            // Every slot's button is tracked here; ButtonClick uses this list to clear the old
+            // highlight.
             buttons.Clear();
             contentItems.Clear();
             selectedButton = null;
@@ -177,10 +177,10 @@ namespace Futuron
                 else
                 {
                     // Empty slots can still be selected but carry no Tag, so Use and Discard
-                    // ignore them. They are not added to buttons, so ButtonClick never clears
-                    // their selection.
+                    // ignore them.
                     var icon = contentItems.AddNewItem(GetItemButton(null, null));
                     icon.OnRelease.Add(ButtonClick);
+                    buttons.Add(icon);
                 }
             }
         }

@@ -148,7 +148,7 @@ namespace Futuron
         {
             if (inside)
             {
-                Core.Instance.ContentManager.ModelReader.DeleteUncompressedFile(@"models\newseth\newseth.7z");
+                Core.Instance.ContentManager.ModelReader.DeleteUncompressedFile(@"models\newseth2013\newseth2013.7z");
             }
         }
 

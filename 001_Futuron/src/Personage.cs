@@ -39,7 +39,6 @@ namespace Futuron
         public Personage(Character actor)
         {
             this.Character = actor;
-            this.AIManager = new AICharacterManager(this.Character, this.Character.BoundsRadius);
 
             // Only the first Personage with a given ID registers itself, and only that one removes
             // the entry when disposed.
@@ -50,8 +49,6 @@ namespace Futuron
             }
 
             this.AddControl(this.Character);
-            // Replaces the AI manager made above with one using a distance of 200, so the
-            // bounds-radius one is discarded.
             this.AIManager = new AICharacterManager(this.Character, 200);
             this.bloodBar = this.AddControl(new BloodBar(this.Character));
             Point = new NavstarPoint(this.Character.CharacterType == CharacterTypeEnum.Enemy ? NavstarPointType.Enemy : NavstarPointType.Friendly, false);
@@ -74,8 +71,9 @@ namespace Futuron
         public Personage(CharacterActorEnum actor, CharacterTypeEnum type, Vector3 position, float frustumDistance) :
             this(actor)
         {
-            // The chained constructor has already built an AI manager for the old position, so a
-            // new one is made after the position and type are set.
+            // The chained constructor has already built an AI manager for the old position, so it
+            // is disposed and a new one is made after the position and type are set.
+            this.AIManager.Dispose();
             this.Character.Position = position;
             this.Character.CharacterType = type;
             this.AIManager = new AICharacterManager(this.Character, frustumDistance);
@@ -84,6 +82,7 @@ namespace Futuron
         public Personage(string id, CharacterActorEnum actor, CharacterTypeEnum type, Vector3 position, float frustumDistance) :
             this(CharacterManager.MakeCharacters(actor, id))
         {
+            this.AIManager.Dispose();
             this.Character.Position = position;
             this.Character.CharacterType = type;
             this.AIManager = new AICharacterManager(this.Character, frustumDistance);

@@ -134,11 +134,11 @@ namespace Futuron
         }
 
         /// <summary>
-        /// The width argument is ignored; every row is 110 by 18.
+        /// Every row is the given width by 18.
         /// </summary>
         public ListBoxItem GetBoxItem(string text, object value, int width)
         {
-            return new ListBoxItem((int)(110), 18)
+            return new ListBoxItem(width, 18)
                                 {
                                     ButtonTextureNamePress = "textures\\ui\\quest_select",
                                     Value = value,
@@ -172,8 +172,7 @@ namespace Futuron
                 else
                     newItem = questList.AddItem(GetBoxItem(quest.QuestName.BreakText((int)(questList.Width + 30), (NucleusFont)questList.Font), quest, (int)questList.Width));
                 
-                // selectedQuest is reset for each inactive quest, so it ends up non-null only when
-                // the last quest in the list is active.
+                // The active quest's row is the one selected.
                 if (quest.IsActive)
                 {
                     selectedQuest = newItem;
@@ -181,7 +180,6 @@ namespace Futuron
                 }
                 else
                 {
-                    selectedQuest = null;
                     newItem.Label.Color = Color.LightBlue;
                 }
                 // Finished quests are shown green regardless of whether they are active.

@@ -61,9 +61,6 @@ namespace Futuron
                 CameraFacing.Z = AnimationUtil.SmoothAnimate(CameraFacing.Z, (GetCameraDistance(FollowObject.DefaultDistanceFromPlayer)), 3f);
                 Vector3 cameraPosition = Vector3.Transform(CameraFacing, rotationMatrix);
                 Position = cameraPosition + FollowObject.Position;
-                // CameraFacing.Y is applied twice: once through the transform and once here, so
-                // the camera sits at twice Height above the character.
-                Position += (Vector3.UnitY * CameraFacing.Y);
                 Target = FollowObject.Position + Vector3.Up * FollowObject.Height;
                 View = Matrix.CreateLookAt(this.Position, this.Target, new Vector3(0, 1, 0));
             }
@@ -96,7 +93,7 @@ namespace Futuron
         public void GetDefaultStatus(out Vector3 pos, out Vector3 tar)
         {
             Matrix rotation = Matrix.CreateRotationY(rotationHandler);
-            pos = FollowObject.Position + Vector3.Transform(new Vector3(0, FollowObject.Height * 2, FollowObject.DefaultDistanceFromPlayer), rotation);
+            pos = FollowObject.Position + Vector3.Transform(new Vector3(0, FollowObject.Height, FollowObject.DefaultDistanceFromPlayer), rotation);
             tar = FollowObject.Position + Vector3.Up * FollowObject.Height;
         }
 

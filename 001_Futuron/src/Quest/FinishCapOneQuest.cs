@@ -29,9 +29,8 @@ namespace Futuron.Quest
 				{
 					var enemy = enemies.ElementAt(i);
 
-					// A ring of radius 500 around (1528, 9874). X steps 25 degrees per index and Z
-					// steps 45 degrees, so the ring is not round.
-					enemy.AIManager.CharacterPhysics.Sphere.Position = new Vector3(1528 + -500f * (float)System.Math.Cos(MathHelper.ToRadians(i * 25)), 280, 9874 + 500f * (float)System.Math.Sin(MathHelper.ToRadians(i * 45)));
+					// A ring of radius 500 around (1528, 9874), 25 degrees per index.
+					enemy.AIManager.CharacterPhysics.Sphere.Position = new Vector3(1528 + -500f * (float)System.Math.Cos(MathHelper.ToRadians(i * 25)), 280, 9874 + 500f * (float)System.Math.Sin(MathHelper.ToRadians(i * 25)));
 
 					if(enemy.Character.CharacterType == CharacterTypeEnum.Enemy || enemy.Character.CharacterActor == CharacterActorEnum.ReiCorvo)
 					{

@@ -374,6 +374,7 @@ namespace Solbetro
 						// deltas.
 						var btt = contentItems.AddNewItem<ButtonControl>(GetItemButton(null, null, 0, 0));
 						btt.OnRelease.Add(ButtonClick);
+						buttons.Add(btt);
 					}
 				}
 			}
