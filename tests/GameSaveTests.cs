@@ -36,6 +36,26 @@ namespace Tests
                 Walk(game);
                 Assert.True(EngineFixture.Flat(start, Player.Current.Physics.Sphere.Position) > 100);
                 Save(game);
+
+                // The in-game menu: a press on Load moved off it does nothing; Load with no row
+                // chosen loads nothing and keeps the menu. Its Back and Resume close it.
+                game.Back();
+                var load = TestGame.Button(MenuControl.Current, TestGame.Text("optionsui", "carregar"));
+                EngineFixture.Touch(TouchLocationState.Pressed, load.Bounds.Center.ToVector2());
+                game.Step();
+                game.Step();
+                EngineFixture.Touch(TouchLocationState.Moved, new Vector2(400, 470));
+                game.Step();
+                EngineFixture.Touch(TouchLocationState.Released, new Vector2(400, 470));
+                game.Step();
+                game.Step();
+                Assert.False(MenuControl.Current.LoadGameScreen.Visible);
+                game.Tap(load);
+                var saves = MenuControl.Current.LoadGameScreen.LoadGame;
+                game.Tap(saves.Loadbutton);
+                Assert.Equal((true, true), (MenuControl.Current.Visible, MenuControl.Current.LoadGameScreen.Visible));
+                game.Tap(saves.Backbutton);
+                game.Tap(TestGame.Button(MenuControl.Current, TestGame.Text("optionsui", "resume")));
                 Load(game);
                 Assert.True(EngineFixture.Flat(start, Player.Current.Physics.Sphere.Position) < 1);
 
@@ -53,6 +73,8 @@ namespace Tests
                 QuestHelper.StartQuest(QuestManager.Singleton.Quests["Desconfianca"]);
                 Walk(game);
                 Save(game);
+                // Saved after a load, Otto is not his own companion.
+                Assert.Null(Player.Save.CurrentSave.TagPlayerAttributes);
                 var place = Player.Save.CurrentSave.PlayerPosition;
                 Assert.True(EngineFixture.Flat(start, place) > 100);
 
@@ -107,7 +129,7 @@ namespace Tests
         }
 
         [Fact]
-        public void ASaveOfLevelZeroOrLessRestoresOnlyTheCharacterAndPosition()
+        public void ASaveRestoresItsCompanionButOneOfLevelZeroOrLessOnlyTheCharacterAndPosition()
         {
             GameRun.Run(fx, () =>
             {
@@ -122,8 +144,21 @@ namespace Tests
                 Assert.Equal(new Vector3(-17000, 3492, 9900), Player.Current.Physics.Sphere.Position);
                 Assert.Equal(1, Player.Current.Character.Attributes.For);
                 Assert.Empty(Player.Current.Quests);
-                Assert.Null(Player.Current.Tag);
+                Assert.Null(Player.Current.Character.Tag);
                 Assert.NotEqual(new Vector3(1, 2, 3), ((Personage)SceneBase.Current.Controls["Ana"]).AIManager.CharacterPhysics.Sphere.Position);
+
+                // Saved in the Mecha, a level of 1: Otto, with the saved attributes, is the
+                // companion the Mecha's Tag holds, the one the chapter's end swaps back to.
+                save = Saved(1, new Vector3(-17000, 3492, 9900));
+                save.ID = "Mecha";
+                save.CharacterActor = CharacterActorEnum.Mecha;
+                save.TagCharacterActor = CharacterActorEnum.Otto;
+                save.TagPlayerAttributes = new SavePlayerAttributesData { Lvl = 5 };
+                Player.Save.CurrentSave = save;
+                Player.Save.LoadSave();
+                Assert.Equal("Mecha", Player.Current.Character.ID);
+                var otto = (Character)Player.Current.Character.Tag;
+                Assert.Equal((CharacterActorEnum.Otto, 5f), (otto.CharacterActor, otto.Attributes.Lvl));
             });
         }
 

@@ -91,7 +91,7 @@ namespace Futuron
         private void LoadButton_OnRelease(UICollisionZone2D zone, bool inside)
         {
             // Nothing happens unless a saved state is selected in the list.
-            if (loadGame.SceneStatesListBox.SelectedItem != null)
+            if (inside && loadGame.SceneStatesListBox.SelectedItem != null)
             {
                 // Must be assigned before OnEndReset, which does nothing while gameplay is null.
                 gameplay = new MenuEntry("GamePlay", "", typeof(GamePlayScreen), true);

@@ -39,14 +39,13 @@ namespace Futuron
             loadGame.Left = 55;
             loadGame.Top =80;
 
-            // The parent menu is hidden before the selection check, so pressing Load with nothing
-            // selected still hides the menu without loading a save.
+            // The parent menu is hidden only when a selected save is loaded.
             loadGame.Loadbutton.OnRelease.Add((button) =>
             {
                 var m = (base.ParentControl as MenuControl);
-                m.Visible = false;
                 if (loadGame.SceneStatesListBox.SelectedItem != null)
                 {
+                    m.Visible = false;
                     Player.Save.CurrentSave = (PlayerSaveData)loadGame.SceneStatesListBox.SelectedItem.Value;
                     Player.Save.LoadSave();
                 }

@@ -57,12 +57,10 @@ namespace Futuron
             SceneBase.Current.EndGame();
         }
 
-        /// <summary>
-        /// Unlike the other handlers, this one does not check the inside flag, so any release opens
-        /// the load screen.
-        /// </summary>
         private void loadButton_OnRelease(UICollisionZone2D zone, bool inside)
         {
+            if (inside)
+            {
                 // Assumes the parent is a MenuControl; the cast yields null otherwise and the next
                 // line would throw.
                 MenuControl control = this.ParentControl as MenuControl;
@@ -70,6 +68,7 @@ namespace Futuron
                 control.LoadGameScreen.LoadGame.Refresh();
                 // Hides this panel so the load screen takes over input.
                 this.Enabled = this.Visible = false;
+            }
         }
         private void SaveButton_OnRelease(UICollisionZone2D zone, bool inside)
         {
@@ -88,7 +87,7 @@ namespace Futuron
         private void GamePlaySelected(UICollisionZone2D zone, bool inside)
         {
                 // Resuming hides the whole parent menu rather than this panel alone.
-                if (ParentControl != null)
+                if (inside && ParentControl != null)
                 {
                     ParentControl.Visible = false;
                 }

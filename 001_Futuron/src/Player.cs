@@ -88,8 +88,8 @@ namespace Futuron
         }
 
         /// <summary>
-        /// Swaps the controlled character: takes it out of the scene, keeps the previous one in
-        /// Tag, and moves the physics sphere to it.
+        /// Swaps the controlled character: takes it out of the scene, keeps the previous one (if
+        /// another) in Tag, and moves the physics sphere to it.
         /// </summary>
         public static void Change(Character character)
         {
@@ -99,7 +99,8 @@ namespace Futuron
                 {
                     SceneBase.Current.Controls.Remove(character.ID);
                 }
-                character.Tag = Player.Current.Character;
+                if (character != Player.Current.Character)
+                    character.Tag = Player.Current.Character;
                 Player.Current.RemoveControl(Player.Current.Character);
                 Player.Current.AddControl<Character>(character);
 

@@ -81,7 +81,7 @@ namespace Futuron
                         Character tagChar = CharacterManager.MakeCharacters(this.CurrentSave.TagCharacterActor);
                         tagChar.Attributes.CopyProperties(CurrentSave.TagPlayerAttributes);
 
-                        Player.Current.Tag = tagChar;
+                        Player.Current.Character.Tag = tagChar;
                     }
 
                     if (this.CurrentSave.SceneData.SceneObjects != null)
