@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.IO;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
@@ -41,17 +43,6 @@ namespace Tests
                 Assert.True(EngineFixture.Count(pixels, sprite.Bounds, c => c.R > 150 && c.G < 80 && c.B < 80) > 20);
                 Assert.True(EngineFixture.Count(pixels, nucleus.Bounds, c => c.B > 150 && c.R < 80 && c.G < 80) > 20);
             }, RenderingType.ForwardDX9);
-        }
-
-        [Fact]
-        public void SoftwareCoreHasNoRenderManager3DAndStillDraws()
-        {
-            fx.WithCore(core =>
-            {
-                Assert.Null(core.RenderManager3D);
-                Assert.DoesNotContain(null, core.Managers);
-                EngineFixture.Frame(core);
-            }, RenderingType.Software);
         }
 
         [Fact]
@@ -103,6 +94,62 @@ namespace Tests
                 var kept = core.ContentManager;
                 core.Reset(null, false, true);
                 Assert.Same(kept, core.ContentManager);
+            });
+        }
+
+        [Fact]
+        public void ConsoleKeepsOnlyItsLastMaxLines()
+        {
+            var console = new DefaultConsoleManager();
+            for (int i = 0; i < 10; i++) console.WriteLine("line " + i);
+            console.MaxLines = 3;
+            console.WriteLine("last");
+            Assert.Equal(new[] { "line 8", "line 9", "last" }, console.Lines);
+        }
+
+        [Fact]
+        public void DebugOverlayStacksItsLinesAndGraphsAndPlotsSamplesInTheirRange()
+        {
+            fx.WithCore(core =>
+            {
+                var debug = (DefaultDebugManager)core.DebugManager;
+                debug.DebugEnabled = true;
+                // Samples -10 once, then 10: the graphs' range becomes -10 to 10.
+                void Sample(DebugData data)
+                {
+                    debug.AddDebugData(data);
+                    EngineFixture.Frame(core);
+                    EngineFixture.Frame(core);
+                    data.Data = 10;
+                    for (int i = 0; i < 5; i++) EngineFixture.Frame(core);
+                }
+                // Where the next entry starts: each line moves it down by 1.2 times its height.
+                int Below(IEnumerable<string> lines)
+                {
+                    return 30 + lines.Sum(l => (int)(debug.DefaultFont.MeasureString(l).Y * 1.2f));
+                }
+                int White(Color[] pixels, int x, int y, int width, int height) => EngineFixture.Count(pixels, new Rectangle(x, y, width, height), c => c == Color.White);
+
+                var text = new DebugData(1, "text");
+                debug.AddDebugData(text);
+                Sample(new DebugData(-10, "graph", DebugDataVisualization.Graphic));
+                var pixels = EngineFixture.BackBuffer(core);
+                // The graph (300x200 at x 50) sits under the text line; its plot runs from 8% to 93%
+                // of its height, and its samples are 2 pixels apart from its left side.
+                int top = Below(debug.DebugInfos.Select(info => info()).Append(text.Title + ": " + FloatUtil.Format(text.Data, 2)));
+                Assert.Equal(0, White(pixels, 280, top + 10, 20, 5));
+                Assert.True(White(pixels, 286, top + 17, 8, 168) > 160);
+                Assert.True(White(pixels, 47, top + 100, 6, 1) > 0);
+                Assert.True(White(pixels, 53, top + 14, 6, 4) > 4);
+
+                debug.Reset();
+                Sample(new DebugData(-10, "bar", DebugDataVisualization.BarGraphic));
+                pixels = EngineFixture.BackBuffer(core);
+                // The bar (15 wide in a 50 wide box at x 50) rises from the lower line to the upper
+                // one at the top of the range.
+                top = Below(debug.DebugInfos.Select(info => info()));
+                Assert.Equal(0, White(pixels, 70, top + 10, 10, 5));
+                Assert.Equal(10 * 168, White(pixels, 70, top + 17, 10, 168));
             });
         }
 

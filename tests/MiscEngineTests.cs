@@ -78,6 +78,7 @@ namespace Tests
                 stereo.OnDrawLeftEye += () => core.GraphicsDevice.Clear(Color.Red);
                 stereo.OnDrawRightEye += () => core.GraphicsDevice.Clear(Color.Blue);
                 stereo.Initialize3D(StereoscopicType.SBSVertical);
+                stereo.DistanceBetweenEyes = 1;
                 Assert.Equal((new Vector2(400, 480), new Vector2(400, 0)), (stereo.RightEyeSize, stereo.RightEyePosition));
 
                 EngineFixture.Frame(core);
@@ -85,7 +86,7 @@ namespace Tests
                 var pixels = EngineFixture.BackBuffer(core);
                 Assert.Equal(400 * 480, EngineFixture.Count(pixels, new Rectangle(0, 0, 400, 480), c => c == Color.Red));
                 Assert.Equal(400 * 480, EngineFixture.Count(pixels, new Rectangle(400, 0, 400, 480), c => c == Color.Blue));
-                Assert.NotEqual(Matrix.CreateLookAt(camera.Position, camera.Target, camera.Up), camera.View);
+                Assert.Equal(1, Vector3.Distance(Matrix.Invert(camera.View).Translation, camera.Position), 3);
                 Assert.Equal(camera.View * camera.Projection, camera.Frustum.Matrix);
 
                 var screenshot = new Screenshot();

@@ -103,6 +103,8 @@ namespace Tests
                 Assert.Equal(200, mesh.Nodes.Count);
                 Assert.Single(mesh.Walls);
                 var finder = new NavMeshPathFinder(mesh, 1, 1, false, 1.5f);
+                var tooClose = new NavMeshPathFinder(mesh, 1, 1, false, 0.5f);
+                Assert.Single(core.ErrorManager.Errors[tooClose]);
                 Assert.NotNull(finder.GetStandingNode(new Vector3(3.2f, 1, 4.7f)));
                 Assert.Null(finder.GetStandingNode(new Vector3(30, 1, 4)));
 

@@ -61,13 +61,13 @@ namespace Tests
         }
 
         [Fact]
-        public void SoftwareIrisManagerDrawsSubmittedActorsOntoTheScreen()
+        public void SoftwareCoreDrawsItsVisibleActorsOntoTheScreen()
         {
             fx.WithCore(core =>
             {
-                var iris = new IrisRenderManagerSoftware();
+                var iris = Assert.IsType<IrisRenderManagerSoftware>(core.RenderManager3D);
                 var camera = new TargetCamera3D { Position = Eye, Target = Vector3.Zero };
-                camera.Draw();
+                core.ControlManager.AddControl(camera);
                 core.CameraManager.Camera3D = camera;
                 var mesh = new NucleusModelMeshData();
                 mesh.Elements.Add(new NucleusModelMeshElementData { Usage = VertexElementUsage.Position, Array = new[] { new Vector3(-3, -3, 0), new Vector3(0, 3, 0), new Vector3(3, -3, 0) } });
@@ -76,26 +76,23 @@ namespace Tests
                 mesh.Indices = new NucleusIndicesData { Indices = new[] { 0, 1, 2 } };
                 var data = new NucleusModelData();
                 data.MeshData.Add(mesh);
-                var actor = new ActorControl { Tag = data };
-                iris.SwitchStatus(actor, ActorVisibility.Invisible, ActorVisibility.Visible);
+                var actor = core.ControlManager.AddControl(new ActorControl { Tag = data });
                 iris.DefaultEffect.LightPosition = Eye;
 
-                core.GraphicsDevice.Clear(Color.Black);
-                iris.EndDraw();
+                EngineFixture.Frame(core);
                 Assert.Equal(Color.Black, iris.GraphicsDevice.Backbuffer.Data[200 + 120 * 400]);
 
                 iris.SubmitLight(new Nucleus.Rendering.DirectionalLight());
-                iris.EndDraw();
+                EngineFixture.Frame(core);
                 Assert.NotEqual(Color.Black, iris.GraphicsDevice.Backbuffer.Data[200 + 120 * 400]);
                 var pixels = EngineFixture.BackBuffer(core);
                 Assert.NotEqual(Color.Black, pixels[400 + 240 * EngineFixture.Width]);
                 Assert.Equal(Color.Black, pixels[10 + 10 * EngineFixture.Width]);
 
-                iris.SwitchStatus(actor, ActorVisibility.Visible, ActorVisibility.Invisible);
-                iris.EndDraw();
+                actor.Visiblity = ActorVisibility.Invisible;
+                EngineFixture.Frame(core);
                 Assert.Equal(Color.Black, iris.GraphicsDevice.Backbuffer.Data[200 + 120 * 400]);
-                iris.Dispose();
-            });
+            }, RenderingType.Software);
         }
     }
 }

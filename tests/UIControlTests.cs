@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
@@ -99,6 +100,37 @@ namespace Tests
             });
         }
 
+        /// <summary>
+        /// A left click at the spot as Mouse.GetState reports it to the input manager (released,
+        /// then pressed), then the frame that sees it.
+        /// </summary>
+        private static void Click(Core core, Vector2 at)
+        {
+            var flags = BindingFlags.NonPublic | BindingFlags.Instance;
+            typeof(InputManager).GetField("previousMouseState", flags).SetValue(core.InputManager, new MouseState());
+            typeof(InputManager).GetField("currentMouseState", flags).SetValue(core.InputManager, new MouseState((int)at.X, (int)at.Y, 0, ButtonState.Pressed, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released));
+            typeof(InputManager).GetField("mousePosition", flags).SetValue(core.InputManager, at);
+            EngineFixture.Frame(core);
+        }
+
+        [Fact]
+        public void NButtonRaisesOnClickOnEachClickInsideIt()
+        {
+            fx.WithCore(core =>
+            {
+                var button = core.ControlManager.AddControl(new NButton(core.ContentManager.Load<SpriteFont>("fonts/nFont18"), new Vector2(50, 50), 100, 40));
+                int clicks = 0;
+                button.OnClick += () => clicks++;
+                EngineFixture.Frame(core);
+
+                Click(core, new Vector2(300, 300));
+                Click(core, new Vector2(60, 60));
+                Assert.Equal(1, clicks);
+                Click(core, new Vector2(140, 80));
+                Assert.Equal(2, clicks);
+            });
+        }
+
         [Fact]
         public void CollisionZoneReportsDragsRepeatsAndTouchesOutside()
         {
@@ -128,6 +160,15 @@ namespace Tests
                 EngineFixture.Touched(core, TouchLocationState.Pressed, new Vector2(600, 400));
                 Assert.Equal(new[] { "outside" }, events);
                 EngineFixture.Touched(core, TouchLocationState.Released, new Vector2(600, 400));
+
+                events.Clear();
+                panel.Collision.RemoveAllEvents();
+                EngineFixture.Touched(core, TouchLocationState.Pressed, new Vector2(600, 400));
+                EngineFixture.Touched(core, TouchLocationState.Released, new Vector2(600, 400));
+                EngineFixture.Touched(core, TouchLocationState.Pressed, new Vector2(120, 130));
+                EngineFixture.Touched(core, TouchLocationState.Moved, new Vector2(125, 128));
+                EngineFixture.Touched(core, TouchLocationState.Released, new Vector2(125, 128));
+                Assert.Empty(events);
             });
         }
 
@@ -239,14 +280,34 @@ namespace Tests
             });
         }
 
+        private class ShownTextBox : NTextBox
+        {
+            public ShownTextBox(SpriteFont font, Vector2 position, int width, int height)
+                : base(font, position, width, height)
+            {
+            }
+
+            /// <summary>
+            /// The wrapped text with the cursor where CustomDraw puts it.
+            /// </summary>
+            public string Shown
+            {
+                get { return WrappedText.Insert(CursorPositionWrapped, "|"); }
+            }
+        }
+
         [Fact]
         public void TextBoxTypesKeysAtTheCursor()
         {
             fx.WithCore(core =>
             {
-                var box = new NTextBox(core.ContentManager.Load<SpriteFont>("fonts/nFont18"), new Vector2(10, 10), 300, 100) { HasFocus = true };
+                var box = new ShownTextBox(core.ContentManager.Load<SpriteFont>("fonts/nFont18"), new Vector2(200, 150), 100, 100) { HasFocus = true };
                 core.ControlManager.AddControl(box);
-                foreach (var keys in new[] { new[] { Keys.A }, new[] { Keys.LeftShift, Keys.B }, new[] { Keys.Left }, new[] { Keys.D1 }, new[] { Keys.Space }, new[] { Keys.Back }, new[] { Keys.LeftShift, Keys.OemQuestion } })
+                // Half a second blinks the cursor on: an empty box draws it inside its bounds.
+                EngineFixture.Frame(core, 0.5);
+                Assert.True(EngineFixture.Count(EngineFixture.BackBuffer(core), new Rectangle(200, 150, 30, 40), c => c == Color.Black) > 5);
+
+                void Type(params Keys[] keys)
                 {
                     EngineFixture.SetKeys(keys);
                     EngineFixture.Frame(core);
@@ -254,7 +315,16 @@ namespace Tests
                     EngineFixture.SetKeys();
                     EngineFixture.Frame(core);
                 }
-                Assert.Equal("a1?B", box.Text);
+                foreach (var keys in new[] { new[] { Keys.A }, new[] { Keys.LeftShift, Keys.B }, new[] { Keys.Left }, new[] { Keys.D1 }, new[] { Keys.Space }, new[] { Keys.Back }, new[] { Keys.LeftShift, Keys.OemQuestion }, new[] { Keys.Tab, Keys.C } })
+                    Type(keys);
+                Assert.Equal("a1?cB", box.Text);
+
+                // Typing in wrapped text keeps the cursor just after the typed key.
+                box.Text = "aaaa bbbb cccc";
+                Type(Keys.D2);
+                Assert.Equal("aaaa2 bbbb cccc", box.Text);
+                Assert.StartsWith("aaaa2|", box.Shown);
+                Assert.Contains("\n", box.Shown);
             });
         }
 
@@ -291,17 +361,27 @@ namespace Tests
             {
                 var box = new DialogBoxResponseControl("textures\\ui\\gameplay\\dialogbox\\responsescreen", "textures\\ui\\gameplay\\dialogbox\\responseanswer");
                 core.ControlManager.AddControl(box);
+                DialogueBoxResponses Answers(params string[] texts)
+                {
+                    var answers = new DialogueBoxResponses();
+                    foreach (var text in texts) answers.Add(text, new DialogueBoxResponse { Text = text });
+                    return answers;
+                }
                 var chosen = new List<string>();
                 box.OnClick.Add(r => chosen.Add(r.Text));
-                var answers = new DialogueBoxResponses();
-                foreach (var text in new[] { "yes", "no", "maybe" }) answers.Add(text, new DialogueBoxResponse { Text = text });
-                box.AddRange(answers);
+                // A handler may ask again with new answers.
+                box.OnClick.Add(r => { if (r.Text == "no") box.AddRange(Answers("why")); });
+                box.AddRange(Answers("earlier", "answers"));
+                box.AddRange(Answers("yes", "no", "maybe"));
                 Assert.True(box.Visible);
                 EngineFixture.Frame(core);
 
                 EngineFixture.Tap(core, new Vector2(400, 240));
-
                 Assert.Equal(new[] { "no" }, chosen);
+                Assert.True(box.Visible);
+                EngineFixture.Tap(core, new Vector2(400, 110));
+
+                Assert.Equal(new[] { "no", "why" }, chosen);
                 Assert.Empty(box.ResponseList);
                 Assert.False(box.Visible);
             });
@@ -335,9 +415,41 @@ namespace Tests
 
                 Assert.Null(parent["child"]);
                 Assert.Same(late, parent["late"]);
+                Assert.Same(late, parent.AddControl(new BaseControl("late")));
                 Assert.True(late.Loaded);
                 Assert.Same(late, parent.GetControl<BaseControl>("late"));
                 Assert.Null(parent.GetControl<Child>("late"));
+            });
+        }
+
+        private class Drawn : BaseControl
+        {
+            public List<string> Log;
+
+            public override void Draw()
+            {
+                base.Draw();
+                Log.Add(ID);
+            }
+        }
+
+        [Fact]
+        public void ControlsDrawInCallOrderInTheManagerAndUnderAParent()
+        {
+            fx.WithCore(core =>
+            {
+                var log = new List<string>();
+                var parent = core.ControlManager.AddControl(new BaseControl("parent"));
+                parent.AddControl(new Drawn { ID = "a", Log = log });
+                var b = parent.AddControl(new Drawn { ID = "b", Log = log });
+                core.ControlManager.AddControl(new Drawn { ID = "first", Log = log });
+                var second = core.ControlManager.AddControl(new Drawn { ID = "second", Log = log });
+
+                second.CallOrder = 1;
+                b.CallOrder = 1;
+                EngineFixture.Frame(core);
+
+                Assert.Equal(new[] { "second", "b", "a", "first" }, log);
             });
         }
 

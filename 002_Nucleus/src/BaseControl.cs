@@ -198,9 +198,7 @@ namespace Nucleus
 				// Set when a child's CallOrder changes; the flag is cleared here.
 				if (callOrderChanged)
 				{
-                    // OrderBy returns a new sequence and the result is discarded, so Controls
-                    // keeps its order.
-                    Controls.OrderBy(o => o.Value.CallOrder);
+                    OrderByCallOrder(Controls);
                     callOrderChanged = false;
 				}
 
@@ -283,7 +281,7 @@ namespace Nucleus
 				
 				if (callOrderChanged)
 				{
-                    Controls.OrderBy(o => o.Value.CallOrder);
+                    OrderByCallOrder(Controls);
 					callOrderChanged = false;
 				}
 				
@@ -362,10 +360,8 @@ namespace Nucleus
                     Controls.Add(control.ID, control);
                 }
                 else
-                    GetControl<T>(control.ID);
+                    return GetControl<T>(control.ID);
 
-                // Loads even when the ID was already present, and the argument is returned rather
-                // than the control stored under that ID.
                 if (!control.Loaded)
                     control.LoadContent();
             }
@@ -376,6 +372,18 @@ namespace Nucleus
         void control_OnCallOrderChanged(int i, IControl control)
         {
             callOrderChanged = true;
+        }
+
+        /// <summary>
+        /// Puts the controls in CallOrder, lowest first. The collection is kept, not replaced, as
+        /// callers may hold it or lock on it.
+        /// </summary>
+        internal static void OrderByCallOrder(ControlCollection controls)
+        {
+            var ordered = controls.OrderBy(o => o.Value.CallOrder).ToList();
+            controls.Clear();
+            controls.controls.Clear();
+            foreach (var pair in ordered) controls.Add(pair.Key, pair.Value);
         }
 		
 		public virtual T AddControl<T>(T control, bool loadContent) where T : IControl

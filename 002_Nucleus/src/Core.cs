@@ -260,10 +260,6 @@ namespace Nucleus
             }
         }
 
-        /// <summary>
-        /// Software creates no Iris manager. RenderManager3D is then overwritten with null, and
-        /// AddManager skips it.
-        /// </summary>
         protected void InitializeIris(RenderingType type)
         {
             if (type == RenderingType.None)
@@ -276,6 +272,7 @@ namespace Nucleus
                     IrisRenderManager = new IrisRenderManagerBasic();
                     break;
                 case RenderingType.Software:
+                    IrisRenderManager = new IrisRenderManagerSoftware();
                     break;
                 default:
                     IrisRenderManager = new IrisRenderManagerBasic();
@@ -380,8 +377,7 @@ namespace Nucleus
             AddManager(UpdateManager);
             AddManager(ResourceManager);
 
-            //Initialize the rendering with Iris doesn't support both software mode,
-            //in other words, if iris is not used, will net be initialized.
+            //Initialize the rendering with Iris; if iris is not used, it will not be initialized.
             InitializeIris(renderingType);
             // Must follow InitializeIris, which assigns RenderManager3D.
             AddManager(RenderManager3D);

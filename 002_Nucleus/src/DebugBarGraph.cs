@@ -100,10 +100,11 @@ namespace Nucleus
 
 			// While max and min are equal, difference is 0 and the float division gives infinity
 			// or NaN instead of throwing.
-			float divided = data / difference;
+			float divided = (data - minValue) / difference;
 
-			// Subtracting Y turns the position into an offset from the top of the box.
-			float lerpedPosition = FloatUtil.Lerp(UpperLineY, LowerLineY, divided) - Y;
+			// Subtracting the upper line turns the position into the bar's height above the lower
+			// line.
+			float lerpedPosition = FloatUtil.Lerp(UpperLineY, LowerLineY, divided) - UpperLineY;
 
             // Drawing the box.
 			int intPos = (int)lerpedPosition;

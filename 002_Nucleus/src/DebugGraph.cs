@@ -144,22 +144,19 @@ namespace Nucleus
 
             // Draw poitns.
             float wdiv = (width * 0.8f) / max;
-            // Values are scaled by range without subtracting minValue, so a negative minimum
-            // shifts the plot.
             float range = maxValue - minValue;
 
-            // Samples are drawn in pairs from index 2, so index 0 and 1 and odd-to-even joins are
-            // skipped.
-            for (int i = 2; i < times.Count - 1; i += 2)
+            // Each sample is joined to the next one.
+            for (int i = 0; i < times.Count - 1; i++)
             {
-                float dist1 = times[i];
-                float dist2 = times[i + 1];
+                float dist1 = times[i] - minValue;
+                float dist2 = times[i + 1] - minValue;
 
                 float p1 = dist1 / range;
                 float p2 = dist2 / range;
 
                 Vector2 a = new Vector2(X + (i * wdiv), FloatUtil.Lerp(bottomY, topY, p1));
-                Vector2 c = new Vector2(X + (i * wdiv) + (wdiv * 2f), FloatUtil.Lerp(bottomY, topY, p2));
+                Vector2 c = new Vector2(X + (i * wdiv) + wdiv, FloatUtil.Lerp(bottomY, topY, p2));
 
                 Drawer.DrawLine(a, c, Color.White);
             }

@@ -24,9 +24,9 @@ namespace Nucleus
         public void WriteLine(String line)
         {
             this.Lines.Add(line);
-            // Drops the oldest line once the cap is passed, so the list holds at most MaxLines
+            // Drops the oldest lines once the cap is passed, so the list holds at most MaxLines
             // entries, 64 by default.
-            if (this.Lines.Count > MaxLines)
+            while (this.Lines.Count > MaxLines)
             {
                 this.Lines.RemoveAt(0);
             }
@@ -52,7 +52,7 @@ namespace Nucleus
         }
 
         /// <summary>
-        /// Lowering MaxLines trims nothing at once; only each later WriteLine removes one old line.
+        /// Lowering MaxLines trims nothing at once; the next WriteLine trims the lines to it.
         /// </summary>
         private int maxLines = 64;
 

@@ -70,7 +70,7 @@ namespace Nucleus
         {
             if (callOrderChanged)
             {
-                Controls.OrderBy(o => o.Value.CallOrder);
+                lock (Controls) BaseControl.OrderByCallOrder(Controls);
                 callOrderChanged = false;
             }
             // IsLooping exposes this flag for the whole pass, so callers can tell they are inside
@@ -105,7 +105,7 @@ namespace Nucleus
         {
             if (callOrderChanged)
             {
-                Controls.OrderBy(o => o.Value.CallOrder);
+                lock (Controls) BaseControl.OrderByCallOrder(Controls);
                 callOrderChanged = false;
             }
 

@@ -198,6 +198,7 @@ namespace Nucleus
 								xGap = 50;
 								this.SpriteBatch.DrawString(this.DefaultFont, str, new Vector2(xGap, yGap) + new Vector2(2), Color.Black);
 								this.SpriteBatch.DrawString(this.DefaultFont, str, new Vector2(xGap, yGap), Color.White);
+								yGap += (int)(this.DefaultFont.MeasureString(str).Y*1.2f);
 							break;
 							case DebugDataVisualization.Graphic:
 								// A missing or wrong-typed Tag is replaced, so a graph object is
@@ -207,12 +208,11 @@ namespace Nucleus
 									val.Tag = new DebugGraph();
 								}
 								var gd = (DebugGraph)val.Tag;
-								// The offset grows with the entry index, so entry 2 starts 500
-								// pixels below the current line.
-								yGap = yGap+i*250;
 								xGap = 50;
 								gd.Data = val;
 								gd.Draw(this.SpriteBatch, xGap, yGap, this.DefaultFont);
+								// The next line starts 250 pixels below this graph's top.
+								yGap += 250;
 							break;
 							case DebugDataVisualization.BarGraphic:
 								if (val.Tag == null || !(val.Tag is DebugBarGraph))
@@ -225,7 +225,7 @@ namespace Nucleus
 								// pixels, then wrap to a new row at x 50.
 								if(xGap+gbg.Width > 300)
 								{
-									yGap = yGap+i*250;
+									yGap += 250;
 									xGap = 50;
 								}
 								else

@@ -11,7 +11,7 @@ namespace Nucleus
         /// <summary>
         /// Contains a collection of errors.  Each type of individual control can have multiple errors.
         /// </summary>
-        public Dictionary<INDisposable, List<string>> Errors { get; set; }
+        public Dictionary<INDisposable, List<string>> Errors { get; set; } = new Dictionary<INDisposable, List<string>>();
 
         /// <summary>
         /// Registers an error.

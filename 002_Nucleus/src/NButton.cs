@@ -24,8 +24,6 @@ namespace Nucleus
 
         public event SetVoid OnClick;
 
-        private int timer;
-
         public NButton(SpriteFont font, Vector2 position, int width, int height)
         {
             this.SpriteFont = font;
@@ -60,17 +58,10 @@ namespace Nucleus
                 var rec = new Rectangle((int)Core.Instance.InputManager.MousePosition.X, (int)Core.Instance.InputManager.MousePosition.Y, 1, 1);
                 if (this.Bounds.Contains(rec))
                 {
-                    // A press only raises OnClick when the timer is non-zero. The first press
-                    // inside the bounds only starts the timer.
-                    if (timer != 0)
+                    if (OnClick != null)
                     {
-                        if (OnClick != null)
-                        {
-                            OnClick();
-                        }
-                        timer = 0;
+                        OnClick();
                     }
-                    timer += Core.Instance.GameTime.ElapsedGameTime.Milliseconds;  
                 }
             }
         }

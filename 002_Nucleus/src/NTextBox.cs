@@ -121,9 +121,7 @@ namespace Nucleus
                         if (key == Keys.LeftAlt || key == Keys.RightAlt || key == Keys.LeftControl || key == Keys.RightControl || key == Keys.LeftWindows ||
                             key == Keys.RightWindows || key == Keys.Escape || key == Keys.Tab)
                         {
-                            // This break skips every key after the modifier in the list for this
-                            // frame, not just the modifier itself.
-                            break;
+                            continue;
                         }
 
                         //Hack so capslock doesnt work
@@ -360,7 +358,7 @@ namespace Nucleus
                         }
                         
                         //Apply new and improved cursor positions.
-                        var oldTextLength = Text.Length;
+                        var oldTextLength = WrappedText.Length;
 
                        // The key text is inserted at the clamped cursor position. Example: text
                        // "abc", cursor 1, key "x" gives "axbc".
@@ -374,9 +372,8 @@ namespace Nucleus
 
                        Text = finalString;
 
-                       // The wrapped cursor moves by how much the wrapped text exceeds the old raw
-                       // length, so wrap-inserted characters are counted. Example: the raw text
-                       // grows 3 to 4 and the wrap is 5 long, so the cursor moves by 2.
+                       // The wrapped cursor moves by how much the wrapped text grew, so
+                       // wrap-inserted characters are counted.
                        oldTextLength = WrappedText.Length - oldTextLength;
                        CursorPositionWrapped += oldTextLength;
 
@@ -467,9 +464,7 @@ namespace Nucleus
                 if (HasFocus)
                 {
                     var cursorAddon = (cursorVisible) ? "|" : " ";
-                    // This position is not offset by Bounds, so an empty box draws its cursor
-                    // relative to the screen origin.
-                    drawer.DrawString(SpriteFont, cursorAddon, CursorOffset - new Vector2(0, yScroll), Color.Black);
+                    drawer.DrawString(SpriteFont, cursorAddon, CursorOffset - new Vector2(0, yScroll) + new Vector2(Bounds.X, Bounds.Y), Color.Black);
                 }
             }
         }

@@ -64,9 +64,6 @@ namespace Nucleus
                 OnDrawLeftEye();
             rm3D.EndDraw();
             gD.SetRenderTarget(rightEye);
-            // This overwrites any value set on the public field, so each frame uses 0.05 whatever
-            // a caller has assigned.
-            DistanceBetweenEyes = 0.05f;
             var view = camera.View;
             // The right eye sits to the side of the camera along its own right axis and keeps the
             // same target, so both eyes converge on one point.

@@ -79,14 +79,14 @@ namespace Nucleus
         /// </summary>
         public UIControl Parent { get; protected set; }
 
-        /// <summary>
-        /// Only press and release handlers are cleared; outside-down and the three drag handlers
-        /// stay attached.
-        /// </summary>
         public void RemoveAllEvents()
         {
             this.releaseCallback = null;
             pressCallback = null;
+            outsideDownCallback = null;
+            touchDragStartedCallback = null;
+            touchDragDeltaCallback = null;
+            touchDragCompletedCallback = null;
         }
 
         /// <summary>

@@ -108,13 +108,12 @@ namespace Nucleus.UI
                 // The control is hidden before the handlers run, so a handler that calls AddRange
                 // again shows it again with the new answers.
                 Enabled = Visible = false;
+                // Cleared before the handlers, so a handler may add new responses.
+                var response = ResponseList[0];
+                ResponseList.Clear();
 
                 for (int i = 0; i < OnClick.Count; i++)
-                    OnClick[i](ResponseList[0]);
-
-                // Clearing after the handlers means a response added by a handler during the
-                // callback is removed as well.
-                ResponseList.Clear();
+                    OnClick[i](response);
             }
         }
 
@@ -123,11 +122,11 @@ namespace Nucleus.UI
             if (OnClick != null && ResponseList.Count > 1)
             {
                 Enabled = Visible = false;
+                var response = ResponseList[1];
+                ResponseList.Clear();
 
                 for (int i = 0; i < OnClick.Count; i++)
-                    OnClick[i](ResponseList[1]);
-
-                ResponseList.Clear();
+                    OnClick[i](response);
             }
         }
 
@@ -136,11 +135,11 @@ namespace Nucleus.UI
             if (OnClick != null && ResponseList.Count > 2)
             {
                 Enabled = Visible = false;
+                var response = ResponseList[2];
+                ResponseList.Clear();
 
                 for (int i = 0; i < OnClick.Count; i++)
-                    OnClick[i](ResponseList[2]);
-
-                ResponseList.Clear();
+                    OnClick[i](response);
             }
         }
 
@@ -180,8 +179,8 @@ namespace Nucleus.UI
                 select3.Visible = true;
             }
 
-            // Responses are appended, not replaced, so calling AddRange twice without a selection
-            // shifts button indices away from the list contents.
+            // The responses replace any earlier ones, so the buttons' indices match the list.
+            ResponseList.Clear();
             foreach (var re in texts.Values)
                 ResponseList.Add(re);
 
