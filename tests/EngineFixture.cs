@@ -203,6 +203,18 @@ namespace Tests
             Touched(core, TouchLocationState.Released, position);
         }
 
+        /// <summary>
+        /// The left mouse button held or not at the position, as the X server sees it (xdotool on
+        /// the test's display), then one frame. SDL reads the button anew once the pointer is
+        /// warped there, as Mouse.SetPosition does.
+        /// </summary>
+        public static void Pointer(Core core, Vector2 position, bool down)
+        {
+            System.Diagnostics.Process.Start("xdotool", down ? "mousedown 1" : "mouseup 1").WaitForExit();
+            Mouse.SetPosition((int)position.X, (int)position.Y);
+            Frame(core);
+        }
+
         public static Color[] BackBuffer(Core core)
         {
             var pixels = new Color[Width * Height];

@@ -135,16 +135,31 @@ namespace Tests
         }
 
         [Fact]
-        public void VisualScriptEditorHooksIntoTheFrameAndTheDebugOverlay()
+        public void VisualScriptEditorLinksAConditionToACounterByAMouseDrag()
         {
             fx.WithCore(core =>
             {
-                var editor = new VisualScriptEditor(new VisualScript());
-                Assert.NotNull(editor.SpriteFont);
-                Assert.NotNull(editor.SpriteFont2);
-                Assert.Single(core.RenderManager3D.RenderAction.AfterRenderActions);
-                Assert.StartsWith("Mouse Position", ((DefaultDebugManager)core.DebugManager).DebugInfos.Last()());
-                EngineFixture.Frame(core);
+                core.IrisRenderManager.Environment.FogColor = Color.White.ToVector3();
+                var script = new VisualScript();
+                var always = new VisualScriptCondition_Always(script) { Position = new Vector2(50, 50) };
+                var counter = new VisualScriptActor_Counter(script) { Position = new Vector2(400, 200) };
+                new VisualScriptEditor(script);
+
+                // From the condition's output connector (right edge) to the counter's first input
+                // (top left).
+                EngineFixture.Pointer(core, new Vector2(165, 75), false);
+                EngineFixture.Pointer(core, new Vector2(165, 75), true);
+                EngineFixture.Pointer(core, new Vector2(300, 150), true);
+                EngineFixture.Pointer(core, new Vector2(405, 215), true);
+                EngineFixture.Pointer(core, new Vector2(405, 215), false);
+
+                Assert.Equal(new[] { always }, counter.Conditions);
+                Assert.Empty(counter.AdditionalConditions["Restart"]);
+                Assert.Equal(new Vector2(50, 50), always.Position);
+
+                var pixels = EngineFixture.BackBuffer(core);
+                Assert.True(EngineFixture.Count(pixels, new Rectangle(450, 260, 60, 30), c => c == Color.LightGray) > 1000);
+                Assert.True(EngineFixture.Count(pixels, new Rectangle(200, 60, 200, 150), c => c == Color.Black) > 100);
             });
         }
     }

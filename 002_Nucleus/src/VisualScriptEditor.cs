@@ -55,15 +55,137 @@ namespace Nucleus
 
         }
 
+        /// <summary>
+        /// Draws each node at its Position, 120 wide and NeededSize high, with its connectors and
+        /// the conditions linked to each actor. A press on a node's body drags it, a press on a
+        /// connector starts a link instead.
+        /// </summary>
         private void AfterDraw()
         {
             var d = Core.Instance.RenderManager2D.Drawer;
+            var input = Core.Instance.InputManager;
+
+            leftMouseUp = input.IsMouseButtonRelease(MouseHandlerButton.LeftButton);
+            leftMousePress = input.IsMouseButtonPress(MouseHandlerButton.LeftButton);
+            leftMouseDown = input.IsMouseButtonDown(MouseHandlerButton.LeftButton);
+            mousePos = input.MousePosition;
+            mouseRect = input.GetMouseRectangle();
+
+            // The dragged node keeps its offset from the mouse until the button is let go.
+            if (manipulating != null)
+            {
+                if (leftMouseDown)
+                {
+                    manipulating.Position = mousePos - manipulatingDelta;
+                }
+                else
+                {
+                    manipulating = null;
+                }
+            }
+
+            d.Begin();
+
+            // Conditions come first, so each holds its output connector in Tag1 before an actor
+            // draws its link to it.
+            foreach (var node in Script.AllNodes.OrderBy(n => n is VisualScriptNode_Condition ? 0 : 1))
+            {
+                var rect = new Rectangle((int)node.Position.X, (int)node.Position.Y, 120, node.NeededSize);
+
+                if (leftMousePress && manipulating == null && mouseRect.Intersects(rect))
+                {
+                    manipulating = node;
+                    manipulatingDelta = mousePos - node.Position;
+                }
+
+                d.DrawRectangle(rect, Color.LightGray);
+                d.DrawString(SpriteFont, node.Name, new Vector2(rect.X + 15, rect.Y + 2), Color.Black);
+
+                // Connectors are 10×20: inputs down the left edge, outputs on the right.
+                var connector = new Rectangle(rect.X, rect.Y + 5, 10, 20);
+
+                if (node is VisualScriptNode_Condition)
+                {
+                    var cond = (VisualScriptNode_Condition)node;
+                    var output = RectangleUtil.Center(connector, CenterPosition.Right, rect);
+                    cond.Tag1 = output;
+                    d.DrawRectangle(HandleConnectionDrawLogic(node, output, VisualScriptConnection.Output), Color.DarkGray);
+
+                    if (ShowConditionStatus)
+                    {
+                        d.DrawString(SpriteFont2, cond.Condition.ToString(), new Vector2(rect.X + 15, rect.Bottom - 16), cond.Condition ? Color.DarkGreen : Color.DarkRed);
+                    }
+                }
+
+                if (node is IVisualScriptValue)
+                {
+                    var obj = RectangleUtil.Center(connector, CenterPosition.BottomRight, rect);
+                    d.DrawRectangle(HandleConnectionDrawLogic(node, obj, VisualScriptConnection.Object), Color.DarkGray);
+                }
+
+                if (node is VisualScriptNode_Actor)
+                {
+                    var actor = (VisualScriptNode_Actor)node;
+                    d.DrawRectangle(HandleConnectionDrawLogic(node, connector, VisualScriptConnection.Actor), Color.DarkGray);
+
+                    for (int i = 0; i < actor.Conditions.Count; i++)
+                    {
+                        DrawActorCondition(actor.Conditions[i], actor, d, connector);
+                    }
+
+                    // Each named condition list has a connector of its own below the first.
+                    if (node is IVisualScriptNodeMultipleConditions)
+                    {
+                        foreach (var named in ((IVisualScriptNodeMultipleConditions)node).AdditionalConditions)
+                        {
+                            connector.Y += 25;
+                            d.DrawRectangle(HandleConnectionDrawLogic(node, connector, VisualScriptConnection.Actor, named.Key), Color.DarkGray);
+                            d.DrawString(SpriteFont2, named.Key, new Vector2(connector.Right + 5, connector.Y), Color.Black);
+
+                            for (int i = 0; i < named.Value.Count; i++)
+                            {
+                                DrawActorCondition(named.Value[i], actor, d, connector);
+                            }
+                        }
+                    }
+                }
+            }
+
+            // The link in progress is drawn from its connector to the mouse.
+            if (connectingFrom != null)
+            {
+                if (connectingCurve == null)
+                {
+                    connectingCurve = new BezierCurve2D();
+                    connectingCurve.AddPoint(mousePos, mousePos);
+                    connectingCurve.AddPoint(mousePos, mousePos);
+                }
+
+                var from = (Rectangle)connectingFrom.Tag1;
+                var p1 = connectingCurve.Points[0];
+                p1.Point = new Vector2(from.Center.X, from.Center.Y);
+                p1.Control = p1.Point + new Vector2(100f, 0);
+
+                var p2 = connectingCurve.Points[1];
+                p2.Point = mousePos;
+                p2.Control = mousePos - new Vector2(100f, 0);
+
+                connectingCurve.CustomDraw(d);
+            }
+
+            // A release anywhere but on another node's connector drops the link in progress.
+            if (leftMouseUp)
+            {
+                connectingFrom = null;
+            }
+
+            d.End();
         }
 
         /// <summary>
         /// The curve is created once and cached in cond.Tag, and its endpoints are recomputed on
-        /// every call. cond.Tag1 must hold a Rectangle, as set when a drag starts, or the cast
-        /// throws.
+        /// every call. cond.Tag1 must hold a Rectangle, as AfterDraw sets it to the output
+        /// connector, or the cast throws.
         /// </summary>
         protected void DrawActorCondition(VisualScriptNode_Condition cond, VisualScriptNode_Actor actor, IDrawer2D drawer, Rectangle actorRect)
         {
@@ -236,53 +358,6 @@ namespace Nucleus
                 if (conn1 == VisualScriptConnection.Actor)
                 {
                     var actor = (VisualScriptNode_Actor)from;
-
-                    if (String.IsNullOrEmpty(additionalStuff))
-                    {
-                        actor.Conditions.Add(cond);
-                    }
-                    else
-                    {
-                        var mcond = (IVisualScriptNodeMultipleConditions)actor;
-                        var lcond = mcond.AdditionalConditions[additionalStuff];
-                        if (!lcond.Contains(cond))
-                        {
-                            lcond.Add(cond);
-                        }
-                    }
-                }
-            }
-
-            if (conn1 == VisualScriptConnection.Actor)
-            {
-                var actor = (VisualScriptNode_Actor)from;
-
-                if (conn2 == VisualScriptConnection.Output)
-                {
-                    var cond = (VisualScriptNode_Condition)to;
-
-                    if (String.IsNullOrEmpty(additionalStuff))
-                    {
-                        actor.Conditions.Add(cond);
-                    }
-                    else
-                    {
-                        var mcond = (IVisualScriptNodeMultipleConditions)actor;
-                        var lcond = mcond.AdditionalConditions[additionalStuff];
-                        if (!lcond.Contains(cond))
-                        {
-                            lcond.Add(cond);
-                        }
-                    }
-                }
-            }
-            else if (conn2 == VisualScriptConnection.Actor)
-            {
-                var actor = (VisualScriptNode_Actor)to;
-
-                if (conn1 == VisualScriptConnection.Output)
-                {
-                    var cond = (VisualScriptNode_Condition)from;
 
                     if (String.IsNullOrEmpty(additionalStuff))
                     {
