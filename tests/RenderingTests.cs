@@ -54,6 +54,97 @@ namespace Tests
             });
         }
 
+        [Fact]
+        public void ShapeDrawerDrawsASpotLightsConeAPlaneAndACapsuleWhereTheyAre()
+        {
+            fx.WithCore(core =>
+            {
+                var light = new Nucleus.Rendering.SpotLight { Position = new Vector3(-12, 10, 0), Direction = Vector3.Right, Range = 12 };
+                var capsule = new Nucleus.Physics3D.Internal.CollisionCapsule { Start = new Vector3(12, -8, 0), End = new Vector3(4, -8, 0), Radius = 2 };
+                var camera = new TargetCamera3D { Position = new Vector3(0, 0, 60), Target = Vector3.Zero };
+                core.CameraManager.Camera3D = camera;
+                core.ControlManager.AddControl(camera);
+                EngineFixture.Frame(core);
+                var shapes = core.RenderManager3D.ShapeDrawer;
+                // The cone goes last: it leaves its colour on the drawer's effect.
+                shapes.Submit(new Plane(Vector3.Backward, 5), Color.Lime);
+                shapes.Submit(capsule, Color.Blue);
+                shapes.Submit(light.GetCone(), Color.Red);
+                core.Draw(new GameTime());
+
+                var pixels = EngineFixture.BackBuffer(core);
+                Func<Vector3, Func<Color, bool>, bool> drawn = (point, test) =>
+                {
+                    var p = core.GraphicsDevice.Viewport.Project(point, camera.Projection, camera.View, Matrix.Identity);
+                    return EngineFixture.Count(pixels, new Rectangle((int)p.X - 2, (int)p.Y - 2, 5, 5), test) > 0;
+                };
+                // The cone's base, 15 degrees about its axis, stands across its axis at the range.
+                float baseRadius = 12 * (float)Math.Tan(MathHelper.ToRadians(15));
+                Assert.True(drawn(new Vector3(0, 10 + baseRadius, 0), c => c.R > 150 && c.G < 80));
+                Assert.True(drawn(new Vector3(0, 10 - baseRadius, 0), c => c.R > 150 && c.G < 80));
+                Assert.False(drawn(new Vector3(0, 10 + 2 * baseRadius, 0), c => c.R > 150 && c.G < 80));
+                // The plane z = -5 (its points p give Normal.p + D = 0) is a square of half side 15.
+                Assert.True(drawn(new Vector3(0, 15, -5), c => c.G > 150 && c.R < 80));
+                // The capsule's box holds both ends whatever their order.
+                Assert.True(drawn(new Vector3(14, -6, 2), c => c.B > 150 && c.R < 80));
+                Assert.True(drawn(new Vector3(2, -10, 2), c => c.B > 150 && c.R < 80));
+            });
+        }
+
+        [Fact]
+        public void RenderTargetsWithoutADepthArgumentTakeTheDepthFormatOfTheQuality()
+        {
+            fx.WithCore(core =>
+            {
+                var targets = new DefaultRenderTargetManager();
+                targets.ApplyOptions(new RenderingOptions { RenderTargetQuality = RenderingQuality.Low });
+                using (var target = targets.MakeRenderTarget2D(8, 8))
+                {
+                    Assert.Equal(DepthFormat.Depth16, target.DepthStencilFormat);
+                }
+            });
+        }
+
+        [Fact]
+        public void RenderManager2DOutlinesSpriteFontTextInBlackAndClipsToAMaskPastTheLeftEdge()
+        {
+            fx.WithCore(core =>
+            {
+                var backdrop = new SpriteControl { Texture = EngineFixture.Solid(core.GraphicsDevice, Color.Gray), UseCamera = false, Bounds = new Rectangle(250, 0, 400, 150) };
+                var text = new SpriteControl { Font = core.ContentManager.Load<SpriteFont>("fonts\\nFont18"), Text = "Outlined", Outline = 2, UseCamera = false, Position = new Vector2(300, 50) };
+                var masked = new SpriteControl { Texture = EngineFixture.Solid(core.GraphicsDevice, Color.Red), UseCamera = false, Bounds = new Rectangle(-50, 200, 300, 100), Mask = new Rectangle(-50, 200, 150, 100) };
+                core.ControlManager.AddControl(backdrop);
+                core.ControlManager.AddControl(text);
+                core.ControlManager.AddControl(masked);
+                EngineFixture.Frame(core);
+
+                var pixels = EngineFixture.BackBuffer(core);
+                Assert.True(EngineFixture.Count(pixels, text.Bounds, c => c.R < 40 && c.G < 40 && c.B < 40) > 20);
+                Assert.Equal(100 * 100, EngineFixture.Count(pixels, new Rectangle(0, 200, 150, 100), c => c.R > 150 && c.G < 80));
+            });
+        }
+
+        [Fact]
+        public void NucleusFontTextCastsItsShadowTheSameWayInEveryDrawStringOverload()
+        {
+            fx.WithCore(core =>
+            {
+                var font = core.ContentManager.Load<NucleusFont>("fonts\\nFont18");
+                var drawer = core.RenderManager2D.Drawer;
+                core.GraphicsDevice.Clear(Color.Black);
+                drawer.Begin();
+                drawer.DrawString(font, "Shadow", new Vector2(100, 100), Color.White, 3, Color.Red, 0);
+                drawer.DrawString(font, "Shadow", new Vector2(100, 300), Color.White, 3, Color.Red, 0, 0, Vector2.Zero, Vector2.One);
+                drawer.End();
+
+                var pixels = EngineFixture.BackBuffer(core);
+                Assert.True(EngineFixture.Count(pixels, new Rectangle(80, 80, 200, 80), c => c.R > 150 && c.G < 80) > 20);
+                for (int y = 80; y < 160; y++)
+                    for (int x = 80; x < 280; x++)
+                        Assert.Equal(pixels[x + y * EngineFixture.Width], pixels[x + (y + 200) * EngineFixture.Width]);
+            });
+        }
+
         private static bool Sees(ICamera3D camera, Vector3 point)
         {
             return camera.Frustum.Contains(point) == ContainmentType.Contains;

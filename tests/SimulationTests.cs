@@ -59,16 +59,25 @@ namespace Tests
             Assert.False(IntersectionUtil2D.Intersects(box, new Box2D(new Vector2(120, 100), 4, 4, 0), out hit));
         }
 
+        /// <summary>
+        /// A particle system drawn by the basic renderer, seen from z = 10 looking at the origin.
+        /// </summary>
+        private static ParticleSystem BasicParticles(Core core, out TargetCamera3D camera)
+        {
+            camera = new TargetCamera3D { Position = new Vector3(0, 0, 10), Target = Vector3.Zero };
+            core.CameraManager.Camera3D = camera;
+            camera.Draw();
+            var system = new ParticleSystem { Renderer = new ParticleRendererBasic() };
+            core.ControlManager.AddControl(system);
+            return system;
+        }
+
         [Fact]
         public void ParticlesMoveFadeAndDieAndTheBasicRendererDrawsThem()
         {
             fx.WithCore(core =>
             {
-                var camera = new TargetCamera3D { Position = new Vector3(0, 0, 10), Target = Vector3.Zero };
-                core.CameraManager.Camera3D = camera;
-                camera.Draw();
-                var system = new ParticleSystem { Renderer = new ParticleRendererBasic() };
-                core.ControlManager.AddControl(system);
+                var system = BasicParticles(core, out _);
                 var emitter = new ParticleEmitter(3, system);
                 emitter.Properties.MinLinearVelocity = emitter.Properties.MaxLinearVelocity = Vector3.Zero;
                 emitter.Properties.Gravity = new Vector3(0, -10, 0);
@@ -98,6 +107,50 @@ namespace Tests
                 var pixels = EngineFixture.BackBuffer(core);
                 Assert.True(EngineFixture.Count(pixels, new Rectangle(395, 235, 10, 10), c => c.R > 200 && c.G > 200 && c.B > 200) > 90);
                 Assert.Equal(0, EngineFixture.Count(pixels, new Rectangle(0, 0, 100, 100), c => c != Color.Black));
+            });
+        }
+
+        [Fact]
+        public void BasicParticleRendererDrawsEachLiveParticleAtItsPlaceWithItsEmittersTexture()
+        {
+            fx.WithCore(core =>
+            {
+                TargetCamera3D camera;
+                var system = BasicParticles(core, out camera);
+                var textured = new ParticleEmitter(2, system);
+                textured.Properties.Texture = EngineFixture.Solid(core.GraphicsDevice, Color.Red);
+                var emitter = new ParticleEmitter(6, system);
+                foreach (var properties in new[] { textured.Properties, emitter.Properties })
+                {
+                    properties.MinLinearVelocity = properties.MaxLinearVelocity = properties.Gravity = Vector3.Zero;
+                    properties.TimeToDefaultColor = 0;
+                }
+                emitter.Properties.MaxTime = 0.25f;
+                textured.EmitParticle(new Vector3(-3, 2, 0), Vector3.Zero);
+
+                // One particle a frame, each living two frames, runs the emitter's ring round.
+                var quads = new VertexPositionColorTexture[6 * 4];
+                for (int frame = 0; frame < 12; frame++)
+                {
+                    emitter.EmitParticle(new Vector3(-4, -2, 0), new Vector3(10, 0, 0));
+                    core.GraphicsDevice.Clear(Color.Black);
+                    Update(core, 0.1);
+                    system.AfterDraw();
+                    ((ParticleBasicData)emitter.RenderingTag).VertexBuffer.GetData(quads);
+                    for (int i = 0; i < 6; i++)
+                        if (emitter.Particles[i] != null)
+                            Assert.True(Vector3.Distance(emitter.Particles[i].Position, (quads[i * 4].Position + quads[i * 4 + 2].Position) / 2) < 1e-3f);
+                }
+
+                var pixels = EngineFixture.BackBuffer(core);
+                Func<Vector3, Color> at = point =>
+                {
+                    var p = core.GraphicsDevice.Viewport.Project(point, camera.Projection, camera.View, Matrix.Identity);
+                    return pixels[(int)p.X + (int)p.Y * EngineFixture.Width];
+                };
+                Assert.Equal(2, emitter.ActiveParticles);
+                Assert.All(emitter.Particles.Where(p => p != null), p => Assert.True(at(p.Position).B > 200 && at(p.Position).R > 200));
+                Assert.True(at(new Vector3(-3, 2, 0)).R > 200 && at(new Vector3(-3, 2, 0)).B < 60);
             });
         }
 

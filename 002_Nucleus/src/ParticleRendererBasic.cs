@@ -75,7 +75,11 @@ namespace Nucleus
             var deltaTime = Core.Instance.GameTime.GetElapsedTotalSeconds();
             var NumParticles = emitter.LastActiveParticle;
             var firstNumParticle = emitter.FirstActiveParticle;
-            
+            var stride = VertexPositionColorTexture.VertexDeclaration.VertexStride;
+            // Each quad faces the camera about its own particle: its corners run along the
+            // camera's right and up axes.
+            Matrix billboard = Matrix.Invert(camera.View);
+            billboard.Translation = Vector3.Zero;
 
             if (singleUpdate == true)
             {
@@ -92,15 +96,15 @@ namespace Nucleus
                             emitter.RemoveParticle(i);
                         else
                         {
-                            dt.Particles[i * 4 + 0] = new VertexPositionColorTexture(new Vector3(1, -1, 0) + position, endColor, new Vector2(1, 1));
-                            dt.Particles[i * 4 + 1] = new VertexPositionColorTexture(new Vector3(-1, -1, 0) + position, endColor, new Vector2(0, 1));
-                            dt.Particles[i * 4 + 2] = new VertexPositionColorTexture(new Vector3(-1, 1, 0) + position, endColor, new Vector2(0, 0));
-                            dt.Particles[i * 4 + 3] = new VertexPositionColorTexture(new Vector3(1, 1, 0) + position, endColor, new Vector2(1, 0));
+                            dt.Particles[i * 4 + 0] = new VertexPositionColorTexture(Vector3.Transform(new Vector3(1, -1, 0), billboard) + position, endColor, new Vector2(1, 1));
+                            dt.Particles[i * 4 + 1] = new VertexPositionColorTexture(Vector3.Transform(new Vector3(-1, -1, 0), billboard) + position, endColor, new Vector2(0, 1));
+                            dt.Particles[i * 4 + 2] = new VertexPositionColorTexture(Vector3.Transform(new Vector3(-1, 1, 0), billboard) + position, endColor, new Vector2(0, 0));
+                            dt.Particles[i * 4 + 3] = new VertexPositionColorTexture(Vector3.Transform(new Vector3(1, 1, 0), billboard) + position, endColor, new Vector2(1, 0));
                         }
                     }
                 }
                 // Update buffer
-                dt.VertexBuffer.SetData(dt.Particles, firstNumParticle * 4, (NumParticles - firstNumParticle) * 4);
+                dt.VertexBuffer.SetData(stride * firstNumParticle * 4, dt.Particles, firstNumParticle * 4, (NumParticles - firstNumParticle) * 4, stride);
             }
             else
             {
@@ -117,10 +121,10 @@ namespace Nucleus
                             emitter.RemoveParticle(i);
                         else
                         {
-                            dt.Particles[i * 4 + 0] = new VertexPositionColorTexture(new Vector3(1, -1, 0) + position, endColor, new Vector2(1, 1));
-                            dt.Particles[i * 4 + 1] = new VertexPositionColorTexture(new Vector3(-1, -1, 0) + position, endColor, new Vector2(0, 1));
-                            dt.Particles[i * 4 + 2] = new VertexPositionColorTexture(new Vector3(-1, 1, 0) + position, endColor, new Vector2(0, 0));
-                            dt.Particles[i * 4 + 3] = new VertexPositionColorTexture(new Vector3(1, 1, 0) + position, endColor, new Vector2(1, 0));
+                            dt.Particles[i * 4 + 0] = new VertexPositionColorTexture(Vector3.Transform(new Vector3(1, -1, 0), billboard) + position, endColor, new Vector2(1, 1));
+                            dt.Particles[i * 4 + 1] = new VertexPositionColorTexture(Vector3.Transform(new Vector3(-1, -1, 0), billboard) + position, endColor, new Vector2(0, 1));
+                            dt.Particles[i * 4 + 2] = new VertexPositionColorTexture(Vector3.Transform(new Vector3(-1, 1, 0), billboard) + position, endColor, new Vector2(0, 0));
+                            dt.Particles[i * 4 + 3] = new VertexPositionColorTexture(Vector3.Transform(new Vector3(1, 1, 0), billboard) + position, endColor, new Vector2(1, 0));
                         }
                     }
                 }
@@ -135,10 +139,10 @@ namespace Nucleus
                             emitter.RemoveParticle(i);
                         else
                         {
-                            dt.Particles[i * 4 + 0] = new VertexPositionColorTexture(new Vector3(1, -1, 0) + position, endColor, new Vector2(1, 1));
-                            dt.Particles[i * 4 + 1] = new VertexPositionColorTexture(new Vector3(-1, -1, 0) + position, endColor, new Vector2(0, 1));
-                            dt.Particles[i * 4 + 2] = new VertexPositionColorTexture(new Vector3(-1, 1, 0) + position, endColor, new Vector2(0, 0));
-                            dt.Particles[i * 4 + 3] = new VertexPositionColorTexture(new Vector3(1, 1, 0) + position, endColor, new Vector2(1, 0));
+                            dt.Particles[i * 4 + 0] = new VertexPositionColorTexture(Vector3.Transform(new Vector3(1, -1, 0), billboard) + position, endColor, new Vector2(1, 1));
+                            dt.Particles[i * 4 + 1] = new VertexPositionColorTexture(Vector3.Transform(new Vector3(-1, -1, 0), billboard) + position, endColor, new Vector2(0, 1));
+                            dt.Particles[i * 4 + 2] = new VertexPositionColorTexture(Vector3.Transform(new Vector3(-1, 1, 0), billboard) + position, endColor, new Vector2(0, 0));
+                            dt.Particles[i * 4 + 3] = new VertexPositionColorTexture(Vector3.Transform(new Vector3(1, 1, 0), billboard) + position, endColor, new Vector2(1, 0));
                         }
                     }
                 }
@@ -150,11 +154,9 @@ namespace Nucleus
                 }
                 if (firstNumParticle != 0 && firstNumParticle < emitter.MaxParticles)
                 {
-                    var stride = VertexPositionColorTexture.VertexDeclaration.VertexStride;
-                    // The tail is written at a byte offset just after the head, stride * Last * 4,
-                    // and not at its slot position.
+                    // The tail is written at its slot position, stride * First * 4.
                     dt.VertexBuffer.SetData(
-                        stride * NumParticles * 4,
+                        stride * firstNumParticle * 4,
                         dt.Particles, firstNumParticle * 4, (emitter.MaxParticles - firstNumParticle) * 4, stride);
                 }
             }
@@ -168,15 +170,11 @@ namespace Nucleus
 
             Effect.View = camera.View;
             Effect.Projection = camera.Projection;
-            // Billboarding is applied to the whole emitter at the origin, so the quads face the
-            // camera as one group rather than per particle.
-            Effect.World = Matrix.CreateBillboard(Vector3.Zero, camera.Position, camera.Up, null);
+            // The quads are already billboarded and placed in world space.
+            Effect.World = Matrix.Identity;
             Effect.VertexColorEnabled = true;
             Effect.Texture = emitter.Properties.Texture;
-            // TextureEnabled is only ever set true here; once it is on, a later emitter with no
-            // texture still draws with it enabled.
-            if (emitter.Properties.Texture != null)
-                Effect.TextureEnabled = true;
+            Effect.TextureEnabled = emitter.Properties.Texture != null;
             Effect.DiffuseColor = Vector3.One;
 
             for (int i = 0; i < Effect.CurrentTechnique.Passes.Count; i++)

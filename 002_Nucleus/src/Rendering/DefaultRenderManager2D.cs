@@ -182,11 +182,11 @@ namespace Nucleus.Rendering {
 					}
 					if(sprite.Outline != 0) {
 						// The outline is four copies shifted left, right, up and down, drawn in
-						// the text colour before the text itself.
-						SpriteBatchDrawer.DrawString(font, sprite.Text, pos + new Vector2(sprite.Outline, 0), sprite.Color);
-						SpriteBatchDrawer.DrawString(font, sprite.Text, pos - new Vector2(sprite.Outline, 0), sprite.Color);
-						SpriteBatchDrawer.DrawString(font, sprite.Text, pos + new Vector2(0, sprite.Outline), sprite.Color);
-						SpriteBatchDrawer.DrawString(font, sprite.Text, pos - new Vector2(0, sprite.Outline), sprite.Color);
+						// black before the text itself, as the NucleusFont path draws it.
+						SpriteBatchDrawer.DrawString(font, sprite.Text, pos + new Vector2(sprite.Outline, 0), Color.Black);
+						SpriteBatchDrawer.DrawString(font, sprite.Text, pos - new Vector2(sprite.Outline, 0), Color.Black);
+						SpriteBatchDrawer.DrawString(font, sprite.Text, pos + new Vector2(0, sprite.Outline), Color.Black);
+						SpriteBatchDrawer.DrawString(font, sprite.Text, pos - new Vector2(0, sprite.Outline), Color.Black);
 					}
 					SpriteBatchDrawer.DrawString(font, sprite.Text, pos, sprite.Color);
 				} else if (sprite.Font is NucleusFont) {
@@ -240,9 +240,11 @@ namespace Nucleus.Rendering {
 							v2.Height -= ((v2.Top + v2.Height) - gDevice.Viewport.Height);
 						}
 						if (v2.X < 0) {
+							v2.Width += v2.X;
 							v2.X = 0;
 						}
 						if (v2.Y < 0) {
+							v2.Height += v2.Y;
 							v2.Y = 0;
 						}
 						// If the clipped mask lies wholly outside the viewport, the previous

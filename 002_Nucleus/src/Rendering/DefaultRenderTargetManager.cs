@@ -129,12 +129,9 @@ namespace Nucleus.Rendering
             return ScreenTarget;
         }
 
-        /// <summary>
-        /// This overload always uses Depth24 and ignores the quality-driven Format field.
-        /// </summary>
         public virtual RenderTarget2D MakeRenderTarget2D(int width, int height)
         {
-            RenderTarget2D nRenderTarget = new RenderTarget2D(Core.Instance.GraphicsDevice, width, height, false, Microsoft.Xna.Framework.Graphics.SurfaceFormat.Vector4, DepthFormat.Depth24);
+            RenderTarget2D nRenderTarget = new RenderTarget2D(Core.Instance.GraphicsDevice, width, height, false, Microsoft.Xna.Framework.Graphics.SurfaceFormat.Vector4, Format);
             return nRenderTarget;
         }
 

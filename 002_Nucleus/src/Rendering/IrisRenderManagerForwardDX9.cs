@@ -474,9 +474,8 @@ namespace Nucleus.Rendering
         public bool SetParameters(IActor actor, Effect effect, ICamera3D Camera, ILight light, Matrix? world, RenderingMaterial mat,
             bool updatingMaterial)
         {
-            // With updatingMaterial, only the material values are copied; semantic techniques and
-            // world, view and projection matrices are skipped, yet the forward effect and shadow
-            // parameters below still apply.
+            // With updatingMaterial, the material values are copied and semantic techniques are
+            // skipped, yet the matrices, forward effect and shadow parameters below still apply.
             if (updatingMaterial == true && mat != null)
             {
                 if (effect is IMaterialEffect)
@@ -545,18 +544,18 @@ namespace Nucleus.Rendering
                         }
 
                 }
-                if (effect is IEffectMatrices)
+            }
+            if (effect is IEffectMatrices)
+            {
+                IEffectMatrices worldEffect = (IEffectMatrices)effect;
+
+                if (world.HasValue == true)
+                    worldEffect.World = world.Value;
+
+                if (Camera != null)
                 {
-                    IEffectMatrices worldEffect = (IEffectMatrices)effect;
-
-                    if (world.HasValue == true)
-                        worldEffect.World = world.Value;
-
-                    if (Camera != null)
-                    {
-                        worldEffect.View = Camera.View;
-                        worldEffect.Projection = Camera.Projection;
-                    }
+                    worldEffect.View = Camera.View;
+                    worldEffect.Projection = Camera.Projection;
                 }
             }
 
@@ -600,8 +599,7 @@ namespace Nucleus.Rendering
                     if (Camera != null)
                         NucEffect.EyePosition = Camera.Position;
                     
-                    // Low shadow quality turns shadows off for point and directional lights; spot
-                    // lights have no such check and stay shadowed.
+                    // Low shadow quality turns shadows off, as no shadow maps are drawn.
                     if (laito.ShadowType == ShadowType.Shadowed && 
                         currentOptions.ShadowQuality != RenderingQuality.Low)
                     {
@@ -650,7 +648,8 @@ namespace Nucleus.Rendering
 
                     NucEffect.LightDirection = laito.Direction;
 
-                    if (laito.ShadowType == ShadowType.Shadowed)
+                    if (laito.ShadowType == ShadowType.Shadowed && 
+                        currentOptions.ShadowQuality != RenderingQuality.Low)
                     {
                         if (skinned)
                             NucEffect.CurrentTechnique = NucEffect.Tech_IrisSpotLightForwardShadowedSkinned;

@@ -1117,8 +1117,8 @@ namespace Nucleus.Rendering
         #region Options
 
         /// <summary>
-        /// Sets quality and map size, then drops the shared maps so the next CheckLight rebuilds
-        /// them at the new size. Maps already stored on lights are left as they are.
+        /// Sets quality and map size, then drops the shared maps and those stored on lights so the
+        /// next CheckLight rebuilds them at the new size.
         /// </summary>
         public void ApplyOptions(RenderingOptions options)
         {
@@ -1162,6 +1162,16 @@ namespace Nucleus.Rendering
             this.blurEnabled = options.ShadowMapBlur;
 
             var manager = RenderManager.ObjectManager;
+
+            for (int i = 0; i < manager.Lights.Count; i++)
+            {
+                IShadowableLight light = manager.Lights[i] as IShadowableLight;
+                if (light != null && light.ShadowData != null)
+                {
+                    light.ShadowData.Dispose();
+                    light.ShadowData = null;
+                }
+            }
 
             // Disposing first frees the old targets before the fields are cleared.
             if (cubicShadowData != null)

@@ -134,7 +134,7 @@ namespace Nucleus.Rendering
             DrawHemisphere(capsule.End, direction,
                 capsule.Radius, effect, shape.Color);
 
-            BoundingBox aabb = new BoundingBox(capsule.Start - new Vector3(capsule.Radius), capsule.End + new Vector3(capsule.Radius));
+            BoundingBox aabb = new BoundingBox(Vector3.Min(capsule.Start, capsule.End) - new Vector3(capsule.Radius), Vector3.Max(capsule.Start, capsule.End) + new Vector3(capsule.Radius));
             DrawBoundingBox(aabb, effect, shape.Color);
         }
 

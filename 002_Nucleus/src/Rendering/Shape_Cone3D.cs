@@ -64,11 +64,9 @@ namespace Nucleus.Rendering
             var cone = (Cone3D)shape.Object;
 
             Vector3 axis = Vector3Util.Direction(cone.Position, cone.Target);
-            // The computed direction is overwritten, so the cone base is always turned 90 degrees
-            // about X, whatever the cone's orientation.
-            axis = new Vector3(1, 0, 0);
 
-            Matrix transformMatrix = Matrix.CreateFromAxisAngle(axis, MathHelper.ToRadians(90.0f));
+            // Turns the base circle, made in the XY plane, to face along the cone's axis.
+            Matrix transformMatrix = Matrix.CreateWorld(Vector3.Zero, axis, Math.Abs(axis.Y) < 0.99f ? Vector3.Up : Vector3.Right);
 
             int i;
             for (i = 0; i < bottomCircle; i++)

@@ -34,8 +34,9 @@ namespace Nucleus.Rendering
         {
             Plane plane = (Plane)shape.Object;
 
-            // Anchor point at |D| along the normal. D = -5 with normal (0,1,0) gives (0,5,0).
-            Vector3 position = Math.Abs(plane.D) * plane.Normal;
+            // Anchor point at -D along the normal, the point of the plane nearest the origin. D = -5
+            // with normal (0,1,0) gives (0,5,0).
+            Vector3 position = -plane.D * plane.Normal;
             Vector2 size = new Vector2(15, 15);
             // Here maxSize is 15, so the shaft is 7.5 long and the arrowhead spreads 3.
             float maxSize = (size.X + size.Y) / 2;
@@ -47,23 +48,24 @@ namespace Nucleus.Rendering
             Vector3 p3 = Vector3.Transform(new Vector3(-size.X, -size.Y, 0), lookat);
             Vector3 p4 = Vector3.Transform(new Vector3(-size.X, size.Y, 0), lookat);
 
-            // Endpoint pairs (0,1) (2,3) (4,5) (6,7) trace p1-p2-p3-p4 and back to p1.
-            Vertices[0].Position = position + p1;
+            // Endpoint pairs (0,1) (2,3) (4,5) (6,7) trace p1-p2-p3-p4 and back to p1. The lookat
+            // matrix already places them around position.
+            Vertices[0].Position = p1;
             Vertices[0].Color = shape.Color;
 
-            Vertices[1].Position = position + p2;
+            Vertices[1].Position = p2;
             Vertices[1].Color = shape.Color;
 
             Vertices[2].Position = Vertices[1].Position;
             Vertices[2].Color = shape.Color;
 
-            Vertices[3].Position = position + p3;
+            Vertices[3].Position = p3;
             Vertices[3].Color = shape.Color;
 
             Vertices[4].Position = Vertices[3].Position;
             Vertices[4].Color = shape.Color;
 
-            Vertices[5].Position = position + p4;
+            Vertices[5].Position = p4;
             Vertices[5].Color = shape.Color;
 
             Vertices[6].Position = Vertices[0].Position;

@@ -111,8 +111,8 @@ namespace Nucleus.Rendering
 
         public SpotLight()
         {
-            InnerCone = 10;
-            OuterCone = 15;
+            InnerCone = MathHelper.ToRadians(10);
+            OuterCone = MathHelper.ToRadians(15);
             Intensity = 1;
             this.Color = Vector3.One;
             this.Range = 20;
@@ -140,9 +140,8 @@ namespace Nucleus.Rendering
             Cone3D cone = new Cone3D();
 
             float H = Range;
-            // The cone angle is used directly as radians. The default of 15 gives Pi-15, which is
-            // about -11.86.
-            float O = MathHelper.Pi - OuterCone;
+            // The cone angle is in radians, measured from the axis to the cone's side.
+            float O = OuterCone;
 
             float Result = (float)Math.Tan(O) * H;
 

@@ -11,8 +11,7 @@ namespace Nucleus.Rendering
         {
             get
             {
-                // The || true makes this always return true.
-                return RenderTarget != null && !RenderTarget.IsDisposed || true;
+                return RenderTarget != null && !RenderTarget.IsDisposed;
             }
         }
 

@@ -445,7 +445,7 @@ namespace Nucleus.Rendering
 #if DEBUG
                         if (!this.started) throw new InvalidOperationException("Begin has not been called!");
 #endif
-                        this.Draw(font.Texture, originalPosition - new Vector2(shadow), chara.SourceRect, shadowColor, rotation, origin, scale, SpriteEffects.None, 0.0f); //Shadow
+                        this.Draw(font.Texture, originalPosition + new Vector2(shadow), chara.SourceRect, shadowColor, rotation, origin, scale, SpriteEffects.None, 0.0f); //Shadow
                     }
 
                     if (outline != 0)

@@ -167,11 +167,11 @@ namespace Nucleus.Rendering.LightMap
         }
 
         /// <summary>
-        /// Reports the first hit found in model and triangle order, not the nearest one. Only
-        /// meshes whose bounding box the ray crosses are tested.
+        /// Reports the nearest hit. Only meshes whose bounding box the ray crosses are tested.
         /// </summary>
         public bool ShootRay(Ray ray, out float? t)
         {
+            t = null;
             for (int i = 0; i < models.Length; i++)
             {
                 var data = models[i];
@@ -213,18 +213,17 @@ namespace Nucleus.Rendering.LightMap
                             Vector3 v3 = (Vector3)list[i3];
 
                             float distance;
-                            if (IntersectionUtil.RayTriangleIntersect(ray, v1, v2, v3, out distance))
+                            if (IntersectionUtil.RayTriangleIntersect(ray, v1, v2, v3, out distance) &&
+                                (t == null || distance < t))
                             {
                                 t = distance;
-                                return true;
                             }
                         }
                     }
                 }
             }
 
-            t = null;
-            return false;
+            return t != null;
         }
         /// <summary>
         /// Recursively collects position data from every actor model in the subtree except nucleus.

@@ -77,10 +77,11 @@ namespace Nucleus.Rendering.LightMap
 
                             float? rayIntersection;
                             
-                            // A light adds to the texel only when ShootRay returns false. Each
-                            // light's colour is summed into the texel, and shading uses the
-                            // position before the normal offset.
-                            if (!Worker.ShootRay(ray, out rayIntersection))
+                            // A light adds to the texel only when nothing lies between the texel
+                            // and the light. Each light's colour is summed into the texel, and
+                            // shading uses the position before the normal offset.
+                            if (!Worker.ShootRay(ray, out rayIntersection) ||
+                                rayIntersection >= Vector3.Distance(ff, lPosition))
                             {
                                 Color color = Effect.PixelShader(oldpos, new Vector2(x, z), n);
                                 Color cold = colors[index];
