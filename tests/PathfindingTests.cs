@@ -73,8 +73,16 @@ namespace Tests
             {
                 var grid = new PathfindingGrid(new Point(6, 6), new Vector2(6, 6), 1, new Vector3(10, 0, 0), Vector3.Zero, null);
                 var center = grid.GetPositionFromPoint(new Point(1, 2));
+                // Cells of 6 / 6 = 1, x running negative from the grid's position.
+                Assert.True(Vector3.Distance(new Vector3(8.5f, 0, 2.5f), center) < 0.001f);
                 Assert.Equal(new Point(1, 2), grid.GetPointFromPosition(center, false).Point);
                 Assert.Equal(center, grid.GetPointFromPosition(center + new Vector3(0.1f, 5, 0.1f), false).Position);
+                var corner = grid.GetPositionFromPoint(new Point(5, 5));
+                Assert.Equal(corner, grid.GetPointFromPosition(corner, false).Position);
+
+                // A quarter turn about Y swings the grid about its own position.
+                var turned = new PathfindingGrid(new Point(6, 6), new Vector2(6, 6), 1, new Vector3(10, 0, 0), new Vector3(0, MathHelper.PiOver2, 0), null);
+                Assert.True(Vector3.Distance(new Vector3(10.5f, 0, 0.5f), turned.GetPositionFromPoint(Point.Zero)) < 0.001f);
             });
         }
 
@@ -86,6 +94,11 @@ namespace Tests
             // A wall at the far edge gives the walkable area its height.
             positions = positions.Concat(new[] { new Vector3(size, 0, size), new Vector3(size, 5, size), new Vector3(size, 0, size - 1) }).ToArray();
             indices = indices.Concat(new[] { positions.Length - 3, positions.Length - 2, positions.Length - 1 }).ToArray();
+            return MeshData(positions, indices);
+        }
+
+        private static NucleusModelData MeshData(Vector3[] positions, int[] indices)
+        {
             var mesh = new NucleusModelMeshData();
             mesh.Elements.Add(new NucleusModelMeshElementData { Array = positions, Usage = VertexElementUsage.Position, Format = VertexElementFormat.Vector3 });
             mesh.Indices = new NucleusIndicesData { Indices = indices, Size = IndexElementSize.ThirtyTwoBits };
@@ -107,17 +120,39 @@ namespace Tests
                 Assert.Null(finder.GetStandingNode(new Vector3(30, 1, 4)));
 
                 finder.Find(new Vector3(1.5f, 1, 1.5f), new Vector3(8.5f, 1, 8.5f));
-                for (int i = 0; i < 500 && finder.Status == PathFinderStatus.Searching; i++) finder.Update();
+                int steps = 0;
+                for (; steps < 500 && finder.Status == PathFinderStatus.Searching; steps++) finder.Update();
 
                 Assert.Equal(PathFinderStatus.FoundPath, finder.Status);
                 var path = finder.Path.Select(p => new Vector2(p.Position.X, p.Position.Z)).ToList();
                 Assert.True(Vector2.Distance(path.First(), new Vector2(1.5f, 1.5f)) < 0.01f);
-                Assert.True(Vector2.Distance(path.Last(), new Vector2(8.5f, 8.5f)) < 4f);
+                Assert.True(Vector2.Distance(path.Last(), new Vector2(8.5f, 8.5f)) < 1.5f);
                 for (int i = 1; i < path.Count; i++) Assert.InRange(Vector2.Distance(path[i], path[i - 1]), 0.9f, 1.5f);
+
+                // With TimeStep 100 and frames of 40 ms a step runs every third frame.
+                finder.TimeStep = 100;
+                core.Update(new GameTime(TimeSpan.Zero, TimeSpan.FromMilliseconds(40)));
+                finder.Find(new Vector3(1.5f, 1, 1.5f), new Vector3(8.5f, 1, 8.5f));
+                int frames = 0;
+                for (; frames < 1500 && finder.Status == PathFinderStatus.Searching; frames++) finder.Update();
+                Assert.Equal(PathFinderStatus.FoundPath, finder.Status);
+                Assert.Equal(3 * steps, frames);
 
                 finder.Find(new Vector3(1.5f, 1, 1.5f), new Vector3(40, 1, 40));
                 Assert.Equal(PathFinderStatus.NoPath, finder.Status);
                 Assert.Throws<Exception>(() => new NavigationMesh(FloorData(2), Vector3.Zero, 0, 1, null, 8, false));
+
+                // A floor away from the origin under two roofs, the higher one listed first: the
+                // nearer roof, 2 above, leaves room for a character 1.5 high but not for one 3 high.
+                Vector3[] floor;
+                int[] floorIndices;
+                EngineFixture.Grid(2, 2, out floor, out floorIndices);
+                var roofed = floor.Concat(new[] { 4f, 2f }.SelectMany(y => new[] { new Vector3(-1, y, -1), new Vector3(10, y, -1), new Vector3(-1, y, 10) }))
+                    .Select(p => p + new Vector3(20, 0, 20)).ToArray();
+                var roofMesh = new NavigationMesh(MeshData(roofed, floorIndices.Concat(Enumerable.Range(floor.Length, 6)).ToArray()));
+                Assert.Equal(new BoundingBox(new Vector3(19, 0, 19), new Vector3(30, 4, 30)), roofMesh.WalkableArea);
+                Assert.NotNull(new NavMeshPathFinder(roofMesh, 1.5f, 1, false, 1.5f).GetStandingNode(new Vector3(21, 1, 21)));
+                Assert.Null(new NavMeshPathFinder(roofMesh, 3, 1, false, 1.5f).GetStandingNode(new Vector3(21, 1, 21)));
             });
         }
 
@@ -143,6 +178,11 @@ namespace Tests
                 Assert.True(Vector3.Distance(route.First().Node.Center, new Vector3(3, 0, 3)) < 7);
                 Assert.True(Vector3.Distance(route.Last().Node.Center, new Vector3(97, 0, 97)) < 7);
                 for (int i = 1; i < route.Count; i++) Assert.Contains(route[i].Node, route[i - 1].Node.Neighbors);
+
+                // The end triangle shares the start's cell: the route is those two.
+                var beside = new MeshPathfinder(world).Find(new Vector3(3, 0, 3), new Vector3(7, 0, 7)).Values.ToList();
+                Assert.Equal(2, beside.Count);
+                Assert.True(Vector3.Distance(beside.Last().Node.Center, new Vector3(20, 0, 20) / 3) < 0.01f);
 
                 var fine = new World(EngineFixture.MakeModel(device, positions.Take(121).ToArray(), indices.Take(600).ToArray(), Color.White), 3f, false);
                 Assert.True(fine.MeshNodes.Count > 200);

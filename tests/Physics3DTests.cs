@@ -24,10 +24,20 @@ namespace Tests
         /// </summary>
         private static OCTree Floor()
         {
+            return Floor(new OCTreeBuilder(40, 4));
+        }
+
+        private static OCTree Floor(OCTreeBuilder builder)
+        {
             Vector3[] positions;
             int[] indices;
             EngineFixture.Grid(20, 1, out positions, out indices);
-            return new OCTreeBuilder(40, 4).Build(positions, indices);
+            return builder.Build(positions, indices);
+        }
+
+        private static int LeafTriangles(List<OCTreeNode> nodes)
+        {
+            return nodes.Where(n => n.Children.Count == 0).Sum(n => n.Indices == null ? 0 : n.Indices.Length / 3);
         }
 
         [Fact]
@@ -36,7 +46,11 @@ namespace Tests
             var tree = Floor();
             var nodes = tree.GetRecursiveNodes();
             Assert.True(nodes.Count > 8);
-            Assert.True(nodes.Where(n => n.Children.Count == 0).Sum(n => n.Indices == null ? 0 : n.Indices.Length / 3) >= 800);
+            Assert.True(LeafTriangles(nodes) >= 800);
+            // A depth cap of 2 makes the nodes there leaves that keep their triangles.
+            var capped = Floor(new OCTreeBuilder(40, 15, 2, true, 0.00015f, 0.05f)).GetRecursiveNodes();
+            Assert.Equal(2, capped.Max(n => n.Depth));
+            Assert.True(LeafTriangles(capped) >= 800);
             Assert.All(nodes.Where(n => n.Indices != null), n => Assert.All(n.Vertices, v => Assert.Equal(ContainmentType.Contains, n.Bounds.Contains(v))));
 
             var down = new Ray(new Vector3(3.5f, 5, 4.25f), Vector3.Down);
@@ -89,9 +103,11 @@ namespace Tests
             Assert.NotEmpty(visible);
             Assert.All(visible, v => Assert.NotEqual(ContainmentType.Disjoint, frustum.Contains(v.Node.Bounds)));
             var everything = new List<VisibleOCTreeNode>();
-            var world = Matrix.Identity;
+            var world = Matrix.CreateTranslation(0, 1, 0);
+            var viewProjection = frustum.Matrix;
             Assert.False(tree.FrustumCull(frustum, Vector3.Zero, ref world, ref everything));
             Assert.True(everything.Count > visible.Count);
+            Assert.Equal(viewProjection, frustum.Matrix);
         }
 
         private static void Run(Core core, int frames)
@@ -138,11 +154,22 @@ namespace Tests
                 var stopped = ball.Position;
                 Run(core, 10);
                 Assert.Equal(stopped, ball.Position);
+
+                // Handed the box first, a trigger box still only reports the sphere.
+                var gate = new CollisionBBox { ObjectType = PhysicObjectType.Trigger, Scale = new Vector3(4) };
+                gate.Update();
+                IPhysicObject3D seen = null;
+                gate.OnCollision += o => seen = o;
+                var passing = new CollisionSphere { LinearVelocity = Vector3.Down };
+                float dt = 1 / 30f;
+                new SphereBBoxSolver().Solve(gate, passing, ref dt);
+                Assert.Same(passing, seen);
+                Assert.Equal(Vector3.Down, passing.LinearVelocity);
             });
         }
 
         [Fact]
-        public void SpheresReportHittingEachOtherAndTriggerSpheresLetThemPass()
+        public void SpheresDeflectEachOtherAndTriggerSpheresLetThemPass()
         {
             fx.WithCore(core =>
             {
@@ -152,8 +179,10 @@ namespace Tests
                 var sensor = new CollisionSphere { Position = new Vector3(0, 0, 0), ObjectType = PhysicObjectType.Trigger };
                 mover.OnCollision += o => hits.Add(o == sensor ? "mover saw sensor" : "mover saw ?");
                 sensor.OnCollision += o => hits.Add("sensor saw mover");
-                core.PhysicsManager3D.AddObject(mover);
-                core.PhysicsManager3D.AddObject(sensor);
+                // Two solid spheres meeting a little off centre.
+                var left = new CollisionSphere { Position = new Vector3(-3, 0, 20), LinearVelocity = new Vector3(3, 0, 0) };
+                var right = new CollisionSphere { Position = new Vector3(3, 0.5f, 20), LinearVelocity = new Vector3(-3, 0, 0) };
+                foreach (var o in new IPhysicObject3D[] { mover, sensor, left, right }) core.PhysicsManager3D.AddObject(o);
 
                 Run(core, 45);
 
@@ -162,6 +191,11 @@ namespace Tests
                 Assert.Equal(new Vector3(3, 0, 0), mover.LinearVelocity);
                 Assert.True(mover.Position.X > 0);
                 Assert.Equal(Vector3.Zero, sensor.Position);
+                // Each turned back and away from the other, with the speed it had.
+                Assert.True(left.LinearVelocity.X < 0 && left.LinearVelocity.Y < 0);
+                Assert.True(right.LinearVelocity.X > 0 && right.LinearVelocity.Y > 0);
+                Assert.Equal(3, left.LinearVelocity.Length(), 3);
+                Assert.True(left.Position.X < right.Position.X);
             });
         }
 
@@ -173,13 +207,22 @@ namespace Tests
                 core.PhysicsManager3D.Options.Gravity = Vector3.Zero;
                 var wall = new CollisionBox { ObjectType = PhysicObjectType.Static, Position = Vector3.Zero, Scale = new Vector3(1, 10, 10), Orientation = Quaternion.Identity };
                 var ball = new CollisionSphere { Position = new Vector3(-4, 0, 0), LinearVelocity = new Vector3(3, 0, 0) };
-                core.PhysicsManager3D.AddObject(wall);
-                core.PhysicsManager3D.AddObject(ball);
+                // This one meets the face away from its centre, nearer its -Z edge.
+                var offCentre = new CollisionSphere { Position = new Vector3(-4, 0, -3), LinearVelocity = new Vector3(3, 0, 0) };
+                foreach (var o in new IPhysicObject3D[] { wall, ball, offCentre }) core.PhysicsManager3D.AddObject(o);
 
                 Run(core, 60);
 
                 Assert.Equal(Vector3.Zero, ball.LinearVelocity);
                 Assert.InRange(ball.Position.X, -2, -0.5f);
+                Assert.Equal(Vector3.Zero, offCentre.LinearVelocity);
+                Assert.InRange(offCentre.Position.X, -2, -0.5f);
+
+                // A plane built from its centre and normal lies there and faces that way.
+                Intersection inter;
+                var plane = CollisionPlane3D.CalculateFromPlane(new Vector3(0, 0, 5), Vector3.Backward, new Vector3(2, 2, 0));
+                Assert.True(plane.Intersects(new BoundingSphere(new Vector3(1.5f, -1.5f, 5.5f), 1), out inter));
+                Assert.Equal(Vector3.Backward, inter.Normal);
             });
         }
     }

@@ -69,18 +69,16 @@ namespace Nucleus
                     // happens, the result is empty.
                     while (openList.Count > 0)
                     {
+                        // Only reaching the exact end node ends the search with a full route; each
+                        // candidate, the first one too, is checked before it is expanded.
+                        if (mp.ID == endNode.ID)
+                        {
+                            breadcrumbs = GetRoute(mp);
+                            break;
+                        }
                         MeshPath mp2 = mp;
                         mp = FindAlgoritms(mp, endNode, radius, maxAngle);
-                        if (mp != null)
-                        {
-                            // Only reaching the exact end node ends the search with a full route.
-                            if (mp.ID == endNode.ID)
-                            {
-                                breadcrumbs = GetRoute(mp);
-                                break;
-                            }
-                        }
-                        else
+                        if (mp == null)
                         {
                             // With no next node, the route up to the last expanded node is
                             // returned as a partial route.

@@ -64,6 +64,8 @@ namespace Nucleus
             {
                 Nodes = new List<NavigationMeshNode>();
                 RoofNodes = new List<NavigationMeshNode>();
+                // An empty box, so that the first merge below takes the mesh's own bounds.
+                WalkableArea = new BoundingBox(new Vector3(float.MaxValue), new Vector3(float.MinValue));
             }
             if (recordWalls && Walls == null)
                 Walls = new List<NavigationMeshNode>();
@@ -84,8 +86,7 @@ namespace Nucleus
             var inverseGravity = -normGravity;
 
             var wholeBoundingBox = BoundingBox.CreateFromPoints(vertices);
-            // Grows WalkableArea over every mesh added. It starts as a default box, which pulls
-            // the origin into the merge.
+            // Grows WalkableArea over every mesh added.
             WalkableArea = BoundingBox.CreateMerged(WalkableArea, wholeBoundingBox);
 
             var trianglePoints = new Vector3[3];
@@ -122,8 +123,7 @@ namespace Nucleus
                 var foundNeighbor = false;
 
                 // Casts straight up from each triangle centre against all triangles, which is
-                // quadratic in triangle count. The flag means only the first hit counts, not the
-                // nearest one.
+                // quadratic in triangle count. The nearest hit gives the roof height.
                 for (int j = 0; j < indices.Length - 2; j += 3)
                 {
                     var n0 = vertices[indices[j]];
@@ -131,7 +131,7 @@ namespace Nucleus
                     var n2 = vertices[indices[j + 2]];
 
                     float hitTestDistance;
-                    if (!foundNeighbor && IntersectionUtil.RayTriangleIntersect(distanceRay, n0, n1, n2, out hitTestDistance))
+                    if (IntersectionUtil.RayTriangleIntersect(distanceRay, n0, n1, n2, out hitTestDistance))
                     {
                         foundNeighbor = true;
                         if (hitTestDistance < smallestHeight)

@@ -151,7 +151,7 @@ namespace Nucleus
 
         /// <summary>
         /// With TimeStep zero, runs UpdateSteps search steps every frame; otherwise runs them once
-        /// more than 10 ms have gathered, whatever TimeStep's actual value.
+        /// more than TimeStep milliseconds have gathered.
         /// </summary>
         public void Update()
         {
@@ -168,7 +168,7 @@ namespace Nucleus
                 else
                 {
                     timer += Core.Instance.GameTime.ElapsedGameTime.Milliseconds;
-                    if (timer > 10)
+                    if (timer > timeStep)
                     {
                         for (int i = 0; i < updateSteps; i++)
                         {
@@ -278,8 +278,8 @@ namespace Nucleus
                     // Collects the parents from the reached cell back to the start, reversed into
                     // start-to-end order.
                     MakeWayRecursive(currentInfo);
-                    // Drops the last entry, the reached cell's direct parent, after the reversal.
-                    Path.RemoveAt(Path.Count - 1);
+                    // The reached cell itself ends the path.
+                    Path.Add(currentInfo);
                 }
             }
             else

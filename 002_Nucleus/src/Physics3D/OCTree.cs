@@ -625,9 +625,9 @@ namespace Nucleus.Physics3D
         public bool FrustumCull(BoundingFrustum frustum, Vector3 cameraPosition, ref Matrix world,
             ref List<VisibleOCTreeNode> visibleNodeList, bool cull)
         {
-            // The world matrix is folded into the frustum so culling runs in the tree's local
-            // space; this overwrites the caller's frustum object.
-            frustum.Matrix = world*frustum.Matrix;
+            // The world matrix is folded into a new frustum so culling runs in the tree's local
+            // space; the caller's frustum object is left as it was.
+            frustum = new BoundingFrustum(world*frustum.Matrix);
             return Root.FrustumCull(frustum, ref cameraPosition, ref visibleNodeList, cull);
         }
 

@@ -173,7 +173,9 @@ namespace Nucleus.Physics3D
         private void RecursiveBuild(IntermediateOCTreeNode node, OCTPoly[] PolyList, Vector3 center, Vector3 extents, int depth)
         {
             // Works iteratively: children are queued on buildManager, and Next hands back the next
-            // node to process until the queue is empty.
+            // node to process until the queue is empty. A node Next may not subdivide (it sits at
+            // MaxDepth) still comes back, to become a leaf.
+            bool mayDivide = true;
             do
             {
                 node.Depth = depth;
@@ -222,9 +224,9 @@ namespace Nucleus.Physics3D
 
                 }
                 // A node becomes a leaf when it has few enough triangles or has reached
-                // MaxSubdivisions. Otherwise it keeps nothing itself and hands its area to eight
-                // children.
-                if (newPolyList.Length <= MaxPolygonsPerNode || depth >= MaxSubdivisions)
+                // MaxSubdivisions or MaxDepth. Otherwise it keeps nothing itself and hands its area
+                // to eight children.
+                if (newPolyList.Length <= MaxPolygonsPerNode || depth >= MaxSubdivisions || !mayDivide)
                 {
                     node.Polys = new OCTPoly[newPolyList.Length];
                     if (newPolyList.Length > 0)
@@ -249,7 +251,7 @@ namespace Nucleus.Physics3D
                         buildManager.NodeAdd(node.Children[i], pcenter, poffset, depth + 1);
                     }
                 }
-            } while (buildManager.Next(out node, out center, out extents, out depth));
+            } while ((mayDivide = buildManager.Next(out node, out center, out extents, out depth)) || node != null);
         }
 
         /// <summary>

@@ -37,11 +37,10 @@ namespace Nucleus.Physics3D
 
             if (box.Intersects(sphere.Sphere))
             {
-                // The trigger check looks at B, not at the box, so when the box comes in as A a
-                // trigger box stops the sphere instead of firing its event.
-                if (B.ObjectType == PhysicObjectType.Trigger)
+                // A trigger box, in either order, only fires its event.
+                if (box.ObjectType == PhysicObjectType.Trigger)
                 {
-                    box.Collided(A);
+                    box.Collided(sphere);
                     return;
                 }
                 else

@@ -21,8 +21,9 @@ namespace Nucleus.Physics3D
     Vector3 projectUonV(Vector3 u, Vector3 v)
     {
       Vector3 velocity;
-      // Divides by the squared length of v, so two spheres sharing a centre give a zero vector
-      // here and the result is NaN.
+      // Two spheres sharing a centre give a zero v: there is no line to project onto.
+      if (v == Vector3.Zero)
+        return Vector3.Zero;
       velocity = v * (Vector3.Dot(u, v) / Vector3.Dot(v,v));
 
       return velocity;
@@ -70,6 +71,9 @@ namespace Nucleus.Physics3D
         Vector3 v2 = _B.LinearVelocity;
         v2 += projectUonV(_A.LinearVelocity, _B.Position - _A.Position);
         v2 -= projectUonV(_B.LinearVelocity, _A.Position - _B.Position);
+
+        _A.LinearVelocity = v1;
+        _B.LinearVelocity = v2;
       }
     }
 

@@ -54,14 +54,12 @@ namespace Nucleus.AI.AStar
             if (octree != null)
                 this.octree = octree;
 
-            // Matriz must exist before cellSize is worked out, because that line reads its bounds.
             this.Matriz = new byte[size.X, size.Y];
             this.size = size;
-            // The divisor is the cell count over the upper bound. For a 10 by 10 grid that is 100
-            // / 9 = 11 by integer division, so colSize.X is divided by 11. A size of 1 on either
-            // axis makes the upper bound 0 and throws a divide by zero.
-            this.cellSize = new Vector2(colSize.X / (Matriz.Length / Matriz.GetUpperBound(0)), colSize.Y / (Matriz.Length / Matriz.GetUpperBound(1)));
+            // colSize is the whole grid's size, shared out over the cells on each axis.
+            this.cellSize = new Vector2(colSize.X / size.X, colSize.Y / size.Y);
             this.position = pos;
+            this.rotation = rot;
             this.scale = scale;
 
             this.EditorNodeSelectedType = NodeTypeEnum.Wall;
@@ -110,13 +108,13 @@ namespace Nucleus.AI.AStar
         {
             get
             {
-                // The rotation is rebuilt on every read. Scale and translation are applied before
-                // it, so the rotation turns the grid about the world origin, not about position.
+                // The rotation is rebuilt on every read. It is applied before the translation, so
+                // the grid turns about position.
                 rotationMatrix = Matrix.CreateRotationX(Rotation.X) *
                         Matrix.CreateRotationY(Rotation.Y) *
                         Matrix.CreateRotationZ(Rotation.Z);
 
-                return Matrix.CreateScale(scale) * Matrix.CreateTranslation(position) * rotationMatrix;
+                return Matrix.CreateScale(scale) * rotationMatrix * Matrix.CreateTranslation(position);
             }
         }
 
@@ -153,9 +151,11 @@ namespace Nucleus.AI.AStar
 
                 if (Mouse.GetState().LeftButton == ButtonState.Pressed)
                 {
-                    // If the mouse ray misses every cell, Point.Zero comes back, so a click
-                    // outside the grid edits cell (0, 0).
+                    // If the mouse ray misses every cell, (-1, -1) comes back and nothing is
+                    // edited.
                     Point p = this.GetPointFromMouse();
+                    if (p.X < 0)
+                        return;
 
                     switch (this.EditorNodeSelectedType)
                     {
@@ -303,7 +303,7 @@ namespace Nucleus.AI.AStar
         {
             var ms = Mouse.GetState();
             // Cells are tested in local space: q[2] is the quad's minimum corner, so the box spans
-            // one cell. The first hit in x-then-y order wins.
+            // one cell. The first hit in x-then-y order wins; a miss gives (-1, -1).
             var ray = ms.GetRay(this.World);
 
             for (int x = 0; x <= Matriz.GetUpperBound(0); x++)
@@ -322,7 +322,7 @@ namespace Nucleus.AI.AStar
                 }
             }
 
-            return Point.Zero;
+            return new Point(-1, -1);
         }
 
         public Node GetPointFromPosition(Vector3 objPos, bool useCurrentPosition)
@@ -335,9 +335,9 @@ namespace Nucleus.AI.AStar
             // The cell index comes from the distance to the grid origin in world units. Math.Abs
             // folds points on either side of the origin onto the same index.
             var point = new Point((int)Math.Abs(result.X / CellSizeReal.X), (int)Math.Abs(result.Z / CellSizeReal.Y));
-            // The index is clamped one below the upper bound, so the last row and column are never
-            // returned as t, while Point still carries the unclamped value.
-            var t = positionsByPoint[Math.Min(point.X, positionsByPoint.GetUpperBound(0) - 1), Math.Min(point.Y, positionsByPoint.GetUpperBound(1) - 1)];
+            // The index is clamped to the upper bound for t, while Point still carries the
+            // unclamped value.
+            var t = positionsByPoint[Math.Min(point.X, positionsByPoint.GetUpperBound(0)), Math.Min(point.Y, positionsByPoint.GetUpperBound(1))];
 
             objPos.Y = t.Y;
 

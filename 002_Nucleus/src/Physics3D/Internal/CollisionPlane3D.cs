@@ -4,8 +4,8 @@ using Nucleus;
 namespace Nucleus.Physics3D.Internal
 {
     /// <summary>
-    /// A flat quad stored as four corners. Collision treats it as two triangles, (1,2,3) and
-    /// (2,3,4).
+    /// A flat quad stored as four corners in order round it. Collision treats it as two
+    /// triangles, (1,2,3) and (1,3,4).
     /// </summary>
     public struct CollisionPlane3D
     {
@@ -18,19 +18,19 @@ namespace Nucleus.Physics3D.Internal
 
         /// <summary>
         /// Corners are placed at plus and minus Scale.X and Scale.Y in the plane's own space. For
-        /// example, a Scale of (1,2,0) gives a 2 by 4 quad. Normal and CenterPosition are not
-        /// filled in here.
+        /// example, a Scale of (1,2,0) gives a 2 by 4 quad facing along normal.
         /// </summary>
         public static CollisionPlane3D CalculateFromPlane(Vector3 CenterPosition, Vector3 normal, Vector3 Scale)
         {
-            Matrix rotmat = MatrixUtil.LookAt(CenterPosition, CenterPosition + normal);
+            // Rotation only: the corners below add the centre themselves.
+            Matrix rotmat = MatrixUtil.LookAt(Vector3.Zero, normal);
             //http://www.gamedev.net/topic/155260-rotate-outside-the-origin/
             Vector3 V1 = CenterPosition + Vector3.Transform(new Vector3(Scale.X, Scale.Y, 0f), rotmat);
             Vector3 V2 = CenterPosition + Vector3.Transform(new Vector3(Scale.X, -Scale.Y, 0f), rotmat);
             Vector3 V3 = CenterPosition + Vector3.Transform(new Vector3(-Scale.X, -Scale.Y, 0f), rotmat);
             Vector3 V4 = CenterPosition + Vector3.Transform(new Vector3(-Scale.X, Scale.Y, 0f), rotmat);
 
-            return new CollisionPlane3D { Vertex1 = V1, Vertex2 = V2, Vertex3 = V3, Vertex4 = V4 };
+            return new CollisionPlane3D { Vertex1 = V1, Vertex2 = V2, Vertex3 = V3, Vertex4 = V4, Normal = normal, CenterPosition = CenterPosition };
         }
 
         /// <summary>
@@ -102,7 +102,7 @@ namespace Nucleus.Physics3D.Internal
         {
             bool result = false;
             Vector3 closest = ClosestPtPointTriangle(sphere.Center, Vertex1, Vertex2, Vertex3);
-            Vector3 closest2 = ClosestPtPointTriangle(sphere.Center, Vertex2, Vertex3, Vertex4);
+            Vector3 closest2 = ClosestPtPointTriangle(sphere.Center, Vertex1, Vertex3, Vertex4);
             Vector3 v = closest - sphere.Center;
             float distancesquared = sphere.Radius * sphere.Radius;
             result = Vector3.Dot(v, v) <= distancesquared;
