@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
@@ -44,6 +46,30 @@ namespace Tests
         }
 
         [Fact]
+        public void ALoadCallsItsCallbackOnceWithItsOwnState()
+        {
+            fx.WithCore(core =>
+            {
+                var content = core.ContentManager;
+                var calls = new List<(object Asset, object State)>();
+                SetObject2 record = (asset, state) => { lock (calls) calls.Add((asset, state)); };
+                var texture = content.Load<Texture2D>("textures\\ui\\scroll", record, "texture");
+                var font = content.Load<NucleusFont>("fonts\\nfont18", record, "font");
+                // The second asks while the first is still loading on a pool thread.
+                Assert.Null(content.LoadNucleusModel("models\\gaiola\\gaiolas", NucleusModelLoadOptions.DefaultOptions, record, "first"));
+                Assert.Null(content.LoadNucleusModel("models\\gaiola\\gaiolas", NucleusModelLoadOptions.DefaultOptions, record, "second"));
+                var watch = System.Diagnostics.Stopwatch.StartNew();
+                while (calls.Count < 4 && watch.Elapsed.TotalSeconds < 30) EngineFixture.RunUIWork();
+                EngineFixture.Settle();
+                Assert.Equal(new object[] { "texture", "font", "first", "second" }, calls.Select(c => c.State));
+                Assert.Same(texture, calls[0].Asset);
+                Assert.Same(font, calls[1].Asset);
+                Assert.IsType<NucleusModel>(calls[3].Asset);
+                Assert.Same(calls[2].Asset, calls[3].Asset);
+            });
+        }
+
+        [Fact]
         public void OnDemandTexturesReadTheLevelThatFitsAndResize()
         {
             string folder = Path.Combine(AppContext.BaseDirectory, "Content", "ondemandtextures");
@@ -80,6 +106,7 @@ namespace Tests
                     Assert.Equal(4, core.ContentManager.Load<Texture2D>("ondemandtextures/pattern.ntex").Width);
                     texture.Dispose();
                     Assert.True(texture.IsDisposed);
+                    Assert.Equal(2, core.ContentManager.LoadTexture("ondemandtextures/pattern", 2).Texture.Width);
                 });
             }
             finally

@@ -79,7 +79,7 @@ namespace Tests
                 {
                     Nucleus.UI.UIControl.SetStaticFontPlace<SpriteFont>(null);
                     SetKeys();
-                    // Loads with a callback are repeated on a pool thread (NContentManager.Load):
+                    // Model loads with a callback run on a pool thread (NContentManager.LoadNucleusModel):
                     // let them finish before the content manager is disposed.
                     Settle();
                     if (Core.Instance == core) core.Dispose();

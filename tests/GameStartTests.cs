@@ -378,8 +378,6 @@ namespace Tests
                 Assert.True(overlay.Visible);
                 Assert.Equal(new Rectangle(0, 0, 800, 480), overlay.RectOverlay.Bounds);
                 Assert.False(FuturonResources.IsGameInstalled());
-                System.Threading.Thread.Sleep(100);
-                game.Step();
                 Assert.Equal(10, overlay.Arrows.Count);
 
                 var install = TestGame.Button(screen, TestGame.Text("menus", "instalar"));

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Media;
 using Nucleus;
 using Nucleus.Compression;
 using Xunit;
@@ -149,6 +150,64 @@ namespace Tests
             }
             Assert.Equal(data, rebuilt);
             Assert.Equal(kept.Length, next);
+        }
+
+        [Fact]
+        public void MathHelpersReadOperatorsHeadingsRotationsAndBounds()
+        {
+            var operation = "3X";
+            Assert.Equal(MathOperation.Multiplication, MathUtil.GetOperation(ref operation));
+            Assert.Equal("3", operation);
+
+            // Up and to the left: a quarter turn of heading, whatever the pitch.
+            Assert.Equal(MathHelper.PiOver2, Vector3Util.AngleTo(Vector3.Zero, new Vector3(-3, 4, 0)).Y, 5);
+            Assert.Equal(MathHelper.PiOver2, QuaternionExtensions.AngleTo(Vector3.Zero, new Vector3(-3, 4, 0)).Y, 5);
+
+            var rotation = Quaternion.CreateFromYawPitchRoll(0.5f, 0.3f, 0.2f);
+            var orientation = (Matrix.CreateFromQuaternion(rotation) * Matrix.CreateTranslation(1, 2, 3)).GetOrientation();
+            Assert.True(Math.Abs(Quaternion.Dot(rotation, orientation)) > 0.9999f);
+
+            var sphere = (Matrix.CreateScale(1, 3, 2) * Matrix.CreateTranslation(1, 2, 3)).GetBoundSphere(2);
+            Assert.Equal(new Vector3(1, 2, 3), sphere.Center);
+            Assert.Equal(6, sphere.Radius, 4);
+        }
+
+        [Fact]
+        public void RectanglesCentreInTheirParentAndFitWithEqualMargins()
+        {
+            var parent = new Rectangle(100, 50, 400, 200);
+            Assert.Equal(new Rectangle(250, 7, 100, 20), RectangleUtil.Center(new Rectangle(30, 7, 100, 20), CenterPosition.HorizontalCenter, parent));
+            Assert.Equal(new Rectangle(0, 25, 100, 50), RectangleUtil.AdjustWithRatio(new Rectangle(0, 0, 200, 100), 100, 100, true));
+            Assert.Equal(new Rectangle(25, 0, 50, 100), RectangleUtil.AdjustWithRatio(new Rectangle(0, 0, 100, 200), 100, 100, true));
+        }
+
+        [Fact]
+        public void AudioManagerLeavesTheUsersMusicAloneAndRepeatsOnlyWhenAsked()
+        {
+            fx.WithCore(core =>
+            {
+                var users = core.ContentManager.Load<Song>("sound\\music\\futuron_ost_track1");
+                MediaPlayer.Play(users);
+                try
+                {
+                    var audio = new AudioManager();
+                    Assert.True(audio.ListeningToMusic);
+                    audio.LoadSong("sound\\music\\battle", "battle");
+                    Assert.Equal(MediaState.Playing, MediaPlayer.State);
+                    Assert.Same(users, MediaPlayer.Queue.ActiveSong);
+
+                    audio.UserChosenToListenToGame();
+                    audio.PlayMusic("battle", true);
+                    Assert.True(MediaPlayer.IsRepeating);
+                    audio.PlayMusic("battle", false);
+                    Assert.False(MediaPlayer.IsRepeating);
+                }
+                finally
+                {
+                    MediaPlayer.Stop();
+                    MediaPlayer.IsRepeating = false;
+                }
+            });
         }
     }
 }

@@ -44,6 +44,18 @@ namespace Tests
         }
 
         [Fact]
+        public void WinReaderBuildsTheModelWithTheOptionsGiven()
+        {
+            fx.WithCore(core =>
+            {
+                core.ContentManager.ModelReader = new NucleusModelReaderWin();
+                var model = core.ContentManager.LoadNucleusModel("models/gaiola/gaiolas", new NucleusModelLoadOptions(false, false, false, false, true));
+                // With .ntex textures asked for, the meshes' own textures are not loaded.
+                Assert.All(model.Meshes, m => Assert.Null(m.Material.DiffuseTexture));
+            });
+        }
+
+        [Fact]
         public void SkinnedNModelLoadsPlaysAClipAndIsDrawn()
         {
             fx.WithCore(core =>

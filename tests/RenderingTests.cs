@@ -33,6 +33,7 @@ namespace Tests
 
                 EngineFixture.Frame(core);
                 Assert.Equal(1, iris.MeshesDrawn);
+                Assert.Equal(2, iris.TrianglesDrawn);
                 var pixels = EngineFixture.BackBuffer(core);
                 Func<Color, bool> red = c => c.R > 100 && c.G < 60 && c.B < 60;
                 Assert.True(red(pixels[400 + 240 * EngineFixture.Width]));
@@ -51,6 +52,67 @@ namespace Tests
                 actor.Visiblity = ActorVisibility.Invisible;
                 EngineFixture.Frame(core);
                 Assert.Equal(0, iris.MeshesDrawn);
+            });
+        }
+
+        [Fact]
+        public void AnOnDemandActorOutOfRangeCountsAsNotLoadedOnceAFrame()
+        {
+            fx.WithCore(core =>
+            {
+                var camera = new TargetCamera3D { Position = new Vector3(0, 0, 10), Target = Vector3.Zero, FarPlane = 100 };
+                core.CameraManager.Camera3D = camera;
+                core.ControlManager.AddControl(camera);
+                var actor = new ActorControl { LoadOnDemand = true, OnDemandSize = 5, ModelPlace = "models\\otto\\otto", Position = new Vector3(0, 0, -1000) };
+                core.ControlManager.AddControl(actor);
+                var iris = (IrisRenderManagerBasic)core.RenderManager3D;
+
+                EngineFixture.Frame(core);
+                EngineFixture.Frame(core);
+                Assert.Null(actor.Model);
+                Assert.Equal(1, iris.ModelsNotLoaded);
+            });
+        }
+
+        [Fact]
+        public void CustomResolutionOfAnotherRatioSitsBetweenEqualBars()
+        {
+            fx.WithCore(core =>
+            {
+                var manager = (DefaultRenderManager2D)core.RenderManager2D;
+                manager.ApplyCustomResolution(400, 400, true);
+                // 400x400 fills the 480 high screen at 1.2 times, 480 wide, leaving 160 either side.
+                Assert.Equal(new Vector2(1.2f), manager.CustomResolutionFactor);
+                Assert.Equal(new Rectangle(160, 0, 480, 480), manager.CustomResolutionViewport.Value.Bounds);
+            });
+        }
+
+        [Fact]
+        public void BezierCurveRunsFromItsFirstPointToItsLast()
+        {
+            fx.WithCore(core =>
+            {
+                var curve = new BezierCurve2D { Tesselation = 4 };
+                curve.AddPoint(new Vector2(100, 100), new Vector2(100, 300));
+                curve.AddPoint(new Vector2(700, 100), new Vector2(700, 300));
+                core.ControlManager.AddControl(curve);
+                EngineFixture.Frame(core);
+                var pixels = EngineFixture.BackBuffer(core);
+                Func<Color, bool> red = c => c.R > 200 && c.G < 80 && c.B < 80;
+                Assert.True(EngineFixture.Count(pixels, new Rectangle(100, 100, 20, 20), red) > 0);
+                Assert.True(EngineFixture.Count(pixels, new Rectangle(680, 100, 20, 20), red) > 0);
+            });
+        }
+
+        [Fact]
+        public void GeneratedSphereHoldsItsPositionsAndNormals()
+        {
+            fx.WithCore(core =>
+            {
+                var mesh = NucleusModel.GenerateSphereMesh(2, 8).Meshes[0];
+                var vertices = new VertexExtensions.VertexPositionNormal[mesh.NumVertices];
+                mesh.VertexBuffer.GetData(vertices);
+                Assert.All(vertices, v => Assert.True(Vector3.Distance(v.Position, v.Normal) < 1e-5f && Math.Abs(v.Position.Length() - 1) < 1e-5f));
             });
         }
 
@@ -107,6 +169,42 @@ namespace Tests
                 // The camera reads the keys the input manager took in the frame before.
                 Assert.Equal(-10 - 5 * (float)Math.Sqrt(0.5), camera.Position.Z, 3);
                 Assert.Equal(5 * (float)Math.Sqrt(0.5), camera.Position.X, 3);
+            });
+        }
+
+        [Fact]
+        public void RecentredInputFreeCameraYawsWithASideMove()
+        {
+            fx.WithCore(core =>
+            {
+                var camera = new InputFreeCamera3D { SetMousePosition = true, Sensitivity = 0.1f };
+                core.ControlManager.AddControl(camera);
+                EngineFixture.Frame(core);
+                EngineFixture.Frame(core);
+                var before = camera.RotationRadians;
+                Mouse.SetPosition(EngineFixture.Width / 2 + 30, EngineFixture.Height / 2);
+                EngineFixture.Frame(core, 1);
+                EngineFixture.Frame(core, 1);
+                // Moving right turns the view right, as a right drag does, and does not pitch.
+                Assert.Equal(before.Y - 3, camera.RotationRadians.Y, 3);
+                Assert.Equal(before.X, camera.RotationRadians.X, 3);
+            });
+        }
+
+        [Fact]
+        public void MouseRayMeetsTheGroundUnderTheCursor()
+        {
+            fx.Run(() =>
+            {
+                var device = fx.Graphics.GraphicsDevice;
+                var view = Matrix.CreateLookAt(new Vector3(0, 10, 10), Vector3.Zero, Vector3.Up);
+                var projection = Matrix.CreatePerspectiveFieldOfView(MathHelper.PiOver4, device.Viewport.AspectRatio, 0.1f, 100);
+                var world = Matrix.Identity;
+                Mouse.SetPosition(EngineFixture.Width / 2, EngineFixture.Height / 2);
+                Vector3 ground;
+                Ray ray;
+                Nucleus.Input.MouseUtil.GetRayFromMouse(device, ref view, ref projection, ref world, out ground, out ray);
+                Assert.True(Vector3.Distance(Vector3.Zero, ground) < 0.05f);
             });
         }
 

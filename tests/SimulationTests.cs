@@ -131,6 +131,11 @@ namespace Tests
                 Assert.Equal(0, counter.Count);
                 value.Value = counter.Value;
                 Assert.Equal("5", value.Name);
+
+                // One long frame is counted whole.
+                timed.Reversal = false;
+                Update(core, 2);
+                Assert.True(timed.Condition);
             });
         }
 

@@ -125,7 +125,50 @@ namespace Tests
                 Assert.True(player.Crossfade(walk));
                 Assert.Same(walk, player.CurrentAnimationClip);
                 Assert.Equal(new Vector3(0, 1, 0), Arm(actor));
+
+                player.CrossfadeTime = 300;
+                Assert.True(player.Crossfade(jump));
+                player.StartClip(walk, true);
+                Assert.False(player.IsCrossfading);
+                for (int i = 0; i < 4; i++)
+                    Step(core, player, 100);
+                Assert.Same(walk, player.CurrentAnimationClip);
+                Assert.Equal(new Vector3(8, 1, 0), Arm(actor));
             });
+        }
+
+        /// <summary>
+        /// An NModel holding the skeleton's bones, as Anim_Skin takes.
+        /// </summary>
+        private class Skin : NModel
+        {
+            public Skin(NucleusModel model)
+            {
+                SkinnedBones = model.SkinnedBones;
+                BindPose = model.BindPose;
+            }
+        }
+
+        [Fact]
+        public void SkinAnimationLoopsWithinItsClipAndScalesAboutTheBone()
+        {
+            SkinnedAnimationClip walk, jump;
+            var model = Skeleton(out walk, out jump);
+            var transforms = new Matrix[2];
+            var anim = new Anim_Skin(transforms, new Skin(model), walk) { StartFrame = 100, Loop = true };
+            anim.UpdateLoop(1250);
+            // One whole clip wraps away, whatever frame the animation starts on.
+            Assert.Equal(250, anim.CurrentFrame);
+            Assert.Equal(new Vector3(5, 0, 0), transforms[0].Translation);
+
+            var grow = new SkinnedAnimationClip(1000, new Dictionary<int, BoneKeyFrameCollection>
+            {
+                { 0, new BoneKeyFrameCollection(model.SkinnedBones, 0, new[] { new Frame_Skinned(0, new Vector3(1, 0, 0), new Vector3(2), Quaternion.Identity) }) },
+                { 1, walk.Bones[1] },
+            }, "grow");
+            anim.StartClip(grow);
+            anim.UpdateLoop(10);
+            Assert.Equal(new Vector3(1, 2, 0), Vector3.Transform(new Vector3(0, 1, 0), transforms[1]));
         }
     }
 }

@@ -31,17 +31,12 @@ namespace Futuron
             
             Arrows = new List<SpriteControl>();
             var c = Core.Instance;
-            // The arrow texture loads asynchronously. Arrows starts empty, so Draw has nothing to
-            // animate until OnLoadedArrow runs.
+            // OnLoadedArrow adds the arrows once the texture has loaded, before Load returns.
             c.ContentManager.Load<Texture2D>(@"textures\seta", OnLoadedArrow, null);
         }
 
         void OnLoadedArrow(object texture, object state)
         {
-            // The content manager calls back twice, once on a pool thread; only the first call
-            // adds arrows, so the late one cannot change the children while the screen reads them.
-            if (Arrows.Count > 0)
-                return;
             for (int i = 0; i < 10; i++)
             {
                 var spr = new SpriteControl();

@@ -12,7 +12,7 @@ namespace Nucleus
         private int time = 0;
         public bool Loop { get; set; }
         public int StartFrame { get; set; }
-        public int AnimationEnd { get { return currentClip.Duration + StartFrame; } }
+        public int AnimationEnd { get { return currentClip.Duration; } }
         /// <summary>
         /// Setting the frame recomputes all bone transforms immediately.
         /// </summary>
@@ -48,15 +48,12 @@ namespace Nucleus
         }
 
         /// <summary>
-        /// Advances in frames. The pose is computed before wrapping, so the frame passed in can
-        /// exceed AnimationEnd for one update. For example, with AnimationEnd 40, 45 gives a pose
-        /// at 45, then wraps to 5. When StartFrame is not 0, wrapping subtracts the start frame as
-        /// well as the duration.
+        /// Advances in frames. The frame wraps before the pose is computed, so with AnimationEnd
+        /// 40, 45 wraps to 5 and gives the pose at 5.
         /// </summary>
         public void UpdateLoop(float elapsed)
         {
             CurrentLoopFrame += elapsed;
-            Update((int)CurrentLoopFrame, 0);
             if (CurrentLoopFrame > AnimationEnd)
             {
                 while (CurrentLoopFrame > AnimationEnd)
@@ -64,6 +61,7 @@ namespace Nucleus
                     CurrentLoopFrame -= AnimationEnd;
                 }
             }
+            Update((int)CurrentLoopFrame, 0);
         }
 
         /// <summary>
@@ -154,11 +152,8 @@ namespace Nucleus
                 position = fromFrame.Position;
                 scale = fromFrame.Scale;
             }
-            // Translation is set before the scale is multiplied on, so with row vectors the scale
-            // also multiplies the translation.
-            mat = Matrix.CreateFromQuaternion(orientation);
-            mat.Translation = position;
-            mat = mat * Matrix.CreateScale(scale);
+            // Scale, then rotation, then translation, so the translation is not scaled.
+            mat = Matrix.CreateScale(scale) * Matrix.CreateFromQuaternion(orientation) * Matrix.CreateTranslation(position);
         }
     }
 }

@@ -122,8 +122,12 @@ namespace Nucleus
       path.ToLower();
 
       Song song = Core.Instance.ContentManager.Load<Song>(path);
-      // Playing then pausing at once loads the song into the player without it being heard.
-      MediaPlayer.Play(song); MediaPlayer.Pause();
+      // Playing then pausing at once loads the song into the player without it being heard; the
+      // user's own music is left alone.
+      if (!ListeningToMusic)
+      {
+        MediaPlayer.Play(song); MediaPlayer.Pause();
+      }
 
       return song;
     }
@@ -138,10 +142,11 @@ namespace Nucleus
       path.ToLower();
 
       Song song = Core.Instance.ContentManager.Load<Song>(path);
-      // This takes over the media player even when the user's own music is playing, because it
-      // does not check ListeningToMusic.
-      MediaPlayer.Play(song);
-      MediaPlayer.Pause();
+      if (!ListeningToMusic)
+      {
+        MediaPlayer.Play(song);
+        MediaPlayer.Pause();
+      }
 
       // Song names must be unique; adding a name twice throws ArgumentException.
       Songs.Add(name, song);
@@ -242,12 +247,7 @@ namespace Nucleus
       if (SoundEnabled && !ListeningToMusic)
       {
         MediaPlayer.Play(song);
-        if (repeat)
-        {
-          // Repeat is only ever turned on; passing false leaves any earlier repeat setting in
-          // place.
-          MediaPlayer.IsRepeating = true;
-        }
+        MediaPlayer.IsRepeating = repeat;
       }
     }
     /// <summary>

@@ -27,7 +27,7 @@ namespace Nucleus
 
         public void AddPoint(Vector2 point, Vector2 control)
         {
-            Points.Add(new BezierPoint2D(point, control));
+            Points.Add(new BezierPoint2D(control, point));
         }
 
         public void CustomDraw(IDrawer2D drawer)
@@ -39,9 +39,8 @@ namespace Nucleus
             var prevBezier = Points[1];
             var prevPoint = Vector2Util.BezierPoint(0f, current.Point, current.Control, prevBezier.Control, prevBezier.Point);
 
-            // Time runs from 0 up to (Tesselation-1)/Tesselation, so the last sample before t = 1
-            // is the last one drawn.
-            for (var i = 0; i < Tesselation; i++)
+            // Time runs from 1/Tesselation up to 1, so the last line reaches the segment's end.
+            for (var i = 1; i <= Tesselation; i++)
             {
                 var time = (float)i / (float)Tesselation;
                 var point = Vector2Util.BezierPoint(time, current.Point, current.Control, prevBezier.Control, prevBezier.Point);
@@ -56,7 +55,7 @@ namespace Nucleus
                 // Later segments are evaluated from the new point back toward the previous one, so
                 // their control arguments come in reverse order compared with the first segment.
                 prevPoint = Vector2Util.BezierPoint(0f, bezier.Point, bezier.Control, prevBezier.Control, prevBezier.Point);
-                for(var i = 0; i < Tesselation; i++)
+                for(var i = 1; i <= Tesselation; i++)
                 {
                     var time = (float)i / (float)Tesselation;
                     var point = Vector2Util.BezierPoint(time, bezier.Point, bezier.Control, prevBezier.Control, prevBezier.Point);

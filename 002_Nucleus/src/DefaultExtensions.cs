@@ -69,9 +69,8 @@ namespace Nucleus
 			Quaternion rotation = Quaternion.Identity;
 			value.Decompose(out scale, out rotation, out translation);
 
-			// Radius adds the scale vector's length to the given radius; unit scale and radius 1
-			// gives about 2.73.
-			return new BoundingSphere(translation, scale.Length() + radius);
+			// The radius grows with the largest scale axis, so the sphere still holds the scaled shape.
+			return new BoundingSphere(translation, radius * MathHelper.Max(scale.X, MathHelper.Max(scale.Y, scale.Z)));
 		}
 		public static BoundingSphere GetBoundSphere(this Matrix value)
 		{

@@ -260,12 +260,12 @@ namespace Nucleus
             // to fire.
             if (data == null || nucleusFileStream == null) throw new NotImplementedException("This exception should've never been thrown, something bad happened");
 
-            MakeNucleusModel(data, nucleusFileStream, out model);
+            model = new NucleusModel(data, nucleusFileStream, data.Skinned ? typeof(VertexPositionNormalTextureTangentBinormalSkinned) : typeof(VertexPositionNormalTextureTangentBinormal), options);
         }
 
         /// <summary>
-        /// Skinned data selects the skinned vertex type. The model is always built with
-        /// DefaultOptions, not the options given to the loader.
+        /// Skinned data selects the skinned vertex type. Without options given, the model is built
+        /// with DefaultOptions.
         /// </summary>
         public void MakeNucleusModel(NucleusModelData data, NucleusFileStream str, out NucleusModel model)
         {

@@ -84,12 +84,13 @@ namespace Nucleus
 			}
 
             if (SetMousePosition) {
-                // In this mode X delta drives pitch and Y delta yaw.
-                RotationRadians += new Vector3(im.MousePositionDelta.X, im.MousePositionDelta.Y, 0) * elapsed * Sensitivity;
+                // Y delta pitches and X delta yaws. The recentred delta runs from the moved cursor
+                // back to the centre, so it is already negated.
+                RotationRadians += new Vector3(im.MousePositionDelta.Y, im.MousePositionDelta.X, 0) * elapsed * Sensitivity;
 
             } else if (im.IsMouseButtonDown(MouseHandlerButton.RightButton)) {
-                // In drag mode the axes are swapped and negated versus the recentering mode, so Y
-                // delta pitches and X delta yaws.
+                // In drag mode the delta follows the cursor, so it is negated here; Y delta
+                // pitches and X delta yaws.
                 RotationRadians -= new Vector3(im.MousePositionDelta.Y, im.MousePositionDelta.X, 0) * elapsed * Sensitivity;
             }
 

@@ -250,8 +250,7 @@ namespace Nucleus
         {
             RenderAction.BeginDraw();
 
-            // modelsNotLoadded is not reset here, so ModelsNotLoaded keeps growing across frames
-            // while the other counters are per frame.
+            modelsNotLoadded = 0;
             meshesNotLoaded = 0;
             MeshesDrawn = 0;
             MeshesLooped = 0;
@@ -889,9 +888,8 @@ namespace Nucleus
 
             int num = effect.CurrentTechnique.Passes.Count;
 
-            // PrimitiveCount is already a triangle count for TriangleList, so dividing by 3
-            // records a third of it: 300 primitives adds 100.
-            trianglesDrawn += mesh.PrimitiveCount / 3;
+            // PrimitiveCount is already a triangle count for TriangleList.
+            trianglesDrawn += mesh.PrimitiveCount;
             for (int n = 0; n < num; n++)
             {
                 effect.CurrentTechnique.Passes[n].Apply();

@@ -84,10 +84,9 @@ namespace Nucleus
 				ope = ope.Replace("*", "");
 				return MathOperation.Multiplication;
 			}
-			// The test ignores case, but Replace drops only a lowercase "x".
 			if (ope.ToLower().Contains("x"))
 			{
-				ope = ope.Replace("x", "");
+				ope = ope.Replace("x", "", System.StringComparison.OrdinalIgnoreCase);
 				return MathOperation.Multiplication;
 			}
 			if (ope.Contains("/"))

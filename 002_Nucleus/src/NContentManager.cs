@@ -100,19 +100,11 @@ namespace Nucleus
 		public static readonly Type ModelType = typeof(Microsoft.Xna.Framework.Graphics.Model);
 
 		/// <summary>
-		/// With a callback, a pool thread repeats the load and calls it, and the current thread
-		/// still loads synchronously, so the callback can run more than once.
+		/// The load runs on the calling thread, and the callback, if any, is called once with the
+		/// asset and the caller's state before this returns.
 		/// </summary>
 		public virtual T Load<T>(string assetName, SetObject2 OnLoad, object state)
 		{
-			if (OnLoad != null)
-			{
-				System.Threading.ThreadPool.QueueUserWorkItem((o) =>
-				{
-					
-					Load<T>(assetName, OnLoad, state, true);
-				});
-			}
 			return Load<T>(assetName, OnLoad, state, false);
 		}
 		
@@ -140,6 +132,8 @@ namespace Nucleus
 					using (var stream = OpenContentFile(path))
 					{
 						var t2d = NucleusTexture2DProcessor.Read(stream) ;
+						if (OnLoad != null)
+							OnLoad(t2d, state);
 						return (T)(object)t2d;
 					}
 
@@ -193,6 +187,8 @@ namespace Nucleus
 				else if (classType == fontType)
 				{
 					var font = LoadFont(assetName);
+					if (OnLoad != null)
+						OnLoad(font, state);
 					return (T)(object)font;
 				} 
 				#endregion
@@ -201,6 +197,8 @@ namespace Nucleus
 				else if (classType == modelType)
 				{
 					var model = LoadNucleusModel(assetName, NucleusModelLoadOptions.DefaultOptions);
+					if (OnLoad != null)
+						OnLoad(model, state);
 					return (T)(object)model;
 				} 
 				#endregion
@@ -438,9 +436,7 @@ namespace Nucleus
 					var wow = cloned[i];
 					if (wow.OnLoad != null)
 					{
-						// Queued callbacks get the first caller's state, not the state they were
-						// queued with.
-						wow.OnLoad(nModel, state);
+						wow.OnLoad(nModel, wow.State);
 					}
 				}
 				CurrentlyLoading.Remove(lowP);
@@ -615,8 +611,8 @@ namespace Nucleus
 
 			var nOdt = new OnDemandTexture(stream, resolution);
 
-			// Add throws when a disposed texture with this key is still in the cache.
-			LoadedFromStreams.Add(fixTP, nOdt);
+			// A disposed texture with this key is replaced.
+			LoadedFromStreams[fixTP] = nOdt;
 
 			return nOdt;
 		}

@@ -60,13 +60,14 @@ namespace Nucleus
         }
 
         /// <summary>
-        /// The modelsNotLoaded count is passed in but never changed by this overload or the camera
-        /// overload.
+        /// Called for an actor whose model is not there yet, so both overloads count it into
+        /// modelsNotLoaded, whether or not the culler starts its load.
         /// </summary>
         public void CheckActor(
             IModelActor actor, ICuller culler, ref Vector3 lightPosition, ref Vector3 lightTarget,
             BoundingFrustum frustum, ref int modelsNotLoaded)
         {
+            modelsNotLoaded++;
             BoundingSphere boundingSphere = new BoundingSphere(actor.Position, actor.OnDemandSize);
             if (culler.ShouldLoad(
                     frustum, boundingSphere, ref lightPosition,
@@ -84,6 +85,7 @@ namespace Nucleus
 
         public void CheckActor(IModelActor actor, ICuller culler, ICamera3D camera, ref int modelsNotLoaded)
         {
+            modelsNotLoaded++;
             BoundingSphere boundingSphere = new BoundingSphere(actor.Position, actor.OnDemandSize);
             if (culler.ShouldLoad(camera, boundingSphere))
             {

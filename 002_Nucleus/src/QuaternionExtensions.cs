@@ -15,12 +15,12 @@ namespace Nucleus
         /// <returns>The converted quaternion.</returns>
         public static Quaternion ToQuaternion(this Vector3 vDirection)
         {
-            // Each component of vDirection is passed in turn to CreateRotationY and the three
-            // matrices are multiplied before conversion.
+            // X is pitch, Y yaw and Z roll, as ToEulerAngle gives them: roll is applied first, then
+            // pitch, then yaw.
             Quaternion vQ = Quaternion.CreateFromRotationMatrix(
-            Matrix.CreateRotationY(vDirection.X)
-            * Matrix.CreateRotationY(vDirection.Y)
-            * Matrix.CreateRotationY(vDirection.Z));
+            Matrix.CreateRotationZ(vDirection.Z)
+            * Matrix.CreateRotationX(vDirection.X)
+            * Matrix.CreateRotationY(vDirection.Y));
             return vQ;
         }
 
@@ -34,7 +34,7 @@ namespace Nucleus
         {
             if (X == 0)
             {
-                if (Y == 1)
+                if (Y > 0)
                     return (float)Math.PI / 2;
                 return -(float)Math.PI / 2;
             }

@@ -12,8 +12,8 @@ namespace Nucleus
         /// <summary>
         /// Fits rect inside newWidth by newHeight while keeping its aspect ratio, scaling by the
         /// larger ratio. 200x100 into 100x100 gives ratios 2 and 1, so the result is 100x50. With
-        /// adjustPosition, the slack is divided by 4 rather than 2 and replaces the original
-        /// position. In that example the offset is 12.
+        /// adjustPosition, half the slack replaces the original position, centring the result. In
+        /// that example the offset is 25.
         /// </summary>
         public static Rectangle AdjustWithRatio(Rectangle rect, int newWidth, int newHeight, bool adjustPosition)
     {
@@ -30,7 +30,7 @@ namespace Nucleus
             nHeight = (int)(rect.Height / wratio);
             if (adjustPosition)
             {
-                int offsetHeight = (int)(Math.Abs(newHeight - nHeight) / 4f);
+                int offsetHeight = (int)(Math.Abs(newHeight - nHeight) / 2f);
                 newY = offsetHeight;
             }
         }
@@ -40,23 +40,22 @@ namespace Nucleus
             nHeight = (int)(rect.Height / hratio);
             if (adjustPosition)
             {
-                int offsetWidth = (int)(Math.Abs(newWidth - nWidth) / 4f);
+                int offsetWidth = (int)(Math.Abs(newWidth - nWidth) / 2f);
                 newX = offsetWidth;
             }
         }
         return new Rectangle(newX, newY, nWidth, nHeight);
     }
     /// <summary>
-    /// Places rect at an anchor inside parent. Every case except HorizontalCenter adds parent.X and
-    /// parent.Y. Halves use integer division, so odd sizes round down.
+    /// Places rect at an anchor inside parent. Every case adds parent.X, and every case except
+    /// HorizontalCenter adds parent.Y. Halves use integer division, so odd sizes round down.
     /// </summary>
     public static Rectangle Center(Rectangle rect, CenterPosition position, Rectangle parent)
         {
         switch(position)
         {
             case CenterPosition.HorizontalCenter:
-            // This case passes rect's own X as the base, not parent.X, and keeps rect.Y.
-            return new Rectangle(CenterRectangleX(rect,parent.Width), rect.Y, rect.Width, rect.Height);
+            return new Rectangle(CenterRectangleX(rect.Width,parent.Width)+parent.X, rect.Y, rect.Width, rect.Height);
             case CenterPosition.Right:
             return new Rectangle((parent.Width - rect.Width)+parent.X, parent.Height/2 - rect.Height/2+parent.Y, rect.Width, rect.Height);
             case CenterPosition.TopRight:

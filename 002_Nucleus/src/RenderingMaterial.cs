@@ -173,10 +173,10 @@ namespace Nucleus
         /// </summary>
         private Texture2D lightMapTexture;
         /// <summary>
-        /// Unlike the diffuse and normal map setters, this one enables the flag even when null is
-        /// assigned.
+        /// As with the diffuse and normal map setters, the enabled flag follows whether a texture
+        /// is present.
         /// </summary>
-        public Texture2D LightMapTexture { get { return lightMapTexture; } set { lightMapTexture = value; lightMapTextureEnabled = true; Update(); } }
+        public Texture2D LightMapTexture { get { return lightMapTexture; } set { lightMapTexture = value; lightMapTextureEnabled = value != null; Update(); } }
 
         /// <summary>
         /// Normal Map Enabled.

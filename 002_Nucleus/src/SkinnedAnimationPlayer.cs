@@ -215,9 +215,11 @@ namespace Nucleus
         public virtual void StartClip( SkinnedAnimationClip clip, bool forceOverride )
         {
             // While a crossfade runs, a plain StartClip is ignored. With forceOverride the clip is
-            // replaced, but the crossfade fields are left as they are.
+            // replaced and the crossfade ends.
             if ( !this.isCrossfading || forceOverride )
             {
+                this.isCrossfading = false;
+                this.crossfadingToClip = null;
                 this.currentClip = clip;
                 // Both the float accumulator and the integer frame are reset. The integer setter
                 // re-poses the bones.

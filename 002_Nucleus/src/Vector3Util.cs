@@ -272,14 +272,14 @@ namespace Nucleus
             return angle;
         }
         /// <summary>
-        /// A quadrant-aware arctangent of y/x. When x is 0, only y exactly 1 gives +Pi/2, and any
-        /// other y, including 0, gives -Pi/2.
+        /// A quadrant-aware arctangent of y/x. When x is 0, a positive y gives +Pi/2 and any other
+        /// y, including 0, gives -Pi/2.
         /// </summary>
         public static float ArcTanAngle(float x, float y)
         {
             if (x == 0)
             {
-                if (y == 1)
+                if (y > 0)
                     return (MathHelper.PiOver2);
                 return -MathHelper.PiOver2;
             }

@@ -25,7 +25,7 @@ namespace Nucleus
 		{
 			public static readonly VertexElement[] VertexElements = VertexExtensions.CreateVertexElems(
 					new VertexMeta(VertexElementFormat.Vector3, VertexElementUsage.Position),
-					new VertexMeta(VertexElementFormat.Vector3, VertexElementUsage.Normal)
+					new VertexMeta(VertexElementFormat.Vector3, VertexElementUsage.Normal) { Offset = 12 }
 				);
 
 			public static VertexDeclaration GetVertexDeclaration()

@@ -11,8 +11,8 @@ namespace Nucleus
 		}
 
 		/// <summary>
-		/// Gives scale factors from original to new viewport; with keepRatio, BarSize holds the
-		/// letterbox bar on one axis and the other stays 0.
+		/// Gives scale factors from original to new viewport; with keepRatio, BarSize holds both
+		/// letterbox bars together on one axis and the other stays 0.
 		/// </summary>
 		public static Vector2 GetFactor(Viewport original, Viewport newOne, bool keepRatio, out Point BarSize)
 		{
@@ -26,15 +26,15 @@ namespace Nucleus
 					int newWidth = (int)(original.Height / widthP);
 
 					// E.g. 800x480 onto 400x400: widthP 2 beats heightP 1.2, 480/2 = 240, so the
-					// bar is (400-240)/2 = 80 high.
-					int BarHeight = (int)System.Math.Abs(newOne.Height - newWidth) / 2;
+					// bars are 400-240 = 160 high together, 80 each.
+					int BarHeight = (int)System.Math.Abs(newOne.Height - newWidth);
 					BarSize = new Point(0, BarHeight);
 				}
 				else
 				{
 					int newHeight = (int)(original.Width / heightP);
 
-					int BarWidth = (int)System.Math.Abs(newOne.Width - newHeight) / 2;
+					int BarWidth = (int)System.Math.Abs(newOne.Width - newHeight);
 					BarSize = new Point(BarWidth, 0);
 				}
 

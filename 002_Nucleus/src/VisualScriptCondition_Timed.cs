@@ -45,9 +45,7 @@ namespace Nucleus
 
         private void CheckCondition()
         {
-            // ElapsedGameTime.Milliseconds is only the millisecond component (0 to 999), so a
-            // single frame of a second or more is undercounted.
-            Timer += Core.Instance.GameTime.ElapsedGameTime.Milliseconds;
+            Timer += (int)Core.Instance.GameTime.ElapsedGameTime.TotalMilliseconds;
 
             // Strictly greater: with Tick 1000 and 16 ms frames the timer fires on the frame that
             // reaches 1008, not at 1000.

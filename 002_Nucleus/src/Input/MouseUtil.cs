@@ -16,7 +16,7 @@ namespace Nucleus.Input
 			Vector3 direction = mouseScreen2 - pos1;
 			// Finds where the mouse ray crosses the plane y = 0; a direction with Y of zero gives
 			// an infinite or NaN point.
-			var t = (0f - zero.Y) / direction.Y;
+			var t = (zero.Y - pos1.Y) / direction.Y;
 			zeroWorldPoint = pos1 + direction * t;
 			// The ray starts at that plane point, not at the near plane, and its direction has
 			// length near-to-far, not 1.

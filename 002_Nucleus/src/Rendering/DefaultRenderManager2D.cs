@@ -35,7 +35,7 @@ namespace Nucleus.Rendering {
 			// Kept alongside the factor so the two always change together.
 			InverseCustomResolutionFactor = new Vector2(1) / CustomResolutionFactor;
 			BlackStripesPosition = new Point(newResolution.X / 2, newResolution.Y / 2);
-			lastOne = new Viewport(BlackStripesPosition.X, BlackStripesPosition.Y, (backbuffer.Width - BlackStripesPosition.X), backbuffer.Height - BlackStripesPosition.Y);
+			lastOne = new Viewport(BlackStripesPosition.X, BlackStripesPosition.Y, (backbuffer.Width - newResolution.X), backbuffer.Height - newResolution.Y);
 			CustomResolutionViewport = lastOne;
 			ScreenBounds = new Rectangle(0, 0, lastWidth, lastHeight);
 		}

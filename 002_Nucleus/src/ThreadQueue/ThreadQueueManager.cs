@@ -90,16 +90,14 @@ namespace Nucleus.ThreadQueue
             #endregion
 
             #region Starts
-            // The threadStarts.Count > i test keeps ElementAt in range while the list shrinks.
-            // Because an element is removed inside the loop, index i skips the item that shifts
-            // into the removed slot, so one Update may start fewer jobs than there are free slots.
+            // Each start removes the first waiting job, so the next one is always at index 0.
             if (workers.Count < MaxWorkersParallels && threadStarts.Count > 0)
             {
                 for (int i = 0; i < MaxWorkersParallels; i++)
                 {
-                    if (threadStarts.Count > i && workers.Count < MaxWorkersParallels)
+                    if (threadStarts.Count > 0 && workers.Count < MaxWorkersParallels)
                     {
-                        ThreadElement thElement = threadStarts.ElementAt(i);
+                        ThreadElement thElement = threadStarts.ElementAt(0);
                         Thread thr = new Thread(thElement.ParameterizedThreadStart);
                         thr.Start(thElement.Parameter);
                         workers.Add(thr);
