@@ -128,18 +128,22 @@ namespace Tests
             {
                 var queue = new Nucleus.ThreadQueue.ThreadQueueManager { MaxWorkersParallels = 3, DelayConclued = true };
                 var started = 0;
-                using (var release = new ManualResetEventSlim())
+                var release = new ManualResetEventSlim();
+                for (int i = 0; i < 4; i++)
+                    queue.AddWorker(o => { Interlocked.Increment(ref started); release.Wait(); }, null);
+                var watch = System.Diagnostics.Stopwatch.StartNew();
+                try
                 {
-                    for (int i = 0; i < 4; i++)
-                        queue.AddWorker(o => { Interlocked.Increment(ref started); release.Wait(); }, null);
                     queue.Update();
-                    var watch = System.Diagnostics.Stopwatch.StartNew();
                     while (Volatile.Read(ref started) < 3 && watch.ElapsedMilliseconds < 5000) Thread.Sleep(1);
                     Thread.Sleep(50);
                     Assert.Equal(3, Volatile.Read(ref started));
-                    release.Set();
-                    while (queue.IsWorking && watch.ElapsedMilliseconds < 10000) { queue.Update(); Thread.Sleep(1); }
                 }
+                finally
+                {
+                    release.Set();
+                }
+                while (queue.IsWorking && watch.ElapsedMilliseconds < 10000) { queue.Update(); Thread.Sleep(1); }
                 Assert.Equal(4, started);
             });
         }
