@@ -37,8 +37,8 @@ namespace Tests
                 Assert.True(EngineFixture.Flat(start, Player.Current.Physics.Sphere.Position) > 100);
                 Save(game);
 
-                // The in-game menu: a press on Load moved off it does nothing; Load with no row
-                // chosen loads nothing and keeps the menu. Its Back and Resume close it.
+                // The in-game menu: a press on Load moved off it does nothing. After a load, Load
+                // with no row chosen loads nothing and keeps the menu. Its Back and Resume close it.
                 game.Back();
                 var load = TestGame.Button(MenuControl.Current, TestGame.Text("optionsui", "carregar"));
                 EngineFixture.Touch(TouchLocationState.Pressed, load.Bounds.Center.ToVector2());
@@ -50,14 +50,16 @@ namespace Tests
                 game.Step();
                 game.Step();
                 Assert.False(MenuControl.Current.LoadGameScreen.Visible);
+                game.Tap(TestGame.Button(MenuControl.Current, TestGame.Text("optionsui", "resume")));
+                Load(game);
+                Assert.True(EngineFixture.Flat(start, Player.Current.Physics.Sphere.Position) < 1);
+                game.Back();
                 game.Tap(load);
                 var saves = MenuControl.Current.LoadGameScreen.LoadGame;
                 game.Tap(saves.Loadbutton);
                 Assert.Equal((true, true), (MenuControl.Current.Visible, MenuControl.Current.LoadGameScreen.Visible));
                 game.Tap(saves.Backbutton);
                 game.Tap(TestGame.Button(MenuControl.Current, TestGame.Text("optionsui", "resume")));
-                Load(game);
-                Assert.True(EngineFixture.Flat(start, Player.Current.Physics.Sphere.Position) < 1);
 
                 // Sinais done, as its fight leaves it, Despertar done, Desconfianca begun; the
                 // attributes raised; Otto walked away again.

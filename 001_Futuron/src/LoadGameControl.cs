@@ -77,8 +77,9 @@ namespace Futuron
             if (Save.Saves != null)
             {
                 // The list is cleared before refilling, so calling Refresh again does not
-                // duplicate rows.
+                // duplicate rows, and the row chosen before is no longer selected.
                 sceneStatesListBox.Clear();
+                sceneStatesListBox.SelectedItem = null;
 
                 for (int i = 0; i < Save.Saves.Count; i++)
                 {
