@@ -382,7 +382,6 @@ namespace Nucleus
         {
             var ordered = controls.OrderBy(o => o.Value.CallOrder).ToList();
             controls.Clear();
-            controls.controls.Clear();
             foreach (var pair in ordered) controls.Add(pair.Key, pair.Value);
         }
 		

@@ -58,6 +58,15 @@ namespace Nucleus
             return false;
         }
 
+        /// <summary>
+        /// Empties the dictionary and the list together.
+        /// </summary>
+        public new void Clear()
+        {
+            base.Clear();
+            controls.Clear();
+        }
+
         #endregion
 
         #region Properties
