@@ -80,6 +80,10 @@ namespace Nucleus
             // camera's right and up axes.
             Matrix billboard = Matrix.Invert(camera.View);
             billboard.Translation = Vector3.Zero;
+            Vector3 corner0 = Vector3.Transform(new Vector3(1, -1, 0), billboard);
+            Vector3 corner1 = Vector3.Transform(new Vector3(-1, -1, 0), billboard);
+            Vector3 corner2 = Vector3.Transform(new Vector3(-1, 1, 0), billboard);
+            Vector3 corner3 = Vector3.Transform(new Vector3(1, 1, 0), billboard);
 
             if (singleUpdate == true)
             {
@@ -96,10 +100,10 @@ namespace Nucleus
                             emitter.RemoveParticle(i);
                         else
                         {
-                            dt.Particles[i * 4 + 0] = new VertexPositionColorTexture(Vector3.Transform(new Vector3(1, -1, 0), billboard) + position, endColor, new Vector2(1, 1));
-                            dt.Particles[i * 4 + 1] = new VertexPositionColorTexture(Vector3.Transform(new Vector3(-1, -1, 0), billboard) + position, endColor, new Vector2(0, 1));
-                            dt.Particles[i * 4 + 2] = new VertexPositionColorTexture(Vector3.Transform(new Vector3(-1, 1, 0), billboard) + position, endColor, new Vector2(0, 0));
-                            dt.Particles[i * 4 + 3] = new VertexPositionColorTexture(Vector3.Transform(new Vector3(1, 1, 0), billboard) + position, endColor, new Vector2(1, 0));
+                            dt.Particles[i * 4 + 0] = new VertexPositionColorTexture(corner0 + position, endColor, new Vector2(1, 1));
+                            dt.Particles[i * 4 + 1] = new VertexPositionColorTexture(corner1 + position, endColor, new Vector2(0, 1));
+                            dt.Particles[i * 4 + 2] = new VertexPositionColorTexture(corner2 + position, endColor, new Vector2(0, 0));
+                            dt.Particles[i * 4 + 3] = new VertexPositionColorTexture(corner3 + position, endColor, new Vector2(1, 0));
                         }
                     }
                 }
@@ -121,10 +125,10 @@ namespace Nucleus
                             emitter.RemoveParticle(i);
                         else
                         {
-                            dt.Particles[i * 4 + 0] = new VertexPositionColorTexture(Vector3.Transform(new Vector3(1, -1, 0), billboard) + position, endColor, new Vector2(1, 1));
-                            dt.Particles[i * 4 + 1] = new VertexPositionColorTexture(Vector3.Transform(new Vector3(-1, -1, 0), billboard) + position, endColor, new Vector2(0, 1));
-                            dt.Particles[i * 4 + 2] = new VertexPositionColorTexture(Vector3.Transform(new Vector3(-1, 1, 0), billboard) + position, endColor, new Vector2(0, 0));
-                            dt.Particles[i * 4 + 3] = new VertexPositionColorTexture(Vector3.Transform(new Vector3(1, 1, 0), billboard) + position, endColor, new Vector2(1, 0));
+                            dt.Particles[i * 4 + 0] = new VertexPositionColorTexture(corner0 + position, endColor, new Vector2(1, 1));
+                            dt.Particles[i * 4 + 1] = new VertexPositionColorTexture(corner1 + position, endColor, new Vector2(0, 1));
+                            dt.Particles[i * 4 + 2] = new VertexPositionColorTexture(corner2 + position, endColor, new Vector2(0, 0));
+                            dt.Particles[i * 4 + 3] = new VertexPositionColorTexture(corner3 + position, endColor, new Vector2(1, 0));
                         }
                     }
                 }
@@ -139,10 +143,10 @@ namespace Nucleus
                             emitter.RemoveParticle(i);
                         else
                         {
-                            dt.Particles[i * 4 + 0] = new VertexPositionColorTexture(Vector3.Transform(new Vector3(1, -1, 0), billboard) + position, endColor, new Vector2(1, 1));
-                            dt.Particles[i * 4 + 1] = new VertexPositionColorTexture(Vector3.Transform(new Vector3(-1, -1, 0), billboard) + position, endColor, new Vector2(0, 1));
-                            dt.Particles[i * 4 + 2] = new VertexPositionColorTexture(Vector3.Transform(new Vector3(-1, 1, 0), billboard) + position, endColor, new Vector2(0, 0));
-                            dt.Particles[i * 4 + 3] = new VertexPositionColorTexture(Vector3.Transform(new Vector3(1, 1, 0), billboard) + position, endColor, new Vector2(1, 0));
+                            dt.Particles[i * 4 + 0] = new VertexPositionColorTexture(corner0 + position, endColor, new Vector2(1, 1));
+                            dt.Particles[i * 4 + 1] = new VertexPositionColorTexture(corner1 + position, endColor, new Vector2(0, 1));
+                            dt.Particles[i * 4 + 2] = new VertexPositionColorTexture(corner2 + position, endColor, new Vector2(0, 0));
+                            dt.Particles[i * 4 + 3] = new VertexPositionColorTexture(corner3 + position, endColor, new Vector2(1, 0));
                         }
                     }
                 }
