@@ -213,6 +213,40 @@ namespace Tests
         }
 
         /// <summary>
+        /// From the program's start: the scene's GameEnvironment raises sand dust at Otto's feet
+        /// while the stick walks him, none while he stands; after the main menu and a second New
+        /// game, one stream still (the ended scene's dust is drawn no more).
+        /// </summary>
+        [Fact]
+        public void WalkingRaisesSandDustThatSettlesAndStandingNoneInEachNewGame()
+        {
+            GameRun.Run(fx, () =>
+            {
+                var game = GameRun.Menu(fx);
+                var afterDraws = Core.Instance.IrisRenderManager.RenderAction.AfterRenderActions;
+                for (int run = 0; run < 2; run++)
+                {
+                    GameRun.NewGame(game);
+                    var dust = SceneBase.Current.Environment.SandMaker.Controls.Values.OfType<ParticleEmitter>().Single();
+                    Assert.Single(afterDraws, a => a.Target is ParticleSystem);
+                    for (int i = 0; i < 24; i++) game.Step();
+                    Assert.Equal(0, dust.ActiveParticles);
+
+                    EngineFixture.Stick(new Vector2(200, 300), new Vector2(200, 240));
+                    for (int i = 0; i < 24; i++) game.Step();
+                    Assert.InRange(dust.ActiveParticles, 2, 5);
+                    EngineFixture.Touch(TouchLocationState.Released, new Vector2(200, 240));
+                    for (int i = 0; i < 12; i++) game.Step();
+                    Assert.Equal(0, dust.ActiveParticles);
+
+                    System.Windows.MessageBox.SetAnswerForTest(System.Windows.MessageBoxResult.OK);
+                    game.Back();
+                    game.Back();
+                }
+            });
+        }
+
+        /// <summary>
         /// A floor of size x size cells of the given width, its corner at the given place.
         /// </summary>
         private static OCTree Floor(int size, float cell, Vector3 corner)

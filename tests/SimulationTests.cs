@@ -140,6 +140,8 @@ namespace Tests
                     for (int i = 0; i < 6; i++)
                         if (emitter.Particles[i] != null)
                             Assert.True(Vector3.Distance(emitter.Particles[i].Position, (quads[i * 4].Position + quads[i * 4 + 2].Position) / 2) < 1e-3f);
+                        else // a dead particle's quad is emptied, not drawn on at its last place
+                            Assert.All(quads.Skip(i * 4).Take(4), v => Assert.Equal(default(VertexPositionColorTexture), v));
                 }
 
                 var pixels = EngineFixture.BackBuffer(core);

@@ -53,6 +53,7 @@ namespace Futuron
             {
                 GameplayUIs = AddControl<GameplayUIs>(new GameplayUIs());
             }
+            Environment = AddControl<GameEnvironment>(new GameEnvironment());
             Camera = new TargetCamera3D();
             Camera.Position = new Vector3(0, 30000, 0);
             Core.Instance.IrisRenderManager.Environment.FogEnabled = true;
@@ -65,6 +66,8 @@ namespace Futuron
         {
             // Reset reads Current, so it has to run before Current is cleared further down.
             Reset();
+            // The sand dust's draw goes with the scene, or the next game's scene adds a second one.
+            Core.Instance.IrisRenderManager.RenderAction.AfterRenderActions.Remove(Environment.SandMaker.AfterDraw);
             OCTree.GeneralCurrentNodes = 0;
             OCTree.GeneralTotalNodes = 0;
             NucleusModelData.GeneralCurrentMeshes = 0;

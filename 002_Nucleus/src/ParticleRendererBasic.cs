@@ -97,7 +97,7 @@ namespace Nucleus
                         Vector3 position;
                         Color endColor;
                         if (UpdateParticle(emitter.Properties, particle, camera, deltaTime, out position, out endColor))
-                            emitter.RemoveParticle(i);
+                            RemoveParticle(emitter, dt, i);
                         else
                         {
                             dt.Particles[i * 4 + 0] = new VertexPositionColorTexture(corner0 + position, endColor, new Vector2(1, 1));
@@ -122,7 +122,7 @@ namespace Nucleus
                         Vector3 position;
                         Color endColor;
                         if (UpdateParticle(emitter.Properties, particle, camera, deltaTime, out position, out endColor))
-                            emitter.RemoveParticle(i);
+                            RemoveParticle(emitter, dt, i);
                         else
                         {
                             dt.Particles[i * 4 + 0] = new VertexPositionColorTexture(corner0 + position, endColor, new Vector2(1, 1));
@@ -140,7 +140,7 @@ namespace Nucleus
                         Vector3 position;
                         Color endColor;
                         if (UpdateParticle(emitter.Properties, particle, camera, deltaTime, out position, out endColor))
-                            emitter.RemoveParticle(i);
+                            RemoveParticle(emitter, dt, i);
                         else
                         {
                             dt.Particles[i * 4 + 0] = new VertexPositionColorTexture(corner0 + position, endColor, new Vector2(1, 1));
@@ -191,6 +191,16 @@ namespace Nucleus
 
         }
 
+
+        /// <summary>
+        /// Takes the particle out of its emitter and empties its quad, as the whole buffer is
+        /// drawn and the dead particle's last vertices would stay on screen.
+        /// </summary>
+        private static void RemoveParticle(ParticleEmitter emitter, ParticleBasicData data, int index)
+        {
+            emitter.RemoveParticle(index);
+            Array.Clear(data.Particles, index * 4, 4);
+        }
 
         /// <summary>
         /// Updates the particles and returns the position and color.
