@@ -214,8 +214,8 @@ namespace Tests
 
         /// <summary>
         /// From the program's start: the scene's GameEnvironment raises sand dust at Otto's feet
-        /// while the stick walks him, none while he stands; after the main menu and a second New
-        /// game, one stream still (the ended scene's dust is drawn no more).
+        /// while the stick walks him, none while he stands or walks in the Mecha; after the main
+        /// menu and a second New game, one stream still (the ended scene's dust is drawn no more).
         /// </summary>
         [Fact]
         public void WalkingRaisesSandDustThatSettlesAndStandingNoneInEachNewGame()
@@ -237,6 +237,16 @@ namespace Tests
                     Assert.InRange(dust.ActiveParticles, 2, 5);
                     EngineFixture.Touch(TouchLocationState.Released, new Vector2(200, 240));
                     for (int i = 0; i < 12; i++) game.Step();
+                    Assert.Equal(0, dust.ActiveParticles);
+
+                    // In the Mecha, as the giant brawl puts him, Otto walks and raises none: its feet
+                    // (bone 100) lie past its skeleton.
+                    Player.Change(((Personage)SceneBase.Current.Controls["Mecha"]).Character);
+                    var before = Player.Current.Physics.Sphere.Position;
+                    EngineFixture.Stick(new Vector2(200, 300), new Vector2(200, 240));
+                    for (int i = 0; i < 24; i++) game.Step();
+                    EngineFixture.Touch(TouchLocationState.Released, new Vector2(200, 240));
+                    Assert.True(EngineFixture.Flat(before, Player.Current.Physics.Sphere.Position) > 100);
                     Assert.Equal(0, dust.ActiveParticles);
 
                     System.Windows.MessageBox.SetAnswerForTest(System.Windows.MessageBoxResult.OK);

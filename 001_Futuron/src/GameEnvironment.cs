@@ -48,7 +48,8 @@ namespace Futuron
             if (timer > SecondPerParticle)
             {
                 timer = 0;
-                if (Player.Current.CurrentState.WalkingSpeed > 0.2f)
+                // A character whose foot bones lie past its skeleton (the Mecha's 100) raises none.
+                if (Player.Current.CurrentState.WalkingSpeed > 0.2f && System.Math.Max(Player.Current.Character.LeftFootIndex, Player.Current.Character.RightFootIndex) < Player.Current.Character.SkinTransforms.Length)
                 {
                     var c = Player.Current.Character.Model;
                     Matrix left = Player.Current.Character.SkinTransforms[Player.Current.Character.LeftFootIndex];

@@ -165,8 +165,10 @@ namespace Nucleus.Physics3D
             var g = Options.Gravity * t;
 
             // ToList copies the objects, so changes to the manager during this pass do not alter
-            // the list being walked.
-            var objects = ObjectManager.Objects.Values.ToList();
+            // the list being walked; the copy takes the lock that adds and removes take.
+            List<IPhysicObject3D> objects;
+            lock (ObjectManager.Objects)
+                objects = ObjectManager.Objects.Values.ToList();
 
             // Every object updates before any is moved, so the solvers see this frame's state.
             for (int i = 0; i < objects.Count; i++)

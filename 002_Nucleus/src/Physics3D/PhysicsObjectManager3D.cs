@@ -23,19 +23,27 @@ namespace Nucleus.Physics3D
         /// </summary>
         public void AddObject(IPhysicObject3D obj)
         {
-            //object already exists
-            if (!Objects.ContainsKey(obj.ID))
+            // A scene built on a loader thread adds its objects while the game's thread steps the
+            // physics, which copies the objects under the same lock.
+            lock (Objects)
             {
-                Objects.Add(obj.ID, obj);
+                //object already exists
+                if (!Objects.ContainsKey(obj.ID))
+                {
+                    Objects.Add(obj.ID, obj);
+                }
             }
         }
 
         public void RemoveObject(IPhysicObject3D obj)
         {
             // Removal happens only if this exact object is stored. The removal itself is by ID.
-            if (Objects.Values.Contains(obj))
+            lock (Objects)
             {
-                Objects.Remove(obj.ID);
+                if (Objects.Values.Contains(obj))
+                {
+                    Objects.Remove(obj.ID);
+                }
             }
         }
     }
