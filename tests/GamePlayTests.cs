@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
@@ -32,16 +31,15 @@ namespace Tests
             this.fx = fx;
         }
 
-        // MonoGame's queued UI-thread work (GPU resources made by LoadingScreen's loader thread),
-        // which the game's loop runs every tick.
-        private static readonly MethodInfo runUIThreadWork = typeof(Game).Assembly.GetType("Microsoft.Xna.Framework.Threading")
-            .GetMethod("Run", BindingFlags.NonPublic | BindingFlags.Static);
-
+        /// <summary>
+        /// Frames of the engine, each after MonoGame's queued UI-thread work (GPU resources made by
+        /// LoadingScreen's loader thread), which the game's loop runs every tick.
+        /// </summary>
         private static void Frames(Core core, int count = 1)
         {
             for (int i = 0; i < count; i++)
             {
-                runUIThreadWork.Invoke(null, null);
+                EngineFixture.RunUIWork();
                 EngineFixture.Frame(core, 1 / 24.0);
             }
         }
