@@ -14,6 +14,7 @@ namespace Futuron
         public Character FollowObject { get; set; }
         MouseState originalMouse;
         MouseState currentMouse;
+        int lastScrollWheelValue;
         BoundingSphere Bounds;
 
         public float HeartPosition { get; set; }
@@ -43,6 +44,7 @@ namespace Futuron
 
             originalMouse = Mouse.GetState();
             currentMouse = originalMouse;
+            lastScrollWheelValue = originalMouse.ScrollWheelValue;
 
             HeartPosition = followObject.Height;
 
@@ -90,7 +92,8 @@ namespace Futuron
                         if (rotation.Y > 0.7f)
                             rotation.Y = 0.7f;
 
-                        zoom -= ((float)currentMouse.ScrollWheelValue - (float)originalMouse.ScrollWheelValue) * scrollSpeed;
+                        zoom -= ((float)currentMouse.ScrollWheelValue - (float)lastScrollWheelValue) * scrollSpeed;
+                        lastScrollWheelValue = currentMouse.ScrollWheelValue;
                         // Zoom is clamped to 280..1200 right after the wheel delta, so the field's
                         // starting value of 80 never reaches the camera offset once the mouse has
                         // moved.
@@ -108,8 +111,7 @@ namespace Futuron
 
                             Mouse.SetPosition(viewport.Width / 2, device.Viewport.Height / 2);
                             // Re-reading the state after SetPosition makes the next frame's deltas
-                            // relative to the centre and resets the wheel baseline, so scroll is
-                            // applied once.
+                            // relative to the centre.
                             originalMouse = Mouse.GetState();
 
                             Rotation = rotation;
