@@ -64,7 +64,7 @@ namespace Futuron
 
                 // WalkingSpeed is the length of the normalized acceleration, so it is 1 while W or
                 // S is held, whatever the direction.
-                Vector2 nac = Vector2.Normalize(state.HorizontalAcceleration);
+                Vector2 nac = mag > 0.00 ? Vector2.Normalize(state.HorizontalAcceleration) : Vector2.Zero;
 
                 state.WalkingSpeed = nac.Length();
 
