@@ -22,7 +22,7 @@ namespace Futuron.Quest
 				// The LINQ query is lazy: each Count and ElementAt call runs the filter again over
 				// the scene controls.
 				var enemies = SceneBase.Current.Controls.Where(c => c.Value is Personage)
-					.Where(c => (c.Value as Personage).Character.CharacterType != CharacterTypeEnum.Enemy && (c.Value as Personage).Character.CharacterType != CharacterTypeEnum.None)
+					.Where(c => (c.Value as Personage).Character.CharacterType != CharacterTypeEnum.None)
 					.Select(c => (Personage)c.Value);
 
 				for (int i = 0; i < enemies.Count(); i++)
