@@ -65,8 +65,8 @@ namespace Futuron.Quest
             //Finish dialogs
             QuestManager.UpdateQuestsPointInMap(true);
 
-            // A null selectedText reaches this line and throws when ID is read.
-            return new DialogueResponseCollection(selectedText.ID);
+            // A null selectedText reaches this line and yields a collection without an ID.
+            return new DialogueResponseCollection(selectedText != null ? selectedText.ID : null);
         }
 
         /// <summary>
