@@ -62,11 +62,11 @@ namespace Futuron
             {
                 Player.Change(CharacterManager.MakeCharacters(this.CurrentSave.CharacterActor, this.CurrentSave.ID));
 
-                // The saved position is the character's position; the physics sphere and player
-                // sit at that position minus the character's TranslationOffset, matching how
-                // NewSave records the sphere position.
-                Player.Current.Physics.Sphere.Position = (this.CurrentSave.PlayerPosition - Player.Current.Character.TranslationOffset);
-                Player.Current.Position = (this.CurrentSave.PlayerPosition - Player.Current.Character.TranslationOffset);
+                // The saved position is the physics sphere's position, matching how NewSave
+                // records it; the sphere, player and character sit at that position (the
+                // character's Position setter adds its TranslationOffset itself).
+                Player.Current.Physics.Sphere.Position = this.CurrentSave.PlayerPosition;
+                Player.Current.Position = this.CurrentSave.PlayerPosition;
                 Player.Current.Character.Position = this.CurrentSave.PlayerPosition;
 
                 // A level of zero or less is treated as having no saved progress: only character
