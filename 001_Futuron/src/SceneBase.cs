@@ -254,7 +254,8 @@ namespace Futuron
             {
                 for (int i = 0; i < CharacterManager.Infos.Count; i++)
                 {
-                    CharacterManager.Infos.ElementAt(i).Value.Dispose();
+                    if (Player.Current == null || !object.ReferenceEquals(CharacterManager.Infos.ElementAt(i).Value, Player.Current.Character))
+                        CharacterManager.Infos.ElementAt(i).Value.Dispose();
                 }
                 CharacterManager.Infos.Clear();
                 // The character registry is emptied except for the player's own character, which
