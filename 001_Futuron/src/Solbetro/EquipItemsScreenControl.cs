@@ -612,7 +612,7 @@ namespace Solbetro
 
 			// Single tap only selects and previews the item; a double tap equips it into the slot
 			// of the current tab.
-			if (Core.Instance.InputManager.Gestures.Any(g => g.GestureType == GestureType.DoubleTap))
+			if (tag != null && Core.Instance.InputManager.Gestures.Any(g => g.GestureType == GestureType.DoubleTap))
 			{
 				this.SelectedItem = tag;
 				var icon = selectedButton.GetControl<BackgroundControl>("Icon");
