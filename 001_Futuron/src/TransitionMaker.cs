@@ -76,24 +76,26 @@ namespace Futuron
                 timer += Core.Instance.GameTime.ElapsedGameTime.Milliseconds;
 
                 // On completion the colour is pinned, black after a fade-out and transparent after
-                // a fade-in. The matching event is raised before the flags clear.
+                // a fade-in. The flags clear before the matching event is raised.
                 if (timer >= timeToFinish)
                 {
-                    if (fadingIn)
+                    bool wasFadingIn = fadingIn;
+                    bool wasFadingOut = fadingOut;
+                    fadingIn = false;
+                    fadingOut = false;
+
+                    if (wasFadingIn)
                     {
                         currentColor = Color.Transparent;
                         if (OnFinishedFadeIn != null)
                             OnFinishedFadeIn();
                     }
-                    if (fadingOut)
+                    if (wasFadingOut)
                     {
                         currentColor = Color.Black;
                         if (OnFinishedFadeOut != null)
                             OnFinishedFadeOut();
                     }
-
-                    fadingIn = false;
-                    fadingOut = false;
                 }
 
             }
