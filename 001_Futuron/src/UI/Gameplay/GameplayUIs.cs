@@ -244,10 +244,15 @@ namespace Futuron.UI.Gameplay
                     {
                         DialogueText nextText = DialogueManager.Singleton.GetTextByID(text.NextTextID);
 
-                        // An unknown NextTextID leaves the player frozen, because neither branch
-                        // re-enables control.
+                        // An unknown NextTextID ends the dialogue and restores player control.
                         if (nextText != null)
                             AddDialogue(nextText);
+                        else
+                        {
+                            Player.Current.Physics.Enabled = true;
+                            Player.Current.Input.Enabled = true;
+                            Persona = null;
+                        }
                     }
                     else
                     {
@@ -306,7 +311,9 @@ namespace Futuron.UI.Gameplay
 
         public override void Dispose()
         {
+            Core.Instance.IrisRenderManager.RenderAction.BeforeRenderActions.Remove(this.BeforeDraw);
             base.Dispose();
+            CharacterTarget.Dispose();
             RemoveControl(Navstar);
             Navstar.Dispose();
         }
