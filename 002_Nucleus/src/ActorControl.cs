@@ -223,7 +223,7 @@ namespace Nucleus
                 ext = null;
                 var mx = Core.Instance.ContentManager.Load<NucleusModel>(value);
                 this.Model = mx;
-                this.Skinned = mx.Skinned;
+                this.NucleusModel = mx;
             }
             else
             {
