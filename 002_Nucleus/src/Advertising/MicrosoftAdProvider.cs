@@ -84,7 +84,7 @@ namespace Nucleus.Advertising
           GameComponentAd.Enabled = false;
       }
       else
-        GameComponentAd.Enabled = false;
+        GameComponentAd.Enabled = true;
 
       return mad;
     }
