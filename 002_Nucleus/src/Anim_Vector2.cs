@@ -145,7 +145,7 @@ namespace Nucleus
         {
             this.currentLoopFrame += frameDif;
             // The loop counter wraps into 0..AnimationEnd; a large step can wrap more than once.
-            while (this.currentLoopFrame > this.AnimationEnd)
+            while (this.AnimationEnd > 0 && this.currentLoopFrame > this.AnimationEnd)
             {
                 this.currentLoopFrame = this.currentLoopFrame - this.AnimationEnd;
             }
@@ -190,7 +190,7 @@ namespace Nucleus
                 }
                 else
                 {
-                    if (frame.Frame <= nextTime && frame.Frame > currentKeyFrame.Frame)
+                    if (frame.Frame <= nextTime && frame.Frame >= currentKeyFrame.Frame)
                     {
                         index = i;
                         currentKeyFrame = frame;
