@@ -181,7 +181,7 @@ namespace Nucleus
         {
             currentLoopFrame += frameDif;
             // Wraps the counter into range. With AnimationEnd 150, 140 + 20 = 160 becomes 10.
-            while (currentLoopFrame > AnimationEnd)
+            while (AnimationEnd > 0 && currentLoopFrame > AnimationEnd)
                 currentLoopFrame -= AnimationEnd;
 
             int newFrame = (int)currentLoopFrame;
@@ -223,7 +223,7 @@ namespace Nucleus
                 }
                 else
                     if (keyFrame.Frame <= nextTime &&
-                        keyFrame.Frame > nearestKeyframe.Frame)
+                        keyFrame.Frame >= nearestKeyframe.Frame)
                     {
                         index = i;
                         nearestKeyframe = keyFrame;
