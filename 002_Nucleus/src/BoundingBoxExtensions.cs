@@ -16,11 +16,11 @@ namespace Nucleus
         public static bool Intersects(this BoundingBox box, Physics3D.Internal.CollisionCapsule capsule)
         {
             // The capsule is approximated by a sphere at each end plus an axis-aligned box
-            // spanning Start to End grown by the radius; this box assumes Start is the minimum
-            // corner and End the maximum on every axis.
+            // spanning Start to End grown by the radius; its corners take the smaller and larger
+            // of Start and End on each axis.
             BoundingSphere n = new BoundingSphere( capsule.Start, capsule.Radius );
             BoundingSphere m = new BoundingSphere( capsule.End, capsule.Radius );
-            BoundingBox cylinder = new BoundingBox( capsule.Start - new Vector3( capsule.Radius ), capsule.End + new Vector3( capsule.Radius ) );
+            BoundingBox cylinder = new BoundingBox( Vector3.Min( capsule.Start, capsule.End ) - new Vector3( capsule.Radius ), Vector3.Max( capsule.Start, capsule.End ) + new Vector3( capsule.Radius ) );
             // Any one of the five tests passing counts as a hit, so the result can report contact
             // where the true capsule surface does not reach the box.
             if ( box.Contains( capsule.Start ) != ContainmentType.Disjoint
