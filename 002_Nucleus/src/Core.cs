@@ -611,7 +611,7 @@ namespace Nucleus
             shouldReset = false;
 
             //Clean content
-            if (cleanContent)
+            if (cleanContent && ContentManager != null)
             {
                 ContentManager.Dispose();
                 ContentManager = new NContentManager();
