@@ -44,6 +44,7 @@ namespace Nucleus
             {
                 //Empty array completly.
                 List<string> e = Errors[parent];
+                e.Clear();
                 e.Capacity = 0;
                 Errors.Remove(parent);
             }
