@@ -195,10 +195,11 @@ namespace Nucleus
             // update until Reset or a null assignment.
             if (SetMousePosition != null)
             {
-                // Previous is re-read just before the move, so MousePositionDelta measures the
-                // jump from the real cursor to the forced spot. Mouse button press and release
-                // then compare two reads taken within this one update.
-                previousMouseState = Mouse.GetState();
+                // Previous takes the real cursor position just before the move, so
+                // MousePositionDelta measures the jump from the real cursor to the forced spot.
+                // Buttons and scroll wheel keep last update's values for press and release.
+                MouseState realMouseState = Mouse.GetState();
+                previousMouseState = new MouseState(realMouseState.X, realMouseState.Y, previousMouseState.ScrollWheelValue, previousMouseState.LeftButton, previousMouseState.MiddleButton, previousMouseState.RightButton, previousMouseState.XButton1, previousMouseState.XButton2);
                 // The casts truncate toward zero, so an X of 10.7 moves the cursor to 10.
                 Mouse.SetPosition((int)SetMousePosition.Value.X, (int)SetMousePosition.Value.Y);
             }
