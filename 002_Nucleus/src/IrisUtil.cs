@@ -312,6 +312,10 @@ namespace Nucleus
                 {
                     NModel mod = (NModel)actor.Model;
                     ourModel = mod.Model;
+                    nm.Skinned = mod.Skinned;
+                    nm.SkinnedBones = mod.SkinnedBones;
+                    nm.BindPose = mod.BindPose;
+                    nm.AnimationClips = mod.AnimationClips;
                 }
 
                 if ( ourModel == null )
