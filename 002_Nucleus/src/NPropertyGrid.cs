@@ -20,7 +20,7 @@ namespace Nucleus
             {
                 this.selectedObject = value;
                 // Setting SelectedObject clears the child controls and reads every property. A
-                // null value throws when GetType is called.
+                // null value leaves the grid empty.
                 MakeStuff();
             }
         }
@@ -33,6 +33,8 @@ namespace Nucleus
         protected virtual void MakeStuff()
         {
             this.Controls.Clear();
+            if (selectedObject == null)
+                return;
             var type = selectedObject.GetType();
             var properties = type.GetProperties();
             foreach (var p in properties)
