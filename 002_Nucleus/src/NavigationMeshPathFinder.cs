@@ -546,7 +546,11 @@ namespace Nucleus
         public float StepSize
         {
             get { return stepSize; }
-            set { stepSize = value; }
+            set
+            {
+                stepSize = value;
+                stepSizeOver2 = value / 2;
+            }
         }
         #endregion
     }
