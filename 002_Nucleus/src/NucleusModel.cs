@@ -907,7 +907,10 @@ namespace Nucleus
             {
                 NucleusModelMesh mesh = collisionModel.Meshes[i];
 
-                GetVerticesAndIndicesFromMesh(mesh, verticesL, indicesL);
+                if (mesh != null)
+                {
+                    GetVerticesAndIndicesFromMesh(mesh, verticesL, indicesL);
+                }
             }
 
 
