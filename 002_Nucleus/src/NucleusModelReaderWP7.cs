@@ -253,6 +253,12 @@ namespace Nucleus
             {
                 var file = _isolatedStorage.OpenFile(path, FileMode.Open);
                 long length = file.Length - 4;
+                if (length < 0)
+                {
+                    file.Dispose();
+                    _isolatedStorage.DeleteFile(path);
+                    return false;
+                }
                 file.Position = length;
 
 
