@@ -51,7 +51,8 @@ namespace Nucleus
                 LoadOnDemandMesh(param);
                 // Building the mesh touches the graphics device, so it runs here only on the
                 // synchronous path and never on a pool thread.
-                EndMakingMesh(data, model, meshIndex);
+                if (data.Data != null)
+                    EndMakingMesh(data, model, meshIndex);
             }
             else
             {
@@ -193,7 +194,6 @@ namespace Nucleus
                     // assumed to be where the last read stopped.
                     param.Model.LoadStream.Stream.Position = param.Data.StartByte;
                     NucleusModelMeshData data = NucleusModelProcessor.ReadMesh(null, param.Model.LoadStream.Stream, param.Model.Reader);
-                    param.Data.Data = data;
                     if (param.Model.OCTree.IsOnDemand && (param.Data.OCTreeData != null))
                     {
                         System.Collections.Generic.IEnumerable<OCTreeIndice> indices = param.Data.OCTreeData.OCTreeIndices.Values;
@@ -204,14 +204,17 @@ namespace Nucleus
                         {
                             OCTreeIndice indice = orderedIndices.ElementAt(i);
                             param.Model.LoadStream.Stream.Position = indice.StartByte;
-                            // Any exception in the read is swallowed, which leaves data.Loading
-                            // set and the mesh unbuilt.
+                            // Any exception in the read clears data.Loading so the mesh can be
+                            // requested again.
                             NucleusModelProcessor.ReadOctreeNode(param.Model.LoadStream.Stream, param.Model.Reader, param.Model.OCTree, null);
                         }
                     }
+                    param.Data.Data = data;
                 }
                 catch (Exception)
-                { }
+                {
+                    ((OnLoadMeshParam)obj).Data.Loading = false;
+                }
             }
         }
 
