@@ -72,7 +72,7 @@ namespace Nucleus
                 2,
                 BufferUsage.None);
 
-            CPUEffect = Core.Instance.ContentManager.Load<Effect>(@"shaders\particle\CPUEffect");
+            CPUEffect = Core.Instance.ContentManager.Load<Effect>(@"shaders\particle\CPUEffect").Clone();
         }
 
         #region IParticleRenderer Members
@@ -237,7 +237,7 @@ namespace Nucleus
                     InstanceVertexBuffer.SetData(cpudata.Particles, 0, last);
                 }
 
-                if (first != 0 && first < emitter.MaxParticles)
+                if (first < emitter.MaxParticles)
                 {
                     // 16 * 4 + 4 + 4 = 72 bytes, the instance stride, so the offset size * last
                     // writes the tail right after the head's last entries in the buffer.
@@ -291,7 +291,7 @@ namespace Nucleus
             end = false;
 
             //Physics
-            Vector3 velocity = p.LinearVelocity - p.LinearVelocity * prop.LinearVelocityLoss * p.AliveTime;
+            Vector3 velocity = p.LinearVelocity - p.LinearVelocity * prop.LinearVelocityLoss * s;
             velocity += prop.Gravity * s;
             p.LinearVelocity = velocity;
             p.Position += p.LinearVelocity * s;
