@@ -121,7 +121,7 @@ namespace Nucleus
                                         2, BufferUsage.None);
 
             GPUEffect = (Effect)Core.Instance.ContentManager.Load<Effect>
-                (@"shaders\particle\GPUEffect");
+                (@"shaders\particle\GPUEffect").Clone();
         }
 
 
@@ -146,8 +146,8 @@ namespace Nucleus
         /// </summary>
         public void Dispose()
         {
-            // Assumes every resource was created. The effect comes from the ContentManager, so
-            // disposing it here also affects other users of that loaded asset.
+            // Assumes every resource was created. The effect is a private clone of the loaded
+            // asset, so disposing it here does not affect other users of that asset.
             if (!GPUEffect.IsDisposed)
                 GPUEffect.Dispose();
 
@@ -319,7 +319,7 @@ namespace Nucleus
 
                 // we need to move the pointer to the first particle
                 // from the last one. Move particle count * stride amount
-                if (first != 0 && first < emitter.MaxParticles)
+                if (first < emitter.MaxParticles)
                 {
                     // Part2
                     InstanceVertexBuffer.SetData<ParticleGPU>(
@@ -352,7 +352,7 @@ namespace Nucleus
                 // check the rest from the begining.
                 if (checks < ParticlesToCheck)
                 {
-                    for (int i = 0; i < Math.Min(ParticlesToCheck - checks, ParticlesToCheck); i++)
+                    for (int i = 0; i < Math.Min(ParticlesToCheck - checks, last); i++)
                     {
                         ParticleGPU particle = data.Particles[i];
 
