@@ -190,6 +190,7 @@ namespace Nucleus.Physics3D
                     obj.LinearVelocity += g;
 
                     var solver = Solvers[obj.GetType()];
+                    var dt = t;
 
                     for (int j = 0; j < objects.Count; j++)
                     {
@@ -199,16 +200,16 @@ namespace Nucleus.Physics3D
 
                             var sol = solver[objj.GetType()];
 
-                            // t is passed by ref, so a solver may shorten it. The shortened value
-                            // carries on to later pairs, this object's move and the objects after
-                            // it, while g keeps the full-frame value.
-                            sol.Solve(obj, objj, ref t);
+                            // dt is passed by ref, so a solver may shorten it. The shortened value
+                            // carries on to later pairs and this object's move, while g keeps the
+                            // full-frame value.
+                            sol.Solve(obj, objj, ref dt);
 
                         }
                     }
 
                     // Only dynamic objects are integrated; other object types never move here.
-                    obj.Position += obj.LinearVelocity * t;
+                    obj.Position += obj.LinearVelocity * dt;
                 }   
             }
 
