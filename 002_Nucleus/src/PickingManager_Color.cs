@@ -218,9 +218,17 @@ namespace Nucleus
                                 if (selectedObj is IPickedOriented)
                                 {
                                     var selOriented = (IPickedOriented)selectedObj;
+                                    float MinScale = 0.1f;
                                     if (Grid != 0)
                                     {
-                                        float MinScale = 0.1f;
+                                        Vector3 op = selOriented.Scale + new Vector3(Grid * sign);
+                                        op.X = MathUtil.NextMultiple((int)op.X, Grid);
+                                        op.Y = MathUtil.NextMultiple((int)op.Y, Grid);
+                                        op.Z = MathUtil.NextMultiple((int)op.Z, Grid);
+                                        selOriented.Scale = Vector3Util.Min(op, new Vector3(MinScale));
+                                    }
+                                    else
+                                    {
                                         selOriented.Scale = Vector3Util.Min(selOriented.Scale + new Vector3(Vector3Util.Average(delta3D)), new Vector3(MinScale));
                                     }
                                 }
