@@ -140,6 +140,8 @@ namespace Nucleus.Rendering
 
         public void Dispose()
         {
+            if (Target != null) Target.Dispose();
+            if (BlurTarget != null) BlurTarget.Dispose();
         }
     }
 }
