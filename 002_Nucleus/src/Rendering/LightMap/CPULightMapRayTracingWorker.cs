@@ -129,6 +129,9 @@ namespace Nucleus.Rendering.LightMap
 
             normal.GetData<Vector4>(normalData);
             position.GetData<Vector4>(positionData);
+
+            normal.Dispose();
+            position.Dispose();
            
         }
 
