@@ -15,8 +15,8 @@ namespace Nucleus.Rendering
         private RenderingOptions options;
 
         /// <summary>
-        /// Only processors added after ApplyOptions update this flag; processors added earlier
-        /// never set it, and removing one never clears it.
+        /// Processors set this flag once options are applied to them; removing one never
+        /// clears it.
         /// </summary>
         private bool needsNormal = false;
         public bool NeedsNormal
@@ -109,6 +109,10 @@ namespace Nucleus.Rendering
             {
                 IPostProcessor processor = PostProcessors[i];
                 processor.ApplyOptions( options );
+                if ( processor.NeedNormal == true )
+                {
+                    needsNormal = true;
+                }
             }
         }
 
