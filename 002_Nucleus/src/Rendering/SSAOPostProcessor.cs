@@ -47,9 +47,9 @@ namespace Nucleus.Rendering
 		{
 			this.Enabled = true;
 			RandomTexture = Core.Instance.ContentManager.Load<Texture2D>("shaders\\postprocess\\ssao\\noise");
-			SSAOEffect = Core.Instance.ContentManager.Load<Effect>("shaders\\postprocess\\ssao\\SSAO");
+			SSAOEffect = Core.Instance.ContentManager.Load<Effect>("shaders\\postprocess\\ssao\\SSAO").Clone();
 
-			SSAO_Final = Core.Instance.ContentManager.Load<Effect>("shaders\\postprocess\\ssao\\SSAO_Final");
+			SSAO_Final = Core.Instance.ContentManager.Load<Effect>("shaders\\postprocess\\ssao\\SSAO_Final").Clone();
 
 			var dev = Core.Instance.GraphicsDevice;
 			var vp = dev.Viewport;
