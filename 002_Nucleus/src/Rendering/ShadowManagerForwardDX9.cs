@@ -434,8 +434,10 @@ namespace Nucleus.Rendering
 		    up = Vector3.Cross (right, target);
 
 		    if (up == Vector3.Zero) {
-			    if (right == new Vector3(0,-1,0)) {
+			    if (Math.Abs(right.Y) > 0.99f) {
 				    up = new Vector3(0,0,-1);
+			    } else {
+				    up = Vector3.Up;
 			    }
 		    } else {
 			    up.Normalize();
@@ -825,6 +827,7 @@ namespace Nucleus.Rendering
                             forwardEffect.View = view;
                             forwardEffect.Projection = projection;
                             forwardEffect.LightPosition = pointLight.Position;
+                            forwardEffect.LightRange = pointLight.Range;
                             forwardEffect.Parameters["PointLightInvertX"].SetValue(pointLightInvertX);
                             forwardEffect.Parameters["PointLightInvertY"].SetValue(pointLightInvertY);
 
