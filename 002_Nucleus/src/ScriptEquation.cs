@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 
 namespace Nucleus
 {
@@ -85,7 +86,7 @@ namespace Nucleus
                         factor.Variable = script.GlobalVariables[word];
                         isOperation = true;
                     }
-                    else if (Char.IsDigit(word[0]))
+                    else if (word.Length > 0 && Char.IsDigit(word[0]))
                     {
                         factor = new ScriptLines.ScriptEquationFactor();
                         ScriptVariable v = new ScriptVariable();
@@ -94,7 +95,7 @@ namespace Nucleus
                         if (word.Contains('.'))
                         {
                             v.Type = ScriptVariableType.FLOAT;
-                            v.Value = float.Parse(word);
+                            v.Value = float.Parse(word, CultureInfo.InvariantCulture);
                         }
                         else
                         {
