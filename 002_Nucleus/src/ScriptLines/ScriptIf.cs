@@ -72,7 +72,7 @@ namespace Nucleus.ScriptLines
                     // InvalidCastException.
                     intLeft = (int)left;
                     intRight = (int)right;
-                    // Any operation other than these four runs nothing.
+                    // Any operation other than these five runs nothing.
                     switch (Operation)
                     {
                         case ScriptEquationOperation.GreaterThan:
@@ -80,25 +80,31 @@ namespace Nucleus.ScriptLines
                             {
                                 // The block stored at construction runs, not the block passed to
                                 // Execute, which is only used to solve the operands.
-                                CodeBlock.Execute();
+                                return CodeBlock.Execute();
                             }
                             break;
                         case ScriptEquationOperation.GreaterEqualThan:
                             if (intLeft >= intRight)
                             {
-                                CodeBlock.Execute();
+                                return CodeBlock.Execute();
                             }
                             break;
                         case ScriptEquationOperation.MinorThan:
                             if (intLeft < intRight)
                             {
-                                CodeBlock.Execute();
+                                return CodeBlock.Execute();
                             }
                             break;
                         case ScriptEquationOperation.MinorEqualThan:
                             if (intLeft <= intRight)
                             {
-                                CodeBlock.Execute();
+                                return CodeBlock.Execute();
+                            }
+                            break;
+                        case ScriptEquationOperation.Equals:
+                            if (intLeft == intRight)
+                            {
+                                return CodeBlock.Execute();
                             }
                             break;
                     }
@@ -130,32 +136,38 @@ namespace Nucleus.ScriptLines
                         case ScriptEquationOperation.GreaterThan:
                             if (floatLeft > floatRight)
                             {
-                                CodeBlock.Execute();
+                                return CodeBlock.Execute();
                             }
                             break;
                         case ScriptEquationOperation.GreaterEqualThan:
                             if (floatLeft >= floatRight)
                             {
-                                CodeBlock.Execute();
+                                return CodeBlock.Execute();
                             }
                             break;
                         case ScriptEquationOperation.MinorThan:
                             if (floatLeft < floatRight)
                             {
-                                CodeBlock.Execute();
+                                return CodeBlock.Execute();
                             }
                             break;
                         case ScriptEquationOperation.MinorEqualThan:
                             if (floatLeft <= floatRight)
                             {
-                                CodeBlock.Execute();
+                                return CodeBlock.Execute();
+                            }
+                            break;
+                        case ScriptEquationOperation.Equals:
+                            if (floatLeft == floatRight)
+                            {
+                                return CodeBlock.Execute();
                             }
                             break;
                     }
                     break;                    
             }
 
-            // Always returns null, whether or not the block ran.
+            // Returns null when the block did not run.
             return null;
         }
 
