@@ -172,7 +172,7 @@ namespace Nucleus
                     // Loads synchronously through the shared content manager and resizes Bounds to
                     // the whole texture, dropping any earlier size.
                     texture = Core.Instance.ContentManager.Load<Texture2D>(texturePlace);
-                    Bounds = RectangleUtil.GetTextureRectangle(texture);
+                    Bounds = RectangleUtil.GetTextureRectangle(texture, Position);
                     if (cr != null)
                     {
                         cr(texture);
@@ -191,7 +191,7 @@ namespace Nucleus
         {
             Texture2D tex = (Texture2D)o;
             texture = tex;
-            Bounds = RectangleUtil.GetTextureRectangle(texture);
+            Bounds = RectangleUtil.GetTextureRectangle(texture, Position);
             if (cr != null)
             {
                 cr(tex);
