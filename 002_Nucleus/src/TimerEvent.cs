@@ -53,17 +53,10 @@ namespace Nucleus
                     this.Count++;
                 }
 
-                // A timer that is not infinite removes itself after its first firing, whatever
-                // Repeat holds. This check runs on every started frame, including frames that did
-                // not fire.
+                // A timer that is not infinite removes itself after Repeat firings, or after its
+                // first firing when Repeat is zero. This check runs on every started frame,
+                // including frames that did not fire.
                 if (IsInfinite == false)
-                {
-                    if (Count > 0)
-                    {
-                        Core.Instance.EventManager.Remove<TimerEvent>(this);
-                    }
-                }
-                else
                 {
                     if (Repeat == 0)
                     {
@@ -72,7 +65,7 @@ namespace Nucleus
                             Core.Instance.EventManager.Remove<TimerEvent>(this);
                         }
                     }
-                    if (Count >= Repeat)
+                    else if (Count >= Repeat)
                     {
                         Core.Instance.EventManager.Remove<TimerEvent>(this);
                     }
