@@ -168,6 +168,10 @@ namespace Nucleus.UI.Controls
             Rows = 0;
             Cols = 0;
             container.Controls.Clear();
+            container.Top = 0;
+            container.Left = 0;
+            verticalScroll.Top = 0;
+            horizontalScroll.Left = 0;
         }
 
         /// <summary>
@@ -325,7 +329,7 @@ namespace Nucleus.UI.Controls
                     // same row in the first column.
                     var uiControl = ((UIControl)container.Controls.Values.ElementAt(Rows % MaxRows));
                     control.Top = uiControl.Top + BorderHeight;
-                    control.Left = ContainerWidth + BorderWidth;
+                    control.Left = Rows > 0 ? ((UIControl)container.Controls.Values.ElementAt(container.Controls.Count - Rows)).Left : ContainerWidth + BorderWidth;
                 }
                 else
                 {
@@ -344,7 +348,7 @@ namespace Nucleus.UI.Controls
                 if (Rows > 0)
                 {
                     var uiControl = ((UIControl)container.Controls.Values.ElementAt(Cols % MaxCols));
-                    control.Top = ContainerHeight + BorderHeight;
+                    control.Top = Cols > 0 ? ((UIControl)container.Controls.Values.ElementAt(container.Controls.Count - Cols)).Top : ContainerHeight + BorderHeight;
                     control.Left = uiControl.Left + BorderWidth;
                 }
                 else
