@@ -210,11 +210,13 @@ namespace Nucleus
         /// <param name="origin">The origin of drag gesture checking</param>
         public void Update(Vector2 origin)
         {
-            // Drag handlers alone do not keep the zone updating: with no press, release or
-            // outside-down handler, touches are never read and drag events never fire.
+            // With no press, release, outside-down or drag handler attached, touches are not read.
             if (this.pressCallback == null
                 && this.releaseCallback == null
-                && this.outsideDownCallback == null)
+                && this.outsideDownCallback == null
+                && this.touchDragStartedCallback == null
+                && this.touchDragDeltaCallback == null
+                && this.touchDragCompletedCallback == null)
                 return;
 
             TouchCollection touches = Core.Instance.InputManager.TouchCollection;
@@ -286,6 +288,7 @@ namespace Nucleus
             }
             else
             {
+                bool justPressed = clicking;
                 // A press that slides out of the area ends here with mouseOver false; fired is
                 // cleared so a later Released touch outside does not raise a second release.
                 if (fired)
@@ -297,9 +300,9 @@ namespace Nucleus
                     // state is left as Update set it.
                     clicking = false;
                 }
-                // Raised for every touch outside the area, every frame, whether or not this zone
+                // Raised when a new press starts outside the area, whether or not this zone
                 // was pressed.
-                if (outsideDownCallback != null) outsideDownCallback(this);
+                if (justPressed && outsideDownCallback != null) outsideDownCallback(this);
             }
         }
 
