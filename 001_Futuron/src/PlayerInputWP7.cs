@@ -57,10 +57,10 @@ namespace Futuron
                 {
                     state.MovementState.ActionCollection.AddAction(ActionControlEnum.None);
                 }
-                // With an idle stick, HorizontalAcceleration stays zero, and normalizing a zero
-                // vector gives NaN in XNA, so WalkingSpeed is then NaN; otherwise it is 1 however
-                // far the stick is pushed.
-                var vector2Normalized = Vector2.Normalize(state.HorizontalAcceleration);
+                // With an idle stick, HorizontalAcceleration stays zero and WalkingSpeed is 0
+                // (normalizing a zero vector would give NaN); otherwise it is 1 however far the
+                // stick is pushed.
+                var vector2Normalized = walkState > 0 ? Vector2.Normalize(state.HorizontalAcceleration) : Vector2.Zero;
                 state.WalkingSpeed = vector2Normalized.Length();
                 // GameplayUIs.Current has to exist while input is enabled.
                 if (GameplayUIs.Current.ActionGroup.IsKeyDownActionButton)
