@@ -236,6 +236,20 @@ namespace Tests
         }
 
         [Fact]
+        public void ALineLeadingToAnUnknownTextEndsTheTalkAndGivesControlBack()
+        {
+            WithNewGame(core =>
+            {
+                GameplayUIs.AddDialogue(new Futuron.Quest.History.DialogueText { Text = "lost", NextTextID = "nowhere" });
+                Frames(core, 1);
+                Assert.False(Player.Current.Input.Enabled);
+                Assert.Equal("lost", Talk(core));
+                Assert.True(Player.Current.Input.Enabled);
+                Assert.True(Player.Current.Physics.Enabled);
+            });
+        }
+
+        [Fact]
         public void ThePriestStartsTheSiegeWhichEndsWhenTheCrowsDieAndTheCrowKingWins()
         {
             WithNewGame(core =>
