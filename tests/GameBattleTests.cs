@@ -499,6 +499,13 @@ namespace Tests
                 Assert.Equal(4, attributes.Atq);
                 Assert.Equal("Attack: 4.0", rows[0].Text);
                 Assert.True(equipScreen.AttqBotDrag.GetControl<BackgroundControl>("Icon").Visible);
+                // A double tap on an empty cell leaves the slot's icon and item as they were.
+                var slotIcon = equipScreen.AttqBotDrag.GetControl<BackgroundControl>("Icon").TextureName;
+                core.InputManager.Gestures.Add(new GestureSample(GestureType.DoubleTap, TimeSpan.Zero, Vector2.Zero, Vector2.Zero, Vector2.Zero, Vector2.Zero));
+                Release(equipScreen.GetControl<ScrollContainerControl>("ContentItems").Container.Controls.Values.OfType<ButtonControl>().First(b => b.Tag == null));
+                core.InputManager.Gestures.Clear();
+                Assert.Equal(slotIcon, equipScreen.AttqBotDrag.GetControl<BackgroundControl>("Icon").TextureName);
+                Assert.Same(stick.Tag, player.Character.EquipamentSettings.AttackEquip);
                 DoubleTap(core, equipScreen.AttqBotDrag);
                 Assert.Equal(ItemTypeEnum.None, player.Character.EquipamentSettings.AttackEquip.ItemType);
                 Assert.Equal(2, attributes.Atq);
