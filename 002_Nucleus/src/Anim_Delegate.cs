@@ -163,8 +163,8 @@ namespace Nucleus
                         if(nextFrame.Delegate != null)
                         {
                             // Amount rises from 0 at the last keyframe to 1 at the next; last 0,
-                            // next 20, frame 5 gives 0.25. Two keyframes on the same frame divide
-                            // by zero.
+                            // next 20, frame 5 gives 0.25. Of keyframes on the same frame the last
+                            // is taken, so the next one lies later.
                             float amount = 1 - ((float)CurrentFrame - (float)nextFrame.Frame) / ((float)lastKeyFrame.Frame - (float)nextFrame.Frame);
                             nextFrame.Delegate(amount, this);
                         }
@@ -176,9 +176,8 @@ namespace Nucleus
         public void UpdateLoop(float frameDif)
         {
             currentLoopFrame += frameDif;
-            // Wraps time into the loop length; a zero AnimationEnd would never exit while time is
-            // positive.
-            while (currentLoopFrame > AnimationEnd)
+            // Wraps time into the loop length; a zero AnimationEnd leaves it unwrapped.
+            while (AnimationEnd > 0 && currentLoopFrame > AnimationEnd)
             {
                 currentLoopFrame -= AnimationEnd;
             }
@@ -225,7 +224,7 @@ namespace Nucleus
                 }
                 else
                 {
-                    if (frame.Frame <= nextTime && frame.Frame > returnStruct.Frame)
+                    if (frame.Frame <= nextTime && frame.Frame >= returnStruct.Frame)
                     {
                         index = i;
                         returnStruct = frame;
