@@ -239,7 +239,7 @@ namespace Nucleus {
                     continue;
                 }
 
-                if(f.Frame <= nextTime && f.Frame > frame.Frame) {
+                if(f.Frame <= nextTime && f.Frame >= frame.Frame) {
                     index = i;
                     frame = f;
                     mat = f;
