@@ -54,7 +54,7 @@ namespace Nucleus
         public void UpdateLoop(float elapsed)
         {
             CurrentLoopFrame += elapsed;
-            if (CurrentLoopFrame > AnimationEnd)
+            if (AnimationEnd > 0 && CurrentLoopFrame > AnimationEnd)
             {
                 while (CurrentLoopFrame > AnimationEnd)
                 {
