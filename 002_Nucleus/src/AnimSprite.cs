@@ -333,8 +333,9 @@ namespace Nucleus
                 }
                 else if (keyFrame.Frame <= nextTime)
                 {
-                    // Strict > keeps the first of several keyframes sharing the same frame.
-                    if (keyFrame.Frame > oldKeyFrame.Frame)
+                    // >= takes the last of several keyframes sharing the same frame, so the next
+                    // one lies later.
+                    if (keyFrame.Frame >= oldKeyFrame.Frame)
                     {
                         index = i;
                         oldKeyFrame = keyFrame;
@@ -374,9 +375,9 @@ namespace Nucleus
         {
             // Fractional frame steps accumulate so slow rates still advance over several calls.
             currentLoopFrame += frameDif;
-            // AnimationEnd must be above zero, otherwise this loop never ends; e.g. end 150, 149.5
-            // + 2 = 151.5 wraps to 1.5, frame 1.
-            while (currentLoopFrame > AnimationEnd) {
+            // A zero AnimationEnd leaves it unwrapped; e.g. end 150, 149.5 + 2 = 151.5 wraps to
+            // 1.5, frame 1.
+            while (AnimationEnd > 0 && currentLoopFrame > AnimationEnd) {
                 currentLoopFrame -= AnimationEnd;
             }
             int cur = (int)currentLoopFrame; 
