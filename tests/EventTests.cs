@@ -28,14 +28,16 @@ namespace Tests
             fx.WithCore(core =>
             {
                 var fired = new List<string>();
-                var once = core.EventManager.Add(new TimerEvent(1f, 5));
+                var once = core.EventManager.Add(new TimerEvent(1f));
                 once.CallEvent.Add(t => fired.Add("once"));
                 once.Start();
-                var twice = core.EventManager.Add(new TimerEvent(1f, 2, true));
+                var twice = core.EventManager.Add(new TimerEvent(1f, 2));
                 twice.CallEvent.Add(t => fired.Add("twice " + t.Count));
                 twice.Start();
                 var idle = core.EventManager.Add(new TimerEvent(0.1f));
                 idle.CallEvent.Add(t => fired.Add("idle"));
+                var endless = core.EventManager.Add(new TimerEvent(1f, 0, true));
+                endless.Start();
 
                 Update(core, 1.0);
                 Assert.Empty(fired);
@@ -44,6 +46,7 @@ namespace Tests
                 Assert.Equal(new[] { "once", "twice 0", "twice 1" }, fired);
                 Assert.Equal(1, once.Count);
                 Assert.Equal(2, twice.Count);
+                Assert.Equal(3, endless.Count);
             });
         }
 
