@@ -569,7 +569,7 @@ namespace Nucleus
         }
         /// <summary>
         /// Converts global values from their text to bool, int or float, defaulting null to false,
-        /// 0 or 0f. float.Parse uses the current culture.
+        /// 0 or 0f. Floats are read with a dot, whatever the current culture.
         /// </summary>
         private static void ParseScript(Script script)
         {
@@ -613,7 +613,7 @@ namespace Nucleus
                         else
                         {
                             string value = var.Value.ToString();
-                            var.Value = float.Parse(value);
+                            var.Value = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
                         }
                         break;
                 }
