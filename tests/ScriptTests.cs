@@ -82,6 +82,34 @@ function run() : go
         }
 
         [Fact]
+        public void FloatsReadTheirDotInAnyCultureAndIfSidesMayStandInParentheses()
+        {
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("pt-BR");
+            try
+            {
+                var script = Process(@"global
+{
+	float f = 1.5;
+	int a = 3;
+}
+function run() : go
+{
+	f += 0.25;
+	if ( a ) > 2 {
+		a = 0;
+	}
+}");
+                script.Semantics["go"].Execute();
+                Assert.Equal((1.75f, 0), ((float)Global(script, "f"), (int)Global(script, "a")));
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
         public void ScriptErrorsAreReported()
         {
             Assert.Throws<Exception>(() => Process(""));
