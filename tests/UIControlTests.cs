@@ -201,6 +201,34 @@ namespace Tests
         }
 
         [Fact]
+        public void ScrollContainerClearedStartsAtTheTopAndGridLinesKeepOneLevel()
+        {
+            fx.WithCore(core =>
+            {
+                var scroll = new ScrollContainerControl { Origin = new Vector2(50, 50), Width = 150, Height = 60 };
+                core.ControlManager.AddControl(scroll);
+                for (int i = 0; i < 4; i++) scroll.AddNewItem(new BackgroundControl { Width = 100, Height = 40 });
+                EngineFixture.Frame(core);
+                EngineFixture.Touched(core, TouchLocationState.Pressed, new Vector2(150, 200));
+                EngineFixture.Touched(core, TouchLocationState.Moved, new Vector2(150, 170));
+                EngineFixture.Touched(core, TouchLocationState.Released, new Vector2(150, 170));
+                Assert.Equal(-30, scroll.VerticalScroll);
+                scroll.Clear();
+                Assert.Equal(0, scroll.VerticalScroll);
+
+                // Rows of three items, then columns of three: a row shares its Top, a column its Left.
+                scroll.MaxCols = 3;
+                var rows = Enumerable.Range(0, 6).Select(i => scroll.AddNewItem(new BackgroundControl { Width = 30, Height = 20 })).ToList();
+                Assert.Equal(new float[] { 0, 0, 0, 20, 20, 20 }, rows.Select(i => i.Top));
+                scroll.Clear();
+                scroll.MaxCols = 0;
+                scroll.MaxRows = 3;
+                var cols = Enumerable.Range(0, 6).Select(i => scroll.AddNewItem(new BackgroundControl { Width = 30, Height = 20 })).ToList();
+                Assert.Equal(new float[] { 0, 0, 0, 30, 30, 30 }, cols.Select(i => i.Left));
+            });
+        }
+
+        [Fact]
         public void TextControlWrapsItsLabelToItsWidth()
         {
             fx.WithCore(core =>
