@@ -156,7 +156,7 @@ namespace Nucleus
                 {
                     dt.VertexBuffer.SetData(dt.Particles, 0, NumParticles * 4);
                 }
-                if (firstNumParticle != 0 && firstNumParticle < emitter.MaxParticles)
+                if (firstNumParticle < emitter.MaxParticles)
                 {
                     // The tail is written at its slot position, stride * First * 4.
                     dt.VertexBuffer.SetData(
@@ -222,9 +222,8 @@ namespace Nucleus
                 endColor = Color.Transparent;
                 return true;
             }
-            // The loss is scaled by total age, not by the frame time, so damping speeds up as the
-            // particle gets older.
-            var lv = p.LinearVelocity - p.LinearVelocity * prop.LinearVelocityLoss * p.AliveTime;
+            // The loss is a fraction of the velocity per second, scaled by the frame time.
+            var lv = p.LinearVelocity - p.LinearVelocity * prop.LinearVelocityLoss * s;
             lv += prop.Gravity * s;
             p.LinearVelocity = lv;
             p.Position += p.LinearVelocity * s;
