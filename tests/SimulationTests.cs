@@ -111,6 +111,28 @@ namespace Tests
         }
 
         [Fact]
+        public void ParticlesLoseVelocityEachSecondWithoutTurningBack()
+        {
+            fx.WithCore(core =>
+            {
+                var system = BasicParticles(core, out _);
+                var emitter = new ParticleEmitter(1, system);
+                emitter.Properties.MinLinearVelocity = emitter.Properties.MaxLinearVelocity = emitter.Properties.Gravity = Vector3.Zero;
+                emitter.Properties.LinearVelocityLoss = new Vector3(0.5f, 0, 0);
+                emitter.Properties.MaxTime = 10;
+                system.EmitParticle(Vector3.Zero, new Vector3(10, 0, 0));
+
+                // Half the velocity a second goes at 0.3 s a frame: 15% a frame, never past zero.
+                for (int i = 0; i < 10; i++)
+                {
+                    Update(core, 0.3);
+                    system.AfterDraw();
+                }
+                Assert.Equal(10 * Math.Pow(0.85, 10), emitter.Particles[0].LinearVelocity.X, 3);
+            });
+        }
+
+        [Fact]
         public void BasicParticleRendererDrawsEachLiveParticleAtItsPlaceWithItsEmittersTexture()
         {
             fx.WithCore(core =>
