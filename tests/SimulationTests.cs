@@ -133,6 +133,27 @@ namespace Tests
         }
 
         [Fact]
+        public void BasicParticleRendererWritesAFullEmittersQuads()
+        {
+            fx.WithCore(core =>
+            {
+                var system = BasicParticles(core, out _);
+                var emitter = new ParticleEmitter(2, system);
+                emitter.Properties.MinLinearVelocity = emitter.Properties.MaxLinearVelocity = emitter.Properties.Gravity = Vector3.Zero;
+                emitter.EmitParticle(new Vector3(-2, 0, 0), Vector3.Zero);
+                emitter.EmitParticle(new Vector3(2, 1, 0), Vector3.Zero);
+                Update(core, 0.1);
+                system.AfterDraw();
+
+                // Every slot is live, so the ring starts and ends at slot 0.
+                var quads = new VertexPositionColorTexture[2 * 4];
+                ((ParticleBasicData)emitter.RenderingTag).VertexBuffer.GetData(quads);
+                for (int i = 0; i < 2; i++)
+                    Assert.True(Vector3.Distance(emitter.Particles[i].Position, (quads[i * 4].Position + quads[i * 4 + 2].Position) / 2) < 1e-3f);
+            });
+        }
+
+        [Fact]
         public void BasicParticleRendererDrawsEachLiveParticleAtItsPlaceWithItsEmittersTexture()
         {
             fx.WithCore(core =>
