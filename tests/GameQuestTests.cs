@@ -400,5 +400,20 @@ namespace Tests
                 Assert.True(Quest("Matriarca").Conclued);
             });
         }
+
+        [Fact]
+        public void TheChaptersEndHidesAnEnemyLeftInTheScene()
+        {
+            WithNewGame(core =>
+            {
+                StoryUpTo(core, "Sinais", "Desconfianca", "Cerco", "Despertar", "Liberdade", "BrigaDeGigantes", "Assassinos", "Embate", "ReiCorvo");
+                var assassin = SceneBase.Current.AddControl(new Personage(CharacterActorEnum.RoboAssassino, CharacterTypeEnum.Enemy, new Vector3(1528, 280, -9000), 5000));
+                Start("Lar");
+                Frames(core, 22, 0.5);
+                Assert.True(Quest("Lar").Conclued);
+                Assert.True(assassin.Character.IsDead);
+                Assert.False(assassin.Character.Visible);
+            });
+        }
     }
 }
