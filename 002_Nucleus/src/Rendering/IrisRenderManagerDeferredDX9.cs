@@ -126,7 +126,7 @@ namespace Nucleus.Rendering {
 
             ApplyOptions(RenderingOptions.Medium);
 
-            // A unit-radius sphere with 16 subdivisions, scaled per point light to cover its range
+            // A unit-diameter sphere with 16 subdivisions, scaled per point light to cover its range
             // when the light volume is drawn.
             sphere = NucleusModel.GenerateSphereMesh(1f, 16);
         }
@@ -316,8 +316,8 @@ namespace Nucleus.Rendering {
 					}
 
                     shadowManager.SetDeferredParameters(l, deferredEffect);
-					// The sphere has radius 1 and is scaled by Range*2. For example, Range 5 gives
-					// a scale of 10 and a radius of 10, which is larger than the light's range.
+					// The sphere has radius 0.5 and is scaled by Range*2, so its radius is the
+					// light's range.
 					DrawNucleus(null, camera, p, deferredEffect, sphere.Meshes[0], Matrix.CreateScale(p.Range * 2) * Matrix.CreateTranslation(p.Position));
 				}
 			}
