@@ -44,21 +44,21 @@ namespace Futuron
         /// <summary>
         /// Ignored while any fade is running, so a second request cannot restart the timer.
         /// </summary>
-        public void BeginFadeOut(int timeToFadeIn)
+        public void BeginFadeOut(int duration)
         {
             if (!fadingOut && !fadingIn)
             {
-                timeToFinish = timeToFadeIn;
+                timeToFinish = duration;
                 fadingOut = true;
                 timer = 0;
             }
         }
 
-        public void BeginFadeIn(int timeToFadeOut)
+        public void BeginFadeIn(int duration)
         {
             if (!fadingOut && !fadingIn)
             {
-                timeToFinish = timeToFadeOut;
+                timeToFinish = duration;
                 fadingIn = true;
                 timer = 0;
             }
