@@ -656,14 +656,14 @@ namespace Futuron.Quest
             #endregion
 
             #region Embate e derrotar Rei Corvo
-            IDialogue fhaDialog = DialogueManager.Singleton.AddDialog(new Dialogue()
+            IDialogue embateDialog = DialogueManager.Singleton.AddDialog(new Dialogue()
             {
                 PersonID = reiCorvo.ID,
                 ParentActivatedQuestID = embate.ID,
                 Title = "Derrotar H4-Des"
             });
 
-            DialogueTextCollection embateDialogo = fhaDialog.DialogueTextCollection;
+            DialogueTextCollection embateDialogo = embateDialog.DialogueTextCollection;
 
             // Shown while the Embate quest is active, and marked once-only.
             DialogueText embateFala = embateDialogo.Add(new DialogueText() { Text = reicorvoDB.GetString("fala12"), IsOnceOnly = true});
@@ -675,11 +675,11 @@ namespace Futuron.Quest
                 Title = "Derrotar Rei corvo"
             });
 
-            DialogueTextCollection mechaDiagloo = mechaDialog.DialogueTextCollection;
+            DialogueTextCollection mechaDialogos = mechaDialog.DialogueTextCollection;
 
-            DialogueText mechaFala = mechaDiagloo.Add(new DialogueText() { Text = reicorvoDB.GetString("fala13"), IsOnceOnly = true });
+            DialogueText mechaFala = mechaDialogos.Add(new DialogueText() { Text = reicorvoDB.GetString("fala13"), IsOnceOnly = true });
             // SaiaDesteMecha is not marked once-only, unlike the line before it that leads here.
-            DialogueText mechaFala1 = mechaDiagloo.Add(new DialogueText() { ID = "SaiaDesteMecha", Text = reicorvoDB.GetString("fala14") });
+            DialogueText mechaFala1 = mechaDialogos.Add(new DialogueText() { ID = "SaiaDesteMecha", Text = reicorvoDB.GetString("fala14") });
 
             // The once-only opening line hands over to the repeatable SaiaDesteMecha line through
             // this single response.
@@ -753,7 +753,7 @@ namespace Futuron.Quest
             });
 
             DialogueTextCollection lucioFinalDialogos = lucioFalaFinal.DialogueTextCollection;
-            DialogueText lucioFinalFinalFalaMid = lucioFinalDialogos.Add(new DialogueText() { Text = lucioDB.GetString("dialogoFinal") });
+            DialogueText lucioFinalFinalFalaLucio = lucioFinalDialogos.Add(new DialogueText() { Text = lucioDB.GetString("dialogoFinal") });
 
             IDialogue paulFalaFinal = DialogueManager.Singleton.AddDialog(new Dialogue()
             {
@@ -762,7 +762,7 @@ namespace Futuron.Quest
             });
 
             DialogueTextCollection paulFinalDialogos = paulFalaFinal.DialogueTextCollection;
-            DialogueText paulFinalFinalFalaMid = paulFinalDialogos.Add(new DialogueText() { Text = paulDB.GetString("dialogoFinal") });
+            DialogueText paulFinalFinalFalaPaul = paulFinalDialogos.Add(new DialogueText() { Text = paulDB.GetString("dialogoFinal") });
 
             IDialogue pedroFalaFinal = DialogueManager.Singleton.AddDialog(new Dialogue()
             {
@@ -771,7 +771,7 @@ namespace Futuron.Quest
             });
 
             DialogueTextCollection pedroFinalDialogos = pedroFalaFinal.DialogueTextCollection;
-            DialogueText pedroFinalFinalFalaMid = pedroFinalDialogos.Add(new DialogueText() { Text = pedroDB.GetString("dialogoFinal") });
+            DialogueText pedroFinalFinalFalaPedro = pedroFinalDialogos.Add(new DialogueText() { Text = pedroDB.GetString("dialogoFinal") });
 
             IDialogue karenFalaFinal = DialogueManager.Singleton.AddDialog(new Dialogue()
             {
@@ -780,7 +780,7 @@ namespace Futuron.Quest
             });
 
             DialogueTextCollection karenFinalDialogos = karenFalaFinal.DialogueTextCollection;
-            DialogueText karenFinalFinalFalaMid = karenFinalDialogos.Add(new DialogueText() { Text = karenDB.GetString("dialogoFinal") });
+            DialogueText karenFinalFinalFalaKaren = karenFinalDialogos.Add(new DialogueText() { Text = karenDB.GetString("dialogoFinal") });
 
             IDialogue biaFalaFinal = DialogueManager.Singleton.AddDialog(new Dialogue()
             {
@@ -789,7 +789,7 @@ namespace Futuron.Quest
             });
 
             DialogueTextCollection biaFinalDialogos = biaFalaFinal.DialogueTextCollection;
-            DialogueText biaFinalFinalFalaMid = biaFinalDialogos.Add(new DialogueText() { Text = biaDB.GetString("dialogoFinal") });
+            DialogueText biaFinalFinalFalaBia = biaFinalDialogos.Add(new DialogueText() { Text = biaDB.GetString("dialogoFinal") });
 
             IDialogue afonsoFalaFinal = DialogueManager.Singleton.AddDialog(new Dialogue()
             {
@@ -798,7 +798,7 @@ namespace Futuron.Quest
             });
 
             DialogueTextCollection afonsoFinalDialogos = afonsoFalaFinal.DialogueTextCollection;
-            DialogueText afonsoFinalFinalFalaMid = afonsoFinalDialogos.Add(new DialogueText() { Text = afonsoDB.GetString("dialogoFinal") });
+            DialogueText afonsoFinalFinalFalaAfonso = afonsoFinalDialogos.Add(new DialogueText() { Text = afonsoDB.GetString("dialogoFinal") });
 
             
             #endregion

@@ -18,12 +18,12 @@ namespace Futuron.Quest
         /// <summary>
         /// Returns null for a null, empty or unknown ID instead of throwing.
         /// </summary>
-        public IQuest this[string guid]
+        public IQuest this[string id]
         {
             get
             {
-                if (string.IsNullOrEmpty(guid) || !Quests.ContainsKey(guid)) return null;
-                return Quests[guid];
+                if (string.IsNullOrEmpty(id) || !Quests.ContainsKey(id)) return null;
+                return Quests[id];
             }
         }
                
