@@ -36,14 +36,14 @@ namespace Futuron.Quest
             this.LoadPersons();
             // Every CorvoVigia in the scene, including those left from the freedom quest, becomes
             // an enemy of the player.
-            var assins = SceneBase.Current.Controls.Values.Where(c =>
+            var crows = SceneBase.Current.Controls.Values.Where(c =>
                 c is Personage && (c as Personage).Character.CharacterActor == CharacterActorEnum.CorvoVigia);
-            for (int j = 0; j < assins.Count(); j++)
+            for (int j = 0; j < crows.Count(); j++)
             {
-                var obj = assins.ElementAt<IControl>(j) as Personage;
-                obj.AIManager.CharacterTarget = Player.Current.Character;
-                obj.Character.CharacterType = CharacterTypeEnum.Enemy;
-                obj.Character.CharacterTargetType = CharacterTypeEnum.Automatic;
+                var crow = crows.ElementAt<IControl>(j) as Personage;
+                crow.AIManager.CharacterTarget = Player.Current.Character;
+                crow.Character.CharacterType = CharacterTypeEnum.Enemy;
+                crow.Character.CharacterTargetType = CharacterTypeEnum.Automatic;
             }
 
             var t = Core.Instance.EventManager.Add<TimerEvent>(new TimerEvent(5));

@@ -188,31 +188,31 @@ namespace Futuron.Quest
         /// <summary>
         /// Encerra o cenário, deixando a gaiola de Otto aberta
         /// </summary>
-        /// <param name="ncps"></param>
-        public static void EndSceneState(IEnumerable<Personage> ncps)
+        /// <param name="npcs"></param>
+        public static void EndSceneState(IEnumerable<Personage> npcs)
         {
             // Adiciona as gaiolas à cena e coloca os NPCs dentro delas
             ActorControl cages = LoadCages();
             // Re-runs the cage setup so that a later quest starts from the finished cage state.
-            SendNpcsToCage(ncps);
+            SendNpcsToCage(npcs);
 
             #region Abre a gaiola
-            NucleusModelMesh nm5 = cages.NucleusModel.Meshes[5];
-            NucleusModelMesh nm6 = cages.NucleusModel.Meshes[6];
-            NucleusModelMesh nm7 = cages.NucleusModel.Meshes[7];
-            Quaternion qe = nm5.World.GetOrientation();
+            NucleusModelMesh ottoCage = cages.NucleusModel.Meshes[5];
+            NucleusModelMesh ottoCageRope = cages.NucleusModel.Meshes[6];
+            NucleusModelMesh ottoCageDoor = cages.NucleusModel.Meshes[7];
+            Quaternion cageOrientation = ottoCage.World.GetOrientation();
             // Reproduces the swing animation's last frame: -10° offsets on the orientation and the
             // (-1200, -300) translation. Radians are added straight onto quaternion components,
             // which gives only an approximate result.
-            nm5.World = Matrix.CreateScale(nm5.World.GetScale()) *
-                Matrix.CreateFromQuaternion(new Quaternion(qe.X + MathHelper.ToRadians(-10f), qe.Y, qe.Z + MathHelper.ToRadians(-10f), qe.W)) *
+            ottoCage.World = Matrix.CreateScale(ottoCage.World.GetScale()) *
+                Matrix.CreateFromQuaternion(new Quaternion(cageOrientation.X + MathHelper.ToRadians(-10f), cageOrientation.Y, cageOrientation.Z + MathHelper.ToRadians(-10f), cageOrientation.W)) *
                         Matrix.CreateTranslation(new Vector3(-1200f, -300f, 0f));
-            nm6.World = Matrix.CreateScale(nm6.World.GetScale()) *
-                Matrix.CreateFromQuaternion(new Quaternion(qe.X + MathHelper.ToRadians(-10f), qe.Y, qe.Z + MathHelper.ToRadians(-10f), qe.W)) *
+            ottoCageRope.World = Matrix.CreateScale(ottoCageRope.World.GetScale()) *
+                Matrix.CreateFromQuaternion(new Quaternion(cageOrientation.X + MathHelper.ToRadians(-10f), cageOrientation.Y, cageOrientation.Z + MathHelper.ToRadians(-10f), cageOrientation.W)) *
                         Matrix.CreateTranslation(new Vector3(-1200f, -300f, 0f));
             // The door uses mesh 5's scale and the door animation's end pose of 30° at (-1200,
             // -150).
-            nm7.World = Matrix.CreateScale(nm5.World.GetScale()) *
+            ottoCageDoor.World = Matrix.CreateScale(ottoCage.World.GetScale()) *
                 Matrix.CreateFromQuaternion(QuaternionUtil.DegreesVectorToQuaternion(
                 new Vector3(30, 0, 30))) *
                 Matrix.CreateTranslation(new Vector3(-1200, -150, 0));

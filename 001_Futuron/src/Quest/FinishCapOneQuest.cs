@@ -21,21 +21,21 @@ namespace Futuron.Quest
 
 				// The LINQ query is lazy: each Count and ElementAt call runs the filter again over
 				// the scene controls.
-				var enemies = SceneBase.Current.Controls.Where(c => c.Value is Personage)
+				var personages = SceneBase.Current.Controls.Where(c => c.Value is Personage)
 					.Where(c => (c.Value as Personage).Character.CharacterType != CharacterTypeEnum.None)
 					.Select(c => (Personage)c.Value);
 
-				for (int i = 0; i < enemies.Count(); i++)
+				for (int i = 0; i < personages.Count(); i++)
 				{
-					var enemy = enemies.ElementAt(i);
+					var personage = personages.ElementAt(i);
 
 					// A ring of radius 500 around (1528, 9874), 25 degrees per index.
-					enemy.AIManager.CharacterPhysics.Sphere.Position = new Vector3(1528 + -500f * (float)System.Math.Cos(MathHelper.ToRadians(i * 25)), 280, 9874 + 500f * (float)System.Math.Sin(MathHelper.ToRadians(i * 25)));
+					personage.AIManager.CharacterPhysics.Sphere.Position = new Vector3(1528 + -500f * (float)System.Math.Cos(MathHelper.ToRadians(i * 25)), 280, 9874 + 500f * (float)System.Math.Sin(MathHelper.ToRadians(i * 25)));
 
-					if(enemy.Character.CharacterType == CharacterTypeEnum.Enemy || enemy.Character.CharacterActor == CharacterActorEnum.ReiCorvo)
+					if(personage.Character.CharacterType == CharacterTypeEnum.Enemy || personage.Character.CharacterActor == CharacterActorEnum.ReiCorvo)
 					{
-						enemy.Character.IsDead = true;
-						enemy.Character.Visible = false;
+						personage.Character.IsDead = true;
+						personage.Character.Visible = false;
 					}
 
 				}

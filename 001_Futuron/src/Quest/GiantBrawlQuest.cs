@@ -48,7 +48,7 @@ namespace Futuron.Quest
         /// <summary>
         /// Dialogo da matriarca e Juliane para libertar os outros Robôs Sabotadores
         /// </summary>
-        private Boolean anaDialogue1;
+        private Boolean julianeDialogueDone;
         /// <summary>
         /// Dialogo de Otto com os chefes do Ergon Inferio
         /// </summary>
@@ -166,7 +166,7 @@ namespace Futuron.Quest
         }
 
         /// <summary>
-        /// The Rei Corvo dialogue only starts after Juliane's dialogue has set anaDialogue1 and
+        /// The Rei Corvo dialogue only starts after Juliane's dialogue has set julianeDialogueDone and
         /// before ChrowDialogue has run, so repeated "DeixemComigo" answers do nothing.
         /// </summary>
         public void OttoResponse(DialogueBoxResponse response)
@@ -174,7 +174,7 @@ namespace Futuron.Quest
             var rp = response.Tag as DialogueResponse;
             // Assumes every response Tag is a DialogueResponse; any other Tag makes rp null and
             // this line throws.
-            if (rp.ID == "DeixemComigo" && anaDialogue1 && !chrowDialogue1)
+            if (rp.ID == "DeixemComigo" && julianeDialogueDone && !chrowDialogue1)
             {
                 // The end-of-text handler is attached before Click so it is in place when the
                 // dialogue text starts.
@@ -225,7 +225,7 @@ namespace Futuron.Quest
                 // Both robots head for the same sphere, radius 50, at the cage site from
                 // CageQuest.
                 matriarca.AIManager.TrackTarget = juliane.AIManager.TrackTarget;
-                anaDialogue1 = true;
+                julianeDialogueDone = true;
             }
         }
 

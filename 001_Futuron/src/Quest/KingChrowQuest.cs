@@ -30,16 +30,16 @@ namespace Futuron.Quest
         {
             Player.Current.OnCutScene = true;
 
-            var chros = SceneBase.Current.Controls.Where((c) => c.Value is Personage &&
+            var crows = SceneBase.Current.Controls.Where((c) => c.Value is Personage &&
                                                                 (c.Value as Personage).Character.CharacterActor == CharacterActorEnum.CorvoVigia).Select((c) => (Personage)c.Value);
 
-            int count = chros.Count() - 1;
+            int count = crows.Count() - 1;
 
             // Walks backwards and reads the lazy query with ElementAt, since removing controls
             // changes what the query yields.
             for (int i = count; i >= 0; i--)
             {
-                var p = chros.ElementAt(i);
+                var p = crows.ElementAt(i);
                 p.Dispose();
                 SceneBase.Current.RemoveControl(p);
             }
@@ -58,7 +58,7 @@ namespace Futuron.Quest
             _timerEvent.Start();
         }
 
-        public void KingChrowDialog(TimerEvent manager)
+        public void KingChrowDialog(TimerEvent timerEvent)
         {
             Player.Current.OnCutScene = false;
             Player.Current.Fighting = false;

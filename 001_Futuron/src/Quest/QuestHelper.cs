@@ -139,7 +139,7 @@ namespace Futuron.Quest
         /// </summary>
         public static DialogueTextCollection CurrentDialogue(IPerson person)
         {
-            var invalidList = new DialogueTextCollection();
+            var currentTexts = new DialogueTextCollection();
             var person_id = person.ID;
             if (Player.Current != null && !string.IsNullOrEmpty(person_id))
             {
@@ -158,7 +158,7 @@ namespace Futuron.Quest
                             {
                                 foreach (var t in dlg.DialogueTextCollection.Values)
                                 {
-                                    invalidList.Add(t);
+                                    currentTexts.Add(t);
                                 }
                                 ActiveQuest(dlg);
                                 FinishQuest(dlg);
@@ -176,7 +176,7 @@ namespace Futuron.Quest
                             {
                                 foreach (var t in dlg.DialogueTextCollection.Values)
                                 {
-                                    invalidList.Add(t);
+                                    currentTexts.Add(t);
                                 }
                                 ActiveQuest(dlg);
                                 FinishQuest(dlg);
@@ -195,7 +195,7 @@ namespace Futuron.Quest
                             {
                                 foreach (var t in dlg.DialogueTextCollection.Values)
                                 {
-                                    invalidList.Add(t);
+                                    currentTexts.Add(t);
                                 }
                                 ActiveQuest(dlg);
                                 FinishQuest(dlg);
@@ -214,7 +214,7 @@ namespace Futuron.Quest
                             {
                                 foreach (var t in dlg.DialogueTextCollection.Values)
                                 {
-                                    invalidList.Add(t);
+                                    currentTexts.Add(t);
                                 }
                                 ActiveQuest(dlg);
                                 FinishQuest(dlg);
@@ -235,7 +235,7 @@ namespace Futuron.Quest
                     // Texts from unconditional dialogues are added only while nothing has matched
                     // yet, so any conditional match takes priority. The order of dialogues decides
                     // which unconditional ones are added.
-                    if (invalidList.Count == 0 &&
+                    if (currentTexts.Count == 0 &&
                         string.IsNullOrEmpty(dlg.ParentActivatedActionID) &&
                         string.IsNullOrEmpty(dlg.ParentActivatedQuestID) &&
                         string.IsNullOrEmpty(dlg.ParentConcluedActionID) &&
@@ -243,14 +243,14 @@ namespace Futuron.Quest
                     {
                         foreach (var t in dlg.DialogueTextCollection.Values)
                         {
-                            invalidList.Add(t);
+                            currentTexts.Add(t);
                         }
                     }
 
                 }
             }
             QuestManager.UpdateQuestsPointInMap(true);
-            return invalidList;
+            return currentTexts;
         }
 
         private static void FinishQuest(IDialogue dialog)

@@ -53,11 +53,11 @@ namespace Futuron.Quest
             // same spot.
             kingChrow.AIManager.CharacterPhysics.Sphere.Position = new Vector3(694, 250, 10569);
             kingChrow.AIManager.IsTrackTarget = true;
-            var a = Player.Current.Position;
+            var trackCenter = Player.Current.Position;
             // The track target uses the king's own height, so only horizontal distance to the
             // player matters.
-            a.Y = kingChrow.Character.Position.Y;
-            kingChrow.AIManager.TrackTarget = new BoundingSphere(a, kingChrow.Character.BoundsRadius);
+            trackCenter.Y = kingChrow.Character.Position.Y;
+            kingChrow.AIManager.TrackTarget = new BoundingSphere(trackCenter, kingChrow.Character.BoundsRadius);
             kingChrow.AIManager.CharacterBrain.FarPlaneDistance = 50000;
             // This comes after TrackTarget is built, so the target sphere used the radius the king
             // had before this line.

@@ -143,8 +143,8 @@ namespace Futuron.Quest
             // now-current dialogue is shown; this check runs again on every later frame.
             if (ebanos.Count > 0)
             {
-                var controles = ebanos.Any(e => !(e as Personage).Character.IsDead);
-                if (!controles)
+                var anyAlive = ebanos.Any(e => !(e as Personage).Character.IsDead);
+                if (!anyAlive)
                 {
                     quest.Actions["Ebanos"].Conclued = true;
                     IPerson person = DialogueManager.Singleton.Persons.GetByName("Juliane");
