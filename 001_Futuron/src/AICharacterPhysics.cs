@@ -64,19 +64,19 @@ namespace Futuron
                 Sphere.ObjectType = PhysicObjectType.Dynamic;
             }
 
-            Vector3 newPosition = elapsedSeconds * HorizontalVelocity;
+            Vector3 displacement = elapsedSeconds * HorizontalVelocity;
             
             if (!manager.IgnoreCollision)
             {
                 // The velocity accumulates across frames rather than being replaced.
-                Sphere.LinearVelocity += newPosition;
+                Sphere.LinearVelocity += displacement;
             }
             else
             {
                 // When collisions are ignored, horizontal movement bypasses the solver by moving
                 // Position directly. Only the vertical part goes through velocity.
-                Sphere.LinearVelocity += new Vector3(0, newPosition.Y, 0);
-                Sphere.Position += new Vector3(newPosition.X, 0, newPosition.Z);
+                Sphere.LinearVelocity += new Vector3(0, displacement.Y, 0);
+                Sphere.Position += new Vector3(displacement.X, 0, displacement.Z);
             }
 
             // Returns the bottom of the sphere, where the character stands.

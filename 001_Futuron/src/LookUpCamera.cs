@@ -128,12 +128,12 @@ namespace Futuron
 
                 // The target's sideways offset grows with zoom, for example 280 / 20 = 14 units,
                 // but it is never less than 2.
-                float y = zoom / 20.0f;
-                if (y < 2)
-                    y = 2;
+                float sideOffset = zoom / 20.0f;
+                if (sideOffset < 2)
+                    sideOffset = 2;
                 
-                Vector3 aT = Vector3.Transform(new Vector3(-y, FollowObject.Height, 0), Matrix.CreateRotationY(Rotation.X));
-                Target = FollowObject.Position + aT;
+                Vector3 targetOffset = Vector3.Transform(new Vector3(-sideOffset, FollowObject.Height, 0), Matrix.CreateRotationY(Rotation.X));
+                Target = FollowObject.Position + targetOffset;
 
                 Position = FollowObject.Position + cameraPosition;
 

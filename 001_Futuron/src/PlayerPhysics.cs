@@ -71,20 +71,20 @@ namespace Futuron
                 // orientation, so input is relative to where the character faces.
                 Vector3 horizontal = Vector3.Transform(new Vector3(ps.HorizontalAcceleration.X, 0, ps.HorizontalAcceleration.Y), player.Orientation);
 
-                bool onground = true;
+                bool inAir = true;
                 bool onObject = false;
                 for (int i = 0; i < Sphere.Intersections.Count; i++)
                 {
-                    Intersection inc = Sphere.Intersections[i];
+                    Intersection contact = Sphere.Intersections[i];
                     
-                    float dot = Vector3.Dot(inc.Normal, Vector3.Up);
+                    float dot = Vector3.Dot(contact.Normal, Vector3.Up);
                     
                     // A contact whose normal has an up component above 0.6 (about 53 degrees from
                     // vertical or flatter) counts as standing on something.
                     if (dot > 0.6f)
                     {
                         onObject = true;
-                        onground = false;
+                        inAir = false;
                         break;
                     }
                 }
@@ -105,15 +105,15 @@ namespace Futuron
                 {
                     float raySize = Sphere.Radius * 2;
 
-                    Intersection depth;
+                    Intersection lowHit;
                     
                     // Only the low ray hit: treat it as a small step and keep full speed. Both
                     // rays hit: a wall, so set limit and add no move. Neither hit: full speed.
-                    if (physics.RayTest(blockRay, raySize, out depth))
+                    if (physics.RayTest(blockRay, raySize, out lowHit))
                     {
-                        Intersection depth2;
+                        Intersection highHit;
 
-                        if(physics.RayTest(blockRay2, raySize, out depth2))
+                        if(physics.RayTest(blockRay2, raySize, out highHit))
                         {
                             limit = true;
                         }
@@ -132,7 +132,7 @@ namespace Futuron
                 {
                     move = horizontal * player.MoveSpeed;
                 }
-                else if (onground && !limit)
+                else if (inAir && !limit)
                 {
                     move = horizontal * player.AirMoveSpeed;
                 }
@@ -147,9 +147,9 @@ namespace Futuron
             // changes.
             Sphere.LinearVelocity = Sphere.LinearVelocity + (time * move);
 
-            var collCenter = Sphere.Position - new Vector3(0, Sphere.Sphere.Radius, 0);
+            var feet = Sphere.Position - new Vector3(0, Sphere.Sphere.Radius, 0);
 
-            return collCenter;
+            return feet;
 		}
         
 		public void Dispose()

@@ -15,8 +15,8 @@ namespace Futuron
     public class ThirdPersonCamera : CameraBase3D
     {
         public Vector3 CameraFacing = new Vector3();
-        float rotationHandler = 0f;
-        bool invert;
+        float orbitYaw = 0f;
+        bool orbitedAlone;
 
         public ThirdPersonCamera(Character followObject)
         {
@@ -40,23 +40,23 @@ namespace Futuron
 
                     // When movement resumes after a camera-only orbit, the character snaps to the
                     // orbit angle, so it moves in the direction the camera is now facing.
-                    if (invert)
+                    if (orbitedAlone)
                     {
-                        eul.Y = rotationHandler;
-                        invert = false;
+                        eul.Y = orbitYaw;
+                        orbitedAlone = false;
                     }
                     // The right stick turns the character by 0.1 per frame with the stick fully
                     // over; the camera alone turns at 0.2.
                     eul.Y -= Core.Instance.InputManager.VirtualThumbsticks.RightThumbstick.X * 0.1f;
                     FollowObject.Rotation = eul;
-                    rotationHandler = eul.Y;
+                    orbitYaw = eul.Y;
                 }
                 else
                 {
-                    rotationHandler -= Core.Instance.InputManager.VirtualThumbsticks.RightThumbstick.X * 0.2f;
-                    invert = true;
+                    orbitYaw -= Core.Instance.InputManager.VirtualThumbsticks.RightThumbstick.X * 0.2f;
+                    orbitedAlone = true;
                 }
-                rotationMatrix = Matrix.CreateRotationY(rotationHandler);
+                rotationMatrix = Matrix.CreateRotationY(orbitYaw);
 
                 CameraFacing.Z = AnimationUtil.SmoothAnimate(CameraFacing.Z, (GetCameraDistance(FollowObject.DefaultDistanceFromPlayer)), 3f);
                 Vector3 cameraPosition = Vector3.Transform(CameraFacing, rotationMatrix);
@@ -92,7 +92,7 @@ namespace Futuron
         /// </summary>
         public void GetDefaultStatus(out Vector3 pos, out Vector3 tar)
         {
-            Matrix rotation = Matrix.CreateRotationY(rotationHandler);
+            Matrix rotation = Matrix.CreateRotationY(orbitYaw);
             pos = FollowObject.Position + Vector3.Transform(new Vector3(0, FollowObject.Height, FollowObject.DefaultDistanceFromPlayer), rotation);
             tar = FollowObject.Position + Vector3.Up * FollowObject.Height;
         }
