@@ -62,31 +62,31 @@ namespace Futuron
 
             // The screen starts disabled; whoever shows it has to enable it.
             Enabled = false;
-            var atrPath = "textures\\ui\\attributebar1";
-            var att2bar = "textures\\ui\\attributebarbackground1";
-            var forAttribute = AddControl<AttributeProgressControl>("ForAttribute", new AttributeProgressControl(atrPath, att2bar));
+            var barPath = "textures\\ui\\attributebar1";
+            var backgroundPath = "textures\\ui\\attributebarbackground1";
+            var forAttribute = AddControl<AttributeProgressControl>("ForAttribute", new AttributeProgressControl(barPath, backgroundPath));
             forAttribute.Left = 100;
             forAttribute.Top = 87f;
 
-            var agiAttribute = AddControl<AttributeProgressControl>("AgiAttribute", new AttributeProgressControl(atrPath, att2bar));
+            var agiAttribute = AddControl<AttributeProgressControl>("AgiAttribute", new AttributeProgressControl(barPath, backgroundPath));
             agiAttribute.Left = forAttribute.Left;
             // Each bar in a column sits 12 units below the previous bar's bottom, so a change to
             // CurrentSize moves every bar below it.
             agiAttribute.Top = forAttribute.Top + forAttribute.CurrentSize.Y + 12;
 
-            var vitAttribute = AddControl<AttributeProgressControl>("VitAttribute", new AttributeProgressControl(atrPath, att2bar));
+            var vitAttribute = AddControl<AttributeProgressControl>("VitAttribute", new AttributeProgressControl(barPath, backgroundPath));
             vitAttribute.Left = forAttribute.Left;
             vitAttribute.Top = agiAttribute.Top + agiAttribute.CurrentSize.Y + 12;
 
-            var intAttribute = AddControl<AttributeProgressControl>("IntAttribute", new AttributeProgressControl(atrPath, att2bar));
+            var intAttribute = AddControl<AttributeProgressControl>("IntAttribute", new AttributeProgressControl(barPath, backgroundPath));
             intAttribute.Left = 275;
             intAttribute.Top = forAttribute.Top;
 
-            var desAttribute = AddControl<AttributeProgressControl>("DesAttribute", new AttributeProgressControl(atrPath, att2bar));
+            var desAttribute = AddControl<AttributeProgressControl>("DesAttribute", new AttributeProgressControl(barPath, backgroundPath));
             desAttribute.Left = intAttribute.Left;
             desAttribute.Top = intAttribute.Top + intAttribute.CurrentSize.Y + 12;
 
-            var sorAttribute = AddControl<AttributeProgressControl>("SorAttribute", new AttributeProgressControl(atrPath, att2bar));
+            var sorAttribute = AddControl<AttributeProgressControl>("SorAttribute", new AttributeProgressControl(barPath, backgroundPath));
             sorAttribute.Left = intAttribute.Left;
             sorAttribute.Top = desAttribute.Top + desAttribute.CurrentSize.Y + 12;
 
@@ -155,18 +155,18 @@ namespace Futuron
             lvlTotal.Font = lvlLabel.Font;
             lvlTotal.Color = "#FFFFFF".ToColor();
 
-            var awdLabel = AddControl<LabelControl>("Attr", new LabelControl());
-            awdLabel.Text = db.GetString("att");
-            awdLabel.Top = expLabel.Top;
-            awdLabel.Left = 160 * UIControl.GlobalScale.X;
-            awdLabel.Font = Nucleus.Core.Instance.ContentManager.Load<NucleusFont>("fonts/nFont12");
+            var attrLabel = AddControl<LabelControl>("Attr", new LabelControl());
+            attrLabel.Text = db.GetString("att");
+            attrLabel.Top = expLabel.Top;
+            attrLabel.Left = 160 * UIControl.GlobalScale.X;
+            attrLabel.Font = Nucleus.Core.Instance.ContentManager.Load<NucleusFont>("fonts/nFont12");
 
-            var awdLabelVAlue = AddControl<LabelControl>("AttrValue", new LabelControl());
-            awdLabelVAlue.Top = awdLabel.Top;
+            var attrValueLabel = AddControl<LabelControl>("AttrValue", new LabelControl());
+            attrValueLabel.Top = attrLabel.Top;
             // A 16-unit gap; like the others, it is measured before the label's Font is assigned.
-            awdLabelVAlue.Left = awdLabel.Left + awdLabel.Width + ( 16f * UIControl.GlobalScale.X) ;
-            awdLabelVAlue.Font = awdLabel.Font;
-            awdLabelVAlue.Color = "#FFFFFF".ToColor();
+            attrValueLabel.Left = attrLabel.Left + attrLabel.Width + ( 16f * UIControl.GlobalScale.X) ;
+            attrValueLabel.Font = attrLabel.Font;
+            attrValueLabel.Color = "#FFFFFF".ToColor();
 
             var @class = AddControl<LabelControl>("Class", new LabelControl());
             // "Name" is only a placeholder: a localized value replaces it at the end of the
@@ -182,9 +182,9 @@ namespace Futuron
             classValue.Font = @class.Font;
             classValue.Color = "#FFFFFF".ToColor();
 
-            // This repeats the text already assigned to awdLabel, so it changes nothing; only the
+            // This repeats the text already assigned to attrLabel, so it changes nothing; only the
             // class text is new.
-            awdLabel.Text = db.GetString("att");
+            attrLabel.Text = db.GetString("att");
             @class.Text = db.GetString("class");
         }
 

@@ -116,11 +116,11 @@ namespace Futuron
 
                 // Only the second line is checked, so a link must be passed as gtag.
                 if (gamertag.Text.StartsWith("http://"))
-                    gamertag.Collision.OnRelease += GameTag;
+                    gamertag.Collision.OnRelease += Link_OnRelease;
             }
         }
 
-        private void GameTag(UICollisionZone2D zone, bool inside)
+        private void Link_OnRelease(UICollisionZone2D zone, bool inside)
         {
             // The tapped zone's parent is cast to LabelControl, so this handler only fits labels.
             if (inside && System.Windows.MessageBox.Show(credits.GetString("opensite"), "", System.Windows.MessageBoxButton.OKCancel) == System.Windows.MessageBoxResult.OK)

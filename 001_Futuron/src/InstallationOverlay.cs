@@ -10,7 +10,7 @@ namespace Futuron
     {
         public SpriteControl RectOverlay;
 
-        public SpriteControl Saving;
+        public SpriteControl Installing;
         public List<SpriteControl> Arrows;
 
         public InstallationOverlay()
@@ -21,13 +21,13 @@ namespace Futuron
             RectOverlay.Bounds = new Rectangle(0, 0, 800, 480);
             this.AddControl(RectOverlay);
 
-            Saving = new SpriteControl();
-            Saving.Text = "Installing...";
-            Saving.Font = Core.Instance.ContentManager.LoadFont(@"fonts/nFont18.nf");
+            Installing = new SpriteControl();
+            Installing.Text = "Installing...";
+            Installing.Font = Core.Instance.ContentManager.LoadFont(@"fonts/nFont18.nf");
             // The text is centred on the overlay, so Font and Text must be set before Bounds is
             // worked out.
-            Saving.Bounds = RectangleUtil.CenterRectangle(Saving.Bounds, RectOverlay.Bounds);
-            this.AddControl(Saving); 
+            Installing.Bounds = RectangleUtil.CenterRectangle(Installing.Bounds, RectOverlay.Bounds);
+            this.AddControl(Installing); 
             
             Arrows = new List<SpriteControl>();
             var c = Core.Instance;
@@ -60,7 +60,7 @@ namespace Futuron
                 // spin, and one radian per second of orbit around the text.
                 var delta = Core.Instance.GameTime.ElapsedSeconds();
                 item.RotationAngle += delta * 20;
-                item.Position = Vector2Util.RotatePoint(item.Position, Saving.Position, delta);
+                item.Position = Vector2Util.RotatePoint(item.Position, Installing.Position, delta);
             }
 
             base.Draw();

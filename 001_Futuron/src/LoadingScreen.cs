@@ -36,7 +36,7 @@ namespace Futuron
 
 
         protected MenuEntry toLoad;
-        private BaseControl Loading;
+        private BaseControl targetScreen;
         private List<BackgroundControl> toAdd = new List<BackgroundControl>();
 
         /// <summary>
@@ -208,7 +208,7 @@ namespace Futuron
         {
             play = true;
             Nucleus.Core.Instance.ResourceManager.DisposeResourceGroup("hq");
-            this.Loading.Visible = this.Loading.Enabled = true;
+            this.targetScreen.Visible = this.targetScreen.Enabled = true;
         }
 
         public override void Update()
@@ -221,8 +221,8 @@ namespace Futuron
             {
                 startedLoadingGame = true;
                 // toLoad comes from Load(entry), which has to be called before the first Update.
-                Loading = (BaseControl)Activator.CreateInstance(toLoad.ScreenType);
-                this.AddControl<Nucleus.BaseControl>(Loading, false);
+                targetScreen = (BaseControl)Activator.CreateInstance(toLoad.ScreenType);
+                this.AddControl<Nucleus.BaseControl>(targetScreen, false);
 
                 System.Threading.ThreadPool.QueueUserWorkItem(LoadScreen);
             }
@@ -247,7 +247,7 @@ namespace Futuron
 
             // Back leaves for the main menu only after loading is complete and Play has not been
             // pressed.
-            if (Core.Instance.InputManager.IsBackOrEscapePress() && progress.Value == 100 && Loading.Loaded && !play)
+            if (Core.Instance.InputManager.IsBackOrEscapePress() && progress.Value == 100 && targetScreen.Loaded && !play)
             {
                 OnEndReset();
             }
@@ -289,7 +289,7 @@ namespace Futuron
         {
             // Loaded is set by the worker thread; this frame hook reacts to it by enabling Play
             // and hiding the progress bar and help panel.
-            if (Loading != null && Loading.Loaded && scroll.Enabled)
+            if (targetScreen != null && targetScreen.Loaded && scroll.Enabled)
             {
                 playButton.Enabled = true;
                 progress.Value = 100;
@@ -333,8 +333,8 @@ namespace Futuron
         public void LoadScreen(Object state)
         {
             // Runs on a thread-pool thread and hides the screen until Play makes it visible again.
-            Loading.LoadContent();
-            Loading.Visible = Loading.Enabled = false;
+            targetScreen.LoadContent();
+            targetScreen.Visible = targetScreen.Enabled = false;
         }
     }
 }

@@ -23,7 +23,7 @@ namespace Futuron
 
         BackgroundControl background;
 
-        int existence;
+        int elapsedMilliseconds;
         
         public MainMenuScreen()
         {
@@ -81,8 +81,8 @@ namespace Futuron
 
             // Counts milliseconds since the menu opened. Back only exits after 500 ms, so the
             // press that led back to this menu does not also close the game.
-            existence += Core.Instance.GameTime.ElapsedGameTime.Milliseconds;
-            if (Core.Instance.InputManager.IsButtonPress(Buttons.Back) && existence > 500)
+            elapsedMilliseconds += Core.Instance.GameTime.ElapsedGameTime.Milliseconds;
+            if (Core.Instance.InputManager.IsButtonPress(Buttons.Back) && elapsedMilliseconds > 500)
             {
                 Core.Instance.Exit();
             }

@@ -20,17 +20,17 @@ namespace Futuron
         {
             this.Enabled = false;
             options = Core.Instance.LanguageManager.GetDatabase("optionsui");
-            string loadtt = options.GetString("carregar");
+            string loadText = options.GetString("carregar");
             // Buttons are laid out in a 2x2 grid; the other three are placed relative to this one,
             // so it must be created first.
-            this.loadButton = AddControl<ButtonControl>(GetNewButton(loadtt, 75, 70));
+            this.loadButton = AddControl<ButtonControl>(GetNewButton(loadText, 75, 70));
             loadButton.Collision.OnRelease += loadButton_OnRelease;
 
             ButtonControl save = AddControl<ButtonControl>(GetNewButton(options.GetString("save"), loadButton.Left + loadButton.Width, 70));
             save.Collision.OnRelease += SaveButton_OnRelease;
 
             ButtonControl resume = AddControl<ButtonControl>(GetNewButton(options.GetString("resume"), 75, loadButton.Height + loadButton.Top));
-            resume.Collision.OnRelease += GamePlaySelected;
+            resume.Collision.OnRelease += ResumeButton_OnRelease;
 
             ButtonControl exit = AddControl<ButtonControl>(GetNewButton("Main Menu", loadButton.Left + loadButton.Width, loadButton.Height + loadButton.Top));
             exit.Collision.OnRelease += ExitButton_OnRelease;
@@ -84,7 +84,7 @@ namespace Futuron
         }
 
 
-        private void GamePlaySelected(UICollisionZone2D zone, bool inside)
+        private void ResumeButton_OnRelease(UICollisionZone2D zone, bool inside)
         {
                 // Resuming hides the whole parent menu rather than this panel alone.
                 if (inside && ParentControl != null)

@@ -22,7 +22,7 @@ namespace Futuron
         private LabelControl titleTextControl;
         private ButtonControl activeButton;
         private bool oldVisible;
-        private LanguageDatabase quests;
+        private LanguageDatabase texts;
         #endregion
 
         #region Ctor
@@ -33,7 +33,7 @@ namespace Futuron
         public QuestsScreenControl()
         {
             oldVisible = Visible;
-            quests = Nucleus.Core.Instance.LanguageManager.GetDatabase("questsui");
+            texts = Nucleus.Core.Instance.LanguageManager.GetDatabase("questsui");
         }
         #endregion
 

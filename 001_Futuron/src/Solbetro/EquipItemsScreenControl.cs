@@ -603,18 +603,18 @@ namespace Solbetro
 			this.selectedButton = button;
 			for (int i = 0; i < buttons.Count; i++)
 			{
-				var item = buttons[i];
-				item.Selected = false;
+				var itemButton = buttons[i];
+				itemButton.Selected = false;
 			}
 			// Null for placeholder cells, which have no item in their Tag.
-			var tag = button.Tag as IItem;
+			var item = button.Tag as IItem;
 			button.Selected = true;
 
 			// Single tap only selects and previews the item; a double tap equips it into the slot
 			// of the current tab.
-			if (tag != null && Core.Instance.InputManager.Gestures.Any(g => g.GestureType == GestureType.DoubleTap))
+			if (item != null && Core.Instance.InputManager.Gestures.Any(g => g.GestureType == GestureType.DoubleTap))
 			{
-				this.SelectedItem = tag;
+				this.SelectedItem = item;
 				var icon = selectedButton.GetControl<BackgroundControl>("Icon");
 				// Copies the chosen item's texture into the slot icon of the selected tab and
 				// makes it visible again after any earlier unequip hid it.
@@ -622,7 +622,7 @@ namespace Solbetro
 
 				// Equipping runs after the slot icon update and before the refresh, so
 				// UpdateInformations reads the character's new attributes.
-				AttributeHelper.UseItem(Player.Current.Character, tag);
+				AttributeHelper.UseItem(Player.Current.Character, item);
 			}
 			this.UpdateInformations();
 		}

@@ -289,9 +289,9 @@ namespace Futuron.UI.Gameplay
                             newDialogueBoxText.Responses.Add(response.Key, new DialogueBoxResponse() { ID = response.Key, Text = response.Value.Text });
                         }
 
-                        IDialogue pdialogue = dialogue.ParentDialogue;
-                        if (pdialogue != null)
-                            Current.Persona = DialogueManager.Singleton.Instances[pdialogue.PersonID];
+                        IDialogue parentDialogue = dialogue.ParentDialogue;
+                        if (parentDialogue != null)
+                            Current.Persona = DialogueManager.Singleton.Instances[parentDialogue.PersonID];
                         else
                             Current.DialogBox.Display.Picture.BackgroundTexture = null;
                         GameplayUIs.Current.DialogBox.AddText(newDialogueBoxText, dialogue);
