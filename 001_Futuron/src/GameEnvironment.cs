@@ -14,7 +14,7 @@ namespace Futuron
 
         public int ParticlesPerSecond ;
 
-        public float SecondPerParticle;
+        public float MillisecondsPerParticle;
 
         float timer;
         public GameEnvironment()
@@ -42,10 +42,10 @@ namespace Futuron
         public override void Update()
         {
             base.Update();
-            SecondPerParticle = 1.0f/ParticlesPerSecond * 1000;
+            MillisecondsPerParticle = 1.0f/ParticlesPerSecond * 1000;
             // Accumulates milliseconds and is reset to zero on emission, so leftover time is lost.
             timer += Core.Instance.GameTime.ElapsedGameTime.Milliseconds;
-            if (timer > SecondPerParticle)
+            if (timer > MillisecondsPerParticle)
             {
                 timer = 0;
                 // A character whose foot bones lie past its skeleton (the Mecha's 100) raises none.
@@ -53,20 +53,20 @@ namespace Futuron
                 {
                     var c = Player.Current.Character.Model;
                     Matrix left = Player.Current.Character.SkinTransforms[Player.Current.Character.LeftFootIndex];
-                    Matrix right = Player.Current.Character.SkinTransforms[Player.Current.Character.RightFootIndex];
+                    Matrix rightFoot = Player.Current.Character.SkinTransforms[Player.Current.Character.RightFootIndex];
 
-                    Matrix leftFootPosition = Player.Current.Character.SkinTransforms[Player.Current.Character.LeftFootIndex];
-                    Matrix current = Matrix.CreateFromQuaternion(Player.Current.Character.Orientation);
-                    Vector3 lm = leftFootPosition.Translation;
-                    Vector3 rm = right.Translation;
-                    Vector3 direction = current.Forward * 15.0f;
+                    Matrix leftFoot = Player.Current.Character.SkinTransforms[Player.Current.Character.LeftFootIndex];
+                    Matrix orientation = Matrix.CreateFromQuaternion(Player.Current.Character.Orientation);
+                    Vector3 leftFootAt = leftFoot.Translation;
+                    Vector3 rightFootAt = rightFoot.Translation;
+                    Vector3 direction = orientation.Forward * 15.0f;
 
                     // The lower foot is taken as the one on the ground; the puff is shifted 15
                     // units forward.
-                    if (lm.Y < rm.Y)
-                        SandMaker.EmitParticle(lm + Player.Current.Position + direction, Vector3.Zero);
+                    if (leftFootAt.Y < rightFootAt.Y)
+                        SandMaker.EmitParticle(leftFootAt + Player.Current.Position + direction, Vector3.Zero);
                     else
-                        SandMaker.EmitParticle(rm + Player.Current.Position + direction, Vector3.Zero);
+                        SandMaker.EmitParticle(rightFootAt + Player.Current.Position + direction, Vector3.Zero);
                 }
             }
         }

@@ -134,7 +134,7 @@ namespace Futuron
 
                 // World positions are projected into a viewport the size of the map texture, so
                 // the projected pixels are map pixels.
-                Viewport screen = new Viewport(Map.BackgroundTexture.Bounds);
+                Viewport mapViewport = new Viewport(Map.BackgroundTexture.Bounds);
 
                 // The offset of 5 on each axis is part of the quest-point clamp below.
                 var playerPoint = GetPlayerMapPosition() - Vector2.One * 5;
@@ -144,7 +144,7 @@ namespace Futuron
 
                     var point = Points[i];
 
-                    Vector3 pos = screen.Project(point.Position, camera.Projection, camera.View, Matrix.Identity);
+                    Vector3 pos = mapViewport.Project(point.Position, camera.Projection, camera.View, Matrix.Identity);
 
                     Vector2 pos2d = new Vector2(pos.X, pos.Y);
 
@@ -254,9 +254,9 @@ namespace Futuron
                 var camera = SceneBase.Current.Camera;
                 
 
-                Viewport screen = new Viewport(Map.BackgroundTexture.Bounds);
+                Viewport mapViewport = new Viewport(Map.BackgroundTexture.Bounds);
 
-                Vector3 pos = screen.Project(Player.Current.Position, camera.Projection, camera.View, Matrix.Identity);
+                Vector3 pos = mapViewport.Project(Player.Current.Position, camera.Projection, camera.View, Matrix.Identity);
 
                 Vector2 pos2d = new Vector2(pos.X, pos.Y);  
 

@@ -47,8 +47,8 @@ namespace Futuron
                 }
 
                 Vector2 accel = vT.LeftThumbstick;
-                var walkState = Math.Abs(accel.X) + Math.Abs(accel.Y);
-                if (walkState > 0)
+                var magnitude = Math.Abs(accel.X) + Math.Abs(accel.Y);
+                if (magnitude > 0)
                 {
                     state.HorizontalAcceleration = new Vector2(accel.X, accel.Y);
                     state.MovementState.ActionCollection.AddAction(ActionControlEnum.Run);
@@ -60,7 +60,7 @@ namespace Futuron
                 // With an idle stick, HorizontalAcceleration stays zero and WalkingSpeed is 0
                 // (normalizing a zero vector would give NaN); otherwise it is 1 however far the
                 // stick is pushed.
-                var vector2Normalized = walkState > 0 ? Vector2.Normalize(state.HorizontalAcceleration) : Vector2.Zero;
+                var vector2Normalized = magnitude > 0 ? Vector2.Normalize(state.HorizontalAcceleration) : Vector2.Zero;
                 state.WalkingSpeed = vector2Normalized.Length();
                 // GameplayUIs.Current has to exist while input is enabled.
                 if (GameplayUIs.Current.ActionGroup.IsKeyDownActionButton)
