@@ -233,7 +233,7 @@ namespace Futuron
             // All of these databases are loaded on every call, although only some results are
             // kept, for the names of Ed, the mechanic, the priest, the crow king and the
             // matriarch.
-            var namePeople = Core.Instance.LanguageManager.GetDatabase("ed");
+            var nameEd = Core.Instance.LanguageManager.GetDatabase("ed");
             Core.Instance.LanguageManager.GetDatabase("deise");
             Core.Instance.LanguageManager.GetDatabase("mide");
             Core.Instance.LanguageManager.GetDatabase("lucio");
@@ -380,7 +380,7 @@ namespace Futuron
                 case CharacterActorEnum.Ed:
                     // Only Ed takes the localized name; the other villagers below use hard-coded
                     // names, even though their databases are loaded above.
-                    character = new Character(namePeople.GetString("name"),new Vector3(.25f),
+                    character = new Character(nameEd.GetString("name"),new Vector3(.25f),
                         @"models\npcs\ed\npc2", CharacterTypeEnum.Npc)
                     {
                         ID = "Ed",

@@ -14,7 +14,7 @@ namespace Futuron
     public class Personage : BaseControl, IDisposable
     {
         private BloodBar bloodBar;
-        protected bool OnInstances = false;
+        protected bool isRegistered = false;
 
         public Character Character { get; set; }
 
@@ -45,7 +45,7 @@ namespace Futuron
             if (!Quest.History.DialogueManager.Singleton.Instances.ContainsKey(this.Character.ID))
             {
                 Quest.History.DialogueManager.Singleton.Instances.Add(this.Character.ID, this);
-                this.OnInstances = true;
+                this.isRegistered = true;
             }
 
             this.AddControl(this.Character);
@@ -156,7 +156,7 @@ namespace Futuron
         public void Dispose()
         {
             // Instances that did not register leave the shared tables and the AI alone.
-            if (OnInstances)
+            if (isRegistered)
             {
                 Quest.History.DialogueManager.Singleton.Instances.Remove(this.Character.ID);
                 if (CharacterManager.Infos.ContainsKey(this.Character.ID))

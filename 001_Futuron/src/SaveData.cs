@@ -203,15 +203,15 @@ namespace Futuron
             this.CurrentSave.QuestData.Quests = new List<Quest.IQuest>();
 
 
-            foreach (Quest.IQuest nextQuest in Player.Current.Quests.Values)
+            foreach (Quest.IQuest playerQuest in Player.Current.Quests.Values)
             {
                 // Quests and actions are copied into standard types so the save holds its own
                 // copies.
                 Quest.StandardQuest quest = new Quest.StandardQuest();
 
-                quest.CopyProperties(nextQuest);
+                quest.CopyProperties(playerQuest);
 
-                foreach (KeyValuePair<string, Quest.IAction> kv in nextQuest.Actions)
+                foreach (KeyValuePair<string, Quest.IAction> kv in playerQuest.Actions)
                 {
                     Quest.StandardAction action = new Quest.StandardAction();
 

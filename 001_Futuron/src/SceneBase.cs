@@ -182,9 +182,9 @@ namespace Futuron
                 Core.Instance.IrisRenderManager.Environment.FogStart = 2000;
                 // Graphics settings from the save are applied once, on the first enabled update
                 // after the save is available.
-                if (!setted)
+                if (!optionsApplied)
                 {
-                    setted = true;
+                    optionsApplied = true;
                     if (Player.Save.Options.LowResolution)
                     {
                         int resX = 400;
@@ -214,7 +214,7 @@ namespace Futuron
             }
         }
 
-        bool setted = false;
+        bool optionsApplied = false;
 
         /// <summary>
         /// Returns the scene to a fresh start state. Current must be non-null, because it is used
@@ -238,16 +238,16 @@ namespace Futuron
                     Navstar.Points.Remove(personage.Point);
                 }
             }
-            var cages = Current.Controls.Values.Where(c => c is ActorControl).ToArray();
-            for (int i = 0; i < cages.Length; i++)
+            var actors = Current.Controls.Values.Where(c => c is ActorControl).ToArray();
+            for (int i = 0; i < actors.Length; i++)
             {
-                var cage = cages.ElementAt(i) as ActorControl;
+                var actor = actors.ElementAt(i) as ActorControl;
                 // Only the quest cage prop is removed. NewSethScene.StartScene adds it again when
                 // the save calls for it.
-                if (cage.ID == "Cages")
+                if (actor.ID == "Cages")
                 {
-                    Current.RemoveControl(cage);
-                    cage.Dispose();
+                    Current.RemoveControl(actor);
+                    actor.Dispose();
                 }
             }
             if (CharacterManager.Infos != null)

@@ -547,11 +547,11 @@ namespace Futuron.Attribute
         {
             get
             {
-                return valueMaximize;
+                return maximizeFactor;
             }
             set
             {
-                valueMaximize = value;
+                maximizeFactor = value;
             }
         }
 
@@ -566,6 +566,6 @@ namespace Futuron.Attribute
             }
         }
 
-        float valueMaximize;
+        float maximizeFactor;
     }
 }
