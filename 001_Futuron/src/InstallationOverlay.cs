@@ -45,7 +45,7 @@ namespace Futuron
                 spr.Origin = new Vector2(spr.Texture.Width / 2, spr.Texture.Height / 2);
                 spr.Bounds = new Rectangle(0, 0, 64, 64);
                 spr.RotationAngle = RandomUtil.Next(0f, MathHelper.Pi, 10000f);
-                spr.Position = new Vector2((float)RandomUtil.Next(0, 800), (float)RandomUtil.Next(0, 480));
+                spr.Position = new Vector2(RandomUtil.Next(0, 800), RandomUtil.Next(0, 480));
                 this.AddControl(spr);
                 Arrows.Add(spr);
             }

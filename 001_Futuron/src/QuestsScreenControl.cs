@@ -72,7 +72,7 @@ namespace Futuron
 
             base.LoadContent();
 
-            titleTextControl = (LabelControl)AddControl<LabelControl>("TitleTextControl", new LabelControl());
+            titleTextControl = AddControl<LabelControl>("TitleTextControl", new LabelControl());
             titleTextControl.Width = 140;
             // Title position is multiplied by GlobalScale, while the description position is not;
             // changing one without the other shifts them apart on scaled screens.
@@ -81,7 +81,7 @@ namespace Futuron
             titleTextControl.Color = "#FFFFFF".ToColor();
             titleTextControl.IsFixedWidth = true;
 
-            descriptionTextControl = (TextControl)AddControl<TextControl>("DescriptionTextControl", new TextControl());
+            descriptionTextControl = AddControl<TextControl>("DescriptionTextControl", new TextControl());
             descriptionTextControl.IsMultiline = true;
             descriptionTextControl.Width = 220;
             // The label wraps at 170 scaled units, narrower than the 220-unit control.

@@ -189,7 +189,7 @@ namespace Futuron
                     {
                         int resX = 400;
                         int resY = 240;
-                        GraphicsDeviceManager g = (GraphicsDeviceManager)(object)Core.Instance.Graphics;
+                        GraphicsDeviceManager g = (GraphicsDeviceManager)Core.Instance.Graphics;
                         g.PreferredBackBufferWidth = resX;
                         g.PreferredBackBufferHeight = resY;
                         g.ApplyChanges();

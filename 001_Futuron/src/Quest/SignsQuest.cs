@@ -143,7 +143,7 @@ namespace Futuron.Quest
             // now-current dialogue is shown; this check runs again on every later frame.
             if (ebanos.Count > 0)
             {
-                var anyAlive = ebanos.Any(e => !(e as Personage).Character.IsDead);
+                var anyAlive = ebanos.Any(e => !e.Character.IsDead);
                 if (!anyAlive)
                 {
                     quest.Actions["Ebanos"].Conclued = true;
