@@ -108,7 +108,7 @@ namespace Futuron
             core.ControlManager.RemoveControl(timer);
             bar.Value = 60;
             
-            Save = SaveFile.Load<SaveData>("savefile.futuron");
+            Save = SaveFile.Load<SaveData>(SaveData.Path);
             bar.Value = 80;
 
             // Portuguese is the default culture; English is also registered.

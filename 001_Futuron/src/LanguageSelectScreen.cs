@@ -99,7 +99,7 @@ namespace Futuron
 
             bool gameInstalled = FuturonResources.IsGameInstalled();
             save.CurrentLanguage = culture;
-            SaveFile.Save(save, "savefile.futuron");
+            SaveFile.Save(save, SaveData.Path);
             // A game save writes the game's own copy of the save (Player.Save), so that copy
             // takes the choices too.
             Player.Save.CurrentLanguage = culture;

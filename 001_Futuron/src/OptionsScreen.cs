@@ -129,7 +129,7 @@ namespace Futuron
             // button.
             if (Core.Instance.InputManager.IsButtonPress(Buttons.Back))
             {
-                SaveFile.Save(Save, "savefile.futuron");
+                SaveFile.Save(Save, SaveData.Path);
                 OnEndReset();
             }
         }
@@ -213,7 +213,7 @@ namespace Futuron
         {
             if (inside)
             {
-                SaveFile.Save(Save, "savefile.futuron");
+                SaveFile.Save(Save, SaveData.Path);
                 OnEndReset();
             }
         }

@@ -144,7 +144,7 @@ namespace Futuron
         /// <summary>
         /// Loaded once, when the Player type is first used.
         /// </summary>
-        public static SaveData Save = SaveFile.Load<SaveData>("savefile.futuron");
+        public static SaveData Save = SaveFile.Load<SaveData>(SaveData.Path);
         #endregion
         #region Propriedades
         public PlayerState CurrentState { get; protected set; }

@@ -57,7 +57,7 @@ namespace Futuron
        
         private void SaveTheFile(object ob)
         {
-            SaveFile.Save(Save, "savefile.futuron");
+            SaveFile.Save(Save, SaveData.Path);
             // Set from the worker thread and read in Draw; if the save throws, this line never
             // runs and the overlay stays up.
             Finished = true;
