@@ -80,10 +80,8 @@ namespace Futuron
             CharacterBrain.Update();
 
             // Atualise física de movimento basíco
-            Vector3 nextPos = CharacterPhysics.Update();
-
             // Returns the next position computed by physics; the caller applies it.
-            return nextPos;
+            return CharacterPhysics.Update();
         }
 
         public void Dispose()

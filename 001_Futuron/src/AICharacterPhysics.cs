@@ -80,9 +80,7 @@ namespace Futuron
             }
 
             // Returns the bottom of the sphere, where the character stands.
-            Vector3 point = Sphere.Position - new Vector3(0f, Sphere.Radius, 0f);
-
-            return point;
+            return Sphere.Position - new Vector3(0f, Sphere.Radius, 0f);
         }
 
         public void Dispose()

@@ -92,8 +92,7 @@ namespace Futuron
                 // The sphere is centred halfway up the body, not at the feet; with Position.Y 0
                 // and Height 2 the centre sits at Y 1.
                 position.Y = position.Y + Height / 2;
-                BoundingSphere result = new BoundingSphere(position, BoundsRadius);
-                return result;
+                return new BoundingSphere(position, BoundsRadius);
             }
         }
         public float BoundsRadius { get; set; }

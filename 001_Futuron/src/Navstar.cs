@@ -258,9 +258,7 @@ namespace Futuron
 
                 Vector3 pos = mapViewport.Project(Player.Current.Position, camera.Projection, camera.View, Matrix.Identity);
 
-                Vector2 pos2d = new Vector2(pos.X, pos.Y);  
-
-                return pos2d;
+                return new Vector2(pos.X, pos.Y);
             }
             else
                 return Vector2.Zero;

@@ -21,11 +21,9 @@ namespace Futuron
         
         public SavingOverlay()
         {
-            var save = Player.Save;
-
             // A snapshot is taken on the caller's thread before the worker starts, so the worker
             // writes this copy rather than live player data.
-            Save = save.NewSave();
+            Save = Player.Save.NewSave();
             System.Threading.ThreadPool.QueueUserWorkItem(new System.Threading.WaitCallback(SaveTheFile));
 
             RectOverlay = new SpriteControl();

@@ -31,9 +31,8 @@ namespace Futuron.Quest.History
             {
                 // Searches every dialogue for the parent text; throws if more than one dialogue
                 // holds this ID.
-                DialogueText result = DialogueManager.Singleton.Dialogs.Values.Select(d => new { d = d, t = d.DialogueTextCollection.Values.SingleOrDefault(dt => dt.ID == this.ParentDialogTextID) })
+                return DialogueManager.Singleton.Dialogs.Values.Select(d => new { d = d, t = d.DialogueTextCollection.Values.SingleOrDefault(dt => dt.ID == this.ParentDialogTextID) })
                     .Where(a => (a.d.DialogueTextCollection.Values.Any(dt => dt.ID == this.ParentDialogTextID))).Select(a => a.t).Distinct().SingleOrDefault();
-                return result;
             }
         }
         public string Text 
