@@ -51,8 +51,6 @@ namespace Futuron
                 // A character whose foot bones lie past its skeleton (the Mecha's 100) raises none.
                 if (Player.Current.CurrentState.WalkingSpeed > 0.2f && System.Math.Max(Player.Current.Character.LeftFootIndex, Player.Current.Character.RightFootIndex) < Player.Current.Character.SkinTransforms.Length)
                 {
-                    var c = Player.Current.Character.Model;
-                    Matrix left = Player.Current.Character.SkinTransforms[Player.Current.Character.LeftFootIndex];
                     Matrix rightFoot = Player.Current.Character.SkinTransforms[Player.Current.Character.RightFootIndex];
 
                     Matrix leftFoot = Player.Current.Character.SkinTransforms[Player.Current.Character.LeftFootIndex];

@@ -38,7 +38,6 @@ namespace Futuron
             if (Enabled)
             {
                 var im = Core.Instance.InputManager;
-                var pos = Core.Instance.CameraManager.Camera3D.Projection.GetRotation();
                 var acce = Vector2.Zero;
 
                 // W wins over S. Only Y is ever set, so X stays 0.

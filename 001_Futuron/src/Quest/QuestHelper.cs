@@ -75,8 +75,6 @@ namespace Futuron.Quest
         /// </summary>
         public static DialogueText CheckReponseOptions(IActorPersonMap actor, DialogueResponse selectedResponse)
         {
-            var fGame = FuturonGame.CurrentInstance;
-
             if (selectedResponse != null)
             {
                 if (Player.Current != null)

@@ -82,7 +82,6 @@ namespace Futuron.Scenes
 
         protected override void SceneModel_OnLoadedOnDemandMesh(int index, NucleusModelMesh mesh)
         {
-            var vertices = mesh.NumVertices;
         }
         
         public override void LoadContent()
