@@ -152,7 +152,7 @@ namespace Tests
 
                 // The link is below the screen: a drag up brings it in, then a tap opens it.
                 var link = TestGame.Find<LabelControl>(credits, l => l.Text == "http://game.example/");
-                Assert.True(link.Bounds.Top > 480);
+                Assert.True(link.Bounds.Top > EngineFixture.Height);
                 EngineFixture.Touch(TouchLocationState.Pressed, new Vector2(150, 400));
                 game.Step();
                 for (int y = 380; y >= 100; y -= 20)
@@ -163,7 +163,7 @@ namespace Tests
                 EngineFixture.Touch(TouchLocationState.Released, new Vector2(150, 100));
                 game.Step();
                 game.Step();
-                Assert.InRange(link.Bounds.Center.Y, 0, 480);
+                Assert.InRange(link.Bounds.Center.Y, 0, EngineFixture.Height);
                 // Declined, the question opens nothing; accepted, the browser.
                 System.Windows.MessageBox.SetAnswerForTest(System.Windows.MessageBoxResult.Cancel);
                 string printed = Printed(() => game.Tap(link));

@@ -77,7 +77,7 @@ namespace Tests
             DialogueManager.Singleton.Instances.Clear();
             QuestBankManager.ActiveQuests.Clear();
             FuturonGame.SoundManager = new FuturonSoundManager();
-            core.ContentManager.ExtractNucleusModel("models\\newseth2013\\newseth2013.7z");
+            core.ContentManager.ExtractNucleusModel(GameRun.Town);
             var loading = new LoadingScreen();
             core.ControlManager.AddControl(loading);
             loading.Load(new MenuEntry("GamePlay", "", typeof(GamePlayScreen), true));
