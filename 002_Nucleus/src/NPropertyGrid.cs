@@ -21,7 +21,7 @@ namespace Nucleus
                 this.selectedObject = value;
                 // Setting SelectedObject clears the child controls and reads every property. A
                 // null value leaves the grid empty.
-                MakeStuff();
+                BuildPropertyControls();
             }
         }
 
@@ -30,7 +30,7 @@ namespace Nucleus
 
         }
 
-        protected virtual void MakeStuff()
+        protected virtual void BuildPropertyControls()
         {
             this.Controls.Clear();
             if (selectedObject == null)

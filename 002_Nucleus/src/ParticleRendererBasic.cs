@@ -46,7 +46,7 @@ namespace Nucleus
         {
         }
        
-        void TestData(ParticleEmitter emitter)
+        void EnsureRenderingData(ParticleEmitter emitter)
         {
             if (emitter.RenderingTag == null)
             {
@@ -56,7 +56,7 @@ namespace Nucleus
         }
         public void DrawEmitter(ParticleEmitter emitter, ICamera3D camera)
         {
-            TestData(emitter);
+            EnsureRenderingData(emitter);
             var dt = (ParticleBasicData)emitter.RenderingTag;
             // Update buffers
             if (dt.Particles.Length != emitter.Particles.Length * 4)

@@ -115,7 +115,7 @@ namespace Nucleus
         {
         }
         
-        private void TestData(ParticleEmitter emitter)
+        private void EnsureRenderingData(ParticleEmitter emitter)
         {
             
 
@@ -131,7 +131,7 @@ namespace Nucleus
 
         public void DrawEmitter(ParticleEmitter emitter, ICamera3D camera)
         {
-            TestData(emitter);
+            EnsureRenderingData(emitter);
             var cpudata = (ParticleCPUData)emitter.RenderingTag;
             
             // Keeps the per-particle array in step if the emitter's array has been resized.

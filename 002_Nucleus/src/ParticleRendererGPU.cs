@@ -180,7 +180,7 @@ namespace Nucleus
         {
             // Creates the per-emitter array on first spawn, so RenderingTag must be either null or
             // a ParticleGPUData.
-            TestData(emitter);
+            EnsureRenderingData(emitter);
 
             // Build a ParticleGPU-version of the Particle
             ParticleGPU gpuParticle = new ParticleGPU();
@@ -205,7 +205,7 @@ namespace Nucleus
         /// the Rendering data instanciated
         /// </summary>
         /// <param name="emitter">The emitter.</param>
-        private void TestData(ParticleEmitter emitter)
+        private void EnsureRenderingData(ParticleEmitter emitter)
         {
             ParticleGPUData data;
             if (emitter.RenderingTag == null)
@@ -228,7 +228,7 @@ namespace Nucleus
             if (emitter.ActiveParticles == 0)
                 return;
 
-            TestData(emitter);
+            EnsureRenderingData(emitter);
 
             ParticleGPUData data = (ParticleGPUData)emitter.RenderingTag;
 

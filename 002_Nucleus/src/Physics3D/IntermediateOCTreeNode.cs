@@ -48,9 +48,9 @@ namespace Nucleus.Physics3D
                     OCTPoly poly = Polys[i];
                     // Every polygon always adds exactly three indices here, so newIndices stays a
                     // multiple of three and triangle i sits at i*3..i*3+2.
-                    CalculateSomething(poly.Vertex0, newVerts, newIndices, WeldDelta);
-                    CalculateSomething(poly.Vertex1, newVerts, newIndices, WeldDelta);
-                    CalculateSomething(poly.Vertex2, newVerts, newIndices, WeldDelta);
+                    AddWeldedVertex(poly.Vertex0, newVerts, newIndices, WeldDelta);
+                    AddWeldedVertex(poly.Vertex1, newVerts, newIndices, WeldDelta);
+                    AddWeldedVertex(poly.Vertex2, newVerts, newIndices, WeldDelta);
                 }
 
                 //need to check that the triangle formed by the verts isn't
@@ -120,7 +120,7 @@ namespace Nucleus.Physics3D
         /// Linear search for a welded match, so building n vertices costs O(n²). The first vertex
         /// within WeldDelta wins, not the closest one.
         /// </summary>
-        protected void CalculateSomething(Vector3 polyVert, List<Vector3> newVerts, List<int> newIndices, float WeldDelta)
+        protected void AddWeldedVertex(Vector3 polyVert, List<Vector3> newVerts, List<int> newIndices, float WeldDelta)
         {
             int found = -1;
 
