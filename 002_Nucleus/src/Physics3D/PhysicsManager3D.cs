@@ -62,31 +62,31 @@ namespace Nucleus.Physics3D
         /// </summary>
         protected virtual void MakeDefaultSolvers()
         {
-            var up1 = typeof(CollisionBox);
-            var up2 = typeof(CollisionSphere);
-            var up3 = typeof(OCTree);
-            var up0 = typeof(CollisionBBox);
+            var boxType = typeof(CollisionBox);
+            var sphereType = typeof(CollisionSphere);
+            var octreeType = typeof(OCTree);
+            var bboxType = typeof(CollisionBBox);
 
-            var solver1 = new SphereBoxSolver();
-            var solver6 = new SphereBBoxSolver();
-            var solver2 = new SphereOCTreeSolver();
-            var solver4 = new SphereSphereSolver();
+            var sphereBoxSolver = new SphereBoxSolver();
+            var sphereBBoxSolver = new SphereBBoxSolver();
+            var sphereOCTreeSolver = new SphereOCTreeSolver();
+            var sphereSphereSolver = new SphereSphereSolver();
 
-            var dict2 = new SolverDictionary();
-            dict2.Add(up3, solver2);
-            dict2.Add(up1, solver1);
-            dict2.Add(up2, solver4);
-            dict2.Add(up0, solver6);
+            var sphereSolvers = new SolverDictionary();
+            sphereSolvers.Add(octreeType, sphereOCTreeSolver);
+            sphereSolvers.Add(boxType, sphereBoxSolver);
+            sphereSolvers.Add(sphereType, sphereSphereSolver);
+            sphereSolvers.Add(bboxType, sphereBBoxSolver);
             
 
-            Solvers.Add(up2, dict2);
+            Solvers.Add(sphereType, sphereSolvers);
 
-            var dict3 = new SolverDictionary();
+            var boxSolvers = new SolverDictionary();
             // The same SphereBoxSolver instance serves both orders. Solve always receives the
             // dynamic object first.
-            dict3.Add(up2, solver1);
+            boxSolvers.Add(sphereType, sphereBoxSolver);
 
-            Solvers.Add(up1, dict3);
+            Solvers.Add(boxType, boxSolvers);
         }
 
         /// <summary>
@@ -196,14 +196,14 @@ namespace Nucleus.Physics3D
                     {
                         if (j != i)
                         {
-                            var objj = objects[j];
+                            var other = objects[j];
 
-                            var sol = solver[objj.GetType()];
+                            var sol = solver[other.GetType()];
 
                             // dt is passed by ref, so a solver may shorten it. The shortened value
                             // carries on to later pairs and this object's move, while g keeps the
                             // full-frame value.
-                            sol.Solve(obj, objj, ref dt);
+                            sol.Solve(obj, other, ref dt);
 
                         }
                     }
