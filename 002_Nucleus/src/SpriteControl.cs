@@ -173,9 +173,9 @@ namespace Nucleus
                     // the whole texture, dropping any earlier size.
                     texture = Core.Instance.ContentManager.Load<Texture2D>(texturePlace);
                     Bounds = RectangleUtil.GetTextureRectangle(texture, Position);
-                    if (cr != null)
+                    if (onLoadedTexture != null)
                     {
-                        cr(texture);
+                        onLoadedTexture(texture);
                     }
                 }
             }
@@ -192,9 +192,9 @@ namespace Nucleus
             Texture2D tex = (Texture2D)o;
             texture = tex;
             Bounds = RectangleUtil.GetTextureRectangle(texture, Position);
-            if (cr != null)
+            if (onLoadedTexture != null)
             {
-                cr(tex);
+                onLoadedTexture(tex);
             }
         }
         #endregion
@@ -207,24 +207,24 @@ namespace Nucleus
         {
             add
             {
-                if (cr == null)
+                if (onLoadedTexture == null)
                 {
-                    cr = value;
+                    onLoadedTexture = value;
                 }
                 else
                 {
 
 
-                    cr += value;
+                    onLoadedTexture += value;
                 }
 
 
             }
             remove
             {
-                if (cr != null)
+                if (onLoadedTexture != null)
                 {
-                    cr -= value;
+                    onLoadedTexture -= value;
                 }
             }
         }
@@ -246,13 +246,13 @@ namespace Nucleus
                 {
                     Bounds = RectangleUtil.GetTextureRectangle(texture, Position);
                 }
-                if (cr != null)
+                if (onLoadedTexture != null)
                 {
-                    cr(value);
+                    onLoadedTexture(value);
                 }
             }
         }
-        private SetTexture2D cr;
+        private SetTexture2D onLoadedTexture;
         private Microsoft.Xna.Framework.Graphics.Texture2D texture;
         
         public Color? BoundsRectangleColor

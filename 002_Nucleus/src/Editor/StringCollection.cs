@@ -27,7 +27,7 @@ namespace Nucleus.Editor
         {
         }
 
-        private SetString ct;
+        private SetString onAdd;
         /// <summary>
         /// Handlers run before the string is stored, so during the callback the list does not yet
         /// hold it.
@@ -37,20 +37,20 @@ namespace Nucleus.Editor
 
             add
             {
-                if (ct == null)
+                if (onAdd == null)
                 {
-                    ct = value;
+                    onAdd = value;
                 }
                 else
                 {
-                    ct += value;
+                    onAdd += value;
                 }
             }
             remove
             {
-                if (ct != null)
+                if (onAdd != null)
                 {
-                    ct -= value;
+                    onAdd -= value;
                 }
 
             }
@@ -62,9 +62,9 @@ namespace Nucleus.Editor
         /// </summary>
         public new void Add(string s)
         {
-            if (ct != null)
+            if (onAdd != null)
             {
-                ct(s);
+                onAdd(s);
             }
             base.Add(s);
 

@@ -19,7 +19,7 @@ namespace Nucleus.Rendering
             }
         }
 
-        private SetVoid bh;
+        private SetVoid setScreenTarget;
         public AmbientLight AmbientLight { get; protected set; }
         public ILightMappingManager LightMappingManager { get; protected set; }
         public IObjectManager ObjectManager { get; protected set; }
@@ -56,18 +56,18 @@ namespace Nucleus.Rendering
                 SetVoid sv, csv;
                 do
                 {
-                    sv = this.bh;
+                    sv = this.setScreenTarget;
                     csv = (SetVoid)Delegate.Combine(sv, value);
-                } while (System.Threading.Interlocked.CompareExchange<SetVoid>(ref this.bh, csv, sv) != sv);
+                } while (System.Threading.Interlocked.CompareExchange<SetVoid>(ref this.setScreenTarget, csv, sv) != sv);
             }
             remove
             {
                 SetVoid sv, csv;
                 do
                 {
-                    sv = this.bh;
+                    sv = this.setScreenTarget;
                     csv = (SetVoid)Delegate.Remove(sv, value);
-                } while (System.Threading.Interlocked.CompareExchange<SetVoid>(ref this.bh, csv, sv) != sv);
+                } while (System.Threading.Interlocked.CompareExchange<SetVoid>(ref this.setScreenTarget, csv, sv) != sv);
             }
         }
         public RasterizerState WireframeState
