@@ -26,7 +26,7 @@ namespace Nucleus
         /// Dirty flag: any transform setter marks the cached world matrix as stale for the next
         /// Draw.
         /// </summary>
-        private bool dif;
+        private bool worldDirty;
         private Vector3 rotation;
         private Quaternion orientation;
         private Vector3 scale;
@@ -94,7 +94,7 @@ namespace Nucleus
                 this.rotation = value;
                 // Setting Rotation from Euler angles overwrites Orientation as well.
                 this.orientation = Nucleus.QuaternionUtil.CreateQuaternion(value);
-                this.dif = true;
+                this.worldDirty = true;
             }
         }
 
@@ -105,7 +105,7 @@ namespace Nucleus
             set
             {
                 this.orientation = value;
-                this.dif = true;
+                this.worldDirty = true;
             }
         }
 
@@ -116,7 +116,7 @@ namespace Nucleus
             set
             {
                 this.scale = value;
-                this.dif = true;
+                this.worldDirty = true;
             }
         }
 
@@ -126,7 +126,7 @@ namespace Nucleus
             get { return translation; }
             // The offset is added on every set, so reading Position and writing it back adds the
             // offset again.
-            set { translation = value + TranslationOffset; this.dif = true; }
+            set { translation = value + TranslationOffset; this.worldDirty = true; }
         }
 
         public Vector3 TranslationOffset { get; set; }
@@ -221,9 +221,9 @@ namespace Nucleus
             if (ext == ".nm")
             {
                 ext = null;
-                var mx = Core.Instance.ContentManager.Load<NucleusModel>(value);
-                this.Model = mx;
-                this.NucleusModel = mx;
+                var loadedModel = Core.Instance.ContentManager.Load<NucleusModel>(value);
+                this.Model = loadedModel;
+                this.NucleusModel = loadedModel;
             }
             else
             {
@@ -266,7 +266,7 @@ namespace Nucleus
         {
             this.Visiblity = ActorVisibility.Visible;
 
-            this.dif = true;
+            this.worldDirty = true;
             this.scale = Vector3.One;
             this.orientation = Quaternion.Identity;
             this.translation = Vector3.Zero;
@@ -284,12 +284,12 @@ namespace Nucleus
 
             if (this.PhysicObject == null)
             {
-                if (this.CalculateWorldMatrix && this.dif)
+                if (this.CalculateWorldMatrix && this.worldDirty)
                 {
                     // Scale, then orientation, then the offset, then translation. It is only
                     // rebuilt when a transform value has changed.
                     this.world = Matrix.CreateScale(Scale) * Matrix.CreateFromQuaternion(Orientation) * WorldOffset * Matrix.CreateTranslation(Position);
-                    this.dif = false;
+                    this.worldDirty = false;
                 }
             }
             else
