@@ -33,8 +33,8 @@ namespace Nucleus
 
         protected VisualScriptConnection FromConnection, ToConnection;
 
-        protected string additionalStuff;
-        protected string additionalStuff2;
+        protected string fromAdditional;
+        protected string toAdditional;
 
         public bool ShowConditionStatus { get; set; }
 
@@ -256,7 +256,7 @@ namespace Nucleus
                     manipulating = null;
                     connectingFrom = node;
                     FromConnection = connection;
-                    additionalStuff = additional;
+                    fromAdditional = additional;
                 }
             }
             else if (connectingFrom != node)
@@ -264,7 +264,7 @@ namespace Nucleus
                 if (leftMouseUp && rect.Intersects(mouseRect))
                 {
                     ToConnection = connection;
-                    additionalStuff2 = additional;
+                    toAdditional = additional;
 
                     HandleConnect(node);
 
@@ -292,9 +292,9 @@ namespace Nucleus
 
             // If the source connector had no named list, the target's name is used, so the name
             // may come from either end.
-            if (additionalStuff == null)
+            if (fromAdditional == null)
             {
-                additionalStuff = additionalStuff2;
+                fromAdditional = toAdditional;
             }
 
             // Object links add the value to the receiver's Objects with no duplicate check.
@@ -333,7 +333,7 @@ namespace Nucleus
                 {
                     var actor = (VisualScriptNode_Actor)to;
 
-                    if (String.IsNullOrEmpty(additionalStuff))
+                    if (String.IsNullOrEmpty(fromAdditional))
                     {
                         actor.Conditions.Add(cond);
                     }
@@ -343,7 +343,7 @@ namespace Nucleus
                         // name must be a key in AdditionalConditions; otherwise this throws.
                         // Contains keeps each condition in a named list once.
                         var mcond = (IVisualScriptNodeMultipleConditions)actor;
-                        var lcond = mcond.AdditionalConditions[additionalStuff];
+                        var lcond = mcond.AdditionalConditions[fromAdditional];
                         if (!lcond.Contains(cond))
                         {
                             lcond.Add(cond);
@@ -359,14 +359,14 @@ namespace Nucleus
                 {
                     var actor = (VisualScriptNode_Actor)from;
 
-                    if (String.IsNullOrEmpty(additionalStuff))
+                    if (String.IsNullOrEmpty(fromAdditional))
                     {
                         actor.Conditions.Add(cond);
                     }
                     else
                     {
                         var mcond = (IVisualScriptNodeMultipleConditions)actor;
-                        var lcond = mcond.AdditionalConditions[additionalStuff];
+                        var lcond = mcond.AdditionalConditions[fromAdditional];
                         if (!lcond.Contains(cond))
                         {
                             lcond.Add(cond);
