@@ -180,7 +180,7 @@ namespace Nucleus.AI.AStar
             return route.Clone();
         }
 
-        private void StartProcess(Node start, Node target, FindType type, bool useTrackUsased)
+        private void StartProcess(Node start, Node target, FindType type, bool useTrackNotUsed)
         {
             OpenList = new NodeCollection();
             ClosedList = new NodeCollection();
@@ -193,7 +193,7 @@ namespace Nucleus.AI.AStar
 
             trackCount = 0;
 
-            NodeAlgorithms(CurrentNode, target, type, useTrackUsased);
+            NodeAlgorithms(CurrentNode, target, type, useTrackNotUsed);
         }
 
         private void AddWorldPositions(Node start, Node target, bool addStartEndCaseZeroLenght, ref Vector3 startpos, ref Vector3 endpos, NodeCollection route)
@@ -312,18 +312,18 @@ namespace Nucleus.AI.AStar
                 var direction_x = directions[i, 0];
                 var direction_y = directions[i, 1];
 
-                var n_temp = new Node { Point = new Point(node.Point.X + direction_x, node.Point.Y + direction_y), Parent = node };
+                var neighbor = new Node { Point = new Point(node.Point.X + direction_x, node.Point.Y + direction_y), Parent = node };
 
-                if (n_temp.Point.X >= 0 && n_temp.Point.Y >= 0 &&
-                    n_temp.Point.X <= Matriz.GetUpperBound(0) && n_temp.Point.Y <= Matriz.GetUpperBound(1) &&
-                    Matriz[n_temp.Point.X, n_temp.Point.Y] != Convert.ToByte(NodeTypeEnum.Wall))
+                if (neighbor.Point.X >= 0 && neighbor.Point.Y >= 0 &&
+                    neighbor.Point.X <= Matriz.GetUpperBound(0) && neighbor.Point.Y <= Matriz.GetUpperBound(1) &&
+                    Matriz[neighbor.Point.X, neighbor.Point.Y] != Convert.ToByte(NodeTypeEnum.Wall))
                 {
                     // Nodes already open are never re-scored, so a shorter path found later to an
                     // open node is ignored.
-                    if (!CheckOpenNodeExistis(n_temp) && !CheckClosedNodeExistis(n_temp))
+                    if (!CheckOpenNodeExistis(neighbor) && !CheckClosedNodeExistis(neighbor))
                     {
-                        var n_calc = ManhattanSum(n_temp, target);
-                        OpenList.Add(n_calc.Point, n_calc);
+                        var scoredNeighbor = ManhattanSum(neighbor, target);
+                        OpenList.Add(scoredNeighbor.Point, scoredNeighbor);
                     }
                 }
             }
