@@ -593,14 +593,14 @@ namespace Nucleus.Rendering
 
                 if (light is PointLight)
                 {
-                    PointLight laito = light as PointLight;
-                    NucEffect.LightRange = laito.Range;
-                    NucEffect.LightPosition = laito.Position;
+                    PointLight pointLight = light as PointLight;
+                    NucEffect.LightRange = pointLight.Range;
+                    NucEffect.LightPosition = pointLight.Position;
                     if (Camera != null)
                         NucEffect.EyePosition = Camera.Position;
                     
                     // Low shadow quality turns shadows off, as no shadow maps are drawn.
-                    if (laito.ShadowType == ShadowType.Shadowed && 
+                    if (pointLight.ShadowType == ShadowType.Shadowed && 
                         currentOptions.ShadowQuality != RenderingQuality.Low)
                     {
                         if (skinned)
@@ -619,10 +619,10 @@ namespace Nucleus.Rendering
 
                 else if (light is DirectionalLight)
                 {
-                    DirectionalLight laito = (DirectionalLight)light;
-                    NucEffect.LightDirection = laito.Direction;
+                    DirectionalLight directionalLight = (DirectionalLight)light;
+                    NucEffect.LightDirection = directionalLight.Direction;
 
-                    if (laito.ShadowType == ShadowType.Shadowed && 
+                    if (directionalLight.ShadowType == ShadowType.Shadowed && 
                         currentOptions.ShadowQuality != RenderingQuality.Low)
                     {
                         if (skinned)
@@ -641,14 +641,14 @@ namespace Nucleus.Rendering
 
                 else if (light is SpotLight)
                 {
-                    SpotLight laito = (SpotLight)light;
+                    SpotLight spotLight = (SpotLight)light;
 
-                    NucEffect.LightRange = laito.Range;
-                    NucEffect.LightPosition = laito.Position;
+                    NucEffect.LightRange = spotLight.Range;
+                    NucEffect.LightPosition = spotLight.Position;
 
-                    NucEffect.LightDirection = laito.Direction;
+                    NucEffect.LightDirection = spotLight.Direction;
 
-                    if (laito.ShadowType == ShadowType.Shadowed && 
+                    if (spotLight.ShadowType == ShadowType.Shadowed && 
                         currentOptions.ShadowQuality != RenderingQuality.Low)
                     {
                         if (skinned)
@@ -713,10 +713,10 @@ namespace Nucleus.Rendering
 
                     if (actor is IModelActor)
                     {
-                        IModelActor actori = (IModelActor)actor;
-                        if (actori.LoadOnDemand == true)
+                        IModelActor modelActor = (IModelActor)actor;
+                        if (modelActor.LoadOnDemand == true)
                         {
-                            this.OnDemandManager.CheckActor(actori, CullingManager, camera, ref actorsNotLoaded);
+                            this.OnDemandManager.CheckActor(modelActor, CullingManager, camera, ref actorsNotLoaded);
                         }
                     }
 
@@ -760,9 +760,7 @@ namespace Nucleus.Rendering
                     Matrix world;
                     if (CullingManager.ShouldDraw(camera, mesh, actor, out world))
                     {
-                        Effect effeto = mesh.Effect;
-
-                        DrawNucleus(actor, camera, light, effeto, mesh, world);
+                        DrawNucleus(actor, camera, light, mesh.Effect, mesh, world);
                     }
 
                 }
@@ -798,9 +796,7 @@ namespace Nucleus.Rendering
                     // evaluated first to produce the world matrix.
                     if (CullingManager.ShouldDraw(camera, mesh, actor, out world) || cull == false)
                     {
-                        Effect effeto = mesh.Effect;
-
-                        DrawNucleus(actor, camera, light, effeto, mesh, world);
+                        DrawNucleus(actor, camera, light, mesh.Effect, mesh, world);
                     }
 
                 }
@@ -942,10 +938,10 @@ namespace Nucleus.Rendering
 
                     if (actor is IModelActor)
                     {
-                        IModelActor actori = (IModelActor)actor;
-                        if (actori.LoadOnDemand == true)
+                        IModelActor modelActor = (IModelActor)actor;
+                        if (modelActor.LoadOnDemand == true)
                         {
-                            this.OnDemandManager.CheckActor(actori, CullingManager, ref lightPosition, ref lightTarget, frustum, ref actorsNotLoaded);
+                            this.OnDemandManager.CheckActor(modelActor, CullingManager, ref lightPosition, ref lightTarget, frustum, ref actorsNotLoaded);
                         }
                     }
 
