@@ -223,9 +223,9 @@ namespace Nucleus
                 return true;
             }
             // The loss is a fraction of the velocity per second, scaled by the frame time.
-            var lv = p.LinearVelocity - p.LinearVelocity * prop.LinearVelocityLoss * s;
-            lv += prop.Gravity * s;
-            p.LinearVelocity = lv;
+            var linearVelocity = p.LinearVelocity - p.LinearVelocity * prop.LinearVelocityLoss * s;
+            linearVelocity += prop.Gravity * s;
+            p.LinearVelocity = linearVelocity;
             p.Position += p.LinearVelocity * s;
 
             Color e = prop.StartColor;

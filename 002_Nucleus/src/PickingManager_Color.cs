@@ -137,7 +137,7 @@ namespace Nucleus
 
                 Vector3 vUnitDir = Vector3.Normalize(vDir - vCenter);
 
-                float zaDelta = delta.X + delta.Y;
+                float combinedDelta = delta.X + delta.Y;
 
 
                 if (Mode == ManipulationMode3D.Translation)
@@ -147,7 +147,7 @@ namespace Nucleus
                 }
                 else
                 {
-                    vDir = vCenter + vUnitDir * Vector3.Dot(new Vector3(zaDelta, zaDelta, 0), vUnitDir);
+                    vDir = vCenter + vUnitDir * Vector3.Dot(new Vector3(combinedDelta, combinedDelta, 0), vUnitDir);
                 }
 
                 vCenter = viewport.Unproject(vCenter, proj, view, identity);
@@ -162,7 +162,7 @@ namespace Nucleus
                 {
                     increase = 0;
 
-                    var sign = zaDelta > 0 ? 1 : -1;
+                    var sign = combinedDelta > 0 ? 1 : -1;
 
                     switch (Mode)
                     {

@@ -138,10 +138,10 @@ namespace Nucleus.Rendering
             else
             {
                 // intersect check with raycast
-                Vector3 dit = Vector3Util.Direction( CameraPos, CameraTarget );
-                Ray ray = new Ray( CameraPos, dit );
-                float? rsp = ray.Intersects( sphere );
-                return rsp != null;
+                Vector3 direction = Vector3Util.Direction( CameraPos, CameraTarget );
+                Ray ray = new Ray( CameraPos, direction );
+                float? hitDistance = ray.Intersects( sphere );
+                return hitDistance != null;
             }
         }
 

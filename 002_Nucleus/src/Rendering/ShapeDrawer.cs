@@ -116,18 +116,18 @@ namespace Nucleus.Rendering
 
             for (int i = 0; i < ToDraw.Count; i++)
             {
-                var thing = ToDraw[i];
+                var item = ToDraw[i];
                 ShapeColor shapeColor;
 
-                if (thing is ShapeColor)
+                if (item is ShapeColor)
                 {
-                    shapeColor = (ShapeColor)thing;
+                    shapeColor = (ShapeColor)item;
                 }
                 else
                 {
                     // Objects submitted without a color default to red wireframe.
                     shapeColor = new ShapeColor();
-                    shapeColor.Object = thing;
+                    shapeColor.Object = item;
                     shapeColor.Solid = false;
                     shapeColor.Color = Color.Red;
                 }
@@ -178,7 +178,6 @@ namespace Nucleus.Rendering
         /// </summary>
         public void Draw(object obj, Color color, ICamera3D camera)
         {
-            var thing = obj;
             var type = obj.GetType();
 
             if (Shapes.ContainsKey(type))
@@ -191,15 +190,15 @@ namespace Nucleus.Rendering
 
                 ShapeColor shapeColor;
 
-                if (thing is ShapeColor)
+                if (obj is ShapeColor)
                 {
-                    shapeColor = (ShapeColor)thing;
+                    shapeColor = (ShapeColor)obj;
                 }
                 else
                 {
                     shapeColor = new ShapeColor();
                     shapeColor.Color = color;
-                    shapeColor.Object = thing;
+                    shapeColor.Object = obj;
                 }
 
                 shape.Draw(shapeColor, camera, this, BasicEffect);

@@ -57,12 +57,12 @@ namespace Nucleus.Rendering.LightMap
                     RayTrace = Core.Instance.ContentManager.Load<Effect>("shaders\\RayTracing");
                 }
 
-                var temp = NucleusModelProcessor.GetNucleusModelData(nucleus, 
+                var targetData = NucleusModelProcessor.GetNucleusModelData(nucleus, 
                                             NucleusModelExtractData.Position, 
                                             false, false);
 
                 // The list of occluders is built only on the first Start. Later calls keep the
-                // first scene even when the nucleus model changes, although temp is still computed
+                // first scene even when the nucleus model changes, although targetData is still computed
                 // each time.
                 if (models == null)
                 {
@@ -77,7 +77,7 @@ namespace Nucleus.Rendering.LightMap
                         LoopMakeData(ctrl, list, nucleus);
                     }
 
-                    list.Add(temp);
+                    list.Add(targetData);
 
                     models = list.ToArray();
                     list = null;

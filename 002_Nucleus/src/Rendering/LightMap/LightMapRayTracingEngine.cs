@@ -47,17 +47,17 @@ namespace Nucleus.Rendering.LightMap
                 for (int z = 0; z < Worker.LightMapResolution; z++)
                 {
                     int index = x + z * Worker.LightMapResolution;
-                    Vector4 wp = worldpos[index];
+                    Vector4 worldPosition = worldpos[index];
                     // A zero world position marks a texel the mesh does not cover. It keeps the
                     // default colour.
-                    if (wp != Vector4.Zero)
+                    if (worldPosition != Vector4.Zero)
                     {
-                        Vector3 ff = Vector3Util.FromVector4(wp);
-                        Vector3 oldpos = ff;//variable is needed because otherwise tousands of ray-intersections occur where the light has not been computed yet due to the position adjusting
+                        Vector3 samplePosition = Vector3Util.FromVector4(worldPosition);
+                        Vector3 oldpos = samplePosition;//variable is needed because otherwise tousands of ray-intersections occur where the light has not been computed yet due to the position adjusting
 
                         Vector4 norm = returnvalues[index];
                         Vector3 n = Vector3Util.FromVector4(norm);
-                        ff += n;// move it along the normal a bit so Z prevents self-collision
+                        samplePosition += n;// move it along the normal a bit so Z prevents self-collision
 
                         // compute diffuse lighting for all lights
                         for (int k = 0; k < lights.Count; k++)
@@ -71,8 +71,8 @@ namespace Nucleus.Rendering.LightMap
                             {
                                 IPointLight pl = (IPointLight)l;
                                 lPosition = pl.Position;
-                                pp = Vector3Util.Direction(ff, lPosition);
-                                ray = new Ray(ff, pp);
+                                pp = Vector3Util.Direction(samplePosition, lPosition);
+                                ray = new Ray(samplePosition, pp);
                             }
 
                             float? rayIntersection;
@@ -81,7 +81,7 @@ namespace Nucleus.Rendering.LightMap
                             // and the light. Each light's colour is summed into the texel, and
                             // shading uses the position before the normal offset.
                             if (!Worker.ShootRay(ray, out rayIntersection) ||
-                                rayIntersection >= Vector3.Distance(ff, lPosition))
+                                rayIntersection >= Vector3.Distance(samplePosition, lPosition))
                             {
                                 Color color = Effect.PixelShader(oldpos, new Vector2(x, z), n);
                                 Color cold = colors[index];
