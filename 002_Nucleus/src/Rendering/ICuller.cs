@@ -19,7 +19,7 @@ namespace Nucleus.Rendering
         /// <summary>
         /// Also outputs world, so the caller gets the mesh's world matrix together with the answer.
         /// </summary>
-        bool ShouldDraw(ICamera3D Camera, NucleusModelMesh mesh, IActor actorl, out Matrix world);
+        bool ShouldDraw(ICamera3D Camera, NucleusModelMesh mesh, IActor actor, out Matrix world);
         bool ShouldDraw(Vector3 CamPosition, Vector3 CamTarget, BoundingFrustum Frustum, NucleusModelMesh mesh, IActor actor, out Matrix world);
     }
 }

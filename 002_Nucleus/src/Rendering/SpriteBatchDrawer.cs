@@ -64,7 +64,7 @@ namespace Nucleus.Rendering
         }
 
         protected bool started;
-        protected bool imeediateStarted;
+        protected bool immediateStarted;
 
         #endregion
         #region Constructor
@@ -118,13 +118,13 @@ namespace Nucleus.Rendering
 
         public void BeginImmediate()
         {
-            this.imeediateStarted = true;
+            this.immediateStarted = true;
             this.ImediateSpriteBatch.Begin(SpriteSortMode.Immediate, this.BlendState, this.SamplerState, this.DepthStencilState, this.RasterizerState, this.Effect, this.TransformMatrix);
         }
 
         public void EndImmediate()
         {
-            this.imeediateStarted = false;
+            this.immediateStarted = false;
             this.ImediateSpriteBatch.End();
         }
 
