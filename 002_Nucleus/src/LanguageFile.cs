@@ -137,11 +137,11 @@ namespace Nucleus
                 {
                     string key = reader.ReadString();
                     string commentary = reader.ReadString();
-                    string llngdata = reader.ReadString();
+                    string value = reader.ReadString();
 
                     LanguageData data = new LanguageData();
                     data.Commentary = commentary;
-                    data.Value = llngdata;
+                    data.Value = value;
 
                     database.Data.Add(key, data);
                 }

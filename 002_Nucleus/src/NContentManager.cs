@@ -433,10 +433,10 @@ namespace Nucleus
 				var cloned = CurrentlyLoading[lowP];
 				for (int i = 0; i < cloned.Count; i++)
 				{
-					var wow = cloned[i];
-					if (wow.OnLoad != null)
+					var pending = cloned[i];
+					if (pending.OnLoad != null)
 					{
-						wow.OnLoad(nModel, wow.State);
+						pending.OnLoad(nModel, pending.State);
 					}
 				}
 				CurrentlyLoading.Remove(lowP);

@@ -91,30 +91,30 @@ namespace Nucleus
 
 
 
-                    var tempstream = new MemoryStream();
+                    var unpackedStream = new MemoryStream();
 
 
-                    using (Stream strr = TitleContainer.OpenStream(fullpath))
+                    using (Stream compressedStream = TitleContainer.OpenStream(fullpath))
                     {
-                        CompressionManager.Decompress(CompressionType._7zip, strr, tempstream);
+                        CompressionManager.Decompress(CompressionType._7zip, compressedStream, unpackedStream);
                     }
                     // Rewind so Read starts at the unpacked data and not at its end.
-                    tempstream.Position = 0;
+                    unpackedStream.Position = 0;
 
                     // The name given to Read drops the content root and the separator after it.
                     // With root "Content", "Content/a.xyz" becomes "a.xyz". path must begin with
                     // the root.
-                    data = NucleusModelProcessor.Read(path.Remove(0, Core.Instance.ContentManager.RootDirectory.Length + 1), tempstream, options);
+                    data = NucleusModelProcessor.Read(path.Remove(0, Core.Instance.ContentManager.RootDirectory.Length + 1), unpackedStream, options);
                     str = new NucleusFileStream();
                     str.FileName = path;
                     str.FileMode = FileMode.Open;
 
-                    str.Stream = tempstream;
+                    str.Stream = unpackedStream;
                 }
                 else
                 {
 
-                    var esolatedStorage = IsolatedStorageFile.GetUserStoreForApplication();
+                    var isolatedStorage = IsolatedStorageFile.GetUserStoreForApplication();
 
 
                     bool load = true;
@@ -122,26 +122,26 @@ namespace Nucleus
                     // zero-length file counts as a failed extraction and is deleted so it gets
                     // unpacked again. The marker is not checked on this path.
                     if (!OverrideDecompressed)
-                        if (esolatedStorage.FileExists(path))
+                        if (isolatedStorage.FileExists(path))
                         {
                             // Not disposed here. The stream is passed to the model through str.
-                            var strtest = esolatedStorage.OpenFile(path, FileMode.Open);
+                            var unpackedStream = isolatedStorage.OpenFile(path, FileMode.Open);
 
-                            if (strtest.Length == 0)
+                            if (unpackedStream.Length == 0)
                             {
                                 load = true;
-                                strtest.Dispose();
-                                esolatedStorage.DeleteFile(path);
+                                unpackedStream.Dispose();
+                                isolatedStorage.DeleteFile(path);
                             }
                             else
                             {
                                 load = false;
-                                data = NucleusModelProcessor.Read(path.Remove(0, Core.Instance.ContentManager.RootDirectory.Length + 1), strtest, options);
+                                data = NucleusModelProcessor.Read(path.Remove(0, Core.Instance.ContentManager.RootDirectory.Length + 1), unpackedStream, options);
                                 str = new NucleusFileStream();
                                 str.FileName = path;
                                 str.FileMode = FileMode.Open;
 
-                                str.Stream = strtest;
+                                str.Stream = unpackedStream;
 
                             }
                         }
@@ -154,39 +154,39 @@ namespace Nucleus
                             dirname = Path.GetDirectoryName(path);
                             // Create the folder first so CreateFile below has a directory to write
                             // into.
-                            if (!esolatedStorage.DirectoryExists(dirname))
+                            if (!isolatedStorage.DirectoryExists(dirname))
                             {
-                                esolatedStorage.CreateDirectory(dirname);
+                                isolatedStorage.CreateDirectory(dirname);
                             }
 
                             if (OverrideDecompressed)
-                                if (esolatedStorage.FileExists(path))
+                                if (isolatedStorage.FileExists(path))
                                 {
-                                    esolatedStorage.DeleteFile(path);
+                                    isolatedStorage.DeleteFile(path);
                                 }
-                            using (Stream strr = TitleContainer.OpenStream(fullpath))
+                            using (Stream compressedStream = TitleContainer.OpenStream(fullpath))
                             {
-                                using (Stream stro = esolatedStorage.CreateFile(path))
+                                using (Stream unpackedFile = isolatedStorage.CreateFile(path))
                                 {
-                                    CompressionManager.Decompress(CompressionType._7zip, strr, stro);
+                                    CompressionManager.Decompress(CompressionType._7zip, compressedStream, unpackedFile);
 
                                     // Written only after Decompress returns, so a file without 576
                                     // in its last four bytes was not fully written.
-                                    var datte = BitConverter.GetBytes(576);
-                                    stro.Write(datte, 0, datte.Length);
+                                    var markerBytes = BitConverter.GetBytes(576);
+                                    unpackedFile.Write(markerBytes, 0, markerBytes.Length);
                                 }
                             }
 
                             // Reopened for reading after the writer is disposed. It stays open and
                             // goes to the model through str.
-                            var strtest = esolatedStorage.OpenFile(path, FileMode.Open);
+                            var unpackedStream = isolatedStorage.OpenFile(path, FileMode.Open);
 
-                            data = NucleusModelProcessor.Read(path.Remove(0, Core.Instance.ContentManager.RootDirectory.Length + 1), strtest, options);
+                            data = NucleusModelProcessor.Read(path.Remove(0, Core.Instance.ContentManager.RootDirectory.Length + 1), unpackedStream, options);
                             str = new NucleusFileStream();
                             str.FileName = path;
                             str.FileMode = FileMode.Open;
 
-                            str.Stream = strtest;
+                            str.Stream = unpackedStream;
 
                         }
                         catch (Exception err)
@@ -203,9 +203,9 @@ namespace Nucleus
             {
                 // A plain file is read completely and closed. The returned str carries only the
                 // name and mode.
-                using (Stream strr = TitleContainer.OpenStream(path))
+                using (Stream fileStream = TitleContainer.OpenStream(path))
                 {
-                    data = NucleusModelProcessor.Read(path.Remove(0, Core.Instance.ContentManager.RootDirectory.Length + 1), strr, options);
+                    data = NucleusModelProcessor.Read(path.Remove(0, Core.Instance.ContentManager.RootDirectory.Length + 1), fileStream, options);
                 }
 
                 str = new NucleusFileStream();
@@ -234,12 +234,12 @@ namespace Nucleus
 
         public void DeleteUncompressedFile(string path)
         {
-            var strorage = IsolatedStorageFile.GetUserStoreForApplication();
-            if (strorage.FileExists(path))
+            var storage = IsolatedStorageFile.GetUserStoreForApplication();
+            if (storage.FileExists(path))
             {
-                strorage.DeleteFile(path);
+                storage.DeleteFile(path);
             }
-            strorage.Dispose();
+            storage.Dispose();
         }
         /// <summary>
         /// Returns true only if the file exists and its last four bytes read as 576. A file that
@@ -309,14 +309,14 @@ namespace Nucleus
                 {
                     _isolatedStorage.DeleteFile(path);
                 }
-            using (Stream strr = TitleContainer.OpenStream(fullpath))
+            using (Stream compressedStream = TitleContainer.OpenStream(fullpath))
             {
-                using (Stream stro = _isolatedStorage.CreateFile(path))
+                using (Stream unpackedFile = _isolatedStorage.CreateFile(path))
                 {
-                    CompressionManager.Decompress(CompressionType._7zip, strr, stro);
+                    CompressionManager.Decompress(CompressionType._7zip, compressedStream, unpackedFile);
 
-                    var datte = BitConverter.GetBytes(576);
-                    stro.Write(datte, 0, datte.Length);
+                    var markerBytes = BitConverter.GetBytes(576);
+                    unpackedFile.Write(markerBytes, 0, markerBytes.Length);
                 }
             }
             _isolatedStorage.Dispose();
