@@ -76,13 +76,13 @@ namespace Nucleus
                             breadcrumbs = GetRoute(mp);
                             break;
                         }
-                        MeshPath mp2 = mp;
+                        MeshPath lastExpanded = mp;
                         mp = FindAlgoritms(mp, endNode, radius, maxAngle);
                         if (mp == null)
                         {
                             // With no next node, the route up to the last expanded node is
                             // returned as a partial route.
-                            breadcrumbs = GetRoute(mp2);
+                            breadcrumbs = GetRoute(lastExpanded);
                             break;
                         }
                     }
@@ -132,13 +132,13 @@ namespace Nucleus
         {
             Dictionary<string, MeshPath> list = new Dictionary<string, MeshPath>();
 
-            MeshPath tempMesh = nodePath;
+            MeshPath current = nodePath;
             do
             {
-                if (!list.ContainsKey(tempMesh.ID))
-                    list.Add(tempMesh.ID, tempMesh);
-                tempMesh = tempMesh.Parent;
-            } while (tempMesh != null);
+                if (!list.ContainsKey(current.ID))
+                    list.Add(current.ID, current);
+                current = current.Parent;
+            } while (current != null);
 
             // Rebuilt in reverse so the route enumerates from start to end.
             list = list.Reverse().ToDictionary(p => p.Key, p => p.Value);
@@ -148,8 +148,7 @@ namespace Nucleus
         
         private MeshPath GetNextMesh(MeshNode currentNode, MeshNode endNode)
         {
-            var orderedOpenLisy = openList.Values.OrderBy(n => Vector3.Distance(n.Node.Center, endNode.Center));
-            return orderedOpenLisy.FirstOrDefault();
+            return openList.Values.OrderBy(n => Vector3.Distance(n.Node.Center, endNode.Center)).FirstOrDefault();
         }
 
         private bool IsPathFree(Vector3 pos, Vector3 newpos, float radius)

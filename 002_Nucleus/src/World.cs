@@ -60,52 +60,52 @@ namespace Nucleus
             {
                 // Each group of three indices is one triangle, so the index count is taken to be a
                 // multiple of three.
-                MeshNode tempmesh = new MeshNode(this, vertlist[indexlist[i]],
+                MeshNode triangleNode = new MeshNode(this, vertlist[indexlist[i]],
                         vertlist[indexlist[i + 1]],
                         vertlist[indexlist[i + 2]]);
                 // A triangle whose bounding sphere is wider than the world radius is replaced by
                 // the smaller pieces TriangleMultiply returns.
-                if (tempmesh.BoundSphere.Radius > this.radius)
+                if (triangleNode.BoundSphere.Radius > this.radius)
                 {
                     var list = TriangleUtil.TriangleMultiply(this.radius, new Triangle3D()
                     {
-                        Vertex0 = tempmesh.Vertex0,
-                        Vertex1 = tempmesh.Vertex1,
-                        Vertex2 = tempmesh.Vertex2,
+                        Vertex0 = triangleNode.Vertex0,
+                        Vertex1 = triangleNode.Vertex1,
+                        Vertex2 = triangleNode.Vertex2,
                     });
 
                     for (int s = 0; s < list.Count; s++)
                     {
                         Triangle3D t = list[s];
 
-                        MeshNode meshTemp = new MeshNode(this, t.Vertex0, t.Vertex1, t.Vertex2);
+                        MeshNode pieceNode = new MeshNode(this, t.Vertex0, t.Vertex1, t.Vertex2);
 
-                        meshNodes.Add(meshTemp);
+                        meshNodes.Add(pieceNode);
                     }
                 }
                 else
                 {
-                    meshNodes.Add(tempmesh);
+                    meshNodes.Add(triangleNode);
                 }
             }
             //ok, removemos os nodes muito grandes da lista. 
             for (int j = meshNodes.Count - 1; j >= 0; j--)
             {
-                MeshNode tempmesh = meshNodes.ElementAt(j);
+                MeshNode meshNode = meshNodes.ElementAt(j);
 
-                if (tempmesh.BoundSphere.Radius > this.radius)
+                if (meshNode.BoundSphere.Radius > this.radius)
                 {
-                    meshNodes.Remove(tempmesh);
+                    meshNodes.Remove(meshNode);
                 }
             }
 
             //agora filtramos a lista de triangulos validos para Navigation mesh (triangulos que podem ser utilizado em uma Nav Mesh). 
-            var wheres = meshNodes.Where(m => (m.Angle >= 40) &&
+            var navCandidates = meshNodes.Where(m => (m.Angle >= 40) &&
                                           (m.Angle <= 120));
 
-            for (int i = 0; i < wheres.Count(); i++)
+            for (int i = 0; i < navCandidates.Count(); i++)
             {
-                var node = wheres.ElementAt(i);
+                var node = navCandidates.ElementAt(i);
 
                 // Add throws if two nodes have the same ID.
                 navMeshNodes.Add(node.ID, node);
@@ -116,19 +116,19 @@ namespace Nucleus
             {
                 for (int i = 0; i < navMeshNodes.Count; i++)
                 {
-                    var temp = navMeshNodes.ElementAt(i);
-                    temp.Value.CalculeNeighbors();
+                    var entry = navMeshNodes.ElementAt(i);
+                    entry.Value.CalculeNeighbors();
                 }
 
                 // Runs backwards for the same reason as above: nav nodes with no neighbours are
                 // removed as isolated.
                 for (int i = navMeshNodes.Count - 1; i >= 0; i--)
                 {
-                    var te = navMeshNodes.ElementAt(i);
+                    var entry = navMeshNodes.ElementAt(i);
 
-                    if (te.Value.Neighbors.Count == 0)
+                    if (entry.Value.Neighbors.Count == 0)
                     {
-                        navMeshNodes.Remove(te.Key);
+                        navMeshNodes.Remove(entry.Key);
                     }
                 }
             }
@@ -136,12 +136,12 @@ namespace Nucleus
 
 
             //filtramos a lista para nodes que não podem ser utilizados na NavigationMesh.
-            var w2 = meshNodes.Where(m => !navMeshNodes.ContainsKey(m.ID));
+            var nonNavNodes = meshNodes.Where(m => !navMeshNodes.ContainsKey(m.ID));
 
             //Colocamos na Lista NonNavigationNodes
-            for (int i = 0; i < w2.Count(); i++)
+            for (int i = 0; i < nonNavNodes.Count(); i++)
             {
-                var node = w2.ElementAt(i);
+                var node = nonNavNodes.ElementAt(i);
 
                 nonNavMeshNodes.Add(node.ID, node);
             }

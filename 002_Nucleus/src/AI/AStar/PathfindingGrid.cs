@@ -402,11 +402,11 @@ namespace Nucleus.AI.AStar
                         // surface below it.
                         value += Vector3.Up * 100000;
 
-                        var oc = GetHeightMap(octree, ref value);
+                        var hit = GetHeightMap(octree, ref value);
 
                         // A DistanceSquared of 0 is taken as no hit, and the cell keeps its height
                         // and type.
-                        if (oc.DistanceSquared > 0)
+                        if (hit.DistanceSquared > 0)
                         {
                             this.PositionsByPoint[x, y] = value;
 
