@@ -236,9 +236,7 @@ namespace Nucleus
                 {
                     if (var.IsGlobal)
                     {
-                        ScriptVariable gvvar = Script.GlobalVariables[var.Name];
-
-                        return gvvar.Value;
+                        return Script.GlobalVariables[var.Name].Value;
                     }
                     else
                         return block.Variables[var.Name].Value;

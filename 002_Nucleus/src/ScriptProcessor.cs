@@ -351,8 +351,8 @@ namespace Nucleus
 
                             ScriptEquation eq = new ScriptEquation(script, function, statements, 2);
                             ScriptOperation operation = GetOperation(op);
-                            ScriptLines.ScriptOperate op1 = new ScriptLines.ScriptOperate(otherVar, eq, operation);
-                            block.Lines.Add(op1);
+                            ScriptLines.ScriptOperate operateLine = new ScriptLines.ScriptOperate(otherVar, eq, operation);
+                            block.Lines.Add(operateLine);
                         }
                         else if (word.StartsWith(IfStatement))
                         {
@@ -425,11 +425,11 @@ namespace Nucleus
 
                         var firstEq = new ScriptEquation(script, function, equation1.Split(new char[] { ' ' }), 0);
                         var secondEq = new ScriptEquation(script, function, equation2.Split(new char[] { ' ' }), 0);
-                        var block2 = ReadBlock(sources.ToArray(), script, function);
+                        var ifBlock = ReadBlock(sources.ToArray(), script, function);
 
-                        var eqi = GetIfOperation(operation);
-                        ScriptLines.ScriptIf sif = new ScriptLines.ScriptIf(block2, firstEq, secondEq, eqi);
-                        block.Lines.Add(sif);
+                        var ifOperation = GetIfOperation(operation);
+                        ScriptLines.ScriptIf ifLine = new ScriptLines.ScriptIf(ifBlock, firstEq, secondEq, ifOperation);
+                        block.Lines.Add(ifLine);
                     }
                     else
                     {
