@@ -121,15 +121,15 @@ namespace Nucleus
             Drawer.DrawLine(XypointA, Xypoint, Color.White);
 
             // Graph below and upper.
-            float x = X + (width * 0.75f);
-            float xx = X + (width * 0.85f);
+            float tickStartX = X + (width * 0.75f);
+            float tickEndX = X + (width * 0.85f);
 
-            XypointA = new Vector2(x, topY);
-            Xypoint = new Vector2(xx, topY);
+            XypointA = new Vector2(tickStartX, topY);
+            Xypoint = new Vector2(tickEndX, topY);
             Drawer.DrawLine(XypointA, Xypoint, Color.White);
 
-            XypointA = new Vector2(x, bottomY);
-            Xypoint = new Vector2(xx, bottomY);
+            XypointA = new Vector2(tickStartX, bottomY);
+            Xypoint = new Vector2(tickEndX, bottomY);
             Drawer.DrawLine(XypointA, Xypoint, Color.White);
 
             // Max value.
@@ -139,8 +139,8 @@ namespace Nucleus
             Vector2 bottom = font.MeasureString(min);
             Vector2 upper = font.MeasureString(maxText);
             
-            Drawer.DrawString(font, maxText, new Vector2(xx + width * 0.03f, topY - (upper.Y / 2)), Color.White);
-            Drawer.DrawString(font, min, new Vector2(xx + width * 0.03f, bottomY - (bottom.Y / 2)), Color.White);
+            Drawer.DrawString(font, maxText, new Vector2(tickEndX + width * 0.03f, topY - (upper.Y / 2)), Color.White);
+            Drawer.DrawString(font, min, new Vector2(tickEndX + width * 0.03f, bottomY - (bottom.Y / 2)), Color.White);
 
             // Draw poitns.
             float wdiv = (width * 0.8f) / max;

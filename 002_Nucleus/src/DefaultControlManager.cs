@@ -77,10 +77,10 @@ namespace Nucleus
             // Update.
             looping = true;
             //Loop through all our controls.
-            int cc = Controls.Count;
+            int count = Controls.Count;
             // Iteration goes by index from high to low instead of with an enumerator. Only
             // controls that are both Loaded and Enabled are updated.
-            for (int i = cc - 1; i >= 0; i--)
+            for (int i = count - 1; i >= 0; i--)
             {
                 IControl control;
                 lock (Controls)

@@ -219,22 +219,22 @@ namespace Nucleus
 								{
 									val.Tag = new DebugBarGraph();
 								}
-								var gbg =(DebugBarGraph)val.Tag;
+								var barGraph =(DebugBarGraph)val.Tag;
 
 								// Bar graphs sit side by side until the next one would pass 300
 								// pixels, then wrap to a new row at x 50.
-								if(xGap+gbg.Width > 300)
+								if(xGap+barGraph.Width > 300)
 								{
 									yGap += 250;
 									xGap = 50;
 								}
 								else
 								{
-									xGap += gbg.Width;
+									xGap += barGraph.Width;
 								}
 								
-								gbg.Data = val;
-								gbg.Draw(this.SpriteBatch, xGap, yGap, this.DefaultFont);
+								barGraph.Data = val;
+								barGraph.Draw(this.SpriteBatch, xGap, yGap, this.DefaultFont);
 							break;
 						}
 					}

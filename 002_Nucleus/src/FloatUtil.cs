@@ -111,16 +111,16 @@ namespace Nucleus
         {
             // The mantissa is found by dividing by ten until it is at most 10, so 12345 becomes
             // 1.2345 with exponent 4; values at or below 10, negatives included, keep exponent 0.
-            float ffl = fl;
+            float mantissa = fl;
             int scientificDecimalHouse = 0;
-            while (ffl > 10)
+            while (mantissa > 10)
             {
-                ffl /= 10;
+                mantissa /= 10;
                 scientificDecimalHouse++;
             }
             // Current culture is used here, so the separator may be a comma or a point; both are
             // searched.
-            var str = ffl.ToString(CultureInfo.CurrentCulture);
+            var str = mantissa.ToString(CultureInfo.CurrentCulture);
             int index = str.IndexOf(",", StringComparison.CurrentCulture);
             if (index == -1) index = str.IndexOf(".", StringComparison.CurrentCulture);
             // When the mantissa has no fraction the original value is returned unformatted and the

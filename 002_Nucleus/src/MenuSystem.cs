@@ -24,7 +24,7 @@ namespace Nucleus
         private int maxX;
         private int maxY;
         private int timeHolding;
-        private int timeHolda;
+        private int timeSinceRoll;
         public int SelectedX { get { return selectedX; } }
         public int SelectedY { get { return selectedY; } }
         public IMenuAnimation MenuAnimation { get; set; }
@@ -78,20 +78,20 @@ namespace Nucleus
                 timeHolding += Core.Instance.GameTime.ElapsedGameTime.Milliseconds;
                 if (timeHolding > TimeToStartRolling)
                 {
-                    timeHolda += Core.Instance.GameTime.ElapsedGameTime.Milliseconds;
-                    if (timeHolda > (TimeFromRolling))
+                    timeSinceRoll += Core.Instance.GameTime.ElapsedGameTime.Milliseconds;
+                    if (timeSinceRoll > (TimeFromRolling))
                     {
                         keyDown = keyDown2;
                         keyUp = keyUp2;
                         keyLeft = keyLeft2;
                         keyRight = keyRight2;
-                        timeHolda = 0;
+                        timeSinceRoll = 0;
                     }
                 }
             }
             else
             {
-                timeHolda = 0;
+                timeSinceRoll = 0;
                 timeHolding = 0;
             }
 
