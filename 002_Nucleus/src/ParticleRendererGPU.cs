@@ -120,7 +120,7 @@ namespace Nucleus
                                         InstanceVertexDeclaration,
                                         2, BufferUsage.None);
 
-            GPUEffect = (Effect)Core.Instance.ContentManager.Load<Effect>
+            GPUEffect = Core.Instance.ContentManager.Load<Effect>
                 (@"shaders\particle\GPUEffect").Clone();
         }
 
@@ -390,7 +390,7 @@ namespace Nucleus
             GPUEffect.Parameters["Projection"].SetValue(camera.Projection);
             GPUEffect.Parameters["World"].SetValue(Matrix.Identity);
             GPUEffect.Parameters["Texture"].SetValue(emitter.Properties.Texture);
-            GPUEffect.Parameters["Gravity"].SetValue((Vector3)emitter.Properties.Gravity);
+            GPUEffect.Parameters["Gravity"].SetValue(emitter.Properties.Gravity);
 
             GPUEffect.Parameters["CurrentTime"].SetValue(Time);
             GPUEffect.Parameters["StartColor"].SetValue(emitter.Properties.StartColor.ToVector4());
@@ -398,7 +398,7 @@ namespace Nucleus
             GPUEffect.Parameters["StartFadeTime"].SetValue(emitter.Properties.StartFadeOutTime);
             GPUEffect.Parameters["MaxTime"].SetValue(emitter.Properties.MaxTime);
             GPUEffect.Parameters["RangeFromFadeToEnd"].SetValue(emitter.Properties.DifferenceFromFadeOutToEnd);
-            GPUEffect.Parameters["LinearVelocityLoss"].SetValue((Vector3)emitter.Properties.LinearVelocityLoss);
+            GPUEffect.Parameters["LinearVelocityLoss"].SetValue(emitter.Properties.LinearVelocityLoss);
             GPUEffect.Parameters["TimeToDefaultColor"].SetValue(emitter.Properties.TimeToDefaultColor);
 
             // alpha clip (Discard mode if alphaBlending enabled)

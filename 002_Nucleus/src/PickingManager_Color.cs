@@ -73,7 +73,7 @@ namespace Nucleus
                     LastPickColor.R += 1;
                     LastPickColor.G = 0;
                 }
-                actor.PickingTag = new Color((int)LastPickColor.R, (int)LastPickColor.G, (int)LastPickColor.B);
+                actor.PickingTag = new Color(LastPickColor.R, LastPickColor.G, LastPickColor.B);
             }
 
             Color pickColor = (Color)actor.PickingTag;

@@ -20,7 +20,7 @@ namespace Nucleus
         /// </summary>
         public static void Serialize(UpdateFile up, Stream stream)
         {
-            SerializationData data = Core.Instance.SerializationManager.AutomaticSerialize((object)up);
+            SerializationData data = Core.Instance.SerializationManager.AutomaticSerialize(up);
             List<SerializationData> datastring = new List<SerializationData>();
             datastring.Add(data);
 

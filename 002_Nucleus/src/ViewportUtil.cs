@@ -27,14 +27,14 @@ namespace Nucleus
 
 					// E.g. 800x480 onto 400x400: widthP 2 beats heightP 1.2, 480/2 = 240, so the
 					// bars are 400-240 = 160 high together, 80 each.
-					int BarHeight = (int)System.Math.Abs(newOne.Height - newWidth);
+					int BarHeight = System.Math.Abs(newOne.Height - newWidth);
 					BarSize = new Point(0, BarHeight);
 				}
 				else
 				{
 					int newHeight = (int)(original.Width / heightP);
 
-					int BarWidth = (int)System.Math.Abs(newOne.Width - newHeight);
+					int BarWidth = System.Math.Abs(newOne.Width - newHeight);
 					BarSize = new Point(BarWidth, 0);
 				}
 

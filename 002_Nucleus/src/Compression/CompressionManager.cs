@@ -44,12 +44,12 @@ namespace Nucleus.Compression
 					};
 				object[] properties = 
 					{
-						(Int32)(dictionary),
-						(Int32)(posStateBits),
-						(Int32)(litContextBits),
-						(Int32)(litPosBits),
-						(Int32)(algorithm),
-						(Int32)(numFastBytes),
+						dictionary,
+						posStateBits,
+						litContextBits,
+						litPosBits,
+						algorithm,
+						numFastBytes,
 						mf,
 						eos
 					};

@@ -90,7 +90,7 @@ namespace Nucleus.Rendering
             {
                 Viewport vport = Core.Instance.GraphicsDevice.Viewport;
                 int Width = vport.Width;
-                int Height = (int)vport.Height;
+                int Height = vport.Height;
 
                 // A zero X means no override was set, and the viewport size is used instead. When
                 // X is non-zero, Y is taken as it is, even if Y is zero.

@@ -20,7 +20,7 @@ namespace Nucleus.AI.AStar
             {
                 // ElementAt on the values collection walks from the start on every call, so
                 // cloning takes quadratic time.
-                var value = System.Linq.Enumerable.ElementAt((IEnumerable<Node>)this.Values, i);
+                var value = System.Linq.Enumerable.ElementAt(this.Values, i);
                 nc.Add(value.Point, value);
             }
             return nc;
