@@ -506,8 +506,7 @@ namespace Nucleus
 				}
 
 
-				var nmd = ModelReader.LoadNucleusModelData(fixMP, options);
-				return nmd;
+				return ModelReader.LoadNucleusModelData(fixMP, options);
 			}
 		}
 		#endregion
@@ -549,8 +548,7 @@ namespace Nucleus
 
 				using (var stream = OpenContentFile(fixMP))
 				{
-					var languageFile = Nucleus.LanguageFile.Deserialize(stream);
-					return (languageFile);
+					return Nucleus.LanguageFile.Deserialize(stream);
 				}
 
 			}
@@ -560,8 +558,7 @@ namespace Nucleus
 		{
 			using (LockContent())
 			{
-				var sfx = Core.Instance.AudioManager.LoadSoundEffect(fxPlace);
-				return sfx;
+				return Core.Instance.AudioManager.LoadSoundEffect(fxPlace);
 			}
 		}
 
@@ -569,8 +566,7 @@ namespace Nucleus
 		{
 			using (LockContent())
 			{
-				var song = Core.Instance.AudioManager.LoadSong(fxPlace);
-				return song;
+				return Core.Instance.AudioManager.LoadSong(fxPlace);
 			}
 		}
 

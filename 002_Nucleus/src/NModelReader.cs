@@ -10,8 +10,7 @@ namespace Nucleus
     {
         protected override NModel Read(ContentReader input, NModel existingInstance)
         {
-            NModel model3D = NModel.Read(input);
-            return model3D;
+            return NModel.Read(input);
         }
     }
 }

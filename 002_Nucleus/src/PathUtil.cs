@@ -11,8 +11,7 @@ namespace Nucleus
 			string fixedPath = originalPath.ToLower();
 			string fixedPlace = path.ToLower();
 
-			var myPath = fixedPlace.Replace(fixedPath, "");
-            return myPath;
+			return fixedPlace.Replace(fixedPath, "");
 		}
 	}
 }

@@ -17,11 +17,10 @@ namespace Nucleus
         {
             // X is pitch, Y yaw and Z roll, as ToEulerAngle gives them: roll is applied first, then
             // pitch, then yaw.
-            Quaternion vQ = Quaternion.CreateFromRotationMatrix(
+            return Quaternion.CreateFromRotationMatrix(
             Matrix.CreateRotationZ(vDirection.Z)
             * Matrix.CreateRotationX(vDirection.X)
             * Matrix.CreateRotationY(vDirection.Y));
-            return vQ;
         }
 
         /// <summary>

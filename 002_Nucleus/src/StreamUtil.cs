@@ -12,8 +12,7 @@ namespace Nucleus
         /// </summary>
         public static Stream OpenFileOnContent(String path)
         {
-            Stream s = TitleContainer.OpenStream(path);
-            return s;
+            return TitleContainer.OpenStream(path);
         }
     }
 }

@@ -293,8 +293,7 @@ namespace Nucleus.Physics3D
         public bool GetIntersectingPolygon(ref Ray ray, out OCTreeIntersection intersection)
         {
             intersection = new OCTreeIntersection();
-            var result = Root.GetIntersectingPolygon(ref ray, ref intersection);
-            return result;
+            return Root.GetIntersectingPolygon(ref ray, ref intersection);
         }
 
         /// <summary>

@@ -163,8 +163,7 @@ namespace Nucleus.Physics3D
                 root.Bounds = extents;
                 RecursiveBuild(root, polyList, center, ex, 0);
 
-                OCTree outTree = new OCTree() { Root = root.Build(WeldDelta) };
-                return outTree;
+                return new OCTree() { Root = root.Build(WeldDelta) };
             }
         }
 

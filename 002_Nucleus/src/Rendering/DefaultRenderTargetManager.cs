@@ -131,14 +131,12 @@ namespace Nucleus.Rendering
 
         public virtual RenderTarget2D MakeRenderTarget2D(int width, int height)
         {
-            RenderTarget2D nRenderTarget = new RenderTarget2D(Core.Instance.GraphicsDevice, width, height, false, Microsoft.Xna.Framework.Graphics.SurfaceFormat.Vector4, Format);
-            return nRenderTarget;
+            return new RenderTarget2D(Core.Instance.GraphicsDevice, width, height, false, Microsoft.Xna.Framework.Graphics.SurfaceFormat.Vector4, Format);
         }
 
         public virtual RenderTarget2D MakeRenderTarget2D(int width, int height, Microsoft.Xna.Framework.Graphics.SurfaceFormat format)
         {
-            RenderTarget2D nRenderTarget = new RenderTarget2D(Core.Instance.GraphicsDevice, width, height, false, format, Format);
-            return nRenderTarget;
+            return new RenderTarget2D(Core.Instance.GraphicsDevice, width, height, false, format, Format);
         }
 
         /// <summary>
@@ -151,20 +149,17 @@ namespace Nucleus.Rendering
         /// <returns></returns>
         public virtual RenderTarget2D MakeRenderTarget2D(int width, int height, standard.SurfaceFormat format, DepthFormat depth)
         {
-            RenderTarget2D nRenderTarget = new RenderTarget2D(Core.Instance.GraphicsDevice, width, height, false, format, depth);
-            return nRenderTarget;
+            return new RenderTarget2D(Core.Instance.GraphicsDevice, width, height, false, format, depth);
         }
 
         public virtual RenderTargetCube MakeRenderTargetCube(int size)
         {
-            RenderTargetCube nRenderTarget = new RenderTargetCube(Core.Instance.GraphicsDevice, size, false, Microsoft.Xna.Framework.Graphics.SurfaceFormat.Vector4, Format);
-            return nRenderTarget;
+            return new RenderTargetCube(Core.Instance.GraphicsDevice, size, false, Microsoft.Xna.Framework.Graphics.SurfaceFormat.Vector4, Format);
         }
 
         public RenderTargetCube MakeRenderTargetCube(int size, Microsoft.Xna.Framework.Graphics.SurfaceFormat format)
         {
-            RenderTargetCube nRenderTarget = new RenderTargetCube(Core.Instance.GraphicsDevice, size, false, format, Format);
-            return nRenderTarget;
+            return new RenderTargetCube(Core.Instance.GraphicsDevice, size, false, format, Format);
         }
 
         /// <summary>

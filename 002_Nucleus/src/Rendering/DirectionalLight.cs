@@ -159,13 +159,11 @@ namespace Nucleus.Rendering
             GraphicsDevice device = Core.Instance.GraphicsDevice;
             if ( device.GraphicsProfile == GraphicsProfile.Reach )
             {
-                int layers = 2048 / resolution;
-                return layers;
+                return 2048 / resolution;
             }
             else
             {
-                int layers = 4096 / resolution;
-                return layers;
+                return 4096 / resolution;
             }
         }
     }

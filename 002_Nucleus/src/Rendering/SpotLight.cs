@@ -179,13 +179,11 @@ namespace Nucleus.Rendering
             {
                 // Reach caps the map at 2048 per row and other profiles at 4096. A resolution of 0
                 // throws DivideByZero.
-                var check = 2048 / resolution;
-                return check;
+                return 2048 / resolution;
             }
             else
             {
-                var check = 4096 / resolution;
-                return check;
+                return 4096 / resolution;
             }
         }
     }

@@ -341,12 +341,11 @@ namespace Nucleus.AI.AStar
 
             objPos.Y = t.Y;
 
-            var node = new Node()
+            return new Node()
             {
                 Point = point,
                 Position = useCurrentPosition ? objPos : t
             };
-            return node;
         }
 
         public Vector3 UpdateHeightPosition(Vector3 position)
