@@ -366,6 +366,15 @@ namespace Tests
                 Assert.Equal(ItemTypeEnum.None, otto.EquipamentSettings.AttackEquip.ItemType);
                 Assert.Equal(1, otto.Attributes.Atq);
                 Assert.False(otto.Holding.ContainsBone(BoneName.RightHand));
+
+                // A second item held on the same bone replaces the first, ID and all.
+                var first = otto.Holding.AddControl(new ActorControl(), BoneName.RightHand, "first");
+                otto.Holding.AddControl(new ActorControl(), BoneName.RightHand, "second");
+                Assert.DoesNotContain(first, otto.Holding.Controls.Values);
+                otto.Holding.RemoveByItemId("first");
+                Assert.True(otto.Holding.ContainsBone(BoneName.RightHand));
+                otto.Holding.RemoveByItemId("second");
+                Assert.False(otto.Holding.ContainsBone(BoneName.RightHand));
             });
         }
 

@@ -434,6 +434,28 @@ namespace Tests
                 game.Tap(TestGame.Button(TestGame.Screen<MainMenuScreen>(), TestGame.Text("menus", "newgame")));
                 Assert.Null(TestGame.Screen<MainMenuScreen>());
                 var loading = TestGame.Screen<LoadingScreen>();
+
+                // The comic: page one, dragged out of reach and back, is drawn again.
+                var scroll = TestGame.Field<ScrollContainerControl>(loading, "scroll");
+                game.Until(() => scroll.Container.Controls.Count == 44);
+                var pageOne = (BackgroundControl)scroll.Container.Controls.Values.First();
+                void Drag(float dx)
+                {
+                    EngineFixture.Touch(TouchLocationState.Pressed, new Vector2(400, 150));
+                    game.Step();
+                    for (int i = 1; i <= 10; i++)
+                    {
+                        EngineFixture.Touch(TouchLocationState.Moved, new Vector2(400 + dx * i / 10, 150));
+                        game.Step();
+                    }
+                    EngineFixture.Touch(TouchLocationState.Released, new Vector2(400 + dx, 150));
+                    game.Step();
+                }
+                for (int i = 0; i < 4; i++) Drag(-300);
+                Assert.Null(pageOne.BackgroundTexture);
+                for (int i = 0; i < 20 && scroll.HorizontalScroll < 0; i++) Drag(300);
+                Assert.Equal(0, scroll.HorizontalScroll);
+                Assert.NotNull(pageOne.BackgroundTexture);
                 game.Until(() => loading.Controls.Values.OfType<Futuron.Screens.GamePlayScreen>().Any(s => s.Loaded));
                 Assert.IsType<Futuron.Scenes.NewSethScene>(SceneBase.Current);
                 // The loaded town leaves its unpacked file free for the install check.

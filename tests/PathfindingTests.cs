@@ -63,6 +63,18 @@ namespace Tests
                 Assert.Empty(finder.PathFinder(At(grid, 0, 0), At(grid, 4, 0), Pathfinding.FindType.Diagonal));
                 var partial = finder.PathFinder(At(grid, 0, 0), At(grid, 4, 0), Pathfinding.FindType.Diagonal, false, false, false, 3, true, false, false);
                 Assert.Equal(new Point(0, 0), partial.Keys.First());
+                // Start and target in one cell, with the zero-length option: the target alone.
+                var here = At(grid, 0, 0);
+                Assert.Same(here, Assert.Single(finder.PathFinder(At(grid, 0, 0), here, Pathfinding.FindType.Diagonal, false, false, false, 0, true, false, false)).Value);
+
+                // Cumulative steps: the open list runs out on the step that reaches the limit.
+                var pocket = new PathfindingGrid(new Point(3, 3), new Vector2(3, 3), 1, Vector3.Zero, Vector3.Zero, null);
+                for (int x = 0; x < 3; x++)
+                    for (int y = 0; y < 3; y++)
+                        if (y > 0 || x == 2) pocket.Matriz[x, y] = (byte)NodeTypeEnum.Wall;
+                var stepper = new Pathfinding { Matriz = pocket.Matriz, Grid = pocket };
+                for (int i = 0; i < 2; i++)
+                    Assert.Empty(stepper.PathFinder(At(pocket, 0, 0), At(pocket, 2, 2), Pathfinding.FindType.Orthogonal, false, false, false, 12, false, true, false));
             });
         }
 

@@ -45,6 +45,17 @@ namespace Tests
                 Assert.True(red(pixels[500 + 240 * EngineFixture.Width]));
                 Assert.False(red(pixels[300 + 240 * EngineFixture.Width]));
 
+                // An offset moves the drawn actor, not its Position, which may be written back.
+                actor.TranslationOffset = new Vector3(3, 0, 0);
+                actor.Position = Vector3.Zero;
+                actor.Position = actor.Position;
+                Assert.Equal(Vector3.Zero, actor.Position);
+                EngineFixture.Frame(core);
+                pixels = EngineFixture.BackBuffer(core);
+                Assert.True(red(pixels[500 + 240 * EngineFixture.Width]));
+                Assert.False(red(pixels[300 + 240 * EngineFixture.Width]));
+                actor.TranslationOffset = Vector3.Zero;
+
                 actor.Position = new Vector3(100, 0, 0);
                 EngineFixture.Frame(core);
                 Assert.Equal(0, iris.MeshesDrawn);
@@ -161,6 +172,18 @@ namespace Tests
                 Assert.True(EngineFixture.Count(pixels, new Rectangle(80, 80, 200, 80), c => c.R > 150 && c.G < 80) > 20);
                 for (int y = 80; y < 160; y++)
                     for (int x = 80; x < 280; x++)
+                        Assert.Equal(pixels[x + y * EngineFixture.Width], pixels[x + (y + 200) * EngineFixture.Width]);
+
+                // The scaling overloads place the text by its origin.
+                core.GraphicsDevice.Clear(Color.Black);
+                drawer.Begin();
+                drawer.DrawString(font, "Origin", new Vector2(150, 100), Color.White, 0, new Vector2(50, 0), 1f);
+                drawer.DrawString(font, "Origin", new Vector2(400, 100), Color.White, 0, new Vector2(300, -200), Vector2.One);
+                drawer.End();
+                pixels = EngineFixture.BackBuffer(core);
+                Assert.True(EngineFixture.Count(pixels, new Rectangle(80, 80, 200, 80), c => c == Color.White) > 20);
+                for (int y = 80; y < 160; y++)
+                    for (int x = 80; x < 480; x++)
                         Assert.Equal(pixels[x + y * EngineFixture.Width], pixels[x + (y + 200) * EngineFixture.Width]);
             });
         }

@@ -46,6 +46,11 @@ function main(int bonus : level) : update
             Assert.Equal((12, 3.0f), ((int)Global(script, "score"), (float)Global(script, "speed")));
             update.Execute();
             Assert.Equal((19, 6.0f), ((int)Global(script, "score"), (float)Global(script, "speed")));
+
+            // Lines indented with spaces run as well.
+            var spaced = Process("global\n{\n    int n = 1;\n}\nfunction f() : go\n{\n    n += 1;\n    if n > 1 {\n        n += 10;\n    }\n}");
+            spaced.Semantics["go"].Execute();
+            Assert.Equal(12, (int)Global(spaced, "n"));
         }
 
         [Fact]

@@ -150,6 +150,12 @@ namespace Tests
                 ((ParticleBasicData)emitter.RenderingTag).VertexBuffer.GetData(quads);
                 for (int i = 0; i < 2; i++)
                     Assert.True(Vector3.Distance(emitter.Particles[i].Position, (quads[i * 4].Position + quads[i * 4 + 2].Position) / 2) < 1e-3f);
+
+                // A larger emitter is drawn from buffers of its new size.
+                emitter.MaxParticles = 4;
+                Update(core, 0.1);
+                system.AfterDraw();
+                Assert.Equal(4 * 4, ((ParticleBasicData)emitter.RenderingTag).VertexBuffer.VertexCount);
             });
         }
 

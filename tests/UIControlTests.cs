@@ -305,6 +305,12 @@ namespace Tests
                 Assert.Equal(new Vector2(32, 32), tall.CurrentSize);
                 tall.TextureName = null;
                 Assert.Null(tall.BackgroundTexture);
+
+                // The action buttons' background loads again with their content.
+                var actions = new ActionGroupControl("textures\\ui\\gameplay\\actionbuttons\\designChip");
+                actions.LoadContent();
+                actions.LoadContent();
+                Assert.NotNull(actions.BackgroundTexture);
             });
         }
 
@@ -345,6 +351,10 @@ namespace Tests
                 }
                 foreach (var keys in new[] { new[] { Keys.A }, new[] { Keys.LeftShift, Keys.B }, new[] { Keys.Left }, new[] { Keys.D1 }, new[] { Keys.Space }, new[] { Keys.Back }, new[] { Keys.LeftShift, Keys.OemQuestion }, new[] { Keys.Tab, Keys.C } })
                     Type(keys);
+                Assert.Equal("a1?cB", box.Text);
+                // Keys without a character type nothing.
+                foreach (var key in new[] { Keys.Delete, Keys.Home, Keys.NumPad1 })
+                    Type(key);
                 Assert.Equal("a1?cB", box.Text);
 
                 // Typing in wrapped text keeps the cursor just after the typed key.

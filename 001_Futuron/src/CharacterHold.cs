@@ -39,6 +39,10 @@ namespace Futuron
         {
             ActorControl item = null;
 
+            // An item replaced on this bone takes its ID along.
+            foreach (var replacedId in BoneNames.Where(b => b.Value == type && b.Key != itemId).Select(b => b.Key).ToList())
+                BoneNames.Remove(replacedId);
+
             if (!BoneNames.ContainsKey(itemId))
             {
                 BoneNames.Add(itemId, type);

@@ -99,6 +99,7 @@ namespace Futuron
             String hqImageName = "textures\\hqs\\1\\en-us\\hq (" + 1 + ").jpg";
 
             var hqImage = new BackgroundControl(hqImageName, 0, 240);
+            hqImage.Tag = hqImageName;
             Core.Instance.ResourceManager.RegisterResource("hq", hqImage.BackgroundTexture);
 
             scroll.AddNewItem(hqImage);
@@ -157,8 +158,8 @@ namespace Futuron
 
                 if (item.TextureName == null && drawn)
                 {
-                    // Tag holds the texture path stored in LoadRest; resetting Width lets Adjust
-                    // size the page from the loaded texture.
+                    // Tag holds the texture path stored where the page was made; resetting
+                    // Width lets Adjust size the page from the loaded texture.
                     item.TextureName = (string)item.Tag;
                     item.Width = 0;
                     item.Adjust();

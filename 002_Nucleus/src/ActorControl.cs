@@ -123,9 +123,8 @@ namespace Nucleus
         [NSerialize]
         public Vector3 Position
         {
-            get { return translation; }
-            // The offset is added on every set, so reading Position and writing it back adds the
-            // offset again.
+            // The world stands at the position plus the offset; Position gives the position alone.
+            get { return translation - TranslationOffset; }
             set { translation = value + TranslationOffset; this.worldDirty = true; }
         }
 
@@ -288,7 +287,7 @@ namespace Nucleus
                 {
                     // Scale, then orientation, then the offset, then translation. It is only
                     // rebuilt when a transform value has changed.
-                    this.world = Matrix.CreateScale(Scale) * Matrix.CreateFromQuaternion(Orientation) * WorldOffset * Matrix.CreateTranslation(Position);
+                    this.world = Matrix.CreateScale(Scale) * Matrix.CreateFromQuaternion(Orientation) * WorldOffset * Matrix.CreateTranslation(translation);
                     this.worldDirty = false;
                 }
             }

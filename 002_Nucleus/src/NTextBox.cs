@@ -214,7 +214,7 @@ namespace Nucleus
                                 keyText = "/";
                             }
                         }
-                        else if (keyText.Length > 1 && keyText.StartsWith("d"))
+                        else if (key >= Keys.D0 && key <= Keys.D9)
                         {
                             keyText = keyText[1].ToString();
 
@@ -348,6 +348,12 @@ namespace Nucleus
                             {
                                 keyText = "`";
                             }
+                        }
+                        // Keys with no character of their own (Delete, Home, the numpad...) type
+                        // nothing.
+                        else if (keyText.Length > 1)
+                        {
+                            continue;
                         }
 
                         // Shift uppercases whatever text was produced. This only changes letters,

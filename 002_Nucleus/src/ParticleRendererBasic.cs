@@ -61,9 +61,10 @@ namespace Nucleus
             // Update buffers
             if (dt.Particles.Length != emitter.Particles.Length * 4)
             {
-                // The CPU copy holds four vertices per particle slot and follows the emitter's
-                // capacity.
-                Array.Resize(ref dt.Particles, emitter.Particles.Length * 4);
+                // The CPU copy and the buffers hold four vertices per particle slot and follow the
+                // emitter's capacity; every live particle is written again below.
+                Dispose(emitter);
+                emitter.RenderingTag = dt = new ParticleBasicData(emitter.Particles.Length);
             }
 
             bool singleUpdate = true;

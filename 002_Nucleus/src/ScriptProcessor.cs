@@ -307,7 +307,8 @@ namespace Nucleus
             ScriptFunctionCodeBlock block = new ScriptFunctionCodeBlock(script);
             for (int i = 0; i < lines.Length; i++)
             {
-                string line = lines[i];
+                // Spaces that indent a line are not words.
+                string line = lines[i].Trim();
 
                 exData = ScriptExpectedData.VariableType;
 
@@ -416,7 +417,7 @@ namespace Nucleus
                             i++;
                             string line2 = lines[i];
 
-                            if(line2 == CloseCurlyBrace.ToString())
+                            if(line2.Trim() == CloseCurlyBrace.ToString())
                             {
                                 break;
                             }

@@ -513,7 +513,7 @@ namespace Nucleus.Rendering
 #if DEBUG
                     if (!this.started) throw new InvalidOperationException("Begin has not been called!");
 #endif
-                    this.Draw(font.Texture, originalPosition, chara.SourceRect, color, rotation, Vector2.Zero, scale, SpriteEffects.None, 0.0f);
+                    this.Draw(font.Texture, originalPosition, chara.SourceRect, color, rotation, origin, scale, SpriteEffects.None, 0.0f);
 
                     xOffset += (chara.SourceRect.Width + spacing) * scale;
                 }
@@ -555,7 +555,7 @@ namespace Nucleus.Rendering
 #if DEBUG
                     if (!this.started) throw new InvalidOperationException("Begin has not been called!");
 #endif
-                    this.Draw(font.Texture, originalPosition, chara.SourceRect, color, rotation, Vector2.Zero, scale, SpriteEffects.None, 0.0f);
+                    this.Draw(font.Texture, originalPosition, chara.SourceRect, color, rotation, origin, scale, SpriteEffects.None, 0.0f);
 
                     xOffset += (chara.SourceRect.Width + spacing) * scale.X;
                 }

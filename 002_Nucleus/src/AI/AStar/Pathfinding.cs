@@ -145,7 +145,7 @@ namespace Nucleus.AI.AStar
                     ClosedList.Clear();
                 }
 
-                if(trackMax > 0 && trackCount >= trackMax)
+                if(CurrentNode != null && trackMax > 0 && trackCount >= trackMax)
                 {
                     route = GetRoute(CurrentNode);
                     OpenList.Clear();
@@ -215,8 +215,9 @@ namespace Nucleus.AI.AStar
             {
                 start.Position = startpos;
                 target.Position = endpos;
-                route.Add(start.Point, start);
-                route.Add(target.Point, target);
+                // Start and target in one cell share a key: the target takes the start's place.
+                route[start.Point] = start;
+                route[target.Point] = target;
             }
         }
 

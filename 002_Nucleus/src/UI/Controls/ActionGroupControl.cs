@@ -30,10 +30,6 @@ namespace Nucleus.UI.Controls {
         public override void LoadContent() {
             base.LoadContent();
             BackgroundTexture = Core.Instance.ContentManager.Load<Microsoft.Xna.Framework.Graphics.Texture2D>(backgroundPlace);
-
-            // The path is dropped after loading, so a second LoadContent call would load with a
-            // null name.
-            backgroundPlace = null;
         }
 
         public bool IsKeyDownActionButton {
