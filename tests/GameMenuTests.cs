@@ -5,7 +5,6 @@ using Futuron;
 using Microsoft.Advertising.Mobile.Xna;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
-using Microsoft.Xna.Framework.Input.Touch;
 using Nucleus;
 using Nucleus.UI.Controls;
 using Xunit;
@@ -153,15 +152,7 @@ namespace Tests
                 // The link is below the screen: a drag up brings it in, then a tap opens it.
                 var link = TestGame.Find<LabelControl>(credits, l => l.Text == "http://game.example/");
                 Assert.True(link.Bounds.Top > EngineFixture.Height);
-                EngineFixture.Touch(TouchLocationState.Pressed, new Vector2(150, 400));
-                game.Step();
-                for (int y = 380; y >= 100; y -= 20)
-                {
-                    EngineFixture.Touch(TouchLocationState.Moved, new Vector2(150, y));
-                    game.Step();
-                }
-                EngineFixture.Touch(TouchLocationState.Released, new Vector2(150, 100));
-                game.Step();
+                game.Drag(new Vector2(150, 400), new Vector2(150, 100), 15);
                 game.Step();
                 Assert.InRange(link.Bounds.Center.Y, 0, EngineFixture.Height);
                 // Declined, the question opens nothing; accepted, the browser.

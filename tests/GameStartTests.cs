@@ -95,6 +95,22 @@ namespace Tests
         }
 
         /// <summary>
+        /// A finger pressed at from, moved to to in equal moves, a step each, and lifted there.
+        /// </summary>
+        public void Drag(Vector2 from, Vector2 to, int moves)
+        {
+            EngineFixture.Touch(TouchLocationState.Pressed, from);
+            Step();
+            for (int i = 1; i <= moves; i++)
+            {
+                EngineFixture.Touch(TouchLocationState.Moved, new Vector2(from.X + (to.X - from.X) * i / moves, from.Y + (to.Y - from.Y) * i / moves));
+                Step();
+            }
+            EngineFixture.Touch(TouchLocationState.Released, to);
+            Step();
+        }
+
+        /// <summary>
         /// The phone's Back key (Escape), pressed for one frame.
         /// </summary>
         public void Back()
@@ -439,21 +455,9 @@ namespace Tests
                 var scroll = TestGame.Field<ScrollContainerControl>(loading, "scroll");
                 game.Until(() => scroll.Container.Controls.Count == 44);
                 var pageOne = (BackgroundControl)scroll.Container.Controls.Values.First();
-                void Drag(float dx)
-                {
-                    EngineFixture.Touch(TouchLocationState.Pressed, new Vector2(400, 150));
-                    game.Step();
-                    for (int i = 1; i <= 10; i++)
-                    {
-                        EngineFixture.Touch(TouchLocationState.Moved, new Vector2(400 + dx * i / 10, 150));
-                        game.Step();
-                    }
-                    EngineFixture.Touch(TouchLocationState.Released, new Vector2(400 + dx, 150));
-                    game.Step();
-                }
-                for (int i = 0; i < 4; i++) Drag(-300);
+                for (int i = 0; i < 4; i++) game.Drag(new Vector2(400, 150), new Vector2(100, 150), 10);
                 Assert.Null(pageOne.BackgroundTexture);
-                for (int i = 0; i < 20 && scroll.HorizontalScroll < 0; i++) Drag(300);
+                for (int i = 0; i < 20 && scroll.HorizontalScroll < 0; i++) game.Drag(new Vector2(400, 150), new Vector2(700, 150), 10);
                 Assert.Equal(0, scroll.HorizontalScroll);
                 Assert.NotNull(pageOne.BackgroundTexture);
                 game.Until(() => loading.Controls.Values.OfType<Futuron.Screens.GamePlayScreen>().Any(s => s.Loaded));
