@@ -66,6 +66,19 @@ namespace Tests
                 Assert.Same(font, calls[1].Asset);
                 Assert.IsType<NucleusModel>(calls[3].Asset);
                 Assert.Same(calls[2].Asset, calls[3].Asset);
+
+                // A disposed model is read again, once for all that ask while it loads.
+                var disposed = (NucleusModel)calls[2].Asset;
+                disposed.Dispose();
+                calls.Clear();
+                Assert.Null(content.LoadNucleusModel("models\\gaiola\\gaiolas", NucleusModelLoadOptions.DefaultOptions, record, "third"));
+                Assert.Null(content.LoadNucleusModel("models\\gaiola\\gaiolas", NucleusModelLoadOptions.DefaultOptions, record, "fourth"));
+                watch.Restart();
+                while (calls.Count < 2 && watch.Elapsed.TotalSeconds < 30) EngineFixture.RunUIWork();
+                EngineFixture.Settle();
+                Assert.Equal(new object[] { "third", "fourth" }, calls.Select(c => c.State));
+                Assert.NotSame(disposed, calls[0].Asset);
+                Assert.Same(calls[0].Asset, calls[1].Asset);
             });
         }
 

@@ -133,6 +133,13 @@ namespace Tests
                 var pixels = EngineFixture.BackBuffer(core);
                 Assert.True(EngineFixture.Count(pixels, text.Bounds, c => c.R < 40 && c.G < 40 && c.B < 40) > 20);
                 Assert.Equal(100 * 100, EngineFixture.Count(pixels, new Rectangle(0, 200, 150, 100), c => c.R > 150 && c.G < 80));
+
+                // Between BeginImmediate and EndImmediate the drawer draws at once.
+                var drawer = core.RenderManager2D.Drawer;
+                drawer.BeginImmediate();
+                drawer.DrawRectangle(new Rectangle(600, 300, 20, 20), Color.Blue);
+                drawer.EndImmediate();
+                Assert.Equal(20 * 20, EngineFixture.Count(EngineFixture.BackBuffer(core), new Rectangle(590, 290, 40, 40), c => c == Color.Blue));
             });
         }
 

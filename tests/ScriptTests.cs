@@ -51,6 +51,15 @@ function main(int bonus : level) : update
             var spaced = Process("global\n{\n    int n = 1;\n}\nfunction f() : go\n{\n    n += 1;\n    if n > 1 {\n        n += 10;\n    }\n}");
             spaced.Semantics["go"].Execute();
             Assert.Equal(12, (int)Global(spaced, "n"));
+
+            // An if inside an if's body, and locals written with extra spaces.
+            var nested = Process("global\n{\n\tint n = 1;\n}\nfunction f() : go\n{\n\tint  a = 2;\n\tint b = 3 ;\n\tif n > 0 {\n\t\tif n > 5 {\n\t\t\tn += 100;\n\t\t};\n\t\tn += 10;\n\t}\n}");
+            nested.Semantics["go"].Execute();
+            Assert.Equal(11, (int)Global(nested, "n"));
+            nested.Semantics["go"].Execute();
+            Assert.Equal(121, (int)Global(nested, "n"));
+            var locals = nested.Functions["f"].Block.Variables;
+            Assert.Equal((2, 3), (Convert.ToInt32(locals["a"].Value), Convert.ToInt32(locals["b"].Value)));
         }
 
         [Fact]

@@ -134,6 +134,13 @@ namespace Tests
                     Step(core, player, 100);
                 Assert.Same(walk, player.CurrentAnimationClip);
                 Assert.Equal(new Vector3(8, 1, 0), Arm(actor));
+
+                // Into a clip without the arm's track, the arm keeps the walk's motion.
+                var still = new SkinnedAnimationClip(1000, new Dictionary<int, BoneKeyFrameCollection> { { 0, new BoneKeyFrameCollection(model.SkinnedBones, 0, new[] { new Frame_Skinned(0, Vector3.Zero, Vector3.One, Quaternion.Identity) }) } }, "still");
+                Assert.True(player.Crossfade(still));
+                Step(core, player, 100);
+                Assert.InRange(actor.SkinTransforms[0].Translation.X, 1, 9);
+                Assert.Equal(actor.SkinTransforms[0].Translation + new Vector3(0, 1, 0), Arm(actor));
             });
         }
 

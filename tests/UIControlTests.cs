@@ -363,6 +363,12 @@ namespace Tests
                 Assert.Equal("aaaa2 bbbb cccc", box.Text);
                 Assert.StartsWith("aaaa2|", box.Shown);
                 Assert.Contains("\n", box.Shown);
+
+                // The arrows stop at the ends of the text.
+                box.Text = "xy";
+                foreach (var key in new[] { Keys.Left, Keys.Left, Keys.Left, Keys.Left, Keys.Left, Keys.Left, Keys.Left, Keys.Right, Keys.Z, Keys.Right, Keys.Right, Keys.Right, Keys.Left, Keys.W })
+                    Type(key);
+                Assert.Equal("xzwy", box.Text);
             });
         }
 

@@ -401,7 +401,7 @@ namespace Nucleus
 				}
 				fromDispose = true;
 			}
-			else //If other thread is currently loading it, lets wait
+			//If other thread is currently loading it (a disposed one too), lets wait
 				if (CurrentlyLoading.ContainsKey(lowP))
 				{
 					CurrentlyLoading[lowP].Add(new OnLoadHolder(onload, state));

@@ -140,16 +140,22 @@ namespace Nucleus
                         }
                         else if (key == Keys.Left)
                         {
-                            // Arrow keys move both cursor indexes without any bounds check. Both
-                            // are clamped later, just before use.
-                            CursorPosText--;
-                            CursorPositionWrapped--;
+                            // Arrow keys move both cursor indexes, and stop at the ends of the
+                            // text.
+                            if (CursorPosText > 0)
+                            {
+                                CursorPosText--;
+                                CursorPositionWrapped--;
+                            }
                             continue;
                         }
                         else if (key == Keys.Right)
                         {
-                            CursorPosText++;
-                            CursorPositionWrapped++;
+                            if (CursorPosText < Text.Length)
+                            {
+                                CursorPosText++;
+                                CursorPositionWrapped++;
+                            }
                             continue;
                         }
                         else if (key == Keys.Up || key == Keys.Down)

@@ -409,18 +409,20 @@ namespace Nucleus
                         }
                         List<string> sources = new List<string>();
                             sources.Add(text);
-                        // The body is gathered from following lines until a line that is exactly
-                        // "}", advancing the outer index; with no such line the index runs past
-                        // the array and throws.
+                        // The body is gathered from following lines until the line "}" that closes
+                        // it (the '{' of nested ifs are counted), advancing the outer index; with
+                        // no such line the index runs past the array and throws.
+                        int depth = text.Count(c => c == OpenCurlyBrace);
                         for(int j = 0; j < lines.Length;j++)
                         {
                             i++;
                             string line2 = lines[i];
 
-                            if(line2.Trim() == CloseCurlyBrace.ToString())
+                            if(line2.Trim() == CloseCurlyBrace.ToString() && depth-- == 0)
                             {
                                 break;
                             }
+                            depth += line2.Count(c => c == OpenCurlyBrace);
                             sources.Add(line2);
                         }
 
@@ -452,6 +454,8 @@ namespace Nucleus
                             {
                                 string statement = statements[j];
 
+                                // Extra spaces give empty words, which are not part of the line.
+                                if (!string.IsNullOrEmpty(statement))
                                 switch (exData)
                                 {
                                     case ScriptExpectedData.VariableName:

@@ -446,13 +446,12 @@ namespace Nucleus
                 // transform, we first need to get the AKeyFrames we want
                 // and the BKeyframes.
                 Matrix boneMatrix;
-                if ( this.isCrossfading )
+                // A bone the target clip has no track for keeps the current clip's motion.
+                if ( this.isCrossfading && this.crossfadingToClip.Bones.ContainsKey( index ) )
                 {
                     // If we're crossfading, we need to get the KeyKeyFrames
                     // from both animation clips.
                     BoneKeyFrameCollection otherBone = this.crossfadingToClip.Bones[index];
-                    // The target clip is indexed with no ContainsKey check, so it must have a
-                    // track for every bone the current clip animates.
                     this.CrossfadeBetweenFrames( bone, otherBone, out boneMatrix );
                 }
                 else

@@ -66,6 +66,15 @@ namespace Nucleus.Rendering
         protected bool started;
         protected bool immediateStarted;
 
+        /// <summary>
+        /// The batch that the draws go to: the immediate one between BeginImmediate and
+        /// EndImmediate.
+        /// </summary>
+        protected SpriteBatch CurrentBatch
+        {
+            get { return this.immediateStarted ? this.ImediateSpriteBatch : this.SpriteBatch; }
+        }
+
         #endregion
         #region Constructor
 
@@ -133,63 +142,63 @@ namespace Nucleus.Rendering
         public void Draw(Texture2D texture, Rectangle destinationRectangle, Color color)
         {
 #if DEBUG
-            if (!this.started) throw new InvalidOperationException("Begin has not been called!");
+            if (!this.started && !this.immediateStarted) throw new InvalidOperationException("Begin has not been called!");
 #endif
-            this.SpriteBatch.Draw(texture, RectangleUtil.Add(destinationRectangle, RectangleUtil.FromVector2(Origin, 0, 0)), color);
+            this.CurrentBatch.Draw(texture, RectangleUtil.Add(destinationRectangle, RectangleUtil.FromVector2(Origin, 0, 0)), color);
 
         }
 
         public void Draw(Texture2D texture, Vector2 position, Color color)
         {
 #if DEBUG
-            if (!this.started) throw new InvalidOperationException("Begin has not been called!");
+            if (!this.started && !this.immediateStarted) throw new InvalidOperationException("Begin has not been called!");
 #endif
-            this.SpriteBatch.Draw(texture, position + Origin, color);
+            this.CurrentBatch.Draw(texture, position + Origin, color);
 
         }
 
         public void Draw(Texture2D texture, Rectangle destinationRectangle, Rectangle? sourceRectangle, Color color)
         {
 #if DEBUG
-            if (!this.started) throw new InvalidOperationException("Begin has not been called!");
+            if (!this.started && !this.immediateStarted) throw new InvalidOperationException("Begin has not been called!");
 #endif
-            this.SpriteBatch.Draw(texture, RectangleUtil.Add(destinationRectangle, RectangleUtil.FromVector2(Origin, 0, 0)), sourceRectangle, color);
+            this.CurrentBatch.Draw(texture, RectangleUtil.Add(destinationRectangle, RectangleUtil.FromVector2(Origin, 0, 0)), sourceRectangle, color);
 
         }
 
         public void Draw(Texture2D texture, Vector2 position, Rectangle? sourceRectangle, Color color)
         {
 #if DEBUG
-            if (!this.started) throw new InvalidOperationException("Begin has not been called!");
+            if (!this.started && !this.immediateStarted) throw new InvalidOperationException("Begin has not been called!");
 #endif
-            this.SpriteBatch.Draw(texture, position + Origin, sourceRectangle, color);
+            this.CurrentBatch.Draw(texture, position + Origin, sourceRectangle, color);
 
         }
 
         public void Draw(Texture2D texture, Rectangle destinationRectangle, Rectangle? sourceRectangle, Color color, float rotation, Vector2 origin, SpriteEffects effects, float layerDepth)
         {
 #if DEBUG
-            if (!this.started) throw new InvalidOperationException("Begin has not been called!");
+            if (!this.started && !this.immediateStarted) throw new InvalidOperationException("Begin has not been called!");
 #endif
-            this.SpriteBatch.Draw(texture, RectangleUtil.Add(destinationRectangle, RectangleUtil.FromVector2(Origin, 0, 0)), sourceRectangle, color, rotation, origin, effects, layerDepth);
+            this.CurrentBatch.Draw(texture, RectangleUtil.Add(destinationRectangle, RectangleUtil.FromVector2(Origin, 0, 0)), sourceRectangle, color, rotation, origin, effects, layerDepth);
 
         }
 
         public void Draw(Texture2D texture, Vector2 position, Rectangle? sourceRectangle, Color color, float rotation, Vector2 origin, float scale, SpriteEffects effects, float layerDepth)
         {
 #if DEBUG
-            if (!this.started) throw new InvalidOperationException("Begin has not been called!");
+            if (!this.started && !this.immediateStarted) throw new InvalidOperationException("Begin has not been called!");
 #endif
-            this.SpriteBatch.Draw(texture, position + Origin, sourceRectangle, color, rotation, origin, scale, effects, layerDepth);
+            this.CurrentBatch.Draw(texture, position + Origin, sourceRectangle, color, rotation, origin, scale, effects, layerDepth);
 
         }
 
         public void Draw(Texture2D texture, Vector2 position, Rectangle? sourceRectangle, Color color, float rotation, Vector2 origin, Vector2 scale, SpriteEffects effects, float layerDepth)
         {
 #if DEBUG
-            if (!this.started) throw new InvalidOperationException("Begin has not been called!");
+            if (!this.started && !this.immediateStarted) throw new InvalidOperationException("Begin has not been called!");
 #endif
-            this.SpriteBatch.Draw(texture, position + Origin, sourceRectangle, color, rotation, origin, scale, effects, layerDepth);
+            this.CurrentBatch.Draw(texture, position + Origin, sourceRectangle, color, rotation, origin, scale, effects, layerDepth);
 
         }
 
@@ -199,54 +208,54 @@ namespace Nucleus.Rendering
         public void DrawString(SpriteFont spriteFont, string text, Vector2 position, Color color)
         {
 #if DEBUG
-            if (!this.started) throw new InvalidOperationException("Begin has not been called!");
+            if (!this.started && !this.immediateStarted) throw new InvalidOperationException("Begin has not been called!");
 #endif
-            this.SpriteBatch.DrawString(spriteFont, text, position + Origin, color);
+            this.CurrentBatch.DrawString(spriteFont, text, position + Origin, color);
 
         }
 
         public void DrawString(SpriteFont spriteFont, StringBuilder text, Vector2 position, Color color)
         {
 #if DEBUG
-            if (!this.started) throw new InvalidOperationException("Begin has not been called!");
+            if (!this.started && !this.immediateStarted) throw new InvalidOperationException("Begin has not been called!");
 #endif
-            this.SpriteBatch.DrawString(spriteFont, text, position + Origin, color);
+            this.CurrentBatch.DrawString(spriteFont, text, position + Origin, color);
 
         }
 
         public void DrawString(SpriteFont spriteFont, string text, Vector2 position, Color color, float rotation, Vector2 origin, float scale, SpriteEffects effects, float layerDepth)
         {
 #if DEBUG
-            if (!this.started) throw new InvalidOperationException("Begin has not been called!");
+            if (!this.started && !this.immediateStarted) throw new InvalidOperationException("Begin has not been called!");
 #endif
-            this.SpriteBatch.DrawString(spriteFont, text, position + Origin, color, rotation, origin, scale, effects, layerDepth);
+            this.CurrentBatch.DrawString(spriteFont, text, position + Origin, color, rotation, origin, scale, effects, layerDepth);
 
         }
 
         public void DrawString(SpriteFont spriteFont, string text, Vector2 position, Color color, float rotation, Vector2 origin, Vector2 scale, SpriteEffects effects, float layerDepth)
         {
 #if DEBUG
-            if (!this.started) throw new InvalidOperationException("Begin has not been called!");
+            if (!this.started && !this.immediateStarted) throw new InvalidOperationException("Begin has not been called!");
 #endif
-            this.SpriteBatch.DrawString(spriteFont, text, position + Origin, color, rotation, origin, scale, effects, layerDepth);
+            this.CurrentBatch.DrawString(spriteFont, text, position + Origin, color, rotation, origin, scale, effects, layerDepth);
 
         }
 
         public void DrawString(SpriteFont spriteFont, StringBuilder text, Vector2 position, Color color, float rotation, Vector2 origin, float scale, SpriteEffects effects, float layerDepth)
         {
 #if DEBUG
-            if (!this.started) throw new InvalidOperationException("Begin has not been called!");
+            if (!this.started && !this.immediateStarted) throw new InvalidOperationException("Begin has not been called!");
 #endif
-            this.SpriteBatch.DrawString(spriteFont, text, position + Origin, color, rotation, origin, scale, effects, layerDepth);
+            this.CurrentBatch.DrawString(spriteFont, text, position + Origin, color, rotation, origin, scale, effects, layerDepth);
 
         }
 
         public void DrawString(SpriteFont spriteFont, StringBuilder text, Vector2 position, Color color, float rotation, Vector2 origin, Vector2 scale, SpriteEffects effects, float layerDepth)
         {
 #if DEBUG
-            if (!this.started) throw new InvalidOperationException("Begin has not been called!");
+            if (!this.started && !this.immediateStarted) throw new InvalidOperationException("Begin has not been called!");
 #endif
-            this.SpriteBatch.DrawString(spriteFont, text, position + Origin, color, rotation, origin, scale, effects, layerDepth);
+            this.CurrentBatch.DrawString(spriteFont, text, position + Origin, color, rotation, origin, scale, effects, layerDepth);
 
         }
 
@@ -256,7 +265,7 @@ namespace Nucleus.Rendering
         public void DrawRectangle(Rectangle rectangle, Color color)
         {
 #if DEBUG
-            if (!this.started) throw new InvalidOperationException("Begin has not been called!");
+            if (!this.started && !this.immediateStarted) throw new InvalidOperationException("Begin has not been called!");
 #endif
             this.Draw(this.Blank, RectangleUtil.Add(rectangle, RectangleUtil.FromVector2(Origin, 0, 0)), color);
         }
@@ -264,7 +273,7 @@ namespace Nucleus.Rendering
         public void DrawRectangle(Rectangle rectangle, Color color, float rotation)
         {
 #if DEBUG
-            if (!this.started) throw new InvalidOperationException("Begin has not been called!");
+            if (!this.started && !this.immediateStarted) throw new InvalidOperationException("Begin has not been called!");
 #endif
             this.Draw(this.Blank, RectangleUtil.Add(rectangle, RectangleUtil.FromVector2(Origin, 0, 0)), null, color, rotation, Vector2.Zero, SpriteEffects.None, 0.0f);
         }
@@ -272,7 +281,7 @@ namespace Nucleus.Rendering
         public void DrawRectangle(Rectangle rectangle, Color color, float rotation, Vector2 origin)
         {
 #if DEBUG
-            if (!this.started) throw new InvalidOperationException("Begin has not been called!");
+            if (!this.started && !this.immediateStarted) throw new InvalidOperationException("Begin has not been called!");
 #endif
             this.Draw(this.Blank, RectangleUtil.Add(rectangle, RectangleUtil.FromVector2(Origin, 0, 0)), null, color, rotation, origin, SpriteEffects.None, 0.0f);
         }
@@ -329,7 +338,7 @@ namespace Nucleus.Rendering
                     Vector2 originalPosition = new Vector2(xOffset, yOffset + position.Y + chara.OffsetY - (chara.SourceRect.Height - lineY));
 
 #if DEBUG
-                    if (!this.started) throw new InvalidOperationException("Begin has not been called!");
+                    if (!this.started && !this.immediateStarted) throw new InvalidOperationException("Begin has not been called!");
 #endif
                     this.Draw(font.Texture, originalPosition, chara.SourceRect, color);
 
@@ -373,7 +382,7 @@ namespace Nucleus.Rendering
                     if (shadow != 0)
                     {
 #if DEBUG
-                        if (!this.started) throw new InvalidOperationException("Begin has not been called!");
+                        if (!this.started && !this.immediateStarted) throw new InvalidOperationException("Begin has not been called!");
 #endif
                         this.Draw(font.Texture, originalPosition + new Vector2(shadow), chara.SourceRect, shadowColor); //Shadow
                     }
@@ -381,25 +390,25 @@ namespace Nucleus.Rendering
                     if (outline != 0)
                     {
 #if DEBUG
-                        if (!this.started) throw new InvalidOperationException("Begin has not been called!");
+                        if (!this.started && !this.immediateStarted) throw new InvalidOperationException("Begin has not been called!");
 #endif
                         this.Draw(font.Texture, originalPosition + new Vector2(outline, 0), chara.SourceRect, Color.Black); //Outline
 #if DEBUG
-                        if (!this.started) throw new InvalidOperationException("Begin has not been called!");
+                        if (!this.started && !this.immediateStarted) throw new InvalidOperationException("Begin has not been called!");
 #endif
                         this.Draw(font.Texture, originalPosition - new Vector2(outline, 0), chara.SourceRect, Color.Black);
 #if DEBUG
-                        if (!this.started) throw new InvalidOperationException("Begin has not been called!");
+                        if (!this.started && !this.immediateStarted) throw new InvalidOperationException("Begin has not been called!");
 #endif
                         this.Draw(font.Texture, originalPosition + new Vector2(0, outline), chara.SourceRect, Color.Black);
 #if DEBUG
-                        if (!this.started) throw new InvalidOperationException("Begin has not been called!");
+                        if (!this.started && !this.immediateStarted) throw new InvalidOperationException("Begin has not been called!");
 #endif
                         this.Draw(font.Texture, originalPosition - new Vector2(0, outline), chara.SourceRect, Color.Black);
                     }
 
 #if DEBUG
-                    if (!this.started) throw new InvalidOperationException("Begin has not been called!");
+                    if (!this.started && !this.immediateStarted) throw new InvalidOperationException("Begin has not been called!");
 #endif
                     this.Draw(font.Texture, originalPosition, chara.SourceRect, color);
 
@@ -443,7 +452,7 @@ namespace Nucleus.Rendering
                     if (shadow != 0)
                     {
 #if DEBUG
-                        if (!this.started) throw new InvalidOperationException("Begin has not been called!");
+                        if (!this.started && !this.immediateStarted) throw new InvalidOperationException("Begin has not been called!");
 #endif
                         this.Draw(font.Texture, originalPosition + new Vector2(shadow), chara.SourceRect, shadowColor, rotation, origin, scale, SpriteEffects.None, 0.0f); //Shadow
                     }
@@ -451,25 +460,25 @@ namespace Nucleus.Rendering
                     if (outline != 0)
                     {
 #if DEBUG
-                        if (!this.started) throw new InvalidOperationException("Begin has not been called!");
+                        if (!this.started && !this.immediateStarted) throw new InvalidOperationException("Begin has not been called!");
 #endif
                         this.Draw(font.Texture, originalPosition + new Vector2(outline, 0), chara.SourceRect, shadowColor, rotation, origin, scale, SpriteEffects.None, 0.0f); //Outline
 #if DEBUG
-                        if (!this.started) throw new InvalidOperationException("Begin has not been called!");
+                        if (!this.started && !this.immediateStarted) throw new InvalidOperationException("Begin has not been called!");
 #endif
                         this.Draw(font.Texture, originalPosition - new Vector2(outline, 0), chara.SourceRect, shadowColor, rotation, origin, scale, SpriteEffects.None, 0.0f);
 #if DEBUG
-                        if (!this.started) throw new InvalidOperationException("Begin has not been called!");
+                        if (!this.started && !this.immediateStarted) throw new InvalidOperationException("Begin has not been called!");
 #endif
                         this.Draw(font.Texture, originalPosition + new Vector2(0, outline), chara.SourceRect, shadowColor, rotation, origin, scale, SpriteEffects.None, 0.0f);
 #if DEBUG
-                        if (!this.started) throw new InvalidOperationException("Begin has not been called!");
+                        if (!this.started && !this.immediateStarted) throw new InvalidOperationException("Begin has not been called!");
 #endif
                         this.Draw(font.Texture, originalPosition - new Vector2(0, outline), chara.SourceRect, shadowColor, rotation, origin, scale, SpriteEffects.None, 0.0f);
                     }
 
 #if DEBUG
-                    if (!this.started) throw new InvalidOperationException("Begin has not been called!");
+                    if (!this.started && !this.immediateStarted) throw new InvalidOperationException("Begin has not been called!");
 #endif
                     this.Draw(font.Texture, originalPosition, chara.SourceRect, color, rotation, origin, scale, SpriteEffects.None, 0.0f);
 
@@ -511,7 +520,7 @@ namespace Nucleus.Rendering
                     Vector2 originalPosition = new Vector2(xOffset, yOffset + position.Y + chara.OffsetY - (chara.SourceRect.Height - lineY) * scale);
 
 #if DEBUG
-                    if (!this.started) throw new InvalidOperationException("Begin has not been called!");
+                    if (!this.started && !this.immediateStarted) throw new InvalidOperationException("Begin has not been called!");
 #endif
                     this.Draw(font.Texture, originalPosition, chara.SourceRect, color, rotation, origin, scale, SpriteEffects.None, 0.0f);
 
@@ -553,7 +562,7 @@ namespace Nucleus.Rendering
                     Vector2 originalPosition = new Vector2(xOffset, yOffset + position.Y + chara.OffsetY - (chara.SourceRect.Height - lineY) * scale.Y);
 
 #if DEBUG
-                    if (!this.started) throw new InvalidOperationException("Begin has not been called!");
+                    if (!this.started && !this.immediateStarted) throw new InvalidOperationException("Begin has not been called!");
 #endif
                     this.Draw(font.Texture, originalPosition, chara.SourceRect, color, rotation, origin, scale, SpriteEffects.None, 0.0f);
 
