@@ -53,14 +53,18 @@ namespace Tests
                 var content = core.ContentManager;
                 var calls = new List<(object Asset, object State)>();
                 SetObject2 record = (asset, state) => { lock (calls) calls.Add((asset, state)); };
+                void WaitForCalls(int count)
+                {
+                    var watch = System.Diagnostics.Stopwatch.StartNew();
+                    while (calls.Count < count && watch.Elapsed.TotalSeconds < 30) EngineFixture.RunUIWork();
+                    EngineFixture.Settle();
+                }
                 var texture = content.Load<Texture2D>("textures\\ui\\scroll", record, "texture");
                 var font = content.Load<NucleusFont>("fonts\\nfont18", record, "font");
                 // The second asks while the first is still loading on a pool thread.
                 Assert.Null(content.LoadNucleusModel("models\\gaiola\\gaiolas", NucleusModelLoadOptions.DefaultOptions, record, "first"));
                 Assert.Null(content.LoadNucleusModel("models\\gaiola\\gaiolas", NucleusModelLoadOptions.DefaultOptions, record, "second"));
-                var watch = System.Diagnostics.Stopwatch.StartNew();
-                while (calls.Count < 4 && watch.Elapsed.TotalSeconds < 30) EngineFixture.RunUIWork();
-                EngineFixture.Settle();
+                WaitForCalls(4);
                 Assert.Equal(new object[] { "texture", "font", "first", "second" }, calls.Select(c => c.State));
                 Assert.Same(texture, calls[0].Asset);
                 Assert.Same(font, calls[1].Asset);
@@ -73,9 +77,7 @@ namespace Tests
                 calls.Clear();
                 Assert.Null(content.LoadNucleusModel("models\\gaiola\\gaiolas", NucleusModelLoadOptions.DefaultOptions, record, "third"));
                 Assert.Null(content.LoadNucleusModel("models\\gaiola\\gaiolas", NucleusModelLoadOptions.DefaultOptions, record, "fourth"));
-                watch.Restart();
-                while (calls.Count < 2 && watch.Elapsed.TotalSeconds < 30) EngineFixture.RunUIWork();
-                EngineFixture.Settle();
+                WaitForCalls(2);
                 Assert.Equal(new object[] { "third", "fourth" }, calls.Select(c => c.State));
                 Assert.NotSame(disposed, calls[0].Asset);
                 Assert.Same(calls[0].Asset, calls[1].Asset);

@@ -402,11 +402,11 @@ namespace Nucleus
 				fromDispose = true;
 			}
 			//If other thread is currently loading it (a disposed one too), lets wait
-				if (CurrentlyLoading.ContainsKey(lowP))
-				{
-					CurrentlyLoading[lowP].Add(new OnLoadHolder(onload, state));
-					return null;
-				}
+			if (CurrentlyLoading.ContainsKey(lowP))
+			{
+				CurrentlyLoading[lowP].Add(new OnLoadHolder(onload, state));
+				return null;
+			}
 
 			// Marks the path as loading before the worker starts, so callers that follow join the
 			// queue.
